@@ -1,0 +1,82 @@
+using System;
+using System.Collections;
+using System.Data;
+using System.Data.OleDb;
+
+namespace com.jaltalin.db
+{
+	/// <summary>
+	/// Uses the OLE DB schema rowsets, so it only works on an OleDbConnection.
+	/// </summary>
+	public class OZOLEDBHandler : IVendorHandlerEx
+	{
+		#region IVendorHandlerEx Members
+		public string MakeConcatStatement(params string[] args)
+		{
+			return Utility.ConcatStrings(args);
+		}
+
+		public DBMetaInfo GetPartialTables(IDbConnection conn, string user, bool findCrossRef, TableType[] tableTypes)
+		{
+			OleDbConnection con = conn as OleDbConnection;
+			if (con == null)
+				throw new DataException("Illegal request. Connection is not OleDbConnection");
+
+			DBMetaInfo metaInfo = new DBMetaInfo();
+			
+			// The restriction asks for TABLE only, so views are never returned even when
+			// tableTypes includes them.
+			DataTable tables = con.GetOleDbSchemaTable(OleDbSchemaGuid.Tables, new object[]{null,null,null,"TABLE"});
+
+			string schema = string.Empty;
+			foreach (DataRow row in tables.Rows)
+			{
+				schema = row["TABLE_SCHEMA"] as string;
+				string name = row["TABLE_NAME"] as string;
+				string type = row["TABLE_TYPE"] as string;
+				// Throws if the provider's TABLE_TYPE text has no matching TableType name.
+				TableType tableType = (TableType)Enum.Parse(typeof(TableType), type, true);
+
+				if (Utility.Contains(tableTypes, tableType))
+				{
+					OZTableInfo table = new OZTableInfo(name, tableType);
+
+					IList schemaContainer = (IList)metaInfo.Schemas[schema];
+					if (schemaContainer == null) 
+					{
+						schemaContainer = new ArrayList();
+						metaInfo.Schemas[schema] = schemaContainer;
+					}
+					schemaContainer.Add(table);
+
+					if (string.Compare(user, schema, true) == 0)
+						metaInfo.CurrentSchema = schema;
+				}
+			}
+			
+			// Falls back to the last schema read; that value is null when the provider gives no
+			// schema.
+			if ((metaInfo.CurrentSchema == null)||(metaInfo.CurrentSchema.Length == 0))
+				metaInfo.CurrentSchema = schema;
+
+			return metaInfo;
+		}
+
+		public DBMetaInfo GetAllTables(IDbConnection conn, string user)
+		{
+			return this.GetPartialTables(conn, user, true, null);
+		}
+
+		public string MakeBitAndStatement(string arg1, string arg2)
+		{
+			throw new NotSupportedException();
+		}
+
+		public void GetTableInfo(IDbConnection conn, string encoding, string decoding, bool crossReference, string schema, OZTableInfo tableInfo)
+		{
+			Utility.ExtractTableSchema(conn, "SELECT * FROM " + tableInfo.Name, tableInfo);
+		}
+
+		#endregion
+	}
+}

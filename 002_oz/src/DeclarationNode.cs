@@ -1,0 +1,17 @@
+class DeclarationNode : zjhZ
+{
+    internal string name;
+    internal string typeName;
+    public DeclarationNode(int id) : base(id)
+    {
+    }
+    public DeclarationNode(ztjZ p, int id) : base(p, id)
+    {
+    }
+    /// <summary>
+    /// A declaration does nothing when the tree is interpreted.
+    /// </summary>
+    public override void Interpret()
+    {
+    }
+}

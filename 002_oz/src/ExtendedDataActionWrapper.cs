@@ -1,0 +1,43 @@
+using System;
+using System.Web.Services.Protocols;
+using System.Xml;
+
+using oz.framework.cp.message;
+using oz.framework.errorcode;
+
+sealed class ExtendedDataActionWrapper : DataActionWrapper {
+
+    internal override OZCPRequest[] Wrap(XmlTextReader reader) {
+        if (xEnQ.IsDebugEnabled) {
+            xEnQ.Debug("Start to fetch ExtendedDataAction web service");
+        }
+        FrameworkRequestDAC request = OZFrameworkFactory.GetClass(typeof(FrameworkRequestDAC).FullName) as FrameworkRequestDAC;
+        FrameworkRequestDataModule dmRequest = OZFrameworkFactory.GetClass(typeof(FrameworkRequestDataModule).FullName) as FrameworkRequestDataModule;
+
+        try {
+            readParameters(request, dmRequest, reader);
+        } catch (SoapException) {
+            throw;
+        }
+        catch (Exception e) {
+            throw new SoapException(e.Message, SoapException.ClientFaultCode);
+        }
+
+        return new OZCPRequest[] {request, dmRequest};
+    }
+
+    internal override zwgZ Unwrap(zseZ[] responses) {
+        if (responses == null || responses.Length != 2) {
+            string message = "Illegal message state. Message process result is'nt included";
+            xEnQ.Error(message);
+            throw new zCgZ(OZErrorCode.WEBSERVICE_GENERAL_ERROR, message);
+        }
+        FrameworkResponseDataModule response = responses[1] as FrameworkResponseDataModule;
+        if (response == null) {
+            string message = "Illegal message state.";
+            xEnQ.Error(message);
+            throw new zCgZ(OZErrorCode.WEBSERVICE_USER_ERROR, message);
+        }
+        return new oz.framework.ws.DataActionEx(zMgZ.BuildResult(response));
+    }
+}

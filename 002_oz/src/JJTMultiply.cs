@@ -1,0 +1,38 @@
+using System;
+
+class JJTMultiply: SimpleNode {
+  public JJTMultiply(int id) : base(id) { }
+
+  public JJTMultiply(Parser p, int id) : base(p, id) { }
+
+  /// <summary>
+  /// Int32 times Int32 stays Int32, a Double on either side gives Double, and booleans count as 1
+  /// or 0.
+  /// </summary>
+  public override void Interpret() {
+    JJTGetChild(0).Interpret();
+    JJTGetChild(1).Interpret();
+    // The first pop is the right operand, since the right child was pushed last.
+    Object result0 = parser.evalStack.Pop();
+    Object result1 = parser.evalStack.Pop();
+
+    if (result1 is Int32) {
+      // Under the default unchecked context, an Int32 overflow wraps around rather than throwing.
+      if      (result0 is Int32)   parser.evalStack.Push((Int32)result1 * (Int32)result0);
+      else if (result0 is Double)  parser.evalStack.Push((Int32)result1 * (Double)result0);
+      else if (result0 is Boolean) parser.evalStack.Push((Int32)result1 * ((Boolean)result0 == true ? 1 : 0));
+      else if (result0 is String)  throw new ScriptException(lineno, psCol, 2, parser.prefix + " : mutiplication with string! ", result0, " * ", result1);
+    } else if (result1 is Double) {
+      if      (result0 is Int32)   parser.evalStack.Push((Double)result1 * (Int32)result0);
+      else if (result0 is Double)  parser.evalStack.Push((Double)result1 * (Double)result0);
+      else if (result0 is Boolean) parser.evalStack.Push((Double)result1 * ((Boolean)result0 == true ? (double)1 : (double)0));
+      else if (result0 is String)  throw new ScriptException(lineno, psCol, 2, parser.prefix + " : multiplication with string! ", result0, " * ", result1);
+    } else if (result1 is Boolean) {
+      // Boolean times Boolean is rejected, as is any string operand.
+      if      (result0 is Int32)   parser.evalStack.Push(((Boolean)result1 == true ? 1 : 0) * (Int32)result0);
+      else if (result0 is Double)  parser.evalStack.Push(((Boolean)result1 == true ? (double)1 : (double)0) * (double)result0);
+      else if (result0 is Boolean) throw new ScriptException(lineno, psCol, 2, parser.prefix + " : multiplication between boolean type :  ", result0, " * ", result1);
+      else if (result0 is String)  throw new ScriptException(lineno, psCol, 2, parser.prefix + " : multiplication with string type :  ", result0, " * ", result1);
+    } else if (result1 is String) throw new ScriptException(lineno, psCol, 2, parser.prefix + " : mutiplication with string type :  ", result1, " * ", result0);
+  }
+}

@@ -1,0 +1,31 @@
+using System;
+
+class JJTParseDate: SimpleNode {
+  public String str    = null;
+  public String zoneid = null;
+
+  public JJTParseDate(int id) : base(id) { }
+
+  public JJTParseDate(Parser p, int id) : base(p, id) { }
+
+  public override void Interpret() {
+    JJTGetChild(0).Interpret();
+
+    String arg0  = null;
+    Object first = parser.evalStack.Pop();
+    if (!((arg0 = first as String) is String)) throw new ScriptException(lineno, psCol, 2, parser.prefix + " :  parseDate :  1th argument must be String :  '" + first + "'");
+
+    try {
+      // DateTime.Parse uses the current culture, and parse failures reach the catch below.
+      DateTime time0 = DateTime.Parse(arg0);
+      
+      // ToUniversalTime treats the unspecified parsed value as machine-local time before it is
+      // shifted into zoneid.
+      if (zoneid != null) time0 = OZDateTime.GetTimeZone(zoneid).ToLocalTime(time0.ToUniversalTime());
+      
+      parser.evalStack.Push(time0);
+    } catch (Exception e) {
+      throw new ScriptException(lineno, psCol, 2, parser.prefix + " :  parseDate :  " + e);
+    }
+  }
+}

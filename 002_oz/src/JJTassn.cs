@@ -1,0 +1,14 @@
+using System;
+
+class JJTassn: SimpleNode {
+  public String id = null;
+
+  public JJTassn(int id) : base(id) { }
+
+  public JJTassn(Parser p, int id) : base(p, id) { }
+
+  /// <summary>
+  /// id is not read here, and Interpret pushes nothing.
+  /// </summary>
+  public override void Interpret() {}
+}

@@ -1,0 +1,14 @@
+using System;
+
+class JJTreturn: SimpleNode {
+  public JJTreturn(int id) : base(id) {}
+
+  public JJTreturn(Parser p, int id) : base(p, id) {}
+
+  public override void Interpret() {
+    JJTGetChild(0).Interpret();
+    Object result = parser.evalStack.Pop();
+    // Only records the value; nothing here stops the following statements.
+    parser.returnValue = result;
+  }
+}

@@ -1,0 +1,31 @@
+using System;
+
+class JJTsetchar: SimpleNode {
+  public JJTsetchar(int id) : base(id) { }
+
+  public JJTsetchar(Parser p, int id) : base(p, id) { }
+
+  public override void Interpret() {
+    JJTGetChild(0).Interpret();
+    JJTGetChild(1).Interpret();
+    JJTGetChild(2).Interpret();
+
+    // Pops in reverse: arg0 is the replacement, arg1 the offset and arg2 the source string.
+    Object arg0 = parser.evalStack.Pop();
+    Object arg1 = parser.evalStack.Pop();
+    Object arg2 = parser.evalStack.Pop();
+    if (arg2 is String) {
+      if (arg1 is Int32) {
+	if (arg0 is String) {
+	  Int32 offset  = (Int32)arg1;
+	  char[] chars1 = ((String)arg2).ToCharArray();
+	  char[] chars0 = ((String)arg0).ToCharArray();
+	  // Only the first replacement character is used: ("cat", 0, "bx") gives "bat". An empty
+	  // replacement or an out-of-range offset throws IndexOutOfRangeException.
+	  chars1[offset] = chars0[0];
+	  parser.evalStack.Push(new String(chars1));
+	} else throw new ScriptException(lineno, psCol, 2, parser.prefix + " : setchar :  third argument must be string", arg0, null, null);
+      } else throw new ScriptException(lineno, psCol, 2, parser.prefix + " : setchar :  second argument must be integer", arg1, null, null);
+    } else throw new ScriptException(lineno, psCol, 2, parser.prefix + " : setchar :  first argument must be string", arg2, null, null);
+  }
+}

@@ -1,0 +1,22 @@
+using System;
+
+class JJTstricmp: SimpleNode {
+  public JJTstricmp(int id) : base(id) { }
+
+  public JJTstricmp(Parser p, int id) : base(p, id) { }
+
+  public override void Interpret() {
+    JJTGetChild(0).Interpret();
+    JJTGetChild(1).Interpret();
+    // The right argument comes off the stack first.
+    Object result1 = parser.evalStack.Pop();
+    Object result0 = parser.evalStack.Pop();
+
+    if (result0 is String) {
+      // Case-insensitive compare under the current culture, pushed as a Boolean: ("Abc", "aBC")
+      // gives true.
+      if (result1 is String) parser.evalStack.Push(String.Compare(((String)result0), ((String)result1), true) == 0);
+      else throw new ScriptException(lineno, psCol, 2, parser.prefix + " : stricmp :  second argument must be string :  ", result1, null, null);
+    } else throw new ScriptException(lineno, psCol, 2, parser.prefix + " : stricmp :  first argument must be string :  ", result0, null, null);
+  }
+}

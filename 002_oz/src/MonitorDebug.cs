@@ -1,0 +1,7 @@
+internal sealed class MonitorDebug
+{
+	/// <summary>
+	/// Constant, so enabling monitor debugging requires recompiling this assembly.
+	/// </summary>
+	internal const bool Enabled = false;
+}

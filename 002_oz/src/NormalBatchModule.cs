@@ -1,0 +1,32 @@
+using System;
+
+using oz.framework.cp.io;
+using oz.dm;
+using oz.dm.mid;
+
+class NormalBatchModule : zwbZ
+{
+	public NormalBatchModule()
+	{
+	}
+
+	public override DataModuleType Type { get { return DataModuleType.Normal; } }
+
+	/// <summary>
+	/// Each data set gets its own OZDataStream wrapper over the module's input stream. All sets are
+	/// marked filled before XBfq runs.
+	/// </summary>
+	public override void InitBatchReportStream(DataModule dataModule)
+	{
+		foreach (zHbZ group in xyhQ)
+		{
+            foreach (zzbZ dataSet in group)
+            {
+                dataSet.InputStream = new OZDataStream(dataModule.InputStream);
+                dataSet.IsFilled = true;
+            }
+		}
+
+		XBfq();
+	}
+}

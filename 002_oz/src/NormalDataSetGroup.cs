@@ -1,0 +1,34 @@
+internal class NormalDataSetGroup : zHbZ
+{
+	public NormalDataSetGroup()
+	{
+	}
+
+    public NormalDataSetGroup(string name)
+        : base(name)
+    {
+    }
+
+	/// <summary>
+	/// Copies these five header fields, including the master set name, onto a new group.
+	/// </summary>
+	public override zHbZ CopyFrame()
+	{
+		zHbZ result = new NormalDataSetGroup();
+		result.DataSetName = xKhQ;
+		result.DoSign = xgiQ;
+		result.ProtocolType = xJhQ;
+		result.MetaSet = xPhQ;
+		result.MasterSetName = xiiQ;
+
+		return result;
+	}
+	
+	/// <summary>
+	/// Normal groups leave the module type unchanged.
+	/// </summary>
+	public override oz.dm.DataModuleType GetType(oz.dm.DataModuleType moduleType)
+	{
+		return moduleType;
+	}
+}

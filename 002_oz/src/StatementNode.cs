@@ -1,0 +1,14 @@
+class StatementNode : zjhZ
+{
+    public StatementNode(int id) : base(id)
+    {
+    }
+    public StatementNode(ztjZ p, int id) : base(p, id)
+    {
+    }
+    public override void Interpret()
+    {
+        // Only the first child runs; any others are ignored.
+        JJTGetChild(0).Interpret();
+    }
+}

@@ -1,0 +1,43 @@
+using System.Collections;
+using oz.framework.cp.io;
+
+namespace oz.framework.cp.message {
+    [oz.util.DenyObfuscation]
+    sealed class FrameworkResponseDAC : zseZ {
+        // コンストラクタ --------------------
+        public FrameworkResponseDAC() {
+        }
+
+        // プロパティ(内部) --------------------
+        internal IList Result {
+            get { return m_result; }
+        }
+
+
+        // メソッド(内部) --------------------
+        // メッセージコードを設定する。
+        internal void AddResult(string s) {
+            m_result.Add(s);
+            // WriteInternal writes no count before the strings, so MessageCode is kept equal to
+            // the number of results.
+            MessageCode = m_result.Count;
+        }
+
+        internal override void ReadInternal(OZDataStream @in) {
+            // This response is only written on this side; reading it is not supported.
+            throw zmkZ.NotSupportedMethodException;
+        }
+
+        internal override void WriteInternal(OZDataStream @out) {
+            foreach (string s in m_result) {
+                @out.WriteString(s);
+            }
+        }
+
+
+        // フィールド(外部非公開) --------------------
+        // 経過情報
+        ArrayList m_result = new ArrayList();
+    }
+
+}

@@ -1,0 +1,20 @@
+using oz.framework.cp.io;
+
+namespace oz.framework.cp.message
+{
+	/// <summary>
+	/// Response with an empty body. Reading and writing leave the stream untouched.
+	/// </summary>
+	internal sealed class OZCPEmptyResponse : OZCPResponse
+	{		
+		#region method
+		internal override void ReadInternal(OZDataStream @in)
+		{
+		}
+
+		internal override void WriteInternal(OZDataStream @out)
+		{
+		}
+		#endregion
+	}
+}

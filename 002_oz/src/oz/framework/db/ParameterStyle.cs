@@ -1,0 +1,9 @@
+using oz.util;
+
+namespace oz.framework.db {
+	[DenyObfuscation]
+	internal enum ParameterStyle {
+		Named,
+		Positional
+	}
+}

@@ -1,0 +1,8 @@
+using oz.util;
+
+namespace oz.framework.ds {
+	[DenyObfuscation]
+	internal enum Vendor {
+		File, Http, Soap, Xml
+	}
+}

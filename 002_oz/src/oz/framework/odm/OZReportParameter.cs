@@ -1,0 +1,34 @@
+using oz.framework.repository;
+namespace oz.framework.odm
+{
+	/// <summary>
+	/// Pairs the ODI entries of a report with its form parameters; GetODIList builds new wrappers
+	/// on every call.
+	/// </summary>
+	public class OZReportParameter
+	{
+		private zdfZ[] m_items;
+		private OZParameter[] m_formParams;
+
+		internal OZReportParameter(zdfZ[] items, OZParameter[] formParams)
+		{
+			m_items = items;
+			m_formParams = formParams;
+		}
+
+		public OZODIItem[] GetODIList()
+		{
+			OZODIItem[] dst = new OZODIItem[m_items.Length];
+			for (int i = 0; i < dst.Length; i++)
+			{
+				dst[i] = new OZODIItem(m_items[i].CategoryName, m_items[i].Name, m_items[i].ODIName, m_items[i].Xlnq());
+			}
+			return dst;
+		}
+
+		public OZParameter[] GetFormParameters()
+		{
+			return m_formParams;
+		}
+	}
+}
