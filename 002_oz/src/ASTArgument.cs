@@ -1,3 +1,5 @@
+using Parser = ztjZ;
+
 class ASTArgument: SimpleNode {
   public ASTArgument(int id) : base(id) { }
 

@@ -1,3 +1,5 @@
+using Parser = ztjZ;
+
 class ASTArguments: SimpleNode {
   public ASTArguments(int id) : base(id) { }
 

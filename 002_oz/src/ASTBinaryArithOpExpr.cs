@@ -1,4 +1,5 @@
 using System;
+using UtilParser = ztjZ;
 
 /// <summary>
 /// Evaluates '+' on two operands taken from the parser stack.

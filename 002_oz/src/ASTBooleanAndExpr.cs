@@ -1,4 +1,5 @@
 using System;
+using UtilParser = ztjZ;
 
 
 internal class ASTBooleanAndExpr : SimpleNode

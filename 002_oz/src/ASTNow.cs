@@ -1,3 +1,5 @@
+using Parser = ztjZ;
+
 class ASTNow: SimpleNode {
   public ASTNow(int id) : base(id) { }
 

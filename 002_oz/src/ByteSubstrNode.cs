@@ -1,5 +1,7 @@
 using System;
 using System.Text;
+using zjhZ = SimpleNode;
+using zsjZ = Error;
 
 /// <summary>
 /// Like substr, but start and length count bytes of the converted string rather than characters.

@@ -1,4 +1,5 @@
 using System.IO;
+using z1cZ = CachePosition;
 
 /// <summary>
 /// Carries a lookup's hit flag, config, position and data stream; it never closes the stream.

@@ -1,5 +1,6 @@
 using System;
 using System.Reflection;
+using ExceptionProcess = IExceptionHandler;
 
 /// <summary>
 /// Wraps a MethodInfo bound to a fixed target object and exposed under a script-facing name.

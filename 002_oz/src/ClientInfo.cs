@@ -6,6 +6,7 @@ using System.Xml;
 using oz.framework.errorcode;
 using oz.server;
 using oz.util;
+using zXdZ = oz.framework.cp.message.OZEnvironment;
 /// <summary>
 /// Allow-list of client machines read from the client list file. Each Client element may list MAC
 /// addresses, IP addresses and disk serials, and a machine is found by any one of them.

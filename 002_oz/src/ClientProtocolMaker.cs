@@ -3,6 +3,8 @@ using System.IO;
 using System.Text;
 
 using oz.util;
+using zZfZ = SDMFileManager;
+using zdfZ = oz.client.api.ODIInfo;
 
 /// <summary>
 /// OZReport의 Client 와 통신하기 위한 Protocol 을 만드는 class

@@ -1,3 +1,4 @@
+using zzbZ = oz.dm.mid.ClientDataSet;
 internal class CompletedDataSet : zzbZ
 {
 	public CompletedDataSet()

@@ -11,12 +11,16 @@ using oz.framework.ws;
 using oz.dm;
 using oz.dm.meta;
 using oz.util;
+using zwgZ = oz.framework.ws.WSResponse;
+using zseZ = OZMessage;
+using zugZ = oz.framework.ws.RequestParam;
+using zskZ = IOUtil;
 
 class DataActionWrapper : zJgZ {
     
     internal override OZCPRequest[] Wrap(XmlTextReader reader) {
-        if (xEnQ.IsDebugEnabled) {
-            xEnQ.Debug("Start to fetch DataAction web service");
+        if (logger.IsDebugEnabled) {
+            logger.Debug("Start to fetch DataAction web service");
         }
         FrameworkRequestDAC request = OZFrameworkFactory.GetClass(typeof(FrameworkRequestDAC).FullName) as FrameworkRequestDAC;
 
@@ -86,11 +90,11 @@ class DataActionWrapper : zJgZ {
                                     {
                                         string text = reader.ReadString();
                                         if (paramStack[paramStack.Count -1] is zugZ) {
-                                            ((zugZ)paramStack[paramStack.Count -1]).xneQ = text;
+                                            ((zugZ)paramStack[paramStack.Count -1]).Name = text;
                                         }
                                         else if (paramStack[paramStack.Count -1] is ArrayList) {
                                             ArrayList arrayList = (ArrayList)paramStack[paramStack.Count -1];
-                                            ((zugZ)arrayList[arrayList.Count -1]).xneQ = text;
+                                            ((zugZ)arrayList[arrayList.Count -1]).Name = text;
                                         }
                                         break;
                                     }
@@ -110,17 +114,17 @@ class DataActionWrapper : zJgZ {
                                                     break;
                                                 default :
                                                     string message = "Unknown data action type; " + text;
-                                                    xEnQ.Error(message);
+                                                    logger.Error(message);
                                                     throw new SoapException(message, SoapException.ClientFaultCode);							
                                                 }
                                                 break;
                                         } else {									
                                             if (paramStack[paramStack.Count -1] is zugZ) {
-                                                ((zugZ)paramStack[paramStack.Count -1]).xseQ = text;
+                                                ((zugZ)paramStack[paramStack.Count -1]).Type = text;
                                             }
                                             else if (paramStack[paramStack.Count -1] is ArrayList) {
                                                 ArrayList arrayList = (ArrayList)paramStack[paramStack.Count -1];
-                                                ((zugZ)arrayList[arrayList.Count -1]).xseQ = text;
+                                                ((zugZ)arrayList[arrayList.Count -1]).Type = text;
                                             }
                                         }
                                         break;
@@ -132,11 +136,11 @@ class DataActionWrapper : zJgZ {
                                     {
                                         string text = reader.ReadString();
                                         if (paramStack[paramStack.Count -1] is zugZ) {
-                                            ((zugZ)paramStack[paramStack.Count -1]).xdLQ = text;
+                                            ((zugZ)paramStack[paramStack.Count -1]).Value = text;
                                         }
                                         else if (paramStack[paramStack.Count -1] is ArrayList) {
                                             ArrayList arrayList = (ArrayList)paramStack[paramStack.Count -1];
-                                            ((zugZ)arrayList[arrayList.Count -1]).xdLQ = text;						
+                                            ((zugZ)arrayList[arrayList.Count -1]).Value = text;						
                                         }
                                         break;									
                                     }
@@ -174,7 +178,7 @@ class DataActionWrapper : zJgZ {
                             case "OZPARAMS" :
                                 transaction.ParamSource = new OZAttributeList();
                                 if (paramStack != null) {
-                                    foreach(zugZ p in paramStack) transaction.ParamSource[p.xneQ] = p.xdLQ;
+                                    foreach(zugZ p in paramStack) transaction.ParamSource[p.Name] = p.Value;
                                 }
                                 if (dmRequest != null) {
                                     dmRequest.Parameters = (OZAttributeList)transaction.ParamSource.Clone();
@@ -187,9 +191,9 @@ class DataActionWrapper : zJgZ {
                                     for(int i=0; i<paramStack.Count; i++) {
                                         zugZ p = (zugZ)paramStack[i];
                                         results[i] = new OZDACData();
-                                        results[i].FieldName = p.xneQ;
-                                        results[i].FieldType = DataTypeConvert.GetDataType(p.xseQ);								
-                                        results[i].FieldData = convert(p.xdLQ, results[i].FieldType);
+                                        results[i].FieldName = p.Name;
+                                        results[i].FieldType = DataTypeConvert.GetDataType(p.Type);								
+                                        results[i].FieldData = convert(p.Value, results[i].FieldType);
                                     }
                                     ((OZDACItem)dacList[dacList.Count-1]).Source = results;
                                 }
@@ -201,9 +205,9 @@ class DataActionWrapper : zJgZ {
                                     for(int i=0; i<paramStack.Count; i++) {
                                         zugZ p = (zugZ)paramStack[i];
                                         results[i] = new OZDACData();
-                                        results[i].FieldName = p.xneQ;
-                                        results[i].FieldType = DataTypeConvert.GetDataType(p.xseQ);
-                                        results[i].FieldData = convert(p.xdLQ, results[i].FieldType);
+                                        results[i].FieldName = p.Name;
+                                        results[i].FieldType = DataTypeConvert.GetDataType(p.Type);
+                                        results[i].FieldData = convert(p.Value, results[i].FieldType);
                                     }
                                     ((OZDACItem)dacList[dacList.Count-1]).Destination = results;
                                 }
@@ -220,9 +224,9 @@ class DataActionWrapper : zJgZ {
                                         for(int j=0; j<masterLink.Count; j++) {
                                             zugZ p = (zugZ)masterLink[j];
                                             OZBasicDataField field = new OZBasicDataField();
-                                            field.FieldName = p.xneQ;
-                                            field.Value = p.xdLQ;
-                                            field.FieldType = DataTypeConvert.GetDataType(p.xseQ);
+                                            field.FieldName = p.Name;
+                                            field.Value = p.Value;
+                                            field.FieldType = DataTypeConvert.GetDataType(p.Type);
                                             oDAC.ReferencingFields[i].Add(field);
                                         }									
                                     }

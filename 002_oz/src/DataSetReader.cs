@@ -3,6 +3,7 @@ using System.Data.OracleClient;
 
 using oz.framework.cp.protocol.report;
 using oz.framework.db;
+using zzbZ = oz.dm.mid.ClientDataSet;
 
 /// <summary>
 /// Exposes a zzbZ as an IDataReader. Only the name indexer, Read and Close reach the data set.

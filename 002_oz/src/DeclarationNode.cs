@@ -1,3 +1,6 @@
+using zjhZ = SimpleNode;
+using zsjZ = Error;
+
 class DeclarationNode : zjhZ
 {
     internal string name;

@@ -3,6 +3,8 @@ using oz.framework.log;
 using oz.util;
 using com.jaltalin.log4oz;
 using System.Text;
+using z7Z = RollingFileWriter;
+using z4Z = HistoryRollingFileWriter;
 
 /// <summary>
 /// Single shared sink. Only Info(string) writes; every other level overload is empty, and

@@ -10,8 +10,6 @@ using oz.util;
 using oz.dm.meta;
 using oz.framework.db;
 using oz.framework.cp.io;
-using oz.util.error;
-using oz.xml;
 
 using ICSharpCode.SharpZipLib.Zip;
 using ICSharpCode.SharpZipLib.GZip;

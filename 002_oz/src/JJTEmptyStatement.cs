@@ -1,3 +1,5 @@
+using Parser = ztjZ;
+
 class JJTEmptyStatement: SimpleNode {
   public JJTEmptyStatement(int id) : base(id) { }
 

@@ -1,4 +1,5 @@
 using System;
+using Parser = ztjZ;
 
 /// <summary>
 /// Computes left % right. Doubles are truncated to Int32 first and booleans count as 1 or 0, so 7.9

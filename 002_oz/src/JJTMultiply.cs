@@ -1,4 +1,5 @@
 using System;
+using Parser = ztjZ;
 
 class JJTMultiply: SimpleNode {
   public JJTMultiply(int id) : base(id) { }

@@ -1,4 +1,5 @@
 using System;
+using Parser = ztjZ;
 
 class JJTNot: SimpleNode {
   public JJTNot(int id) : base(id) { }

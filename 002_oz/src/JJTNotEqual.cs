@@ -1,4 +1,5 @@
 using System;
+using Parser = ztjZ;
 
 class JJTNotEqual: SimpleNode {
   public JJTNotEqual(int id) : base(id) { }

@@ -1,4 +1,5 @@
 using System;
+using Parser = ztjZ;
 
 class JJTOrOp: SimpleNode {
   public JJTOrOp(int id) : base(id) { }

@@ -1,4 +1,5 @@
 using System;
+using Parser = ztjZ;
 
 class JJTParseDate: SimpleNode {
   public String str    = null;

@@ -1,3 +1,5 @@
+using Parser = ztjZ;
+
 class JJTRelation: SimpleNode {
   public JJTRelation(int id) : base(id) { }
 

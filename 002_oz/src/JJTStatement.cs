@@ -1,3 +1,5 @@
+using Parser = ztjZ;
+
 class JJTStatement: SimpleNode {
   public JJTStatement(int id) : base(id) { }
 

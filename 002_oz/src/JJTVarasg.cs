@@ -1,4 +1,5 @@
 using System;
+using Parser = ztjZ;
 
 class JJTVarasg: SimpleNode {
   internal String strVar;

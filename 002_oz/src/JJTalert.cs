@@ -1,3 +1,5 @@
+using Parser = ztjZ;
+
 class JJTalert: SimpleNode {
   public JJTalert(int id) : base(id) { }
 

@@ -1,4 +1,5 @@
 using System;
+using Parser = ztjZ;
 
 class JJTassn: SimpleNode {
   public String id = null;

@@ -1,3 +1,5 @@
+using Parser = ztjZ;
+
 class JJTcall: SimpleNode {
   public JJTcall(int id) : base(id) { }
 

@@ -1,3 +1,5 @@
+using Parser = ztjZ;
+
 class JJTconst: SimpleNode {
   public JJTconst(int id) : base(id) { }
 

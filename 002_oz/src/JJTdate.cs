@@ -1,3 +1,5 @@
+using Parser = ztjZ;
+
 class JJTdate: SimpleNode {
   public JJTdate(int id) : base(id) { }
 

@@ -1,3 +1,5 @@
+using Parser = ztjZ;
+
 class JJTdebug: SimpleNode {
   public JJTdebug(int id) : base(id) { }
 

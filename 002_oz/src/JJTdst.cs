@@ -1,3 +1,5 @@
+using Parser = ztjZ;
+
 class JJTdst: SimpleNode {
   public JJTdst(int id) : base(id) { }
 

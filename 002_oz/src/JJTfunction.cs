@@ -1,4 +1,5 @@
 using System;
+using Parser = ztjZ;
 
 class JJTfunction: SimpleNode {
   public String name = null;

@@ -1,4 +1,5 @@
 using System;
+using Parser = ztjZ;
 
 class JJTgetchar: SimpleNode {
   public JJTgetchar(int id) : base(id) { }

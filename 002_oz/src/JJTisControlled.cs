@@ -1,3 +1,5 @@
+using Parser = ztjZ;
+
 class JJTisControlled: SimpleNode {
   public JJTisControlled(int id) : base(id) { }
 

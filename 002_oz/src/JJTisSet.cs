@@ -1,4 +1,5 @@
 using System;
+using Parser = ztjZ;
 
 class JJTisSet: SimpleNode {
   public String id = null;

@@ -1,4 +1,5 @@
 using System;
+using Parser = ztjZ;
 
 class JJTnum: SimpleNode {
   public String value = null;

@@ -1,4 +1,5 @@
 using System;
+using Parser = ztjZ;
 
 class JJTreturn: SimpleNode {
   public JJTreturn(int id) : base(id) {}

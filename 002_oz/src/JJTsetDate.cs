@@ -1,4 +1,5 @@
 using System;
+using Parser = ztjZ;
 
 class JJTsetDate: SimpleNode {
   public int field = -1;

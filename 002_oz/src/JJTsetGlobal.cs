@@ -1,4 +1,5 @@
 using System;
+using Parser = ztjZ;
 
 class JJTsetGlobal: SimpleNode {
   public JJTsetGlobal(int id) : base(id) { }

@@ -1,4 +1,5 @@
 using System;
+using Parser = ztjZ;
 
 class JJTsetQueryString: SimpleNode {
   public JJTsetQueryString(int id) : base(id) { }

@@ -1,3 +1,5 @@
+using Parser = ztjZ;
+
 class JJTsetStream: SimpleNode {
   public JJTsetStream(int id) : base(id) { }
 

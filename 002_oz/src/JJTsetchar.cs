@@ -1,4 +1,5 @@
 using System;
+using Parser = ztjZ;
 
 class JJTsetchar: SimpleNode {
   public JJTsetchar(int id) : base(id) { }

@@ -1,4 +1,5 @@
 using System;
+using Parser = ztjZ;
 
 class JJTstrcmp: SimpleNode {
   public JJTstrcmp(int id) : base(id) {}

@@ -1,4 +1,5 @@
 using System;
+using Parser = ztjZ;
 
 class JJTstrdouble: SimpleNode {
   /// <summary>

@@ -1,3 +1,5 @@
+using Parser = ztjZ;
+
 class JJTstream: SimpleNode {
   public JJTstream(int id) : base(id) { }
 

@@ -1,4 +1,5 @@
 using System;
+using Parser = ztjZ;
 
 class JJTstricmp: SimpleNode {
   public JJTstricmp(int id) : base(id) { }

@@ -1,3 +1,5 @@
+using Parser = ztjZ;
+
 class JJTstring: SimpleNode {
   public JJTstring(int id) : base(id) { }
 

@@ -1,4 +1,5 @@
 using System;
+using Parser = ztjZ;
 
 class JJTstrleft: SimpleNode {
   public JJTstrleft(int id) : base(id) { }

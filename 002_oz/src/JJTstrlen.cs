@@ -1,4 +1,5 @@
 using System;
+using Parser = ztjZ;
 
 class JJTstrlen: SimpleNode {
   public JJTstrlen(int id) : base(id) { }

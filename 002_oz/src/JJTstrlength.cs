@@ -1,4 +1,5 @@
 using System;
+using Parser = ztjZ;
 
 class JJTstrlength: SimpleNode {
   public JJTstrlength(int id) : base(id) { }

@@ -1,3 +1,5 @@
+using Parser = ztjZ;
+
 class JJTsysexec: SimpleNode {
   public JJTsysexec(int id) : base(id) { }
 

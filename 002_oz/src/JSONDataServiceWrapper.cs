@@ -15,6 +15,14 @@ using oz.framework.cp.message;
 using oz.framework.db;
 using oz.framework.ws;
 using oz.util;
+using DataServiceWrapper = zJgZ;
+using DataServiceResult = oz.framework.ws.WSResponse;
+using OZCPResponse = OZMessage;
+using DataServiceException = oz.framework.ws.OZWebServiceException;
+using NameValuePair = oz.framework.ws.RequestParam;
+using DataModule = oz.dm.mid.DataModule;
+using CompressUtil = IOUtil;
+using DataSetRecordInfo = RecordInfo;
 
 /// <summary>
 /// The output flags are set while Wrap parses the request and are read later by Unwrap, so the same
@@ -40,7 +48,7 @@ class JSONDataServiceWrapper : DataServiceWrapper
           "9", "A", "B", "C", "D", "E", "F" };
 
     // gzip
-    private bool gZipFormat = false;
+    protected bool gZipFormat = false;
 
     // data slim format
     private bool fixedFormat = false;
@@ -88,6 +96,15 @@ class JSONDataServiceWrapper : DataServiceWrapper
         }
 
         return new JSONDataModule(BuildJSON(response.DataModule));
+    }
+
+    /// <summary>
+    /// Reads an element this wrapper does not know (subclasses add their own options); false if
+    /// the element is not an option.
+    /// </summary>
+    protected virtual bool readOption(XmlTextReader reader)
+    {
+        return false;
     }
 
     private void readParameters(FrameworkRequestDataModule request, XmlTextReader reader)
@@ -178,24 +195,24 @@ class JSONDataServiceWrapper : DataServiceWrapper
                                 }
                                 else if (vec[vec.Count - 1] is NameValuePair)
                                 {
-                                    ((NameValuePair)vec[vec.Count - 1]).name = name;
+                                    ((NameValuePair)vec[vec.Count - 1]).Name = name;
                                 }
                                 else if (vec[vec.Count - 1] is ArrayList)
                                 {
                                     ArrayList vec2 = (ArrayList)vec[vec.Count - 1];
-                                    ((NameValuePair)vec2[vec2.Count - 1]).name = name;
+                                    ((NameValuePair)vec2[vec2.Count - 1]).Name = name;
                                 }
                                 break;
                             case "VALUE":
                                 name = reader.ReadString();
                                 if (vec[vec.Count - 1] is NameValuePair)
                                 {
-                                    ((NameValuePair)vec[vec.Count - 1]).value = name;
+                                    ((NameValuePair)vec[vec.Count - 1]).Value = name;
                                 }
                                 else if (vec[vec.Count - 1] is ArrayList)
                                 {
                                     ArrayList vec2 = (ArrayList)vec[vec.Count - 1];
-                                    ((NameValuePair)vec2[vec2.Count - 1]).value = name;
+                                    ((NameValuePair)vec2[vec2.Count - 1]).Value = name;
                                 }
                                 break;
                             case "TYPE":
@@ -203,7 +220,7 @@ class JSONDataServiceWrapper : DataServiceWrapper
                                 if (vec[vec.Count - 1] is ArrayList)
                                 {
                                     ArrayList vec2 = (ArrayList)vec[vec.Count - 1];
-                                    ((NameValuePair)vec2[vec2.Count - 1]).type = name;
+                                    ((NameValuePair)vec2[vec2.Count - 1]).Type = name;
                                 }
                                 break;
                             case "MAXROW":
@@ -213,7 +230,7 @@ class JSONDataServiceWrapper : DataServiceWrapper
                                 {
                                     break;
                                 }
-                                ((NameValuePair)vec[vec.Count - 1]).maxRow = OZString.ParseInt(reader.ReadString());
+                                ((NameValuePair)vec[vec.Count - 1]).Max = OZString.ParseInt(reader.ReadString());
                                 break;
                             case "INVALIDSET":
                                 vec = new ArrayList();
@@ -276,7 +293,7 @@ class JSONDataServiceWrapper : DataServiceWrapper
                                 }
                                 break;
                             default:
-                                logger.Error("Unexpected element name; " + reader.LocalName);
+                                if (!readOption(reader)) logger.Error("Unexpected element name; " + reader.LocalName);
                                 break;
                         }
                         break;
@@ -295,7 +312,7 @@ class JSONDataServiceWrapper : DataServiceWrapper
                                     {
                                         continue;
                                     }
-                                    request.Parameters[param.name] = param.value;
+                                    request.Parameters[param.Name] = param.Value;
                                 }
                                 break;
                             case "OZPARAMS":
@@ -311,7 +328,7 @@ class JSONDataServiceWrapper : DataServiceWrapper
                                     request.NotUsedSets = new String[vec.Count];
                                     for (int i = 0; i < vec.Count; i++)
                                     {
-                                        request.NotUsedSets[i] = ((NameValuePair)vec[i]).name;
+                                        request.NotUsedSets[i] = ((NameValuePair)vec[i]).Name;
                                     }
                                 }
                                 vec = null;
@@ -324,7 +341,7 @@ class JSONDataServiceWrapper : DataServiceWrapper
                                     {
                                         NameValuePair param = (NameValuePair)vec[j];
                                         request.MaxRows[j] =
-                                            new OZMaxRow(param.name, param.maxRow);
+                                            new OZMaxRow(param.Name, param.Max);
                                     }
                                 }
                                 vec = null;
@@ -344,10 +361,10 @@ class JSONDataServiceWrapper : DataServiceWrapper
                                         {
                                             NameValuePair param = (NameValuePair)vec2[j];
                                             OZBasicDataField field = new OZBasicDataField();
-                                            field.FieldName = param.name;
-                                            field.Value = param.value;
+                                            field.FieldName = param.Name;
+                                            field.Value = param.Value;
                                             field
-                                                .FieldType = DataTypeConvert.GetDataType(param.type);
+                                                .FieldType = DataTypeConvert.GetDataType(param.Type);
                                             request.ReferencingFields[i].Add(field);
                                         }
                                     }

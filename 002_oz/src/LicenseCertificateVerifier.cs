@@ -5,6 +5,8 @@ using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using oz.util;
+using z9jZ = oz.framework.license.OZLicenseInfo;
+using zskZ = IOUtil;
 /// <summary>
 /// Checks license attributes against a three-certificate chain built from PEM text that certAppend
 /// stores, and computes SHA-1 fingerprints of module files.

@@ -7,6 +7,15 @@ using oz.framework.errorcode;
 using oz.framework.log;
 using oz.framework.cp;
 using oz.framework.cp.io;
+using oz.framework.version;
+using LicenseTypeManager = zWjZ;
+using ClientEnvironment = oz.framework.cp.message.OZEnvironment;
+using LicenseKind = OZLicenseTarget;
+using LicenseAttributes = oz.framework.license.OZLicenseInfo;
+using ClientLicenseInfo = ViewerLicenseChecker;
+using ServerSettings = oz.server.OZService;
+using LicenseException = OZLicenseCheckException;
+using LicenseManager = oz.script.LicenseInfo;
 
 /// <summary>
 /// Applies the license file, or the registry fallback, to static server state. It also checks
@@ -270,7 +279,7 @@ class LicenseHandler
                         if (useSubMonitor != null && OZString.EqualsIgnoreCase("true", useSubMonitor)) {
                             // This only sets bit 1. A later set with the flag false does not clear
                             // it.
-                            ServerSettings.MonitorFlags |= 1;
+                            LicenseState.MonitorFlags |= 1;
                         }
 
                         // 6. RequestURI
@@ -490,7 +499,7 @@ class LicenseHandler
 
                         string useSubMonitor = attrs.UseSubMonitor;
                         if (useSubMonitor != null && OZString.EqualsIgnoreCase("true", useSubMonitor)) {
-                            ServerSettings.MonitorFlags |= 1;
+                            LicenseState.MonitorFlags |= 1;
                         }
 
                         // 6. RequestURI

@@ -3,6 +3,9 @@ using oz.util;
 using System.IO;
 using System.Collections;
 using oz.framework.log;
+using zWeZ = OZFileTimeComparer;
+using zLjZ = LogManagerException;
+using zskZ = IOUtil;
 
 /// <summary>
 /// Serves the monitor log and its rolled-over siblings, which sit in the same directory and start

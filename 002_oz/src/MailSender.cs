@@ -5,10 +5,13 @@ using System.Collections;
 using System.Threading;
 
 using valnolin.framework;
-using valnolin.framework.log;
-using valnolin.framework.mail;
-using valnolin.util;
+using oz.framework.log;
+using oz.framework.mail;
+using oz.util;
 using System.Web.Mail;
+using MailAttachmentEx = OZNamedStream;
+using OZAssembly = oz.server.AssemblyConfiguration;
+using OZReflection = oz.dms.ReflectionUtility;
 
 /// <summary>
 /// Holds one mail server configuration plus the message being sent. SendMail picks the
@@ -300,13 +303,13 @@ internal sealed class MailSender : IDisposable
 		if(!OZString.IsNullOrEmpty(encrypted_uid))
 		{
 			log.Info("Using encrypted mail server user id. ");
-			valnolin.framework.db.Auth.Decode(encrypted_uid, out useless, out uid);
+			oz.framework.db.Auth.Decode(encrypted_uid, out useless, out uid);
 		}
 
 		if(!OZString.IsNullOrEmpty(encrypted_upass))
 		{
 			log.Info("Using encrypted mail server user password. ");
-			valnolin.framework.db.Auth.Decode(encrypted_upass, out useless, out upass);
+			oz.framework.db.Auth.Decode(encrypted_upass, out useless, out upass);
 		}
 
 		config.UserID = uid;
@@ -493,10 +496,10 @@ internal sealed class MailSender : IDisposable
 		// attempt and _sended false.
 		try
 		{
-			smtp = OZAssembly.LoadFromCurrentDomain("System.Net.Mail.SmtpClient", _server, _serverPort);
+			smtp = OZAssembly.LoadFromCurrentDomain("System.Net.Mail.SmtpClient", true, _server, _serverPort);
 			OZReflection.SetProperty(smtp, "EnableSsl", _enableSSL);
 
-			message = OZAssembly.LoadFromCurrentDomain("System.Net.Mail.MailMessage", _from, _to, _subject, _body);
+			message = OZAssembly.LoadFromCurrentDomain("System.Net.Mail.MailMessage", true, _from, _to, _subject, _body);
 			OZReflection.SetProperty(message, "IsBodyHtml", _isHTML);
 			if(!OZString.IsNullOrEmpty(_cc))
 			{
@@ -520,7 +523,7 @@ internal sealed class MailSender : IDisposable
 				MailAttachmentEx attach = (MailAttachmentEx)attaches[i];
 				// Rewinds the stream so the attachment is read from the start.
 				attach.InputStream.Position = 0;
-				object att = OZAssembly.LoadFromCurrentDomain("System.Net.Mail.Attachment", attach.InputStream, attach.Name);
+				object att = OZAssembly.LoadFromCurrentDomain("System.Net.Mail.Attachment", true, attach.InputStream, attach.Name);
 				object atts = OZReflection.GetProperty(message, "Attachments");
 				OZReflection.InvokeMethod(atts, "Add", att);
 			}

@@ -2,6 +2,7 @@ using System;
 using oz.util;
 using oz.framework.monitor;
 using oz.framework.cp.message;
+using ApiClientBase = ServerConnector;
 
 /// <summary>
 /// All three calls follow one pattern: a FrameworkRequestServerInfo tagged with a command constant,

@@ -1,3 +1,4 @@
+using zHbZ = DataSetList;
 internal class NormalDataSetGroup : zHbZ
 {
 	public NormalDataSetGroup()

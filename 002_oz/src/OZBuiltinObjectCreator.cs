@@ -1,10 +1,11 @@
 using System;
 using System.Collections;
 
-using valnolin.framework.log;
-using valnolin.script.js;
-using valnolin.script.js.builtin;
-using valnolin.util;
+using oz.framework.log;
+using oz.script.js;
+using oz.script.js.builtin;
+using oz.util;
+using OZScriptEngine = oz.script.js.OZJScriptEngine;
 
 [JScriptMember]
 class OZBuiltinObjectCreator
@@ -43,19 +44,19 @@ class OZBuiltinObjectCreator
         switch (type)
         {
             case "OZDBConnection":
-                result = new valnolin.script.js.builtin.db.OZDBConnection();
+                result = new oz.script.js.builtin.db.OZJSConnection();
                 break;
             case "OZRepository":
-                result = new valnolin.script.js.builtin.repository.OZRepositoryAPI();
+                result = new oz.script.js.builtin.repository.OZRepositoryAPI();
                 break;
             case "OZBinary":
-                result = new valnolin.script.js.builtin.common.OZBinary();
+                result = new oz.script.js.builtin.common.OZBinary();
                 break;
             case "OZMail":
-                result = new valnolin.script.js.builtin.common.OZMail();
+                result = new oz.script.js.builtin.common.OZMail();
                 break;
             case "OZJSON":
-                result = new valnolin.script.js.builtin.db.OZJSON();
+                result = new oz.script.js.builtin.db.OZJSON();
                 break;
             default:
                 String msg = "Unknown builtin object tag name; " + (OZString.IsNullOrEmpty(type) ? "null" : type);

@@ -4,6 +4,10 @@ using System.Collections;
 
 using oz.dm.meta;
 using oz.framework.db;
+using OZParser = ztjZ;
+using OZNode = SimpleNode;
+using OZIdentifierNode = z1hZ;
+using OZInterpretException = Error;
 
 class OZAssignNode : OZNode
 {

@@ -5,6 +5,8 @@ using oz.server;
 using System.IO;
 using System.Collections;
 using System.Net.Mime;
+using zRjZ = PropertiesConfigurationFile;
+using z7eZ = MailSender;
 
 [UseConfigurationOnLocalServer]
 internal class OZMailManager : zRjZ
@@ -141,13 +143,13 @@ internal class OZMailManager : zRjZ
 			// used.
 			if (OZString.IsNullOrEmpty(xEncryptedUserID) == false)
 			{
-				xEnQ.Info("Using encrypted mail server user id. ");
+				m_log.Info("Using encrypted mail server user id. ");
 				oz.framework.db.Auth.Decode(xEncryptedUserID, out scheme, out xUserID);
 			}
 
 			if (OZString.IsNullOrEmpty(xEncryptedUserPassword) == false)
 			{
-				xEnQ.Info("Using encrypted mail server user password. ");
+				m_log.Info("Using encrypted mail server user password. ");
 				oz.framework.db.Auth.Decode(xEncryptedUserPassword, out scheme, out xUserPassword);
 			}
 

@@ -1,7 +1,7 @@
 using oz.framework.cp.message;
 using oz.framework.cp.io;
 using oz.util;
-internal abstract class OZMessage : oz.framework.cp.message.OZCPMessage
+public abstract class OZMessage : oz.framework.cp.message.OZCPMessage
 {
     private int m_messageCode;
 
@@ -21,7 +21,7 @@ internal abstract class OZMessage : oz.framework.cp.message.OZCPMessage
         }
     }
 
-    internal void Write(OZDataStream @out)
+    internal virtual void Write(OZDataStream @out)
     {
         // The type name goes first so the reader can pick the class before calling Read, which
         // therefore starts at the environment.
@@ -49,6 +49,14 @@ internal abstract class OZMessage : oz.framework.cp.message.OZCPMessage
 
     internal virtual void Release()
     {
+    }
+
+    /// <summary>
+    /// Whether the handler flushes the output after Write.
+    /// </summary>
+    internal virtual bool DoFlush
+    {
+        get { return true; }
     }
 
     public bool Valid = true;

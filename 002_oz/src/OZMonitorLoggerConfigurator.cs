@@ -5,6 +5,11 @@ using oz.udl;
 using oz.framework.log;
 using System.IO;
 using System.Threading;
+using zngZ = UDLConfig;
+using zRjZ = PropertiesConfigurationFile;
+using z9eZ = ILogPacket;
+using zabZ = ForceLogHandler;
+using zLjZ = LogManagerException;
 
 [UseConfigurationOnLocalServer]
 internal sealed class OZMonitorLoggerConfigurator : zRjZ
@@ -60,7 +65,7 @@ internal sealed class OZMonitorLoggerConfigurator : zRjZ
 		// if not active logging
 		if (!active)
 		{
-			xEnQ.Info("Disable logging service transaction monitor.");
+			m_log.Info("Disable logging service transaction monitor.");
 			return;
 		}
 
@@ -71,7 +76,7 @@ internal sealed class OZMonitorLoggerConfigurator : zRjZ
 
 		if (OZString.IsNullOrEmpty(filePath))
 		{
-			xEnQ.Error("Monitor file is not specified. Check properties file.");
+			m_log.Error("Monitor file is not specified. Check properties file.");
 			// FileInfo resolves this relative name against the process's current directory.
 			monitorFilePath = "monitor.log";
 		}
@@ -90,7 +95,7 @@ internal sealed class OZMonitorLoggerConfigurator : zRjZ
 
 			if (!dir.Exists)
 			{
-				xEnQ.Error("File path is illegal. Default value will be used.");
+				m_log.Error("File path is illegal. Default value will be used.");
 				monitorFilePath = "monitor.log";
 			}
 			else
@@ -99,15 +104,15 @@ internal sealed class OZMonitorLoggerConfigurator : zRjZ
 			}
 		}
 
-		if (xEnQ.IsDebugEnabled)
-			xEnQ.Debug("Monitor log file location : " + monitorFilePath);
+		if (m_log.IsDebugEnabled)
+			m_log.Debug("Monitor log file location : " + monitorFilePath);
 
 		bool append = props.GetBoolProperty("MONITOR.Append", false);
 		bool immediateFlush = props.GetBoolProperty("MONITOR.ImmediateFlush", true);
 
 		timePattern = props.GetProperty("MONITOR.TimePattern", "yyyy-MM-dd HH:mm:ss.fff");
 
-		xEnQ.Debug("monitor log time pattern : " + timePattern);
+		m_log.Debug("monitor log time pattern : " + timePattern);
 
 		monitorWriter = zabZ.Instance;
 
@@ -135,13 +140,13 @@ internal sealed class OZMonitorLoggerConfigurator : zRjZ
 				try
 				{
 					monitorWriter.SetUserTypeOut(className, props);
-					xEnQ.Debug("User Defined Monitor Logging Appender success.");
+					m_log.Debug("User Defined Monitor Logging Appender success.");
 				}
 				catch (Exception e)
 				{
 					// A failing user appender is only logged, and the file output set above stays
 					// in place.
-					xEnQ.Warn("User Defined Monitor Logging Appender error : " + e.Message, e);
+					m_log.Warn("User Defined Monitor Logging Appender error : " + e.Message, e);
 				}
 			}
 		}
@@ -248,14 +253,14 @@ internal sealed class OZMonitorLoggerConfigurator : zRjZ
 			writer.WriteLine("###    Last Modified : " + DateTime.Now);
 			writer.WriteLine("###");
 
-			foreach (StringDictionaryEntry entry in xJWQ)
+			foreach (StringDictionaryEntry entry in m_props)
 			{
 				writer.WriteLine(entry.Key + "=" + entry.Value);
 			}
 
 			writer.WriteLine("###    End.");
 			writer.Flush();
-			xEnQ.Info("End save properties.");
+			m_log.Info("End save properties.");
 		}
 	}
 
@@ -273,7 +278,7 @@ internal sealed class OZMonitorLoggerConfigurator : zRjZ
 		get
 		{
 			// Returns the raw file text, comments included, read as UTF-8.
-			using (StreamReader reader = new StreamReader(xKWQ, System.Text.Encoding.UTF8))
+			using (StreamReader reader = new StreamReader(m_filePath, System.Text.Encoding.UTF8))
 			{
 				try
 				{
@@ -282,7 +287,7 @@ internal sealed class OZMonitorLoggerConfigurator : zRjZ
 				catch (Exception e)
 				{
 					string m = "Failed to read configuration file.";
-					xEnQ.Error(m, e);
+					m_log.Error(m, e);
 					throw new zLjZ(oz.framework.errorcode.OZErrorCode.MNGR_LOG_GENERAL_READ_CONF_FILE, "Monitor Manager", m, e);
 				}
 			}
@@ -291,7 +296,7 @@ internal sealed class OZMonitorLoggerConfigurator : zRjZ
 		{
 			// Truncates and rewrites the file. Only after a successful write is it reloaded and
 			// initialize run with throwOnError set.
-			StreamWriter writer = new StreamWriter(OZFile.CreateFile(xKWQ), System.Text.Encoding.UTF8);
+			StreamWriter writer = new StreamWriter(OZFile.CreateFile(m_filePath), System.Text.Encoding.UTF8);
 			bool written = false;
 			try
 			{
@@ -301,7 +306,7 @@ internal sealed class OZMonitorLoggerConfigurator : zRjZ
 			catch (Exception e)
 			{
 				string m = "Failed to write configuration file.";
-				xEnQ.Error(m, e);
+				m_log.Error(m, e);
 				throw new zLjZ(oz.framework.errorcode.OZErrorCode.MNGR_LOG_GENERAL_SAVE_CONF_FILE, "Monitor Manager", m, e);
 			}
 			finally
@@ -311,10 +316,10 @@ internal sealed class OZMonitorLoggerConfigurator : zRjZ
 				if (written)
 				{
 					OZProperties props = new OZProperties();
-					if (Path.IsPathRooted(xKWQ) == false)
-						xKWQ = PathFinder.HOME + Path.DirectorySeparatorChar + xKWQ;
+					if (Path.IsPathRooted(m_filePath) == false)
+						m_filePath = PathFinder.HOME + Path.DirectorySeparatorChar + m_filePath;
 
-					props.Load(xKWQ, true);	
+					props.Load(m_filePath, true);	
 
 					initialize(props, true);
 				}

@@ -11,6 +11,8 @@ using oz.framework.repository;
 using oz.framework.repositoryex;
 using oz.framework.repositoryex.info;
 using oz.util;
+using RepositoryManager = zWjZ;
+using ResponseMessage = OZMessage;
 
 /// <summary>
 /// Handles one viewer request for a stored item. Read fills the fields from the query and headers.

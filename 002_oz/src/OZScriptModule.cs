@@ -3,14 +3,18 @@ using System.Collections;
 using System.IO;
 using System.Text;
 
-using valnolin.dm;
-using valnolin.dm.meta;
-using valnolin.framework.db;
-using valnolin.framework.log;
-using valnolin.script.js;
-using valnolin.util;
-using valnolin.script.js.builtin;
+using oz.dm;
+using oz.dm.meta;
+using oz.framework.db;
+using oz.framework.log;
+using oz.script.js;
+using oz.util;
+using oz.script.js.builtin;
 using System.Runtime.InteropServices;
+using OZScriptEngine = oz.script.js.OZJScriptEngine;
+using OZScriptEvent = oz.dm.meta.OZScriptEventScript;
+using OZScriptValidator = OZJsSecurityValidator;
+using EventResultEvaluator = OZServer.JScript.ClientQuery;
 
 internal class OZScriptModule : OZComponent
 {
@@ -55,29 +59,29 @@ internal class OZScriptModule : OZComponent
 
     #region Script Object
 
-    private static valnolin.script.js.OZJSWrapper _serverTypeConst = new valnolin.script.js.OZJSWrapper(null, typeof(OZServerType));
+    private static oz.script.js.OZJSWrapper _serverTypeConst = new oz.script.js.OZJSWrapper(null, typeof(OZServerType));
 
-    private static valnolin.script.js.OZJSWrapper _fetchTypeConst = new valnolin.script.js.OZJSWrapper(null, typeof(valnolin.dm.BindingType));
+    private static oz.script.js.OZJSWrapper _fetchTypeConst = new oz.script.js.OZJSWrapper(null, typeof(oz.dm.BindingType));
 
-    private static valnolin.script.js.OZJSWrapper _clientDMTypeConst = new valnolin.script.js.OZJSWrapper(null, typeof(valnolin.dm.DataModuleType));
+    private static oz.script.js.OZJSWrapper _clientDMTypeConst = new oz.script.js.OZJSWrapper(null, typeof(oz.dm.DataModuleType));
 
-    private static valnolin.script.js.OZJSWrapper _serverDMTypeConst = new valnolin.script.js.OZJSWrapper(null, typeof(ServerDataModuleType));
+    private static oz.script.js.OZJSWrapper _serverDMTypeConst = new oz.script.js.OZJSWrapper(null, typeof(ServerDataModuleType));
 
-    private static valnolin.script.js.OZJSWrapper _builtInObjectConst = new valnolin.script.js.OZJSWrapper(null, typeof(valnolin.script.js.OZJSBuiltInObjectConst));
+    private static oz.script.js.OZJSWrapper _builtInObjectConst = new oz.script.js.OZJSWrapper(null, typeof(oz.script.js.OZJSBuiltInObjectConst));
 
-    private static valnolin.script.js.OZJSWrapper _dataFieldTypeConst = new valnolin.script.js.OZJSWrapper(null, typeof(valnolin.framework.db.DataType));
+    private static oz.script.js.OZJSWrapper _dataFieldTypeConst = new oz.script.js.OZJSWrapper(null, typeof(oz.framework.db.DataType));
 
-    private static valnolin.script.js.OZJSWrapper _fetchUnitConst = new valnolin.script.js.OZJSWrapper(null, typeof(FetchUnit));
+    private static oz.script.js.OZJSWrapper _fetchUnitConst = new oz.script.js.OZJSWrapper(null, typeof(FetchUnit));
 
-    private static valnolin.script.js.OZJSWrapper _searchOptionConst = new valnolin.script.js.OZJSWrapper(null, typeof(valnolin.framework.repositoryex.SearchOptions));
+    private static oz.script.js.OZJSWrapper _searchOptionConst = new oz.script.js.OZJSWrapper(null, typeof(oz.framework.repositoryex.SearchOptions));
 
-    private static valnolin.script.js.OZJSWrapper _recipientTypeConst = new valnolin.script.js.OZJSWrapper(null, typeof(valnolin.framework.mail.RecipientType));
+    private static oz.script.js.OZJSWrapper _recipientTypeConst = new oz.script.js.OZJSWrapper(null, typeof(oz.framework.mail.RecipientType));
 
-    private static valnolin.script.js.OZJSWrapper _procedureDirectionConst = new valnolin.script.js.OZJSWrapper(null, typeof(valnolin.dm.meta.OZProcedureParameter.ProcedureDirection));
+    private static oz.script.js.OZJSWrapper _procedureDirectionConst = new oz.script.js.OZJSWrapper(null, typeof(oz.dm.meta.OZProcedureParameter.ProcedureDirection));
 
-    private static valnolin.script.js.OZJSWrapper _procedureTypeConst = new valnolin.script.js.OZJSWrapper(null, typeof(valnolin.dm.meta.OZProcedureDataSet.ProcedureTypeConst));
+    private static oz.script.js.OZJSWrapper _procedureTypeConst = new oz.script.js.OZJSWrapper(null, typeof(oz.dm.meta.OZProcedureDataSet.ProcedureTypeConst));
 
-    private static valnolin.script.js.OZJSWrapper _resultSetConst = new valnolin.script.js.OZJSWrapper(null, typeof(valnolin.script.js.OZJSResultSet.OZJSResultSetConst));
+    private static oz.script.js.OZJSWrapper _resultSetConst = new oz.script.js.OZJSWrapper(null, typeof(oz.script.js.OZJSResultSet.OZJSResultSetConst));
 
     #endregion
 
@@ -227,7 +231,7 @@ internal class OZScriptModule : OZComponent
                             // execute none multi group script
                             ExecuteScriptEvent(id, childs[i].GroupName, ((OZRDBMultiDataSet)targetObject).Group.HostDataSet);
                             // change target object
-                            targetObject = new valnolin.script.js.wrapper.OZDBDataSet((OZRDBMultiDataSet)targetObject);
+                            targetObject = new oz.script.js.wrapper.OZDBDataSet((OZRDBMultiDataSet)targetObject);
                         }
                     }
                 }
@@ -246,14 +250,14 @@ internal class OZScriptModule : OZComponent
                     {
                         ExecuteScriptEvent(id, evt.GroupName, ((OZRDBMultiDataSet)targetObject).Group.HostDataSet);
                         // change target object
-                        targetObject = new valnolin.script.js.wrapper.OZDBDataSet((OZRDBMultiDataSet)targetObject);
+                        targetObject = new oz.script.js.wrapper.OZDBDataSet((OZRDBMultiDataSet)targetObject);
                     }
                 }
                 else
                 {                
                     ExecuteScriptEvent(id, evt.GroupName, ((OZRDBMultiDataSet)targetObject).Group.HostDataSet);
                     // change target object
-                    targetObject = new valnolin.script.js.wrapper.OZDBDataSet((OZRDBMultiDataSet)targetObject);
+                    targetObject = new oz.script.js.wrapper.OZDBDataSet((OZRDBMultiDataSet)targetObject);
                 }
             }
             
@@ -280,7 +284,7 @@ internal class OZScriptModule : OZComponent
                         {
                             ExecuteScriptEvent(id, evt.GroupName, ((OZRDBMultiDataSet)targetObject).Group.HostDataSet);
                             // change target object
-                            targetObject = new valnolin.script.js.wrapper.OZDBDataSet((OZRDBMultiDataSet)targetObject);
+                            targetObject = new oz.script.js.wrapper.OZDBDataSet((OZRDBMultiDataSet)targetObject);
                         }
                     }
                 }

@@ -3,6 +3,7 @@ using System.Web;
 using oz.dm.meta;
 using oz.framework.cp;
 using oz.util;
+using z9eZ = ILogPacket;
 /// <summary>
 /// Record of one service request, kept for logging. The start time is taken in milliseconds when
 /// the record is built.

@@ -1,5 +1,8 @@
 using oz.server;
 using oz.util;
+using zRjZ = PropertiesConfigurationFile;
+using ztgZ = PropertiesUSLProvider;
+using zrgZ = IUSLProvider;
 
 internal sealed class OZUSLConfigurator : zRjZ
 {

@@ -1,6 +1,13 @@
 using System.Collections;
 using System.Xml;
 using System.Web.Services.Protocols;
+using WSResponse = oz.framework.ws.WSResponse;
+using IOZWSProtocolHandler = zJgZ;
+using DataModuleHandler = oz.framework.ws.impl.DataModuleWrapper;
+using DACHandler = DataActionWrapper;
+using DAC2Handler = ExtendedDataActionWrapper;
+using DataModuleJSONHandler = JSONDataServiceWrapper;
+using DataModuleXMLHandler = zNgZ;
 
 /// <summary>
 /// OZ Dataservice를 포함하는 client로 Web Service를 통하여

@@ -12,6 +12,11 @@ using oz.framework.cp.io;
 using oz.framework.cp.message;
 using oz.framework.errorcode;
 using oz.util;
+using ozwsConst = ILogPacket;
+using WSResponse = oz.framework.ws.WSResponse;
+using OZResponseMessage = OZMessage;
+using OZServerImpl = zWjZ;
+using OZUserInfo = oz.framework.cp.message.OZEnvironment;
 
 /// <summary>
 /// Runs web-service requests through the CP protocol and records status, client and timing for the

@@ -4,6 +4,7 @@ using System.Xml;
 using oz.framework.cp;
 using oz.server;
 using oz.util;
+using zSjZ = ConfigurationFile;
 internal abstract class OZXmlConfigFile : zSjZ
 {
 	protected internal abstract void initialize(XmlTextReader reader, bool throwOnError);

@@ -1,3 +1,5 @@
+using zljZ = Node;
+
 /// <summary>
 /// Stack of parse-tree nodes. Each open scope records in mark how many nodes existed when it
 /// opened.
@@ -22,11 +24,11 @@ class ParserTreeState
     {
         return this.rootNode;
     }
-    public void ClearNodeScope()
+    public void Xqrq()
     {
         while (this.nodeCount > this.mark)
         {
-            this.PopNode();
+            this.Xwrq();
         }
         this.mark = (int)this.marks.Pop();
     }
@@ -39,7 +41,7 @@ class ParserTreeState
             this.mark = (int)this.marks.Pop();
             while (arity-- > 0)
             {
-                zljZ child = this.PopNode();
+                zljZ child = this.Xwrq();
                 child.JJTSetParent(_node);
                 // Children pop in reverse, so the indexes count down: with A, B, C pushed, C goes
                 // to 2, B to 1 and A to 0.
@@ -60,7 +62,7 @@ class ParserTreeState
         // Takes exactly _number nodes from the top, regardless of how many the scope pushed.
         while (_number-- > 0)
         {
-            zljZ child = this.PopNode();
+            zljZ child = this.Xwrq();
             child.JJTSetParent(_node);
             _node.JJTAddChild(child, _number);
         }
@@ -86,7 +88,7 @@ class ParserTreeState
     {
         return (zljZ)this.nodes.Peek();
     }
-    public zljZ PopNode()
+    public zljZ Xwrq()
     {
         // Popping below the current mark restores the enclosing scope's mark.
         if (--this.nodeCount < this.mark)

@@ -1,5 +1,7 @@
 using System;
 using System.Reflection;
+using ExceptionProcess = IExceptionHandler;
+using Wrapper = OZServer.JScript.ClientQuery;
 
 /// <summary>
 /// Presents a property or a field as a PropertyInfo under a script-facing name. At most one of

@@ -2,6 +2,7 @@ using System.Collections;
 
 using oz.dm;
 using oz.framework.cp.io;
+using zzbZ = oz.dm.mid.ClientDataSet;
 
 /// <summary>
 /// Readers block in zxkZ.Wait on this object until a writer calls zxkZ.WakeUp with it.

@@ -2,6 +2,8 @@ using System;
 
 using oz.dm;
 using oz.framework.cp.io;
+using zHbZ = DataSetList;
+using zzbZ = oz.dm.mid.ClientDataSet;
 
 internal class RealTimeDataSetGroup : zHbZ
 {

@@ -12,6 +12,10 @@ using oz.framework.repository;
 using oz.framework.repositoryex;
 using oz.framework.repositoryex.info;
 using oz.util;
+using zddZ = ServerConnector;
+using OwnerTYPE = OwnerType;
+using TargetTYPE = TargetType;
+using OZCPResponse = OZMessage;
 
 #endregion
 
@@ -22,7 +26,7 @@ using oz.util;
 /// Per-entry errors of item and category operations are kept for GetLastErrorCode and
 /// GetLastErrorMessage until the next request.
 /// </summary>
-internal class RepositoryClient : zddZ
+internal class RepositoryExClient : zddZ
 {
     #region Private Member Variables
 
@@ -31,12 +35,12 @@ internal class RepositoryClient : zddZ
 
     #endregion
 
-    internal RepositoryClient(string url, string id, string password, bool autoLogin, bool useUSL)
+    internal RepositoryExClient(string url, string id, string password, bool autoLogin, bool useUSL)
         : base(url, id, password, autoLogin, useUSL)
     {
     }
 
-    internal RepositoryClient(string ip, int port, string id, string password, bool autoLogin, bool useUSL)
+    internal RepositoryExClient(string ip, int port, string id, string password, bool autoLogin, bool useUSL)
         : base(ip, port, id, password, autoLogin, useUSL)
     {
     }

@@ -1,3 +1,4 @@
+using zddZ = ServerConnector;
 /// <summary>
 /// Typed client for the repository message protocol. Each method builds one request object, stamps
 /// it with a message code through fillEssentialInformation, sets only the fields that code reads,

@@ -7,6 +7,7 @@ using System.Collections.Specialized;
 using oz.framework.log;
 using oz.util;
 using oz.util.json;
+using FrameProcessor = oz.framework.svgviewer.SVGViewrService;
 
 /// <summary>
 /// Http請求處理類
@@ -60,11 +61,11 @@ internal class SVGViewerHandler
                 if (OZString.IsNullOrEmpty(q))
                 {
                     q = jstr;
-                    tkid = context.Request[FrameProcessor.TOKENID];
+                    tkid = context.Request[FrameProcessor.TokenKey];
                 }
                 else
                 {
-                    tkid = jo.optString(FrameProcessor.TOKENID, "");
+                    tkid = jo.optString(FrameProcessor.TokenKey, "");
                 }
 
             }
@@ -77,7 +78,7 @@ internal class SVGViewerHandler
         else
         {
             //其他類型的請求
-            string id = context.Request[FrameProcessor.TOKENID];
+            string id = context.Request[FrameProcessor.TokenKey];
 
             oFrameProcessor = new FrameProcessor(queryString);
             oFrameProcessor.ClientIP = context.Request.UserHostAddress;

@@ -7,6 +7,8 @@ using oz.framework.cp.io;
 using oz.framework.errorcode;
 using oz.server;
 using oz.util;
+using zRjZ = PropertiesConfigurationFile;
+using zZfZ = SDMFileManager;
 
 sealed class SchedulerManagerProperties : zRjZ {
 

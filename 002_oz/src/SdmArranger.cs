@@ -1,6 +1,7 @@
 using System.Collections;
 using oz.dm;
 using oz.util;
+using DataModuleFrame = zwbZ;
 
 /// <summary>
 /// Rebuilds a frame so that each master set is followed, depth first, by its detail sets.

@@ -8,9 +8,12 @@ using oz.usl;
 using oz.framework.cp;
 using oz.framework.cp.io;
 using oz.framework.cp.message;
-using oz.framework.cp.message.docservice;
 using oz.framework.cp.message.repository;
 using oz.framework.api;
+using zWcZ = oz.server.AssemblyConfiguration;
+using zseZ = OZMessage;
+using zXdZ = oz.framework.cp.message.OZEnvironment;
+using zokZ = WebRequestHelper;
 
 /// <summary>
 /// Sends one request per connection over HTTP or TCP and reads back one response. Negotiated USL

@@ -10,6 +10,8 @@ using oz.util;
 using oz.util.json;
 using oz.framework.log;
 using oz.server;
+using OZHttpUtils = IOUtil;
+using ICSharpCode.SharpZipLib.Zip;
 
 internal class ServerExport {
     private HttpListenerContext context;
@@ -79,7 +81,7 @@ internal class ServerExport {
         // base64 - decode 처리
         data = System.Convert.FromBase64String(source);
         try {
-            Type cls = AssemblyManager.Assemblies["OZWPFViewer"].Assembly.GetType("oz.api.OZReportAPI", true, true);
+            Type cls = zWjZ.AssemblyManager.Assemblies["OZWPFViewer"].Assembly.GetType("oz.api.OZReportAPI", true, true);
             object report = Activator.CreateInstance(cls);
             MethodInfo mi = cls.GetMethod("MakeOZBinaryURL", new Type[] { typeof(byte[]) });
             if (mi == null) {
@@ -231,7 +233,7 @@ internal class ServerExport {
     }
 
     private Hashtable ExecuteOZWPFViewer(Hashtable param, OZLog cat, HttpListenerContext context) {
-        Type cls = AssemblyManager.Assemblies["OZWPFViewer"].Assembly.GetType("oz.api.OZReportAPI", true, true);
+        Type cls = zWjZ.AssemblyManager.Assemblies["OZWPFViewer"].Assembly.GetType("oz.api.OZReportAPI", true, true);
         object report = Activator.CreateInstance(cls);
         MethodInfo mi = cls.GetMethod("runToServer", new Type[] { typeof(object), typeof(object), typeof(object), typeof(object) });
         return (System.Collections.Hashtable)mi.Invoke(report, new object[] { null, param, cat, context });
@@ -256,11 +258,13 @@ internal class ServerExport {
             {
                 ZipEntry entry = null;
                 ZipOutputStream zipStream = null;
-                zipStream = new ZipOutputStream(memoryStream, zipEncoding);
+                zipStream = new ZipOutputStream(memoryStream);
 
                 for (int i = 0; i < cntKey.Count; i++)
                 {
                     entry = new ZipEntry(cntKey[i].ToString().Substring(3));
+                    // Entry names are stored as UTF-8 when zip.encoding asks for it.
+                    entry.IsUnicodeText = OZString.EqualsIgnoreCase(zipEncoding, "UTF-8");
                     zipStream.PutNextEntry(entry);
                     byte[] arrFileBody;
                     arrFileBody = ((byte[])retVal[cntKey[i].ToString()]);

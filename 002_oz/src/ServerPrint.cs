@@ -10,6 +10,7 @@ using oz.framework.log;
 using oz.util;
 using oz.util.json;
 using oz.server;
+using OZHttpUtils = IOUtil;
 
 internal class ServerPrint {
     private HttpListenerContext context;
@@ -84,7 +85,7 @@ internal class ServerPrint {
         // base64 - decode 처리
         data = System.Convert.FromBase64String(source);
         try {
-            Type cls = AssemblyManager.Assemblies["OZWPFViewer"].Assembly.GetType("oz.api.OZReportAPI", true, true);
+            Type cls = zWjZ.AssemblyManager.Assemblies["OZWPFViewer"].Assembly.GetType("oz.api.OZReportAPI", true, true);
             object report = Activator.CreateInstance(cls);
             MethodInfo mi = cls.GetMethod("MakeOZBinaryURL", new Type[] { typeof(byte[]) });
             if (mi == null) {
@@ -205,7 +206,7 @@ internal class ServerPrint {
     }
 
     private Hashtable ExecuteOZWPFViewer(Hashtable param, OZLog cat, HttpListenerContext context) {
-        Type cls = AssemblyManager.Assemblies["OZWPFViewer"].Assembly.GetType("oz.api.OZReportAPI", true, true);
+        Type cls = zWjZ.AssemblyManager.Assemblies["OZWPFViewer"].Assembly.GetType("oz.api.OZReportAPI", true, true);
         object report = Activator.CreateInstance(cls);
         MethodInfo mi = cls.GetMethod("runToServer", new Type[] { typeof(object), typeof(object), typeof(object), typeof(object) });
         return (System.Collections.Hashtable)mi.Invoke(report, new object[] { null, param, cat, context });

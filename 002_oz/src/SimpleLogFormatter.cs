@@ -3,6 +3,7 @@ using System.Text;
 
 using com.jaltalin.log4oz;
 using oz.util;
+using z8Z = ILogPacketFormat;
 
 /// <summary>
 /// Format reuses one buffer, so one instance must not format on two threads at once. Each writer

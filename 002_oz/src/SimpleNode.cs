@@ -1,17 +1,18 @@
 using System;
+using UtilParser = ztjZ;
 
 internal abstract class SimpleNode : Node
 {
-  protected Node[]	children;
+  protected Node[]	xxOQ;
   protected int		id;
   protected Node		parent;
-  protected UtilParser	parser;
+  protected UtilParser	xyOQ;
   /// <summary>
   /// -1 marks a position the parser never set.
   /// </summary>
-  public int row = -1;
-  public int startColumn = -1;
-  public int endColumn = -1;
+  public int xANQ = -1;
+  public int x1dQ = -1;
+  public int xBQ = -1;
 
   public abstract void Interpret();
   public SimpleNode(int _id)
@@ -20,7 +21,7 @@ internal abstract class SimpleNode : Node
   }
   public SimpleNode(UtilParser _parser, int _id) : this(_id)
   {
-    parser = _parser;
+    xyOQ = _parser;
   }
   /// <summary>
   /// Grows the array to exactly position + 1 slots. Skipped positions stay null, and
@@ -28,17 +29,17 @@ internal abstract class SimpleNode : Node
   /// </summary>
   public void JJTAddChild(Node _node, int _position)
   {
-    if (children == null)
+    if (xxOQ == null)
     {
-      children = new Node[_position + 1];
+      xxOQ = new Node[_position + 1];
     }
-    else if (_position >= children.Length)
+    else if (_position >= xxOQ.Length)
     {
       Node[] _nodes = new Node[_position + 1];
-      System.Array.Copy(children, 0, _nodes, 0, children.Length);
-      children = _nodes;
+      System.Array.Copy(xxOQ, 0, _nodes, 0, xxOQ.Length);
+      xxOQ = _nodes;
     }
-    children[_position] = _node;
+    xxOQ[_position] = _node;
   }
   public void JJTClose()
   {
@@ -46,13 +47,13 @@ internal abstract class SimpleNode : Node
   public Node JJTGetChild(int _childNumber)
   {
     // No range check; an index outside the array throws.
-    return children[_childNumber];
+    return xxOQ[_childNumber];
   }
   public int JJTGetNumChildren()
   {
-    if (children != null)
+    if (xxOQ != null)
     {
-      return children.Length;
+      return xxOQ.Length;
     }
     return 0;
   }

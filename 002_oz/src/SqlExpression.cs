@@ -1,6 +1,8 @@
 using System;
 using oz.sql;
 using oz.framework.db;
+using Assertion = oz.framework.exception.QueryAssert;
+using SelectStatement = oz.sql.query.SelectStatement;
 
 /// <summary>
 /// One node of a parsed SQL expression: a column, value, value list, subquery or operator with up

@@ -1,3 +1,6 @@
+using zjhZ = SimpleNode;
+using zsjZ = Error;
+
 class StatementNode : zjhZ
 {
     public StatementNode(int id) : base(id)

@@ -1,3 +1,6 @@
+using zjhZ = SimpleNode;
+using zsjZ = Error;
+
 class StrLowerNode : zjhZ
 {
     public StrLowerNode(int id) : base(id)

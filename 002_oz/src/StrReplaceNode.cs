@@ -1,3 +1,6 @@
+using zjhZ = SimpleNode;
+using zsjZ = Error;
+
 class StrReplaceNode : zjhZ
 {
     public static string Replace(string _src, string _mat, string _dst)

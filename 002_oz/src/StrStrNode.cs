@@ -1,3 +1,6 @@
+using zjhZ = SimpleNode;
+using zsjZ = Error;
+
 class StrStrNode : zjhZ
 {
     public StrStrNode(int id) : base(id)

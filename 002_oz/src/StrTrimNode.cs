@@ -1,3 +1,6 @@
+using zjhZ = SimpleNode;
+using zsjZ = Error;
+
 class StrTrimNode : zjhZ
 {
     public StrTrimNode(int id) : base(id)

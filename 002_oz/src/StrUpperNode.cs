@@ -1,3 +1,6 @@
+using zjhZ = SimpleNode;
+using zsjZ = Error;
+
 class StrUpperNode : zjhZ
 {
     public StrUpperNode(int id) : base(id)

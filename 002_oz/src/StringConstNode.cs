@@ -1,3 +1,6 @@
+using zjhZ = SimpleNode;
+using zsjZ = Error;
+
 class StringConstNode : zjhZ
 {
     internal static zmjZ decoder;

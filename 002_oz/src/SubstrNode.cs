@@ -1,4 +1,6 @@
 using System;
+using zjhZ = SimpleNode;
+using zsjZ = Error;
 
 class SubstrNode : zjhZ
 {

@@ -1,3 +1,6 @@
+using zjhZ = SimpleNode;
+using zsjZ = Error;
+
 /// <summary>
 /// Subtracts the second child's value from the first. A bool counts as 1 or 0 against a number.
 /// </summary>

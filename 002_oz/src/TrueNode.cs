@@ -1,3 +1,6 @@
+using zjhZ = SimpleNode;
+using zsjZ = Error;
+
 class TrueNode : zjhZ
 {
     public TrueNode(int id) : base(id)

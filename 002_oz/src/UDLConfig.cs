@@ -4,12 +4,13 @@ using System.ServiceProcess;
 using System.Runtime.CompilerServices;
 
 using oz.server;
-using oz.server.wrapper;
-using oz.types;
 using oz.util;
 using oz.framework.db;
-using oz.router;
 using System.Collections;
+using ServerConfigBase = PropertiesConfigurationFile;
+using ServerContext = zWjZ;
+using UDLInfo = UserDefinedLoggerInfo;
+using OZReflection = oz.dms.ReflectionUtility;
 
 [oz.server.UseConfigurationOnLocalServer]
 internal class UDLConfig : ServerConfigBase
@@ -78,7 +79,7 @@ internal class UDLConfig : ServerConfigBase
     {
         if (false == OZString.ParseBool(props[prefix + ".Active"]))
         {
-            log.Info(prefix, "Disabled due to configuration.");
+            m_log.Info(prefix, "Disabled due to configuration.");
             return;
         }
 
@@ -88,7 +89,7 @@ internal class UDLConfig : ServerConfigBase
 
         if (OZString.IsNullOrEmpty(udlClass))
         {
-            log.Error(prefix, "Empty class name. Cannot activate.");
+            m_log.Error(prefix, "Empty class name. Cannot activate.");
             return;
         }
 
@@ -104,20 +105,20 @@ internal class UDLConfig : ServerConfigBase
         {
             logger = (oz.udl.IUserDefinedLogger)udlObj;
 
-            log.Debug(prefix, "Resolved interface");
+            m_log.Debug(prefix, "Resolved interface");
         }
         else
         {
             if (false == OZReflection.GetAttribute(
                 udlObj, typeof(oz.udl.OZUDLInitializeAttribute), out initializeMethod))
             {
-                log.Error(prefix, "Cannot resolve initialize member");
+                m_log.Error(prefix, "Cannot resolve initialize member");
                 return;
             }
             if (false == OZReflection.GetAttribute(
                 udlObj ,typeof(oz.udl.OZUDLTraceAttribute), out udlMethod))
             {
-                log.Error(prefix, "Cannot reolve trace member");
+                m_log.Error(prefix, "Cannot reolve trace member");
                 return;
             }
 
@@ -147,13 +148,13 @@ internal class UDLConfig : ServerConfigBase
                 conn = ServerContext.ConnectionManager.GetConnectionByAlias(dbAlias);
 
             if (null != initializeMethod)
-                initializeMethod.Invoke(udlObj, new object[] { conn, this.log });
+                initializeMethod.Invoke(udlObj, new object[] { conn, this.m_log });
             else
-                logger.Init(conn, this.log);
+                logger.Init(conn, this.m_log);
         }
         catch (Exception e)
         {
-            log.Error(prefix,
+            m_log.Error(prefix,
                 "Deactivated due to initialization error. ", e);
             return;
         }
@@ -163,7 +164,7 @@ internal class UDLConfig : ServerConfigBase
         }
 
         this.udlInfos[prefix] = new UDLInfo(dbAlias, udlObj, udlMethod, logger);
-        log.Info(prefix, "Activated successfully.");
+        m_log.Info(prefix, "Activated successfully.");
     }
 
     internal void TraceUDLUsage(oz.udl.IUserDefinedLogTarget target)
@@ -189,13 +190,13 @@ internal class UDLConfig : ServerConfigBase
                 conn = ServerContext.ConnectionManager.GetConnectionByAlias(info.DbAlias);
 
             if (null != info.Logger)
-                info.Logger.Trace(target, conn, this.log);
+                info.Logger.Trace(target, conn, this.m_log);
             if (null != info.TraceMethod)
-                info.TraceMethod.Invoke(info.Instance, new object[] { target, conn, this.log });
+                info.TraceMethod.Invoke(info.Instance, new object[] { target, conn, this.m_log });
         }
         catch (Exception e)
         {
-            log.Error("Failed to call trace. ", e);
+            m_log.Error("Failed to call trace. ", e);
         }
         finally
         {

@@ -10,6 +10,8 @@ using System.Web;
 using oz.framework.policy;
 using oz.framework.errorcode;
 using oz.uds;
+using DMClassID = oz.dm.meta.OZClassID;
+using IUDLManager = UDLConfig;
 
 /// <summary>
 /// Dataset whose rows come from a user-written data store object. For each query or data action it

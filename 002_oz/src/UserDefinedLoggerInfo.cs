@@ -6,14 +6,14 @@ using oz.udl;
 /// </summary>
 internal class UserDefinedLoggerInfo
 {
-	internal string Alias;
+	internal string DbAlias;
 	internal object Instance;
 	internal MethodInfo TraceMethod;
 	internal IUserDefinedLogger Logger;
 
 	internal UserDefinedLoggerInfo(string alias, object @object, MethodInfo trace, IUserDefinedLogger impl)
 	{
-		Alias = alias;
+		DbAlias = alias;
 		Instance = @object;
 		TraceMethod = trace;
 		Logger = impl;

@@ -4,6 +4,7 @@ using oz.framework.cp.io;
 using oz.framework.errorcode;
 using oz.framework.cp;
 using oz.util;
+using zXdZ = oz.framework.cp.message.OZEnvironment;
 
 /// <summary>
 /// Limits how many distinct devices may use each viewer kind. A count of -1 means unlimited and a
@@ -132,7 +133,7 @@ class ViewerLicenseChecker
     {
         switch (env.RVIEWER_TYPE)
         {
-            case int type when type == (int)ClientType.RVIEWER_TYPE_IOS:
+            case int type when type == (int)ClientType.RVIEWER_TYPE_IPHONE:
                 if (registeredIOSDevices.ContainsKey(str_hash) == false)
                 {
                     registeredIOSDevices.Add(str_hash, "");
@@ -188,7 +189,7 @@ class ViewerLicenseChecker
 
         switch (env.RVIEWER_TYPE)
         {
-            case int type when type == (int)ClientType.RVIEWER_TYPE_IOS:
+            case int type when type == (int)ClientType.RVIEWER_TYPE_IPHONE:
                 if (IosCnt == -1)
                 {
                     return true;
@@ -227,7 +228,7 @@ class ViewerLicenseChecker
     {
         switch (env.RVIEWER_TYPE)
         {
-            case int type when type == (int)ClientType.RVIEWER_TYPE_IOS:
+            case int type when type == (int)ClientType.RVIEWER_TYPE_IPHONE:
                 return true;
 
             case int type when type == (int)ClientType.RVIEWER_TYPE_ANDROID:
@@ -261,7 +262,7 @@ class ViewerLicenseChecker
         string viewerName = "";
         switch (env.RVIEWER_TYPE)
         {
-            case int type when type == (int)ClientType.RVIEWER_TYPE_IOS:
+            case int type when type == (int)ClientType.RVIEWER_TYPE_IPHONE:
                 viewerName = "iOS";
                 break;
 
@@ -289,7 +290,7 @@ class ViewerLicenseChecker
     {
         switch (env.RVIEWER_TYPE)
         {
-            case int type when type == (int)ClientType.RVIEWER_TYPE_IOS:
+            case int type when type == (int)ClientType.RVIEWER_TYPE_IPHONE:
                 return registeredIOSDevices.ContainsKey(env.DeviceNo);
 
             case int type when type == (int)ClientType.RVIEWER_TYPE_ANDROID:
@@ -429,7 +430,7 @@ class ViewerLicenseChecker
 
             switch (env.RVIEWER_TYPE)
             {
-                case int type when type == (int)ClientType.RVIEWER_TYPE_IOS:
+                case int type when type == (int)ClientType.RVIEWER_TYPE_IPHONE:
                     {
                         // Per-kind caps compare strictly: a count of 3 with 3 registered devices
                         // rejects a fourth.

@@ -1,3 +1,4 @@
+using ObjectID = oz.dm.meta.OZClassID;
 /// <summary>
 /// Init and Dispose do nothing.
 /// </summary>

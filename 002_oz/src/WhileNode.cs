@@ -1,3 +1,6 @@
+using zjhZ = SimpleNode;
+using zsjZ = Error;
+
 class WhileNode : zjhZ
 {
     public WhileNode(int id) : base(id)

@@ -3,13 +3,13 @@ using System.Xml.XPath;
 using System.Collections;
 using System.Data;
 
-using valnolin.util;
-using valnolin.framework.db;
-using valnolin.framework.util;
-using valnolin.framework.policy;
+using oz.util;
+using oz.framework.db;
+// using valnolin.framework.util; (no such namespace in this product; nothing from it is used)
+using oz.framework.policy;
 
 internal class XmlExReader:  DataReader {
-	private static valnolin.framework.log.OZLog log = valnolin.framework.log.OZLogManager.GetLogger("XmlExReader");
+	private static oz.framework.log.OZLog log = oz.framework.log.OZLogManager.GetLogger("XmlExReader");
 	private XPathNodeIterator sourceData;
 	private XPathNavigator currentNode;
 	private string readerName;

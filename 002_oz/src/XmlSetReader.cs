@@ -3,12 +3,13 @@ using System.IO;
 using System.Collections;
 using System.Data;
 using System.Xml;
-using valnolin.util;
-using valnolin.framework.db;
-using valnolin.framework.util;
-using valnolin.framework.policy;
+using oz.util;
+using oz.framework.db;
+// using valnolin.framework.util; (no such namespace in this product; nothing from it is used)
+using oz.framework.policy;
 
-using DataType = valnolin.framework.db.DataType;
+using DataType = oz.framework.db.DataType;
+using zskZ = IOUtil;
 
 internal class XmlSetReader : DataReader { 
 	private const string XmlSetTag = "XMLSET";
@@ -22,7 +23,7 @@ internal class XmlSetReader : DataReader {
 	private string dataSetNodeName;
 	private string recordNodeName;
 	private XmlTextReader reader;
-	private static valnolin.framework.log.OZLog log = valnolin.framework.log.OZLogManager.GetLogger("XmlReader");
+	private static oz.framework.log.OZLog log = oz.framework.log.OZLogManager.GetLogger("XmlReader");
 	private bool firstRecordPending;
 	private string readerName; 
 	private IDictionary currentRecord = new Hashtable();
@@ -150,7 +151,7 @@ internal class XmlSetReader : DataReader {
 		log.Debug((firstRecordPending) ? "Read first node to extract schema" : "Read field information node");
 	  }
 
-      return valnolin.util.OZData.CreateSimpleSchemaTable(typeMap);
+      return oz.util.OZData.CreateSimpleSchemaTable(typeMap);
 	}
   
 	public override bool Read() {

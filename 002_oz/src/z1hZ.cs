@@ -5,6 +5,8 @@ using oz.util;
 using System;
 using System.Collections;
 using System.Text;
+using zzbZ = oz.dm.mid.ClientDataSet;
+using zBbZ = oz.dm.mid.DataField;
 internal class z1hZ : zjhZ
 {
 	/// <summary>

@@ -1,6 +1,7 @@
 using System;
 using oz.framework.log;
 using com.jaltalin.log4oz;
+using z9Z = LogWriterManager;
 
 /// <summary>
 /// 카테고리 이름으로 로그를 기록하는 OZLog객체
@@ -178,7 +179,7 @@ internal class ErrorCollectingLog : CategoryLog
             errorBuffer.Append(ex.StackTrace);
     }
 
-    public string GetErrors()
+    public string TakeThreadError()
     {
         var val = errorBuffer.ToString();
         if (val.Equals(""))

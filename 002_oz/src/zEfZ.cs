@@ -10,6 +10,10 @@ using oz.framework.errorcode;
 using oz.framework.repository;
 using oz.framework.repositoryex.adapter.impl;
 using oz.framework.repositoryex.adapter.rdb;
+using znkZ = HashUtil;
+using zDfZ = oz.framework.repositoryex.adapter.RDBSchemaDefinition;
+using zKeZ = oz.dms.DBConnectionManager;
+using zyfZ = RepositoryException;
 
 internal class zEfZ {
 
@@ -485,7 +489,7 @@ internal class zEfZ {
         bool isNewWhole = false;
         bool isNewChkOutCmt = false;
         bool hasAssignedAdministrator = false;
-        if ( this.isNewTable ( cmd, zDfZ.xFHQ ) ) {
+        if ( this.isNewTable ( cmd, zDfZ.SYSTEM_TABLE ) ) {
             this.Update ( cmd, "INSERT INTO oz_system VALUES('5.2.0101 20180814 15:30')" );
             isNewWhole = false;
         } else {
@@ -511,7 +515,7 @@ internal class zEfZ {
             }
         }
 
-        if ( !isNewTable ( cmd, zDfZ.xGHQ ) ) {
+        if ( !isNewTable ( cmd, zDfZ.ITEM_TABLE ) ) {
             if ( isNewChkOutCmt ) {
                 string ddl;
                 if ( this.alias.Equals ( "@builtin_hssql" ) ) {
@@ -524,11 +528,11 @@ internal class zEfZ {
             }
         }
 
-        isNewTable ( cmd, zDfZ.xIHQ );
-        if ( isNewWhole && ! isNewTable ( cmd, zDfZ.xHHQ, true ) ) {
+        isNewTable ( cmd, zDfZ.ITEM_HISTORY_TABLE_EX );
+        if ( isNewWhole && ! isNewTable ( cmd, zDfZ.ITEM_HISTORY_TABLE, true ) ) {
             logger.Info ( "Copying legacy history information. " );
             try {
-                string ddl = "INSERT INTO " + zDfZ.xIHQ[0] + " (id, version, chkin_user_name, chkin_time, chkin_folder)  SELECT * FROM " + zDfZ.xHHQ[0];
+                string ddl = "INSERT INTO " + zDfZ.ITEM_HISTORY_TABLE_EX[0] + " (id, version, chkin_user_name, chkin_time, chkin_folder)  SELECT * FROM " + zDfZ.ITEM_HISTORY_TABLE[0];
                 this.Update ( cmd, ddl );
                 logger.Info ( "Success to copy legacy history informations. " );
             } catch ( Exception e ) {
@@ -536,13 +540,13 @@ internal class zEfZ {
             }
         }
 
-        if ( isNewTable ( cmd, zDfZ.xJHQ ) ) {
+        if ( isNewTable ( cmd, zDfZ.CATEGORY_TABLE ) ) {
             //the base category
             string ddl = "INSERT INTO oz_category VALUES(0,-1,'/','/','base category', " + this.CurrentDateTime + ",1,-1,1,2 )";
             this.Update ( cmd, ddl );
         }
 
-        if ( isNewTable ( cmd, zDfZ.xLHQ ) ) {
+        if ( isNewTable ( cmd, zDfZ.GROUP_TABLE ) ) {
             //the root group
             string ddl = "INSERT INTO oz_group VALUES(" + 0 + ",-1,'','/', 'root group'," + this.CurrentDateTime + ",1,-1,1,4)";
             this.Update ( cmd, ddl );
@@ -550,7 +554,7 @@ internal class zEfZ {
 
         System.Data.IDataReader reader = null;
 
-        if ( isNewTable ( cmd, zDfZ.xKHQ ) ) {
+        if ( isNewTable ( cmd, zDfZ.USER_TABLE ) ) {
             OZRDBRepositoryAdapter.AccountInit = true;
             //dummy user
             CreateUser ( cmd, -1, -1, string.Empty, string.Empty, "dummy user", string.Empty, false, -1 );
@@ -604,18 +608,18 @@ internal class zEfZ {
             }
         }
 
-        zDfZ.xMHQ[0] = "oz_perm_item";
-        this.isNewTable ( cmd, zDfZ.xMHQ );
-        zDfZ.xMHQ[0] = "oz_perm_category";
-        this.isNewTable ( cmd, zDfZ.xMHQ );
-        zDfZ.xMHQ[0] = "oz_perm_user";
-        this.isNewTable ( cmd, zDfZ.xMHQ );
-        zDfZ.xMHQ[0] = "oz_perm_group";
-        this.isNewTable ( cmd, zDfZ.xMHQ );
+        zDfZ.PERMISSION_TABLE[0] = "oz_perm_item";
+        this.isNewTable ( cmd, zDfZ.PERMISSION_TABLE );
+        zDfZ.PERMISSION_TABLE[0] = "oz_perm_category";
+        this.isNewTable ( cmd, zDfZ.PERMISSION_TABLE );
+        zDfZ.PERMISSION_TABLE[0] = "oz_perm_user";
+        this.isNewTable ( cmd, zDfZ.PERMISSION_TABLE );
+        zDfZ.PERMISSION_TABLE[0] = "oz_perm_group";
+        this.isNewTable ( cmd, zDfZ.PERMISSION_TABLE );
 
         //history
-        zDfZ.xMHQ[0] = "oz_user_history";
-        this.isNewTable ( cmd, zDfZ.xNHQ );
+        zDfZ.PERMISSION_TABLE[0] = "oz_user_history";
+        this.isNewTable ( cmd, zDfZ.USER_HISTORY_TABLE );
     }
 
     

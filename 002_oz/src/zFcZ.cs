@@ -2,6 +2,7 @@ using oz.dm;
 using oz.framework.cp.io;
 using oz.dm.sdm;
 using oz.dm.mid;
+using zxcZ = oz.dm.mid.RawField;
 
 internal sealed class zFcZ
 {

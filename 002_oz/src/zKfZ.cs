@@ -16,6 +16,12 @@ using oz.udr;
 
 using System.Xml;
 using oz.framework.errorcode;
+using zRjZ = PropertiesConfigurationFile;
+using zefZ = oz.framework.data.item.ItemFileHeader;
+using z1bZ = oz.server.ODILoader;
+using zskZ = IOUtil;
+using OZRepositoryException = RepositoryException;
+using zSfZ = IOZServerSessionFactory;
 
 internal  class zKfZ:zRjZ
 {

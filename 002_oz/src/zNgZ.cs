@@ -13,6 +13,13 @@ using oz.framework.cp.io;
 using oz.framework.ws;
 using oz.framework.db;
 using oz.util;
+using zwgZ = oz.framework.ws.WSResponse;
+using zseZ = OZMessage;
+using zCgZ = oz.framework.ws.OZWebServiceException;
+using zugZ = oz.framework.ws.RequestParam;
+using DataModule = oz.dm.mid.DataModule;
+using zskZ = IOUtil;
+using zGcZ = RecordInfo;
 
 /// <summary>
 /// Turns a data module XML request into one framework request, and turns the response data module
@@ -29,8 +36,8 @@ internal sealed class zNgZ : zJgZ
     /// </summary>
     internal override OZCPRequest[] Wrap(XmlTextReader reader)
     {
-        if (xEnQ.IsDebugEnabled) {
-            xEnQ.Debug("Start to read DataModule OZ Dataservice");
+        if (logger.IsDebugEnabled) {
+            logger.Debug("Start to read DataModule OZ Dataservice");
         }
         FrameworkRequestDataModule req = OZFrameworkFactory.GetClass(typeof(FrameworkRequestDataModule).FullName) as FrameworkRequestDataModule;
 
@@ -64,7 +71,7 @@ internal sealed class zNgZ : zJgZ
         if (response == null)
         {
             String msg = "Illegal message state. Concurrent data module is not supported";
-            xEnQ.Error(msg);
+            logger.Error(msg);
             throw new zCgZ(oz.framework.errorcode.OZErrorCode.WEBSERVICE_USER_ERROR, msg);
         }
         // BuildXML appends a root element to this document, and an XmlDocument accepts only one
@@ -155,12 +162,12 @@ internal sealed class zNgZ : zJgZ
                                 {
                                     if (ParamList[ParamList.Count - 1] is zugZ)
                                     {
-                                        ((zugZ)ParamList[ParamList.Count - 1]).xneQ = text;
+                                        ((zugZ)ParamList[ParamList.Count - 1]).Name = text;
                                     }
                                     else if (ParamList[ParamList.Count - 1] is ArrayList)
                                     {
                                         ArrayList list = (ArrayList)ParamList[ParamList.Count - 1];
-                                        ((zugZ)list[list.Count - 1]).xneQ = text;
+                                        ((zugZ)list[list.Count - 1]).Name = text;
                                     }
                                 }
                                 else
@@ -172,12 +179,12 @@ internal sealed class zNgZ : zJgZ
                                 text = reader.ReadString();
                                 if (ParamList[ParamList.Count - 1] is zugZ)
                                 {
-                                    ((zugZ)ParamList[ParamList.Count - 1]).xdLQ = text;
+                                    ((zugZ)ParamList[ParamList.Count - 1]).Value = text;
                                 }
                                 else if (ParamList[ParamList.Count - 1] is ArrayList)
                                 {
                                     ArrayList list = (ArrayList)ParamList[ParamList.Count - 1];
-                                    ((zugZ)list[list.Count - 1]).xdLQ = text;
+                                    ((zugZ)list[list.Count - 1]).Value = text;
                                 }
                                 break;
                             // A type is kept only for master parameters; it becomes the field type
@@ -187,7 +194,7 @@ internal sealed class zNgZ : zJgZ
                                 if (ParamList[ParamList.Count - 1] is ArrayList)
                                 {
                                     ArrayList list = (ArrayList)ParamList[ParamList.Count - 1];
-                                    ((zugZ)list[list.Count - 1]).xseQ = text;
+                                    ((zugZ)list[list.Count - 1]).Type = text;
                                 }
                                 break;
                             // Sets the row limit of the newest DATASET entry inside MAXROWSOFSET.
@@ -195,7 +202,7 @@ internal sealed class zNgZ : zJgZ
                                 {
                                     if (ParamList != null)
                                     {
-                                        ((zugZ)ParamList[ParamList.Count - 1]).xeLQ = OZString.ParseInt(reader.ReadString());
+                                        ((zugZ)ParamList[ParamList.Count - 1]).Max = OZString.ParseInt(reader.ReadString());
                                     }
                                 }
                                 break;
@@ -257,7 +264,7 @@ internal sealed class zNgZ : zJgZ
                                 }
                                 break;
                             default:
-                                xEnQ.Error("Unexpected element name; " + reader.LocalName);
+                                logger.Error("Unexpected element name; " + reader.LocalName);
                                 break;
                         }
                         break;
@@ -269,7 +276,7 @@ internal sealed class zNgZ : zJgZ
                                 {
                                     foreach (zugZ para in ParamList)
                                     {
-                                        request.Parameters[para.xneQ] = para.xdLQ;
+                                        request.Parameters[para.Name] = para.Value;
                                     }
                                 }
                                 break;
@@ -286,7 +293,7 @@ internal sealed class zNgZ : zJgZ
                                     for (int i = 0; i < ParamList.Count; i++)
                                     {
                                         zugZ zugZ = (zugZ)ParamList[i];
-                                        request.MaxRows[i] = new OZMaxRow(zugZ.xneQ, zugZ.xeLQ);
+                                        request.MaxRows[i] = new OZMaxRow(zugZ.Name, zugZ.Max);
                                     }
                                     ParamList = null;
                                 }
@@ -298,7 +305,7 @@ internal sealed class zNgZ : zJgZ
                                     request.NotUsedSets = new String[ParamList.Count];
                                     for (int i = 0; i < ParamList.Count; i++)
                                     {
-                                        request.NotUsedSets[i] = ((zugZ)ParamList[i]).xneQ;
+                                        request.NotUsedSets[i] = ((zugZ)ParamList[i]).Name;
                                     }
                                 }
                                 ParamList = null;
@@ -317,9 +324,9 @@ internal sealed class zNgZ : zJgZ
                                         {
                                             zugZ p = (zugZ)tmp[j];
                                             OZBasicDataField OZBasicDataField = new OZBasicDataField();
-                                            OZBasicDataField.FieldName = p.xneQ;
-                                            OZBasicDataField.Value = p.xdLQ;
-                                            OZBasicDataField.FieldType = DataTypeConvert.GetDataType(p.xseQ);
+                                            OZBasicDataField.FieldName = p.Name;
+                                            OZBasicDataField.Value = p.Value;
+                                            OZBasicDataField.FieldType = DataTypeConvert.GetDataType(p.Type);
                                             request.ReferencingFields[i].Add(OZBasicDataField);
                                         }
                                     }

@@ -14,6 +14,27 @@ using oz.script.js;
 
 using oz.util;
 using oz.server;
+using zWcZ = oz.server.AssemblyConfiguration;
+using zMeZ = oz.server.VendorConfig;
+using zKeZ = oz.dms.DBConnectionManager;
+using zsgZ = OZUSLConfigurator;
+using z9cZ = oz.framework.mid.OZCacheManager;
+using zZcZ = oz.server.BindConfiguration;
+using z1fZ = SchedulerManagerProperties;
+using zbfZ = OZMonitorLoggerConfigurator;
+using zifZ = ClientInfo;
+using zngZ = UDLConfig;
+using zqgZ = oz.framework.udr.OZUDRConfiguration;
+using zQeZ = oz.server.DataSourceConfig;
+using zSeZ = oz.platform.external.ExternalModuleEnvironment;
+using zigZ = oz.platform.hm.Html5ManagerEnvironment;
+using z6eZ = OZMailManager;
+using z4fZ = oz.server.OZService;
+using zcfZ = OZServiceLogInfo;
+using zSjZ = ConfigurationFile;
+using zvfZ = oz.framework.version.ServerVersion;
+using zzkZ = oz.framework.version.ServerVersion;
+using zKjZ = OZLicenseTarget;
 
 /// <summary>
 /// Static holder for the server's managers. XPgq builds them once, Release tears them down, and the
@@ -33,7 +54,7 @@ internal class zWjZ
 	private static OZRepositoryAdapter repository = null;
 	private static zKfZ adapterManager = null;
 	private static zKeZ connectionManager = null;
-	private static OZServer service = null;
+	private static oz.server.OZServer service = null;
 	private static zbfZ monitorManager;
 	private static z9cZ cacheManager = null;
 	private static z1fZ sdmManager = null;
@@ -107,7 +128,7 @@ internal class zWjZ
 		get {return monitorManager;}
 	}
 	
-	internal static OZServer Service
+	internal static oz.server.OZServer Service
 	{
 		get {return service;}
 		set {service = value; }
@@ -353,7 +374,7 @@ internal class zWjZ
 		}
 	}
 
-	public static void Xyjq()
+	public static void RestartService()
 	{
 		log.Info("Received the request for restart the service.");
 		if (service != null)
@@ -367,7 +388,7 @@ internal class zWjZ
 		}
 	}
 	
-	public static void Xycq()
+	public static void KillService()
 	{
 		log.Info("Received the request for stopping the service.");
 		if (service != null)
@@ -393,7 +414,7 @@ internal class zWjZ
 		{
 			// An empty address array throws on ips[0] and falls into the catch, which logs a
 			// single "Can not detect" line.
-			String[] ips = zakZ.XZzq();
+			String[] ips = OZNetwork.GetSystemIPs();
 			int i = 0;
 			log.Info("System IPs             : [" + OZString.GetOrdinal(i+1) + "] " + ips[i]);
 			for (i = 1; i < ips.Length; i++) 
@@ -428,7 +449,7 @@ internal class zWjZ
 		log.Info("  ------------------------------------------------  ");
 		if (!OZSystem.IsBareServer) 
 		{
-			log.Info("  License expiration date   : " + zakZ.ExpireDate);
+			log.Info("  License expiration date   : " + LicenseChecker.ExpireDate);
 		}
 		log.Info("");
 		log.Info("This product includes OZ Hypersonic SQL(C# version).");
@@ -457,15 +478,15 @@ internal class zWjZ
         licenseType = type;
         switch (type)
         {
-            case zKjZ.xjWQ:
+            case zKjZ.MANAGER:
                 x9WQ = true;
 			    x8WQ = true;
 			    break;
-            case zKjZ.xlWQ:
+            case zKjZ.APPLICATION:
                 x9WQ = true;
                 licenseName = licenseString;
 			    break;
-            case zKjZ.xkWQ:
+            case zKjZ.REPORT:
                 x8WQ = true;
                 licenseName = licenseString;
 			    break;
@@ -480,7 +501,7 @@ internal class zWjZ
     /// <summary>
     /// Reloads without a session, so the adapter release receives null.
     /// </summary>
-    internal static void XBzq() 
+    internal static void ReloadRepository() 
     {
         ReloadRepository(null);
     }

@@ -12,6 +12,7 @@ using oz.framework.odm;
 using oz.framework.cp;
 using oz.framework.cp.io;
 using OZParameter = oz.util.OZParameter;
+using zdfZ = oz.client.api.ODIInfo;
 
 /// <summary>
 /// Collects form, ODI and application parameters plus report entries, then builds a single document

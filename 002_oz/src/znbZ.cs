@@ -4,6 +4,7 @@ using oz.util;
 using oz.dm;
 using oz.dm.mid;
 using oz.dm.sdm;
+using zzbZ = oz.dm.mid.ClientDataSet;
 
 /// <summary>
 /// Converts the sets of a raw DataModule into client-side sets (zzbZ) for the client module.

@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using zljZ = Node;
+using zqjZ = oz.framework.cp.OZParseException;
 
 internal partial class ztjZ
 {
@@ -410,7 +412,7 @@ internal partial class ztjZ
 
                     // DecodeStrConst receives the token text with its first and last characters
                     // dropped, so a 6-character token passes its 4 inner characters.
-                    stringNode.xocQ = zfjZ.DecodeStrConst(token.xuVQ.Substring(1, token.xuVQ.Length - 1 - 1));
+                    stringNode.value = zfjZ.DecodeStrConst(token.xuVQ.Substring(1, token.xuVQ.Length - 1 - 1));
 
                     stringNode.xANQ = token.xoVQ;
                     stringNode.x1dQ = token.xpVQ;

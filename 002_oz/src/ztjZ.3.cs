@@ -1,4 +1,5 @@
 using System;
+using zqjZ = oz.framework.cp.OZParseException;
 
 internal partial class ztjZ {
 

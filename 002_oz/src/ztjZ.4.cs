@@ -1,5 +1,4 @@
 using Microsoft.JScript;
-using QAccess;
 using System.Data.OleDb;
 using System.Data.SqlClient;
 using System.Dynamic;

@@ -1,4 +1,6 @@
 using System;
+using zljZ = Node;
+using zqjZ = oz.framework.cp.OZParseException;
 
 internal partial class ztjZ {
 	/// <summary>

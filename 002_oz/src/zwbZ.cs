@@ -7,6 +7,7 @@ using oz.dm.mid;
 using oz.framework.cp.io;
 using oz.util;
 using oz.dm.sdm;
+using zHbZ = DataSetList;
 
 /// <summary>
 /// Client-side module built from bound data. Write blocks until binding is marked completed or

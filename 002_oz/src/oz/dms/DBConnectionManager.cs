@@ -21,6 +21,7 @@ using oz.server;
 using oz.dm.meta;
 using oz.dm.runtime;
 using oz.uds.da.dataobject.sapjco;
+using AbstractFileConfiguration = PropertiesConfigurationFile;
 
 
 namespace oz.dms

@@ -1,3 +1,4 @@
+using LicenseAttribute = oz.framework.license.OZLicenseInfo;
 namespace oz.script
 {
 	/// <summary>

@@ -4,6 +4,10 @@ using System.IO;
 using System.Reflection;
 
 using oz.util;
+using zRjZ = PropertiesConfigurationFile;
+using zTcZ = oz.dms.AssemblyInformation;
+using zUcZ = oz.server.NamedEntryCollection;
+using zVcZ = AssemblyLoadException;
 
 namespace oz.server
 {

@@ -3,6 +3,7 @@ using System.Xml.Serialization;
 using System.IO;
 using oz.util;
 using oz.dm.meta;
+using ConfigurationBase = PropertiesConfigurationFile;
 
 namespace oz.server {
 	/// <summary>

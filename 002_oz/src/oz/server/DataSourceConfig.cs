@@ -6,8 +6,8 @@ using System.IO;
 using oz.framework.errorcode;
 using oz.framework.ds;
 using oz.server;
-using oz.types;
 using oz.util;
+using ServerConfigBase = PropertiesConfigurationFile;
 
 namespace oz.server
 {

@@ -22,6 +22,13 @@ using oz.util;
 using oz.framework.errorcode;
 using oz.external;
 using System.Security.Cryptography;
+using ServerStatus = oz.server.OZService;
+using LogParam = OZServiceLogInfo;
+using ServerInit = zWjZ;
+using ResponseData = OZMessage;
+using WebRequestStartParam = ReportViewerItemRequest;
+using OZParameterCollection = oz.util.HashStringDictionary;
+using ServerConstant = OZLicense;
 
 namespace oz.server{
 	/// <summary>

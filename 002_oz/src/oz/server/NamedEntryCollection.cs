@@ -1,6 +1,7 @@
 using System.Collections;
 
 using oz.util;
+using NamedEntry = oz.dms.AssemblyInformation;
 
 namespace oz.server
 {

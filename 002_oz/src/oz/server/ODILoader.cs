@@ -14,6 +14,7 @@ using oz.framework.policy;
 using oz.framework.log;
 using oz.framework.repositoryex;
 using oz.framework.repositoryex.adapter;
+using OZEditServer = zWjZ;
 
 namespace oz.server
 {

@@ -15,6 +15,10 @@ using oz.framework.log;
 using oz.framework.repository;
 using oz.jservice.sec;
 using oz.util;
+using OZMonitor = MonitorHelper;
+using OZServerContext = zWjZ;
+using LicenseAgent = LicenseHandler;
+using LicenseType = OZLicenseTarget;
 
 namespace oz.server
 {
@@ -85,7 +89,7 @@ namespace oz.server
                         OZSystem.SaveServerInformation(log, PathFinder.HOME, PathFinder.SecurityPolicyConfigFileName);
                     }
 
-                    string err = LicenseAgent.Check(PathFinder.LicenseFileName, PRODUCT_NAME, oz.version.AppVersion.Major, new Hashtable());
+                    string err = LicenseAgent.Check(PathFinder.LicenseFileName, PRODUCT_NAME, oz.framework.version.ServerVersion.Major, new Hashtable());
                     if (err == null)
                     {
                         log.Info("License is OK");
@@ -402,7 +406,7 @@ namespace oz.server
             {
                 if (temp_cat == null)
                 {
-                    temp_cat = OZLogManager.GetLogger2(oz.version.AppVersion.Version + ".OZBareServerThread");
+                    temp_cat = OZLogManager.GetLogger2(oz.framework.version.ServerVersion.Version + ".OZBareServerThread");
                 }
 
                 threadHash.Add(threadID, t);
@@ -458,7 +462,7 @@ namespace oz.server
         /// </summary>
         private static void PreviewRun()
         {
-            OZLog log = OZLogManager.GetLogger2(oz.version.AppVersion.Version + ".OZBareServerPreview");
+            OZLog log = OZLogManager.GetLogger2(oz.framework.version.ServerVersion.Version + ".OZBareServerPreview");
             log.Debug("Server Preview Start.");
 
             FileStream fs = null;
@@ -802,7 +806,7 @@ namespace oz.server
                 // temp_cat is still null when only untracked exports have run.
                 if (temp_cat == null)
                 {
-                    temp_cat = OZLogManager.GetLogger2(oz.version.AppVersion.Version + ".OZBareServerThread");
+                    temp_cat = OZLogManager.GetLogger2(oz.framework.version.ServerVersion.Version + ".OZBareServerThread");
                 }
                 temp_cat.Debug("deleted by thread, threadID is " + Thread.CurrentThread.Name + ", thread count is " + threadHash.Count);
             }

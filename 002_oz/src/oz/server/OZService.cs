@@ -1,3 +1,6 @@
+using OZConfigBase = PropertiesConfigurationFile;
+using OZLicenseAttribute = oz.framework.license.OZLicenseInfo;
+using OZLicenseManager = oz.script.LicenseInfo;
 namespace oz.server
 {
 	/// <summary>

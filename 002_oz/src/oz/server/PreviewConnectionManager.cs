@@ -3,6 +3,7 @@ using oz.server;
 using oz.framework.db;
 using oz.framework.log;
 using oz.dm.meta;
+using OZEditServer = zWjZ;
 
 namespace oz.server
 {

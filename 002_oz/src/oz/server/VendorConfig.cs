@@ -9,6 +9,7 @@ using oz.framework.cp;
 using oz.framework.db;
 using oz.framework.policy;
 using oz.framework.errorcode;
+using PersistXmlFile = OZXmlConfigFile;
 
 namespace oz.server
 {

@@ -3,6 +3,7 @@ using oz.framework.cp;
 using oz.framework.log;
 using oz.util;
 using System.Threading;
+using z9eZ = ILogPacket;
 namespace oz.udl
 {
 	/// <summary>

@@ -3,12 +3,9 @@ using System.IO;
 using System.Data;
 using System.Collections;
 
-using oz.framework.cp.config;
-using oz.framework.cp.util;
 using oz.framework.util;
 using oz.framework.cp.io;
 using oz.framework.db;
-using oz.framework.cp.db;
 
 /// <summary>
 /// Holds only a value, so it can only be bound by position. Every other IDbDataParameter member is

@@ -4,7 +4,7 @@ namespace oz.util
     /// Report parameter. Only Key and Value are written to and read from the stream. Type, Desc,
     /// the FX fields, URL and char set are not transported.
     /// </summary>
-    public sealed class OZParameter : oz.framework.cp.io.ITransportable
+    public sealed class OZParameter : oz.util.ITransportable
     {
         private string m_key;
         private string m_value;
@@ -99,13 +99,13 @@ namespace oz.util
         /// <summary>
         /// Must read in the same order Write writes: key, then value.
         /// </summary>
-        void oz.framework.cp.io.ITransportable.Read(oz.framework.cp.io.OZDataStream @in)
+        void oz.util.ITransportable.Read(oz.framework.cp.io.OZDataStream @in)
         {
             m_key = @in.ReadString();
             m_value = @in.ReadString();
         }
 
-        void oz.framework.cp.io.ITransportable.Write(oz.framework.cp.io.OZDataStream @out)
+        void oz.util.ITransportable.Write(oz.framework.cp.io.OZDataStream @out)
         {
             @out.WriteString(m_key);
             @out.WriteString(m_value);

@@ -1,6 +1,11 @@
 using System;
 using System.IO;
 using System.Runtime.InteropServices;
+using OZServerContext = zWjZ;
+using OZLicenseAttribute = oz.framework.license.OZLicenseInfo;
+using OZLicenseManager = oz.script.LicenseInfo;
+using OZClientInfo = ViewerLicenseChecker;
+using OZClientRegistry = LicenseHandler;
 
 namespace oz.util
 {

@@ -6,6 +6,40 @@ namespace com.jaltalin.db
 {
     public class DBProcedureInfo : ITransportable
     {
+        // procedure kinds
+        public const int TYPE_PROCEDURE = 1;
+        public const int TYPE_FUNCTION = 2;
+        public const int PROCEDURE_TYPE = TYPE_PROCEDURE;
+        public const int FUNCTION_TYPE = TYPE_FUNCTION;
+
+        // parameter directions (as ProcedureParamInfo.Direction)
+        public const int PARAM_IN = 1;
+        public const int PARAM_IN_OUT = 2;
+        public const int PARAM_OUT = 3;
+        public const int PARAM_RETURN = 4;
+
+        // sequence given to parameters read without overload numbers
+        public const int COLUMN_ELEMENT = 1;
+
+        // D'Amo function kinds
+        public const int DAMO_IN = 0;
+        public const int DAMO_OUT = 1;
+
+        /// <summary>
+        /// Direction codes under their short names.
+        /// </summary>
+        public sealed class ParamInfo
+        {
+            public const int IN = PARAM_IN;
+            public const int INOUT = PARAM_IN_OUT;
+            public const int OUT = PARAM_OUT;
+            public const int RETURNVALUE = PARAM_RETURN;
+
+            private ParamInfo()
+            {
+            }
+        }
+
         private string m_procedureName;
         private int m_returnType;
         private IList paramList;

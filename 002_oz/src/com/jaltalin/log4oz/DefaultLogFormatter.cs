@@ -1,3 +1,4 @@
+using OZLogFormatter = ILogPacketFormat;
 namespace com.jaltalin.log4oz
 {
 	

@@ -1,7 +1,6 @@
 using System;
+using zqjZ = oz.framework.cp.OZParseException;
 
-namespace com.ozviewer.script1
-{
     internal partial class ztjZ
     {
     /// <summary>
@@ -1363,5 +1362,4 @@ namespace com.ozviewer.script1
           }
       }
   }
-}
 }

@@ -16,6 +16,7 @@ using oz.client.encryption;
 using oz.client.builtin.reporter.util;
 
 using oz.framework.log;
+using zddZ = ServerConnector;
 
 namespace oz.client.api {
     /// <summary>

@@ -1,4 +1,5 @@
 using System.Text;
+using InternalString = oz.dm.meta.ICDATAHoldable;
 
 namespace oz.dm.meta 
 {

@@ -1,6 +1,7 @@
 using System;
 using System.Text;
 using oz.util;
+using InternalString = oz.dm.meta.ICDATAHoldable;
 
 namespace oz.dm.meta 
 {

@@ -17,6 +17,7 @@ using oz.framework.io;
 using oz.framework.policy;
 using oz.framework.ws.protocols;
 using oz.util;
+using OZCID = oz.dm.meta.OZClassID;
 
 
 #endregion

@@ -1,3 +1,4 @@
+using OZCID = oz.dm.meta.OZClassID;
 namespace oz.dm.meta
 {
     public class OZADODataSetStore : OZDataStore

@@ -1,5 +1,6 @@
 using System;
 using oz.util;
+using FieldClassID = oz.dm.meta.OZClassID;
 
 namespace oz.dm.meta {
 

@@ -3,6 +3,7 @@ using oz.framework.ds;
 using oz.framework.policy;
 using oz.script.js;
 using oz.util;
+using DMClassID = oz.dm.meta.OZClassID;
 
 namespace oz.dm.meta
 {

@@ -3,6 +3,8 @@ using System.Text;
 
 using oz.framework.policy;
 using oz.util;
+using FieldClassID = oz.dm.meta.OZClassID;
+using IScriptText = oz.dm.meta.ICDATAHoldable;
 
 namespace oz.dm.meta {
 

@@ -6,6 +6,7 @@ using oz.framework.errorcode;
 using oz.framework.policy;
 using oz.script.js;
 using oz.util;
+using OZCID = oz.dm.meta.OZClassID;
 
 namespace oz.dm.meta
 {

@@ -3,6 +3,7 @@ using System;
 using oz.framework.log;
 using oz.util;
 using oz.script.js;
+using zLcZ = oz.dm.meta.OZClassID;
 
 namespace oz.dm.meta
 {

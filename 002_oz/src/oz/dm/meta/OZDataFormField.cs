@@ -8,6 +8,7 @@ using oz.dm;
 using oz.script.js;
 using System.Web;
 using oz.dm.binding;
+using zLcZ = oz.dm.meta.OZClassID;
 
 namespace oz.dm.meta
 {
@@ -43,7 +44,7 @@ namespace oz.dm.meta
             get { return OZFieldType.DATA; }
         }
 
-        internal override zLcZ ClassID { get { return zLcZ.x5qQ; } }
+        internal override zLcZ ClassID { get { return zLcZ.DataFormField; } }
         #endregion
 
         #region Field

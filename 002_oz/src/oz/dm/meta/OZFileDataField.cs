@@ -14,6 +14,8 @@ using oz.framework.policy;
 
 using oz.script.js;
 using oz.script;
+using zLcZ = oz.dm.meta.OZClassID;
+using zSbZ = oz.dm.meta.ICDATAHoldable;
 
 namespace oz.dm.meta
 {
@@ -54,7 +56,7 @@ namespace oz.dm.meta
                 m_condition = value["CONDITION"];
             }
         }
-        internal override zLcZ ClassID { get { return zLcZ.x9qQ; } }
+        internal override zLcZ ClassID { get { return zLcZ.FileDataField; } }
         #endregion
 
         #region Field

@@ -13,6 +13,7 @@ using oz.framework.repositoryex.adapter.rdb;
 
 using oz.framework.log;
 using oz.udl;
+using UDLManager = UDLConfig;
 
 namespace oz.dm.meta
 {

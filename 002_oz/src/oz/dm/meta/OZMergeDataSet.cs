@@ -3,6 +3,8 @@ using System.Data;
 using System.Text;
 using oz.dm.mid;
 using oz.framework.cp.io;
+using ClassID = oz.dm.meta.OZClassID;
+using IQueryTextHolder = oz.dm.meta.ICDATAHoldable;
 
 
 namespace oz.dm.meta

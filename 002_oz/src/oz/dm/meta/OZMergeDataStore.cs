@@ -4,6 +4,7 @@ using System.Data;
 using oz.framework.cp.io;
 using oz.framework.policy;
 using oz.util;
+using ClassID = oz.dm.meta.OZClassID;
 
 namespace oz.dm.meta
 {

@@ -6,6 +6,8 @@ using oz.util;
 using oz.framework;
 using oz.framework.errorcode;
 using oz.framework.policy;
+using ComponentClassID = oz.dm.meta.OZClassID;
+using ITypedText = oz.dm.meta.ICDATAHoldable;
 
 namespace oz.dm.meta
 {

@@ -23,6 +23,8 @@ using oz.uds.dr;
 using oz.udl;
 using System.Web;
 using oz.dm.binding;
+using zngZ = UDLConfig;
+using zLcZ = oz.dm.meta.OZClassID;
 
 
 namespace oz.dm.meta
@@ -302,7 +304,7 @@ namespace oz.dm.meta
 
         internal override zLcZ ClassID
         {
-            get { return zLcZ.xMqQ; }
+            get { return zLcZ.RDBDataSet; }
         }
 
         public override void Dispose()

@@ -8,6 +8,8 @@ using oz.framework.errorcode;
 using oz.dm;
 using oz.dm.mid;
 using oz.script.js;
+using ClassID = oz.dm.meta.OZClassID;
+using IMultiDataSet = oz.dm.meta.OZMultiDataSet;
 
 namespace oz.dm.meta
 {

@@ -10,6 +10,8 @@ using oz.script.js;
 using oz.script.js.builtin.db;
 using oz.uds;
 using oz.util;
+using OZModuleContext = zWjZ;
+using OZDBQuery = oz.dm.meta.OZPreQuery;
 
 namespace oz.dm.meta
 {

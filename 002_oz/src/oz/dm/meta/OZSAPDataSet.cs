@@ -12,6 +12,8 @@ using oz.framework.log;
 using oz.framework.sap;
 using oz.framework.policy;
 using oz.framework.errorcode;
+using ClassID = oz.dm.meta.OZClassID;
+using UDLManager = UDLConfig;
 
 namespace oz.dm.meta
 {

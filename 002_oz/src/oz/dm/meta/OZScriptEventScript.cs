@@ -7,6 +7,8 @@ using oz.framework.log;
 using oz.framework.policy;
 using oz.framework.errorcode;
 using oz.framework.repositoryex.adapter;
+using ClassID = oz.dm.meta.OZClassID;
+using ISbHandler = oz.dm.meta.ICDATAHoldable;
 
 namespace oz.dm.meta
 {

@@ -6,6 +6,8 @@ using oz.dm.mid;
 using oz.framework.cp.io;
 using oz.script.js;
 using oz.util;
+using OZShadowDataReader = OZServer.Jdbc.ShadowDataReader;
+using IScriptTextContainer = oz.dm.meta.ICDATAHoldable;
 
 namespace oz.dm.meta
 {

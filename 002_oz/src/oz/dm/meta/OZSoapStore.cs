@@ -14,6 +14,8 @@ using oz.framework.errorcode;
 using oz.framework.policy;
 using oz.framework.ds;
 using oz.script.js;
+using ComponentClassID = oz.dm.meta.OZClassID;
+using UDLManager = UDLConfig;
 
 namespace oz.dm.meta
 {

@@ -11,6 +11,7 @@ using oz.framework.policy;
 using oz.framework.errorcode;
 using oz.script.js;
 using oz.util;
+using MetaClass = oz.dm.meta.OZClassID;
 
 namespace oz.dm.meta
 {

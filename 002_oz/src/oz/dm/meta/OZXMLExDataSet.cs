@@ -8,6 +8,9 @@ using oz.script.js;
 using oz.framework.policy;
 using oz.framework.errorcode;
 using oz.dm.meta.param;
+using ClassID = oz.dm.meta.OZClassID;
+using Reader = XmlExReader;
+using ISbHandler = oz.dm.meta.ICDATAHoldable;
 
 namespace oz.dm.meta
 {

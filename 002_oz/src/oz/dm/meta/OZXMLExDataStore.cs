@@ -14,6 +14,8 @@ using oz.framework.policy;
 using oz.udl;
 using oz.util;
 using oz.script.js;
+using ObjectID = oz.dm.meta.OZClassID;
+using UDLManager = UDLConfig;
 
 namespace oz.dm.meta
 {

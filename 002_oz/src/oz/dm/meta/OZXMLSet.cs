@@ -1,6 +1,7 @@
 using oz.framework.ds;
 using oz.script.js;
 using oz.util;
+using DMClassID = oz.dm.meta.OZClassID;
 namespace oz.dm.meta
 {
 	using System.Data;

@@ -8,6 +8,7 @@ using oz.framework.errorcode;
 using oz.framework.policy;
 using oz.dm;
 using oz.util;
+using zGcZ = RecordInfo;
 
 namespace oz.dm.mid 
 {

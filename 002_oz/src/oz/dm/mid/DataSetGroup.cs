@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using oz.framework.cp.io;
+using DataSetMetaInfo = zFcZ;
 
 namespace oz.dm.mid {
     /// <summary>

@@ -1,5 +1,6 @@
 using oz.framework.cp.message;
 using oz.util;
+using ServerApiImpl = ServerConnector;
 
 namespace oz.framework.api
 {

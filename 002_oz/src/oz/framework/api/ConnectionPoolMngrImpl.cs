@@ -1,6 +1,7 @@
 using oz.framework.cp.message;
 using oz.framework.db;
 using oz.util;
+using ServerApiImpl = ServerConnector;
 
 namespace oz.framework.api
 {

@@ -1,4 +1,5 @@
 using System;
+using RepositoryApi = RepositoryExClient;
 
 namespace oz.framework.api
 {

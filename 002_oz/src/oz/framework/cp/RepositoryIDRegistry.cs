@@ -1,4 +1,5 @@
 using System;
+using OZRepository = zWjZ;
 
 namespace oz.framework.cp
 {
@@ -226,59 +227,59 @@ namespace oz.framework.cp
         #endregion
 
         #region convert OZRepository - OZRepositoryEx
-        internal static oz.framework.repository.OZCategory[] Convert(oz.framework.repositoryex.info.ICategoryInfo[] categoryInfos)
+        internal static oz.framework.cp.message.repository.CCategoryInfo[] Convert(oz.framework.repositoryex.info.ICategoryInfo[] categoryInfos)
         {
             int size = oz.util.OZCollection.GetLength(categoryInfos);
-            oz.framework.repository.OZCategory[] categories = new oz.framework.repository.OZCategory[size];
+            oz.framework.cp.message.repository.CCategoryInfo[] categories = new oz.framework.cp.message.repository.CCategoryInfo[size];
             for (int i = 0; i < size; ++i)
             {
                 categories[i] = Convert(categoryInfos[i]);
             }
             return categories;
         }
-        internal static oz.framework.repository.OZGroup4Server[] Convert(object session, oz.framework.repositoryex.info.IGroupInfo[] groupInfos)
+        internal static global::OZRepositoryGroupInfo[] Convert(object session, oz.framework.repositoryex.info.IGroupInfo[] groupInfos)
         {
             int size = oz.util.OZCollection.GetLength(groupInfos);
-            oz.framework.repository.OZGroup4Server[] groups = new oz.framework.repository.OZGroup4Server[size];
+            global::OZRepositoryGroupInfo[] groups = new global::OZRepositoryGroupInfo[size];
             for (int i = 0; i < size; ++i)
             {
                 groups[i] = Convert(session, groupInfos[i]);
             }
             return groups;
         }
-        internal static oz.framework.repository.OZUser4Server[] Convert(object session, oz.framework.repositoryex.info.IUserInfo[] userInfos)
+        internal static global::OZRepositoryUserImpl[] Convert(object session, oz.framework.repositoryex.info.IUserInfo[] userInfos)
         {
             int size = oz.util.OZCollection.GetLength(userInfos);
-            oz.framework.repository.OZUser4Server[] users = new oz.framework.repository.OZUser4Server[size];
+            global::OZRepositoryUserImpl[] users = new global::OZRepositoryUserImpl[size];
             for (int i = 0; i < size; ++i)
             {
                 users[i] = Convert(session, userInfos[i]);
             }
             return users;
         }
-        internal static oz.framework.repository.OZItem4Server[] Convert(object session, oz.framework.repositoryex.info.IItemInfo[] itemInfos)
+        internal static global::WebFolder[] Convert(object session, oz.framework.repositoryex.info.IItemInfo[] itemInfos)
         {
             int size = oz.util.OZCollection.GetLength(itemInfos);
-            oz.framework.repository.OZItem4Server[] items = new oz.framework.repository.OZItem4Server[size];
+            global::WebFolder[] items = new global::WebFolder[size];
             for (int i = 0; i < size; ++i)
             {
                 items[i] = Convert(session, itemInfos[i]);
             }
             return items;
         }
-        internal static oz.framework.repository.OZHistory[] Convert(oz.framework.repositoryex.info.IHistoryInfo[] historyInfos)
+        internal static oz.framework.cp.message.repository.CHistoryInfo[] Convert(oz.framework.repositoryex.info.IHistoryInfo[] historyInfos)
         {
             int size = oz.util.OZCollection.GetLength(historyInfos);
-            oz.framework.repository.OZHistory[] histories = new oz.framework.repository.OZHistory[size];
+            oz.framework.cp.message.repository.CHistoryInfo[] histories = new oz.framework.cp.message.repository.CHistoryInfo[size];
             for (int i = 0; i < size; ++i)
             {
                 histories[i] = Convert(historyInfos[i]);
             }
             return histories;
         }
-        internal static oz.framework.repository.OZCategory Convert(oz.framework.repositoryex.info.ICategoryInfo categoryInfo)
+        internal static oz.framework.cp.message.repository.CCategoryInfo Convert(oz.framework.repositoryex.info.ICategoryInfo categoryInfo)
         {
-            oz.framework.repository.OZCategory category = new oz.framework.repository.OZCategory();
+            oz.framework.cp.message.repository.CCategoryInfo category = new oz.framework.cp.message.repository.CCategoryInfo();
             // Registering during conversion is what gives the client int IDs that later Get calls
             // can resolve.
             category.ID = RegisterCategoryID(categoryInfo.ID);
@@ -300,9 +301,9 @@ namespace oz.framework.cp
 
             return category;
         }
-        internal static oz.framework.repository.OZGroup4Server Convert(object session, oz.framework.repositoryex.info.IGroupInfo groupInfo)
+        internal static global::OZRepositoryGroupInfo Convert(object session, oz.framework.repositoryex.info.IGroupInfo groupInfo)
         {
-            oz.framework.repository.OZGroup4Server group = new oz.framework.repository.OZGroup4Server();
+            global::OZRepositoryGroupInfo group = new global::OZRepositoryGroupInfo();
             group.ID = RegisterGroupID(groupInfo.ID);
             group.Name = groupInfo.Name;
             if (!oz.util.OZString.IsNullOrEmpty(groupInfo.ParentID))
@@ -323,9 +324,9 @@ namespace oz.framework.cp
             group.DirectPermission = groupInfo.Permission;
             return group;
         }
-        internal static oz.framework.repository.OZUser4Server Convert(object session, oz.framework.repositoryex.info.IUserInfo userInfo)
+        internal static global::OZRepositoryUserImpl Convert(object session, oz.framework.repositoryex.info.IUserInfo userInfo)
         {
-            oz.framework.repository.OZUser4Server user = new oz.framework.repository.OZUser4Server();
+            global::OZRepositoryUserImpl user = new global::OZRepositoryUserImpl();
             user.ID = RegisterUserID(session, userInfo.ID);
             user.Name = userInfo.Name;
             user.Description = userInfo.Description;
@@ -347,9 +348,9 @@ namespace oz.framework.cp
 
             return user;
         }
-        internal static oz.framework.repository.OZItem4Server Convert(object session, oz.framework.repositoryex.info.IItemInfo itemInfo)
+        internal static global::WebFolder Convert(object session, oz.framework.repositoryex.info.IItemInfo itemInfo)
         {
-            oz.framework.repository.OZItem4Server item = new oz.framework.repository.OZItem4Server();
+            global::WebFolder item = new global::WebFolder();
             item.ID = RegisterItemID(itemInfo.ID);
             item.CheckOutFolder = itemInfo.CheckOutLocalPath;
             if (itemInfo.CheckOutUser != null)
@@ -381,9 +382,9 @@ namespace oz.framework.cp
 
             return item;
         }
-        internal static oz.framework.repository.OZHistory Convert(oz.framework.repositoryex.info.IHistoryInfo historyInfo)
+        internal static oz.framework.cp.message.repository.CHistoryInfo Convert(oz.framework.repositoryex.info.IHistoryInfo historyInfo)
         {
-            oz.framework.repository.OZHistory history = new oz.framework.repository.OZHistory();
+            oz.framework.cp.message.repository.CHistoryInfo history = new oz.framework.cp.message.repository.CHistoryInfo();
             history.CheckInUser = historyInfo.CheckInUser;
             history.Date = oz.util.OZSystem.ToDateTime(historyInfo.CheckInTime).ToString();
             // The history keeps the item's string path, not a registered int ID.

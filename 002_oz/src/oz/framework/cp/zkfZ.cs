@@ -141,6 +141,24 @@ namespace oz.framework.cp
         /// 参数白名单
         /// </summary>
         internal const String OZSERVER_REFERER_WHITELIST = "referer_whitelist";
+
+        /// <summary>
+        /// IP list for clients other than viewers, scheduler and manager that reach the
+        /// repository: comma-separated addresses or "start-end" ranges. Empty allows all.
+        /// </summary>
+        internal const String OZSERVER_REPOSITORY_ACCESS_ALLOW_IP = "repository_access_allow_ip";
+
+        /// <summary>
+        /// Whether SVG viewer tokens are encrypted with a key taken from the HTTP session.
+        /// </summary>
+        internal const String OZSERVER_SVGVIEWER_ENCRYPT_TOKEN = "svgviewer_encrypt_token";
+
+        /// <summary>
+        /// Class name of an IUserSecurityParameter plug-in that rewrites transaction parameters,
+        /// and the init string passed to it.
+        /// </summary>
+        internal const String OZSERVER_USER_SECURITY_PARAMETER_CLASS = "user_security_parameter_class";
+        internal const String OZSERVER_USER_SECURITY_PARAMETER_INIT = "user_security_parameter_init";
     }
 
     /// <summary>

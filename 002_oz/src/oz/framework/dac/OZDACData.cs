@@ -3,6 +3,7 @@ using System;
 using oz.framework.cp.io;
 using oz.framework.db;
 using oz.util;
+using OZExceptionFactory = OZServiceExceptions;
 
 namespace oz.framework.dac {
 

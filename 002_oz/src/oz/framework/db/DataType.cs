@@ -47,5 +47,6 @@ namespace oz.framework.db {
 		              /// Zero, so default(DataType) reads as NULL.
 		              /// </summary>
 		              NULL         = 0          ,
+		              UNKNOWN      = 0          , // type not yet known (same value as NULL)
 	}
 }

@@ -9,6 +9,8 @@ using oz.util;
 using oz.server;
 using oz.framework.log;
 using com.jaltalin.db;
+using OZEditServer = zWjZ;
+using OZUDTokenizer = OZStringTokenizer;
 
 namespace oz.framework.db
 {
@@ -264,23 +266,23 @@ namespace oz.framework.db
 			OZUDTokenizer tokenizer = new OZUDTokenizer(key, PARAMETER_OPENER + string.Empty + PARAMETER_CLOSER, true);
 
 			StringBuilder tempBuff = new StringBuilder(key.Length * 2);
-			while(tokenizer.hasMoreTokens())
+			while(tokenizer.HasMoreTokens())
 			{
-				string token = tokenizer.nextToken();
+				string token = tokenizer.NextToken();
 				if(PARAMETER_OPENER == token[0])
 				{
-					if(tokenizer.hasMoreTokens())
+					if(tokenizer.HasMoreTokens())
 					{
-						token = tokenizer.nextToken();
+						token = tokenizer.NextToken();
 						tempBuff.Append(sources[token]);
 					}
 				}
 				else if(PARAMETER_CLOSER == token[0])
 				{
 					// The token following a closer is copied literally.
-					if(tokenizer.hasMoreTokens())
+					if(tokenizer.HasMoreTokens())
 					{
-						token = tokenizer.nextToken();
+						token = tokenizer.NextToken();
 						tempBuff.Append(token);
 					}
 				}

@@ -7,6 +7,8 @@ using oz.framework.cp.io;
 using oz.framework.cp.message;
 using oz.framework.errorcode;
 using oz.system2;
+using OZClientInfo = ViewerLicenseChecker;
+using OZClientManager = LicenseHandler;
 
 namespace oz.framework.license
 {

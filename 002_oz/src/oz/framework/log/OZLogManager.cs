@@ -3,9 +3,18 @@ using System.Collections;
 using System.IO;
 using System.Text;
 using System.Web;
-using oz.framework.service;
 using oz.server;
 using oz.util;
+using zcfZ = OZServiceLogInfo;
+using zRjZ = PropertiesConfigurationFile;
+using zbbZ = CategoryLog;
+using z9eZ = ILogPacket;
+using z9Z = LogWriterManager;
+using zcbZ = ErrorCollectingLog;
+using zYeZ = LogFileExplorer;
+using z7eZ = MailSender;
+using zLjZ = LogManagerException;
+using zskZ = IOUtil;
 
 namespace oz.framework.log
 {
@@ -235,7 +244,7 @@ namespace oz.framework.log
                 // value adds nothing.
                 if (OZString.EqualsIgnoreCase(props["CONSOLE.Type"], "Stdout"))
                 {
-					m_log4OZ.XNeq();
+					m_log4OZ.SetConsoleOut();
                 }
             }
             
@@ -265,7 +274,7 @@ namespace oz.framework.log
 
             if (OZSystem.IsBareServer)
             {
-                xEnQ.Info("log file : " + m_fileLocation);
+                m_log.Info("log file : " + m_fileLocation);
             }
 
 			IsUserLogging = props.GetBoolProperty("BUILTIN_LOGGING_USER",false);
@@ -297,7 +306,7 @@ namespace oz.framework.log
 						m_RequestURILocation = "%OZ_HOME%/logs";
 						PathFinder.ReplaceOZHOME(ref m_RequestURILocation);
 						OZFile.CreateParentDirectory(m_RequestURILocation, out errMsg);
-						xEnQ.Warn("Fail to Make REQUEST_URI.LOCATION [" + props.GetProperty("REQUEST_URI.LOCATION", "") + "] So use default path : %OZ_HOME%/logs");
+						m_log.Warn("Fail to Make REQUEST_URI.LOCATION [" + props.GetProperty("REQUEST_URI.LOCATION", "") + "] So use default path : %OZ_HOME%/logs");
 					}
 
 					String fileName = m_RequestURILocation + xmlLogFileName;
@@ -330,7 +339,7 @@ namespace oz.framework.log
 						}
 						catch(System.IO.IOException ioe)
 						{
-							xEnQ.Error(ioe.Message, ioe);
+							m_log.Error(ioe.Message, ioe);
 						}
 						finally
 						{
@@ -373,7 +382,7 @@ namespace oz.framework.log
 				{
 					_mailSender = zWjZ.MailManager.GetMailSender( alias );
 					
-					xEnQ.Debug("Success to resolve mail configuration alias; " + alias);
+					m_log.Debug("Success to resolve mail configuration alias; " + alias);
 				}
 				else
 				{
@@ -382,13 +391,13 @@ namespace oz.framework.log
 			}
 			catch(z5eZ oe )
 			{
-				xEnQ.Error("Failed to set up mail configuration.", oe);
+				m_log.Error("Failed to set up mail configuration.", oe);
 				return;
 			}
 			
 			if( !_mailSender.Activated )
 			{
-				xEnQ.Info("Sending mail function is not activated. ");
+				m_log.Info("Sending mail function is not activated. ");
 				return;
 			}
 			
@@ -411,7 +420,7 @@ namespace oz.framework.log
 				}
 			}
 			
-			xEnQ.Info("Send mail function is activated. ");
+			m_log.Info("Send mail function is activated. ");
 		}
 
 		/* =========================== OZResource IMPLEMENTATION ========================== */
@@ -434,7 +443,7 @@ namespace oz.framework.log
         {
             get
             {
-                using (StreamReader sr = new StreamReader(xKWQ, Encoding.UTF8))
+                using (StreamReader sr = new StreamReader(m_filePath, Encoding.UTF8))
                 {
                     return sr.ReadToEnd();
                 }
@@ -450,7 +459,7 @@ namespace oz.framework.log
                 props.Load(ms2);
 
                 string tempMaxHistory = string.Empty;
-                xEnQ.Debug("ContainsKey=" +props.ContainsKey("ROLLING_FILE.MaxHistory"));
+                m_log.Debug("ContainsKey=" +props.ContainsKey("ROLLING_FILE.MaxHistory"));
 
                 if (props.ContainsKey("ROLLING_FILE.MaxHistory"))
                 {
@@ -470,11 +479,11 @@ namespace oz.framework.log
                     // "ROLLING_FILE.MaxHistory=5000" is saved as "...=1000". Only text of the
                     // exact form key=value is matched.
                     value = value.Replace(tempMaxHistory, "ROLLING_FILE.MaxHistory=" + tempMaxHistoryNum);
-                    xEnQ.Debug("ContainsKey=" + props.ContainsKey("ROLLING_FILE.MaxHistory"));
+                    m_log.Debug("ContainsKey=" + props.ContainsKey("ROLLING_FILE.MaxHistory"));
                 }
                 props = null;
 
-                using (StreamWriter sw = new StreamWriter(OZFile.CreateFile(xKWQ), Encoding.UTF8))
+                using (StreamWriter sw = new StreamWriter(OZFile.CreateFile(m_filePath), Encoding.UTF8))
                 {
                     sw.Write(value);
                 }

@@ -8,6 +8,11 @@ using oz.server;
 using oz.util;
 
 using com.jaltalin.log4oz;
+using LifecycleComponent = PropertiesConfigurationFile;
+using CacheTarget = ICacheEntry;
+using CacheInfo = CacheConfig;
+using FileState = CacheEntryStatus;
+using OZUtil = IOUtil;
 
 /*****************************************************
  * OZCacheManager accept and handles cache request from OZClient(OZ.NET).
@@ -36,13 +41,13 @@ namespace oz.framework.mid
 		/// <summary>Cache configuration property.</summary>
 		public OZProperties Configuration
 		{
-			get { return this.prop; }
+			get { return this.m_props; }
 			
 			// The paths are checked and the per-key tables cleared before the table settings are
 			// rebuilt; a path error throws before configure runs.
 			set
 			{
-				this.prop = value;
+				this.m_props = value;
 				setDiskFilePath(value, true);
 				configure(value);
 			}
@@ -108,10 +113,10 @@ namespace oz.framework.mid
 			PathFinder.ReplaceOZHOME(ref m_tempPath1);
 			PathFinder.ReplaceOZHOME(ref m_tempPath2);
 
-			if(log.IsDebugEnabled)
+			if(m_log.IsDebugEnabled)
 			{
-				log.Debug("Cache file path : " + m_tempPath1);
-				log.Debug("Data module cache file path : " + m_tempPath2);
+				m_log.Debug("Cache file path : " + m_tempPath1);
+				m_log.Debug("Data module cache file path : " + m_tempPath2);
 			}
 			
 			// The trailing "/" keeps sibling names apart: "x/cache/" rejects "x/cache/dm/" but
@@ -119,7 +124,7 @@ namespace oz.framework.mid
 			if(m_tempPath2.StartsWith(m_tempPath1))
 			{
 				string msg = "Cache file path and dm cache file path should be independent";
-				log.Error(msg);
+				m_log.Error(msg);
 				throw new CacheException(oz.framework.errorcode.OZErrorCode.MNGR_CACHE_GENERAL, msg);					
 			}
 
@@ -130,7 +135,7 @@ namespace oz.framework.mid
 				if(!OZFile.InitializeDirectory(out error, m_tempPath1, m_tempPath2))
 				{
 					msg = "Failed to initialize cache directory; " + error;
-					log.Error(msg);
+					m_log.Error(msg);
 					throw new CacheException(oz.framework.errorcode.OZErrorCode.MNGR_CACHE_GENERAL, msg);					
 				}
 			}
@@ -227,8 +232,8 @@ namespace oz.framework.mid
 				// 2. remove data module storage
 				bool result = OZFile.Remove(fileName);
 					
-				if(log.IsDebugEnabled)
-					log.Debug((result ? "Removed file ":"Failed to remove file ") + fileName);
+				if(m_log.IsDebugEnabled)
+					m_log.Debug((result ? "Removed file ":"Failed to remove file ") + fileName);
 			}
 		}
 		
@@ -253,7 +258,7 @@ namespace oz.framework.mid
 		
 		protected internal override void save(Stream @out) 
 		{
-			log.Info("Start to save cache properties");
+			m_log.Info("Start to save cache properties");
 			using(StreamWriter wr = new StreamWriter(@out))
 			{
 				wr.WriteLine("###");
@@ -262,8 +267,8 @@ namespace oz.framework.mid
 				wr.WriteLine("###");
 				wr.WriteLine();
 			
-				wr.WriteLine("CACHE_FILE_PATH=" + prop["CACHE_FILE_PATH"]);
-				wr.WriteLine("DM_CACHE_FILE_PATH=" + prop["DM_CACHE_FILE_PATH"]);
+				wr.WriteLine("CACHE_FILE_PATH=" + m_props["CACHE_FILE_PATH"]);
+				wr.WriteLine("DM_CACHE_FILE_PATH=" + m_props["DM_CACHE_FILE_PATH"]);
 				wr.WriteLine();
 
 				foreach(CacheInfo info in cached.Values)
@@ -281,7 +286,7 @@ namespace oz.framework.mid
 				wr.WriteLine("###    End.");
 				wr.Flush();
 
-				log.Info("Finished to save cache property");
+				m_log.Info("Finished to save cache property");
 			}
 		}
 
@@ -296,9 +301,9 @@ namespace oz.framework.mid
 			// 3 entries give 3*4+2 = 14.
 			@out.WriteInt(cached.Count*4 + 2); // (nCachedFile*4(NumOfProp) + cache_file_path(2) + dm_cache_file_path(2))
 			@out.WriteString("CACHE_FILE_PATH");
-			@out.WriteString(prop["CACHE_FILE_PATH"]);
+			@out.WriteString(m_props["CACHE_FILE_PATH"]);
 			@out.WriteString("DM_CACHE_FILE_PATH");
-			@out.WriteString(prop["DM_CACHE_FILE_PATH"]);
+			@out.WriteString(m_props["DM_CACHE_FILE_PATH"]);
 			foreach(CacheInfo info in cached.Values)
 			{
 				info.Write(@out);
@@ -371,16 +376,16 @@ namespace oz.framework.mid
 			PathFinder.ReplaceOZHOME(ref tempPath1);
 			PathFinder.ReplaceOZHOME(ref tempPath2);
 
-			if(log.IsDebugEnabled)
+			if(m_log.IsDebugEnabled)
 			{
-				log.Debug("Cache file path : " + tempPath1);
-				log.Debug("Data module cache file path : " + tempPath2);
+				m_log.Debug("Cache file path : " + tempPath1);
+				m_log.Debug("Data module cache file path : " + tempPath2);
 			}
 			
 			if(tempPath2.StartsWith(tempPath1))
 			{
 				string msg = "Cache file path and dm cache file path should be independent";
-				log.Error(msg);
+				m_log.Error(msg);
 				throw new CacheException(oz.framework.errorcode.OZErrorCode.MNGR_CACHE_GENERAL, msg);					
 			}
 
@@ -389,7 +394,7 @@ namespace oz.framework.mid
 			if(!OZFile.InitializeDirectory(out error, tempPath1, tempPath2))
 			{
 				err = "Failed to initialize cache directory; " + error;
-				log.Error(err);
+				m_log.Error(err);
 				throw new CacheException(oz.framework.errorcode.OZErrorCode.MNGR_CACHE_GENERAL, err);					
 			}
 
@@ -533,13 +538,13 @@ namespace oz.framework.mid
 					catch (FileNotFoundException e)
 					{ 
 						string msg = filePath + " file does not exist; " + e.Message;
-						if(log.IsDebugEnabled) log.Debug(msg);
+						if(m_log.IsDebugEnabled) m_log.Debug(msg);
 						throw new CacheException(oz.framework.errorcode.OZErrorCode.MNGR_CACHE_GENERAL_NO_CACHEFILE, msg);
 					} 
 					catch (Exception e)
 					{
 						string msg = "Failed to read file - " + filePath + "; " + e.Message;
-						if(log.IsDebugEnabled) log.Debug(msg);
+						if(m_log.IsDebugEnabled) m_log.Debug(msg);
 						throw new CacheException(oz.framework.errorcode.OZErrorCode.MNGR_CACHE_GENERAL_READ_CACHEFILE, msg);
 					}
 				}

@@ -1,3 +1,9 @@
+using z1bZ = oz.server.ODILoader;
+using zzcZ = oz.dm.DataModuleFactory;
+using zpkZ = oz.dms.ReflectionUtility;
+using zZbZ = oz.framework.cp.OZCPRequestException;
+using zQbZ = oz.dm.meta.OZRDBMultiDataSet;
+using zvcZ = oz.server.PreviewConnectionManager;
 namespace oz.framework.net
 {
     using oz.dm;
@@ -5,7 +11,7 @@ namespace oz.framework.net
     using oz.dm.mid;
     using oz.framework.db;
     using oz.framework.log;
-    using oz.framework.service;
+    // using oz.framework.service; (no such namespace in this product; nothing from it is used)
     using oz.script.js;
     using oz.udd;
     using oz.util;

@@ -1,4 +1,5 @@
 using oz.framework.repository;
+using zdfZ = oz.client.api.ODIInfo;
 namespace oz.framework.odm
 {
 	/// <summary>

@@ -5,6 +5,7 @@ using com.jaltalin.log4oz;
 using oz.framework.cp;
 using oz.framework.errorcode;
 using oz.util;
+using zAeZ = OZCPNoLogException;
 
 namespace oz.framework.policy
 {

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Runtime.CompilerServices;
 using oz.framework.log;
+using ServerContext = zWjZ;
 
 namespace oz.framework.sap
 {

@@ -17,6 +17,10 @@ using oz.framework.svgviewer;
 using oz.scheduler.cp.message;
 using oz.server;
 using oz.util;
+using z9eZ = ILogPacket;
+using zcgZ = oz.platform.hm.Html5SchedulerInfo;
+using zigZ = oz.platform.hm.Html5ManagerEnvironment;
+using zskZ = IOUtil;
 
 namespace oz.framework.svgviewer
 {
@@ -241,7 +245,7 @@ namespace oz.framework.svgviewer
                 zcgZ schedulerInfo = v.SchedulerManager.XEpq();
                 zbgZ channel = this.GetChannel(schedulerInfo);
                 // The first candidate comes from SchedulerManager.XEpq(). Each IOException from
-                // XQq moves to the next candidate from v.XJpq().XEpq(). The loop ends only on
+                // XQq moves to the next candidate from v.GetSchedulerManager().XEpq(). The loop ends only on
                 // success, or when the candidate returned is the very object it started with (a
                 // reference comparison); it then rethrows the last IOException.
                 if (v.Active) {
@@ -251,7 +255,7 @@ namespace oz.framework.svgviewer
                             channel.XQq();
                         }
                         catch (IOException ex) {
-                            schedulerInfo = v.XJpq().XEpq();
+                            schedulerInfo = v.GetSchedulerManager().XEpq();
                             if (schedulerInfo == firstSchedulerInfo) {
                                 throw ex;
                             }
@@ -1064,7 +1068,7 @@ namespace oz.framework.svgviewer
                             channel.XQq();
                         }
                         catch (IOException ex) {
-                            schedulerInfo = v.XJpq().XEpq();
+                            schedulerInfo = v.GetSchedulerManager().XEpq();
                             if (schedulerInfo == firstSchedulerInfo) {
                                 throw ex;
                             }
@@ -1306,7 +1310,7 @@ namespace oz.framework.svgviewer
                             channel.XQq();
                         }
                         catch (IOException ex) {
-                            schedulerInfo = v.XJpq().XEpq();
+                            schedulerInfo = v.GetSchedulerManager().XEpq();
                             if (schedulerInfo == firstSchedulerInfo) {
                                 throw ex;
                             }
@@ -1802,7 +1806,7 @@ namespace oz.framework.svgviewer
                             channel.XQq();
                         }
                         catch (IOException ex) {
-                            schedulerInfo = v.XJpq().XEpq();
+                            schedulerInfo = v.GetSchedulerManager().XEpq();
                             if (schedulerInfo == firstSchedulerInfo) {
                                 throw ex;
                             }

@@ -8,6 +8,8 @@ using oz.udr;
 using oz.util;
 using oz.framework.log;
 using oz.framework.udr;
+using OZConfiguration = PropertiesConfigurationFile;
+using OZServerRuntime = zWjZ;
 
 namespace oz.framework.udr
 {

@@ -1,5 +1,10 @@
+using ODIServiceHandler = OZWSHandler;
+using WSHandlerException = oz.framework.ws.OZWebServiceException;
 namespace oz.framework.ws 
 {
+	// the global WSHandler (ws.cs) is the SOAP front end; handlers here are OZWSHandlerBase
+	using WSHandler = global::OZWSHandlerBase;
+
 	internal class WSHandlerFactory
 	{
 		private static readonly oz.framework.log.OZLog log = 

@@ -15,11 +15,19 @@ using oz.framework.errorcode;
 using oz.framework.ws;
 using oz.framework.ws.modules;
 using oz.framework.ws.protocols;
-using oz.framework.soap.config;
+// using oz.framework.soap.config; (no such namespace in this product; nothing from it is used)
 using System.Web.Services.Protocols;
 using oz.server;
 using oz.framework;
 using oz.util;
+using OZServerSecurity = zWjZ;
+using DataModuleBase = oz.framework.ws.WSResponse;
+using WSContext = OZWSHandlerBase;
+using WSContextFactory = oz.framework.ws.WSHandlerFactory;
+using OZException = oz.framework.ws.OZWebServiceException;
+using OZApplication = oz.server.OZService;
+using StreamHelper = IOUtil;
+using WSFault = oz.framework.ws.protocols.SOAPFault;
 
 namespace oz.framework.ws
 {

@@ -6,6 +6,9 @@ using oz.framework.external;
 using oz.framework.log;
 using oz.server;
 using oz.util;
+using AssemblyManager = oz.server.AssemblyConfiguration;
+using EnvironmentBase = ConfigurationFile;
+using ManagedAssembly = oz.dms.AssemblyInformation;
 
 namespace oz.platform.external
 {

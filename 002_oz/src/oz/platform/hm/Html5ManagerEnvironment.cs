@@ -4,6 +4,8 @@ using System.IO;
 using oz.framework.log;
 using oz.server;
 using oz.util;
+using ConfigurationEnvironment = PropertiesConfigurationFile;
+using SchedulerInfo = oz.platform.hm.Html5SchedulerInfo;
 
 namespace oz.platform.hm
 {
@@ -320,13 +322,13 @@ namespace oz.platform.hm
         /// <summary> Saves the properties to specified location.</summary> 
         internal void Save()
         {
-            if (OZString.IsNullOrEmpty(m_fileName))
+            if (OZString.IsNullOrEmpty(m_filePath))
             {
                 throw new NotSupportedException("File name is null. ");
             }
             // FileMode.Create truncates the whole file, which is then rebuilt from the current
             // state.
-            using (Stream _out = new FileStream(m_fileName, FileMode.Create, FileAccess.Write, FileShare.None))
+            using (Stream _out = new FileStream(m_filePath, FileMode.Create, FileAccess.Write, FileShare.None))
             {
                 save(_out);
             }

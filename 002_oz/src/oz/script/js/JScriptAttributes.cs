@@ -23,6 +23,23 @@ namespace oz.script.js {
             get { return _name; }
         }
     }
+
+    /// <summary>
+    /// Exposes a method (or property accessor) to scripts under the given name; repeat it for
+    /// several names.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
+    internal sealed class JScriptMethodAttribute : Attribute {
+        private string _name;
+
+        internal JScriptMethodAttribute(string name) {
+            _name = name;
+        }
+
+        internal string Name {
+            get { return _name; }
+        }
+    }
 }
 
 internal class JScriptNames {

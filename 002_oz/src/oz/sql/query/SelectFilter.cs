@@ -7,6 +7,7 @@ using oz.sql.query;
 using oz.dm.meta;
 using oz.framework.db;
 using System.Data;
+using Expression = SqlExpression;
 
 namespace oz.sql.query
 {

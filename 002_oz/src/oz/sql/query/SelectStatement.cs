@@ -3,6 +3,7 @@ using oz.dm.meta;
 using oz.sql;
 using System.Data;
 using oz.framework.db;
+using Expression = SqlExpression;
 
 namespace oz.sql.query
 {

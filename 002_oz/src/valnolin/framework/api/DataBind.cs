@@ -1,5 +1,6 @@
 using valnolin.framework.cp.message;
 using valnolin.util;
+using _OZFrameworkAPI = ServerConnector;
 
 namespace valnolin.framework.api
 {

@@ -1,7 +1,9 @@
 using System.IO ;
-using valnolin.framework.cp.io ;
+using oz.framework.cp.io ;
 using valnolin.framework.cp.message ;
-using valnolin.util;
+using oz.util;
+using oz.framework.cp.message;
+using _OZFrameworkAPI = ServerConnector;
 
 
 namespace valnolin.framework.api
@@ -136,6 +138,7 @@ namespace valnolin.framework.api
 		{
 			FrameworkRequestLogEx req = new FrameworkRequestLogEx() ;
 			fillEssentialInformation( req, OZFrameworkConst.GET_LOG_FILE ) ;
+			req.FileName		= name ;
 
 			FrameworkResponseLogEx rsp = (FrameworkResponseLogEx) Process( req ) ;
 			return rsp.Data ;

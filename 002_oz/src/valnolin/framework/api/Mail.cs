@@ -1,7 +1,11 @@
-using valnolin.util;
+using oz.util;
 using valnolin.framework.cp.message;
-using valnolin.framework.cp.io;
-using valnolin.framework.mail ;
+using oz.framework.cp.io;
+using oz.framework.mail ;
+using oz.framework.cp.message;
+using OZMailSender = MailSender;
+using StringDictionary = oz.util.HashStringDictionary;
+using _OZFrameworkAPI = ServerConnector;
 
 namespace valnolin.framework.api
 {
@@ -152,7 +156,7 @@ class _Mail_ : _OZFrameworkAPI
 	/// A null input gives an empty dictionary. A key added several times to a NameValueCollection
 	/// arrives as one comma-joined value, e.g. "a" and "b" become "a,b".
 	/// </summary>
-	private valnolin.util.IStringDictionary convert( System.Collections.Specialized.NameValueCollection properties )
+	private oz.util.IStringDictionary convert( System.Collections.Specialized.NameValueCollection properties )
 	{
 		StringDictionary dictionary = new StringDictionary() ;
 		if( properties != null )
@@ -189,7 +193,7 @@ class _Mail_ : _OZFrameworkAPI
 		FrameworkResponseProperties rsp = (FrameworkResponseProperties) Process( req ) ;
 		// The alias names are the keys of the returned dictionary. Their values hold each
 		// profile's settings.
-		return rsp.Dictionary.Keys.ToStringArray() ;
+		return OZCollection.ToStringArray( rsp.Dictionary.Keys ) ;
 	}
 
 	public System.Collections.Specialized.NameValueCollection GetAliasConfig( string aliasName )
@@ -288,7 +292,7 @@ class _Mail_ : _OZFrameworkAPI
 		sender.IsHTML	= isHTML ;
 
 		// 첨부파일 추가
-		if( ! localFileFullPath.IsNullOrEmpty() && ! fileName.IsNullOrEmpty() )
+		if( ! OZString.IsNullOrEmpty( localFileFullPath ) && ! OZString.IsNullOrEmpty( fileName ) )
 			sender.AddAttachment( fileName, new System.IO.FileStream( localFileFullPath, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite ) ) ;
 
 		return sender ;

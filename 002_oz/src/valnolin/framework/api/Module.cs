@@ -4,6 +4,7 @@ using System.IO ;
 using valnolin.framework.cp.message;
 using valnolin.util;
 using valnolin.framework.odm ;
+using _OZFrameworkAPI = ServerConnector;
 
 namespace valnolin.framework.api
 {

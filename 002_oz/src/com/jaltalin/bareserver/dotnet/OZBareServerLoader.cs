@@ -3,6 +3,7 @@ using oz.server;
 using oz.util;
 using System;
 using System.Runtime.InteropServices;
+using OZServerContext = zWjZ;
 
 namespace com.jaltalin.bareserver.dotnet
 {
@@ -57,7 +58,7 @@ namespace com.jaltalin.bareserver.dotnet
                 // runs only after both keys are written.
                 OZBareServerConfiguration.RepositoryEx["REPOSITORY_FILE_PATH"] = value;
                 OZBareServerConfiguration.RepositoryEx["REPOSITORY_TEMP_DIRECTORY"] = value;
-                OZServerContext.ResetRepository();
+                OZServerContext.ReloadRepository();
             }
         }
 

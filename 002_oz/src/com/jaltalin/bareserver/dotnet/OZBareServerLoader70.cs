@@ -3,9 +3,9 @@ using System.Web;
 using System.Runtime.InteropServices;
 using oz.framework.log;
 using oz.framework.repositoryex.adapter;
-using oz.framework.service;
 using oz.server;
 using oz.util;
+using z4fZ = oz.server.OZService;
 
 namespace com.jaltalin.bareserver.dotnet
 {
@@ -63,7 +63,7 @@ namespace com.jaltalin.bareserver.dotnet
 				oz.server.OZBareServerConfiguration.RepositoryEx[ "REPOSITORY_FILE_PATH" ] = value;
 				oz.server.OZBareServerConfiguration.RepositoryEx[ "REPOSITORY_TEMP_DIRECTORY" ] = value;
 
-				zWjZ.XBzq();
+				zWjZ.ReloadRepository();
 			}
 		}
 

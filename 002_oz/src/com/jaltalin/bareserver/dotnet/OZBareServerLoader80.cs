@@ -1,4 +1,5 @@
 using oz.server;
+using OZServerContext = zWjZ;
 
 namespace com.jaltalin.bareserver.dotnet
 {

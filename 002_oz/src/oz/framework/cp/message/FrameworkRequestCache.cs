@@ -4,6 +4,8 @@ using oz.framework.cp.io;
 using oz.framework.cm.topic;
 using oz.framework.db;
 using oz.util;
+using zmkZ = OZServiceExceptions;
+using zseZ = OZMessage;
 
 namespace oz.framework.cp.message{
     /// <summary>

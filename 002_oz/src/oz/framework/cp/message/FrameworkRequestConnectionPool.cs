@@ -6,6 +6,8 @@ using oz.framework.db;
 using oz.util;
 
 using zWjZ.Repository2;
+using zmkZ = OZServiceExceptions;
+using zseZ = OZMessage;
 
 namespace oz.framework.cp.message{
 

@@ -1,4 +1,6 @@
 using System;
+using zmkZ = OZServiceExceptions;
+using zseZ = OZMessage;
 
 namespace oz.framework.cp.message
 {

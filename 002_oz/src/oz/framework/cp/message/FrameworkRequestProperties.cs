@@ -1,6 +1,9 @@
 using System;
 using oz.util;
 using oz.framework.cp.io;
+using OZCPResponse = OZMessage;
+using OZExceptions = OZServiceExceptions;
+using OZServerContext = zWjZ;
 
 namespace oz.framework.cp.message
 {

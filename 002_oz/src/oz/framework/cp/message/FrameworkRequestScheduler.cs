@@ -6,6 +6,9 @@ using oz.dm.meta;
 using oz.framework.cp.io;
 using oz.framework.errorcode;
 using oz.util;
+using CPError = OZServiceExceptions;
+using OZCPResponse = OZMessage;
+using ServerContext = zWjZ;
 
 namespace oz.framework.cp.message
 {

@@ -4,6 +4,8 @@ using oz.framework.cp.io;
 using oz.script;
 using oz.script.ast;
 using oz.util;
+using CPError = OZServiceExceptions;
+using OZCPResponse = OZMessage;
 
 namespace oz.framework.cp.message
 {

@@ -1,8 +1,10 @@
 using oz.framework.cp.io;
 using oz.framework.repository;
-using oz.framework.repository.service;
+using Repository = zWjZ;
+using ServiceError = OZServiceExceptions;
 using System;
 using System.Web;
+using OZCPResponse = OZMessage;
 
 namespace oz.framework.cp.message
 {

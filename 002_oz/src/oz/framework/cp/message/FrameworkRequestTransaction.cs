@@ -11,6 +11,10 @@ using oz.framework.policy;
 using oz.dm;
 using oz.dm.meta;
 using oz.util;
+using OZCPConstant = OZServiceExceptions;
+using OZCPResponse = OZMessage;
+using OZServerRuntime = zWjZ;
+using OZLicenseManager = oz.server.OZService;
 
 namespace oz.framework.cp.message
 {

@@ -1,5 +1,7 @@
 using System.Collections;
 using oz.framework.cp.io;
+using zmkZ = OZServiceExceptions;
+using zseZ = OZMessage;
 
 namespace oz.framework.cp.message {
     [oz.util.DenyObfuscation]

@@ -3,6 +3,7 @@ using System.IO;
 
 using oz.framework.cp.io;
 using oz.util;
+using FrameworkEngine = zWjZ;
 
 
 namespace oz.framework.cp.message

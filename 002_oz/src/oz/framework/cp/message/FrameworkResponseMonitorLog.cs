@@ -2,6 +2,7 @@ using System;
 using oz.util;
 using System.IO;
 using System.Threading;
+using zseZ = OZMessage;
 
 namespace oz.framework.cp.message
 {

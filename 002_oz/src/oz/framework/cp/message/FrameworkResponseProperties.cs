@@ -2,6 +2,9 @@ using System;
 using System.Collections;
 using oz.framework.cp.io;
 using oz.util;
+using OZAssemblyInfo = oz.dms.AssemblyInformation;
+using OZCPResponse = OZMessage;
+using OZServerContext = zWjZ;
 
 namespace oz.framework.cp.message
 {

@@ -1,5 +1,6 @@
 using oz.framework.cp.io;
 using oz.util;
+using OZCPResponse = OZMessage;
 
 namespace oz.framework.cp.message
 {

@@ -11,6 +11,7 @@ namespace oz.framework.cp.message
         /// </summary>
         OZOLAP_CP_VERSION = 0x2711,
         OZOLAP_CP_VERSION_USL30 = 0x2713,
+        OZOLAP_CP_VERSION_USL_EX = 0x2713,
         SERVICE_STATUS_OK = 0x2329,
         SERVICE_STATUS_FAIL = 0x232a,
         /// <summary>

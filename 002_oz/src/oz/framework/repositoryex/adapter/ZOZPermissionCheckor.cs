@@ -9,6 +9,9 @@ using oz.framework.repositoryex.auth;
 using oz.framework.repositoryex.info;
 
 using oz.util;
+using OZSql = zEfZ;
+using OZRepositoryException = RepositoryException;
+using Target = TargetType;
 
 
 namespace oz.framework.repositoryex.adapter

@@ -12,10 +12,13 @@ using oz.external.login;
 
 using oz.framework.repositoryex.adapter.rdb;
 using oz.framework.repositoryex.adapter;
+using OZSql = zEfZ;
+using OZSqlCmd = zJeZ;
+using OZRepositoryException = RepositoryException;
 
 namespace oz.framework.repositoryex.adapter
 {
-	public class ZOZRepositoryExternalLogin : RepositoryExternalLogin, IReposiotryExternalLogin
+	public class ZOZRepositoryExternalLogin : IReposiotryExternalLogin
 	{
 		private static readonly OZLog log = OZLogManager.GetLogger("RepositoryExternalLogin");
 		
@@ -70,7 +73,7 @@ namespace oz.framework.repositoryex.adapter
 			if (!OZString.IsNullOrEmpty(stringError))
 				throw new OZRepositoryException(OZErrorCode.MNGR_REPOSITORY_USER_CREATE, stringError);
 
-			OZSqlCmd command = this.db.CreateCommand();
+			OZSqlCmd command = this.db.Xmoq();
 			
 			try
 			{		

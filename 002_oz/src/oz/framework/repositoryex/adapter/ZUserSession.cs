@@ -2,6 +2,7 @@ using System;
 
 using oz.framework.repositoryex.adapter;
 using oz.framework.repositoryex.adapter.rdb;
+using OZSqlCmd = zJeZ;
 
 namespace oz.framework.repositoryex.adapter
 {

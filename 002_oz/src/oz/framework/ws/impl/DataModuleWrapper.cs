@@ -12,11 +12,17 @@ using oz.framework.cp.io;
 using oz.framework.cp.message;
 using oz.framework.db;
 using oz.framework.errorcode;
-using oz.framework.logger;
+// using oz.framework.logger; (no such namespace in this product; nothing from it is used)
 using oz.util;
-using oz.util.io;
+// using oz.util.io; (no such namespace in this product; nothing from it is used)
 using System.Xml;
 using oz.framework.ws;
+using WebServiceWrapper = zJgZ;
+using WebServiceResult = oz.framework.ws.WSResponse;
+using ResponseMessage = OZMessage;
+using WrapException = oz.framework.ws.OZWebServiceException;
+using OZGZip = IOUtil;
+using DataSetRecordInfo = RecordInfo;
 
 namespace oz.framework.ws.impl {
 	/// <summary>

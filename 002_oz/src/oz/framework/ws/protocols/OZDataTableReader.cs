@@ -1,3 +1,4 @@
+using OZErrors = OZServiceExceptions;
 namespace oz.framework.ws.protocols {
 	using System;
 	using System.Data;

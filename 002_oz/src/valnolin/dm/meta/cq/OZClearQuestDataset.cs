@@ -1,25 +1,26 @@
 using System;
 using System.Collections;
 
-using valnolin.dm.data;
-using valnolin.dm.file;
-using valnolin.dm.meta;
-using valnolin.framework.actmgr;
-using valnolin.framework.db;
-using valnolin.framework.env;
-using valnolin.framework.util;
-using valnolin.framework.errorcode;
-using valnolin.framework.policy;
-using valnolin.framework.exception;
-using valnolin.framework.log;
-using valnolin.udl;
-using valnolin.util;
+// using valnolin.dm.data; (no such namespace in this product; nothing from it is used)
+// using valnolin.dm.file; (no such namespace in this product; nothing from it is used)
+using oz.dm.meta;
+// using valnolin.framework.actmgr; (no such namespace in this product; nothing from it is used)
+using oz.framework.db;
+// using valnolin.framework.env; (no such namespace in this product; nothing from it is used)
+// using valnolin.framework.util; (no such namespace in this product; nothing from it is used)
+using oz.framework.errorcode;
+using oz.framework.policy;
+// using valnolin.framework.exception; (no such namespace in this product; nothing from it is used)
+using oz.framework.log;
+using oz.udl;
+using oz.util;
 using System.Data;
 
 using System.Web;
-using valnolin.framework.util.file;
+// using valnolin.framework.util.file; (no such namespace in this product; nothing from it is used)
+using OZUDLManager = UDLConfig;
 
-namespace valnolin.dm.meta.cq
+namespace oz.dm.meta.cq
 {
 	public class OZClearQuestDataSet : OZDataReaderDataSet, IClearQuestLogTarget
 	{
@@ -110,7 +111,7 @@ namespace valnolin.dm.meta.cq
 				}
 				else if (
 					ExecutionType.Query == this._executionType && 
-					valnolin.dm.meta.cq.QuerySubType.Chart == this._querySubType)
+					oz.dm.meta.cq.QuerySubType.Chart == this._querySubType)
 				{
 					string queryName = this.GetExecutableQuery();
 					IClearQuestWorkspace workspace = (IClearQuestWorkspace) cqSession.GetWorkSpace();
@@ -132,7 +133,7 @@ namespace valnolin.dm.meta.cq
 
 					if (
 						ExecutionType.Query == this._executionType && 
-						valnolin.dm.meta.cq.QuerySubType.RecordID == this._querySubType)
+						oz.dm.meta.cq.QuerySubType.RecordID == this._querySubType)
 					{
 						string queryName = this.GetExecutableQuery();
 						IClearQuestWorkspace workspace = (IClearQuestWorkspace) cqSession.GetWorkSpace();

@@ -1,8 +1,8 @@
 using System;
 using System.Collections;
-using valnolin.util;
+using oz.util;
 
-namespace valnolin.dm.meta.cq
+namespace oz.dm.meta.cq
 {
 	public class OZClearQuestFilter : OZComponent
 	{

@@ -8,6 +8,11 @@ using valnolin.framework.monitor;
 using valnolin.framework.service;
 using valnolin.framework.util;
 using valnolin.util;
+using OZRepositoryManager = zWjZ;
+using OZServerLicenseManager = LicenseHandler;
+using OZCPResponse = OZMessage;
+using OZMessageException = OZServiceExceptions;
+using OZLicenseConfig = oz.script.LicenseInfo;
 
 
 namespace valnolin.framework.cp.message

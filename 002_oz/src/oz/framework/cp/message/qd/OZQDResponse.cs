@@ -8,6 +8,9 @@ using oz.dm.meta;
 using oz.dm.mid;
 using oz.framework.cp.io;
 using com.jaltalin.db;
+using OZSerializer = IOUtil;
+using OZCPExceptions = OZServiceExceptions;
+using OZCPResponse = OZMessage;
 
 namespace oz.framework.cp.message.qd
 {

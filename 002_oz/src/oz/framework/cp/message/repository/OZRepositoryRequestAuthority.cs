@@ -17,10 +17,13 @@ using OZ.Repository.Security;
 using System.Web.SessionState;
 using OZ.Common.Messages;
 using oz.security.sharing;
+using OZCPResponse = OZMessage;
+using OZRepositoryMessageException = OZServiceExceptions;
+using OZServiceManager = zWjZ;
+using OZIDConverter = oz.framework.cp.RepositoryIDRegistry;
 
 namespace oz.framework.cp.message.repository
 {
-    using Logs = oz.framework.log.zLogs;
 
     /// <summary>
     /// Request for reading or changing one user's or group's authority on a single item or

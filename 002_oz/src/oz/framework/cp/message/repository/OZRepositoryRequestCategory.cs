@@ -11,6 +11,11 @@ using oz.framework.repository;
 using oz.framework.repositoryex.adapter;
 
 using oz.util;
+using OZCPResponse = OZMessage;
+using FetchException = OZServiceExceptions;
+using OZRepository = zWjZ;
+using OZCategoryMan = oz.framework.cp.RepositoryIDRegistry;
+using OZStream = IOUtil;
 
 namespace oz.framework.cp.message.repository {
 

@@ -8,6 +8,8 @@ using oz.framework.cp.io;
 using oz.util;
 using oz.framework.repository;
 using oz.framework.repositoryex;
+using OZCPResponse = OZMessage;
+using static zWjZ;
 
 namespace oz.framework.cp.message.repository
 {

@@ -1,6 +1,9 @@
 using System;
 
 using oz.framework.cp.io;
+using zseZ = OZMessage;
+using zmkZ = OZServiceExceptions;
+using zskZ = IOUtil;
 
 namespace oz.framework.cp.message.repository
 {

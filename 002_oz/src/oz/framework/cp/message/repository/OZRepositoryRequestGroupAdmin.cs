@@ -6,6 +6,10 @@ using oz.framework.repositoryex.info;
 
 using oz.framework.cp.io;
 using oz.framework.cp.message;
+using OZCPReceiveMessage = OZMessage;
+using OZCPExceptionTable = OZServiceExceptions;
+using OZRepositoryProvider = zWjZ;
+using IDServer = oz.framework.cp.RepositoryIDRegistry;
 
 namespace oz.framework.cp.message.repository {
 	public sealed class OZRepositoryRequestGroupAdmin : OZCPRequest {

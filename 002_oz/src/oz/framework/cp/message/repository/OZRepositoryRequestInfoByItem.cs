@@ -7,6 +7,10 @@ using oz.framework.repository;
 using oz.framework.errorcode;
 using oz.framework.repositoryex.adapter;
 using oz.framework.repositoryex.info;
+using OZCPResponse = OZMessage;
+using OZRepositoryManager = zWjZ;
+using OZRepositoryIDConverter = oz.framework.cp.RepositoryIDRegistry;
+using OZRepositoryException = RepositoryException;
 
 namespace oz.framework.cp.message.repository {
 	/// <summary>

@@ -9,6 +9,10 @@ using oz.framework.cp.io;
 using oz.util;
 using oz.framework.repository;
 using oz.framework.repositoryex;
+using OZCPResponse = OZMessage;
+using OZStream = IOUtil;
+using Converter = oz.framework.cp.RepositoryIDRegistry;
+using static zWjZ;
 
 namespace oz.framework.cp.message.repository
 {

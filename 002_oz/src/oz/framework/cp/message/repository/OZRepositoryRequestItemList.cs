@@ -6,6 +6,9 @@ using oz.framework.repository;
 using oz.framework.repositoryex.info;
 using oz.framework.repositoryex.adapter;
 using oz.framework.errorcode;
+using OZCPResponse = OZMessage;
+using OZRepositoryManager = zWjZ;
+using OZRepositoryIDConverter = oz.framework.cp.RepositoryIDRegistry;
 
 namespace oz.framework.cp.message.repository {
 	/// <summary>

@@ -4,6 +4,7 @@ using System;
 using oz.framework.cp.io;
 
 using VALNOLIN.Base;
+using static zWjZ;
 
 
 namespace oz.framework.cp.message.repository

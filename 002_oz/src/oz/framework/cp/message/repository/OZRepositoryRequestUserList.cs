@@ -7,6 +7,10 @@ using oz.framework.repository;
 
 using oz.framework.cp.io;
 using oz.framework.cp.message;
+using OZCPReceiveMessage = OZMessage;
+using OZCPExceptionTable = OZServiceExceptions;
+using OZRepositoryProvider = zWjZ;
+using IDServer = oz.framework.cp.RepositoryIDRegistry;
 
 namespace oz.framework.cp.message.repository {
 	public sealed class OZRepositoryRequestUserList : OZCPRequest {

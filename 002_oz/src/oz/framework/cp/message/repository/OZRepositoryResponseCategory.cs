@@ -3,6 +3,7 @@ using oz.framework.cp.io;
 using oz.framework.errorcode;
 using oz.framework.repository;
 using oz.framework.repositoryex.info;
+using OZCPResponse = OZMessage;
 
 namespace oz.framework.cp.message.repository {
 	/** Context 서버가 리포지토리 서버에게 보낸 메시지를 처리함.

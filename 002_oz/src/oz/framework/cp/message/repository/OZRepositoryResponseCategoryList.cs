@@ -1,4 +1,5 @@
 using oz.framework.cp.io;
+using OZCPResponse = OZMessage;
 
 namespace oz.framework.cp.message.repository
 {

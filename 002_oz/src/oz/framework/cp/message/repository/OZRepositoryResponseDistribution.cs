@@ -1,6 +1,8 @@
 using System.IO;
 
 using oz.framework.cp.io;
+using zseZ = OZMessage;
+using zskZ = IOUtil;
 
 namespace oz.framework.cp.message.repository
 {

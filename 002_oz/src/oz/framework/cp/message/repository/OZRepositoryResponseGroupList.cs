@@ -3,6 +3,7 @@ using oz.framework.cp.io;
 using oz.framework.repository;
 using oz.framework.errorcode;
 using oz.framework.repositoryex.adapter;
+using OZCPResponse = OZMessage;
 
 namespace oz.framework.cp.message.repository {
 	/// <summary>

@@ -1,5 +1,6 @@
 using oz.util;
 using oz.framework.cp.io;
+using OZCPResponse = OZMessage;
 
 namespace oz.framework.cp.message.repository {
 	/// <summary>

@@ -2,6 +2,8 @@ using System;
 using System.IO;
 
 using oz.framework.cp.io;
+using OZCPResponse = OZMessage;
+using OZStream = IOUtil;
 
 namespace oz.framework.cp.message.repository
 {

@@ -1,5 +1,7 @@
 using oz.util;
 using oz.framework.cp.io;
+using OZCPResponse = OZMessage;
+using OZRepositoryItemInfo = WebFolder;
 
 namespace oz.framework.cp.message.repository {
 	/// <summary>

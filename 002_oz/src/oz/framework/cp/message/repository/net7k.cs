@@ -18,6 +18,15 @@ using System.Numerics;
 using System.Xml.XPath;
 using System.Drawing.Printing;
 using System.Data.Common;
+using zseZ = OZMessage;
+using zmkZ = OZServiceExceptions;
+using zueZ = oz.framework.cp.RepositoryIDRegistry;
+using zefZ = oz.framework.data.item.ItemFileHeader;
+using zdfZ = oz.client.api.ODIInfo;
+using zskZ = IOUtil;
+using zSfZ = IOZServerSessionFactory;
+using zJjZ = LicenseHandler;
+using zdkZ = ViewerLicenseChecker;
 
 namespace oz.framework.cp.message.repository{
 [oz.util.DenyObfuscation()]

@@ -1,11 +1,13 @@
 using oz.framework.cp.io;
 using oz.framework.repository;
-using oz.framework.repository.service;
+using Repository = zWjZ;
+using ServiceError = OZServiceExceptions;
 using oz.framework.repositoryex;
 using oz.framework.repositoryex.info;
 using System;
 using System.Net.Sockets;
 using System.Web;
+using OZCPResponse = OZMessage;
 
 namespace oz.framework.cp.message.repositoryex
 {
@@ -26,7 +28,7 @@ namespace oz.framework.cp.message.repositoryex
         internal override OZCPResponse FetchMessage(OZDataStream @out, HttpContext current, Object session)
         {
             // exclude guest
-            if (Repository.AdapterManager.Adapter.Type == RepositoryType.File || Repository.AdapterManager.Adapter.Type == RepositoryType.NoneBackupHistory)
+            if (Repository.AdapterManager.Adapter.Type == RepositoryType.None || Repository.AdapterManager.Adapter.Type == RepositoryType.NoneBackupHistory)
             {
                 if (Repository.Repository2.Repository.GetUserName(session) == "guest")
                 {

@@ -12,6 +12,11 @@ using oz.framework.repositoryex.auth;
 using oz.framework.repositoryex.adapter;
 using oz.server;
 using oz.util;
+using ZOZAssemblyLoader = zWjZ;
+using OZRepository = zWjZ;
+using OZSql = zEfZ;
+using OZSqlCmd = zJeZ;
+using OZRepositoryException = RepositoryException;
 namespace oz.framework.repositoryex.adapter.hybrid
 {
 	/// <summary>
@@ -197,7 +202,7 @@ namespace oz.framework.repositoryex.adapter.hybrid
 		{
 			log.Info("Starting hybrid type repository. ");
 
-			OZSqlCmd command = this.db.CreateCommand();
+			OZSqlCmd command = this.db.Xmoq();
 			try
 			{
 				this.db.InitTables(command, this.Property);
@@ -247,7 +252,7 @@ namespace oz.framework.repositoryex.adapter.hybrid
 
 			if (!OZSystem.IsBareServer)
 			{
-				OZSqlCmd cmd = this.db.CreateCommand();
+				OZSqlCmd cmd = this.db.Xmoq();
 				try
 				{
 					if (OZRepository.OZRLimitCount > 0 && this.db.GetOZRCount(cmd) > OZRepository.OZRLimitCount)
@@ -274,7 +279,7 @@ namespace oz.framework.repositoryex.adapter.hybrid
 			try
 			{
 				if (!OZSql.isAccessGuest(userName))
-					zSession.Command = this.db.CreateCommand();
+					zSession.Command = this.db.Xmoq();
 				
 				#region check password
 				if (this.UseExternalLogin)

@@ -26,6 +26,8 @@ using oz.framework.database.adapter.local;
 using oz.framework.errorcode;
 
 using oz.framework.jspageinfo.parse;
+using OZLocalRepositoryPermissionChecker = oz.framework.repositoryex.adapter.ZOZPermissionCheckor;
+using OZRepositoryException = RepositoryException;
 
 namespace oz.framework.repositoryex.adapter.local
 {

@@ -9,6 +9,8 @@ using oz.framework.repositoryex;
 using oz.framework.repositoryex.auth;
 using oz.framework.repositoryex.info;
 using oz.framework.export;
+using OZLocalRepositoryPermissionChecker = oz.framework.repositoryex.adapter.ZOZPermissionCheckor;
+using OZRepositoryException = RepositoryException;
 
 namespace oz.framework.repositoryex.adapter.local
 {

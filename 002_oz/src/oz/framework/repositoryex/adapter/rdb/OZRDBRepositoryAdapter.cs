@@ -9,6 +9,13 @@ using oz.framework.repositoryex.auth;
 using oz.framework.repositoryex.info;
 using oz.server;
 using oz.util;
+using AssemblyManager = oz.server.AssemblyConfiguration;
+using OZRDB = zEfZ;
+using ICommand = zJeZ;
+using TransactionHelper = oz.framework.repositoryex.adapter.ZUserSession;
+using OZRDBPermissionChecker = oz.framework.repositoryex.adapter.ZOZPermissionCheckor;
+using OZExternalLogin = oz.framework.repositoryex.adapter.ZOZRepositoryExternalLogin;
+using OZRepositoryException = RepositoryException;
 
 namespace oz.framework.repositoryex.adapter.rdb {
 
@@ -297,7 +304,7 @@ namespace oz.framework.repositoryex.adapter.rdb {
 			log.Info("Starting rdb type repository. ");
 
 			// Tables are prepared before the file limit check, which reads from them.
-			ICommand cmd = db.CreateCommand();
+			ICommand cmd = db.Xmoq();
 			try {
 				db.InitTables(cmd, Property);
 				db.Commit(ref cmd);
@@ -313,7 +320,7 @@ namespace oz.framework.repositoryex.adapter.rdb {
 
 			if (!OZSystem.IsBareServer)
 			{
-				cmd = db.CreateCommand();
+				cmd = db.Xmoq();
 				try
 				{
 					// A limit of zero or less turns the check off.
@@ -361,7 +368,7 @@ namespace oz.framework.repositoryex.adapter.rdb {
 		public bool isAdminPasswordCheck(string id, string pwd) {
 			// Commits the command itself and returns only the result.
 			TransactionHelper helper = new TransactionHelper(id, 
-				db.CreateCommand());
+				db.Xmoq());
 			bool result = User.CheckPassword(helper, id, pwd);
 			db.Commit(helper.Command);
 			return result;
@@ -376,7 +383,7 @@ namespace oz.framework.repositoryex.adapter.rdb {
 		/// <returns></returns>
 		public bool IsAdministrator(string id) {
 			TransactionHelper helper = new TransactionHelper(id,
-				db.CreateCommand());
+				db.Xmoq());
 			bool result = User.IsAdministrator(helper, id);
 			db.Commit(helper.Command);
 			return result;
@@ -390,7 +397,7 @@ namespace oz.framework.repositoryex.adapter.rdb {
 		/// </summary>
 		public object GetSession(string id) {
 			TransactionHelper helper = new TransactionHelper(id,
-				db.CreateCommand());
+				db.Xmoq());
 			return helper;
 		}
 
@@ -398,7 +405,7 @@ namespace oz.framework.repositoryex.adapter.rdb {
 			HttpContext context, string client_ip) {
 
 			TransactionHelper helper = new TransactionHelper(userName,
-				db.CreateCommand());
+				db.Xmoq());
 
 			try {
 
@@ -681,7 +688,7 @@ namespace oz.framework.repositoryex.adapter.rdb {
 				// 나머지 클라이언트는 메니저에 IP확인
 				default:
 
-					ICommand cmd = db.CreateCommand();
+					ICommand cmd = db.Xmoq();
 					string strAllowList = "SELECT allow_ip FROM oz_user WHERE name = " + OZString.ToQueryString(userName);
 					string rsAllowList = db.GetExcuteScalarValue(cmd, strAllowList);
 					db.Release(cmd);

@@ -3,6 +3,9 @@ using System;
 using oz.framework.errorcode;
 using oz.util;
 using oz.framework.repository;
+using AccessManager = zEfZ;
+using OZRDBPermissionChecker = oz.framework.repositoryex.adapter.ZOZPermissionCheckor;
+using OZRepositoryException = RepositoryException;
 
 namespace oz.framework.repositoryex.adapter.rdb
 {

@@ -1,3 +1,4 @@
+using zskZ = IOUtil;
 namespace oz.script.js.builtin.repository
 {
 	using ArrayObject = Microsoft.JScript.ArrayObject;
@@ -28,6 +29,9 @@ namespace oz.script.js.builtin.repository
 	using XmlTextReader = System.Xml.XmlTextReader;
 	using XmlNodeType = System.Xml.XmlNodeType;
 	using DictionaryEntry = System.Collections.DictionaryEntry;
+	using zOgZ = global::OZRepositoryInterface;
+	using zQgZ = global::RepositoryExAdapter;
+	using zPgZ = oz.script.js.builtin.OZSEEpServer;
 	
 	[System.Runtime.InteropServices.ClassInterface(System.Runtime.InteropServices.ClassInterfaceType.None)]
 	[System.Runtime.InteropServices.ComVisible(true)]

@@ -1,0 +1,14 @@
+/// <summary>
+/// Data module of type Memory: a normal in-memory module that reports its own type.
+/// </summary>
+internal class MemoryData : zwcZ
+{
+	public MemoryData() : base()
+	{
+	}
+
+	public override oz.dm.DataModuleType Type
+	{
+		get { return oz.dm.DataModuleType.Memory; }
+	}
+}

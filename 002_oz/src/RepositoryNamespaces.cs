@@ -1,0 +1,30 @@
+// Namespaces named in using directives of repository files that hold no type of their own in this
+// code base. Declaring them lets those directives resolve; they add nothing else.
+namespace OZSERVERLib {}
+namespace OZ.Base.Service {}
+namespace OZ.Common.Messages {}
+namespace OZ.Repository.Security {}
+namespace OZS.Base {}
+namespace OZS.Common.Exceptions {}
+namespace OZS.Repository.Messages {}
+namespace OZS.Repository.Types {}
+namespace VALNOLIN.Base {}
+namespace oz.repository {}
+namespace oz.security {}
+namespace oz.security.sharing {}
+namespace oz.framework.exUtil {}
+namespace oz.framework.cp.mobjects {}
+namespace oz.framework.cp.message.config {}
+namespace oz.framework.csAPI.Config {}
+namespace oz.framework.lang {}
+namespace oz.framework.config {}
+namespace oz.framework.engine {}
+namespace oz.framework.exception {}
+namespace oz.framework.repositoryex.exception {}
+namespace oz.framework.var.index {}
+namespace oz.framework.reflection {}
+namespace oz.framework.database.adapter.local {}
+namespace oz.framework.jspageinfo.parse {}
+namespace oz.framework.export {}
+namespace oz.framework.security {}
+namespace oz.framework.util {}
