@@ -19,7 +19,7 @@ internal class ASTBooleanAndExpr : SimpleNode
   {
     JJTGetChild(0).Interpret();
 
-    Object tmp = parser.m_Stack.Pop();
+    Object tmp = xyOQ.x4PQ.Pop();
 
     // Short Circuit Expr, && need not evaluate right child
 
@@ -27,7 +27,7 @@ internal class ASTBooleanAndExpr : SimpleNode
     {
       if (!((bool)tmp))
       {
-        parser.m_Stack.Push(false);
+        xyOQ.x4PQ.Push(false);
 
 
       }
@@ -35,15 +35,15 @@ internal class ASTBooleanAndExpr : SimpleNode
       {
         JJTGetChild(1).Interpret();
 
-        Object tmp1 = parser.m_Stack.Pop();
+        Object tmp1 = xyOQ.x4PQ.Pop();
 
         if (tmp1 is bool)
         {
-          parser.m_Stack.Push((bool)tmp1);
+          xyOQ.x4PQ.Push((bool)tmp1);
         }
         else
         {
-          throw new Error(row, startColumn, Error.UTILITY_NON_CAST_TYPE, parser.m_name + ":operands must be boolean for '&&': ", tmp, " && ", tmp1);
+          throw new Error(xANQ, x1dQ, Error.UTILITY_NON_CAST_TYPE, xyOQ.xpQ + ":operands must be boolean for '&&': ", tmp, " && ", tmp1);
         }
       }
     }
@@ -51,7 +51,7 @@ internal class ASTBooleanAndExpr : SimpleNode
     {
       // A non-bool left operand fails before the right child runs, so "..." stands in for it in
       // the message.
-      throw new Error(row, startColumn, Error.UTILITY_NON_CAST_TYPE, parser.m_name + ":operands must be boolean for '&&': ", tmp, " && ", "...");
+      throw new Error(xANQ, x1dQ, Error.UTILITY_NON_CAST_TYPE, xyOQ.xpQ + ":operands must be boolean for '&&': ", tmp, " && ", "...");
     }
   }
 }

@@ -1,4 +1,5 @@
 using Parser = ztjZ;
+using JJTNow = OZNull;
 
 class ASTNow: SimpleNode {
   public ASTNow(int id) : base(id) { }
@@ -9,6 +10,6 @@ class ASTNow: SimpleNode {
   /// Pushes a JJTNow marker object rather than a DateTime value.
   /// </summary>
   public override void Interpret() {
-    parser.evalStack.Push(new JJTNow());
+    xyOQ.x4PQ.Push(new JJTNow());
   }
 }

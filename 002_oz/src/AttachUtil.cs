@@ -8,6 +8,8 @@ using oz.framework.cp;
 using oz.framework.repositoryex.info;
 using oz.framework.repositoryex.adapter.impl;
 using oz.framework.repositoryex.adapter;
+using StreamUtil = IOUtil;
+using InfoDictionary = oz.util.HashStringDictionary;
 
 /// <summary>
 /// Static helpers that move parallel attachment arrays and repository info records to and from an

@@ -7,6 +7,7 @@ using oz.framework.errorcode;
 using oz.server;
 using oz.util;
 using zXdZ = oz.framework.cp.message.OZEnvironment;
+using zLjZ = LogManagerException;
 /// <summary>
 /// Allow-list of client machines read from the client list file. Each Client element may list MAC
 /// addresses, IP addresses and disk serials, and a machine is found by any one of them.

@@ -5,6 +5,7 @@ using System.Text;
 using oz.util;
 using zZfZ = SDMFileManager;
 using zdfZ = oz.client.api.ODIInfo;
+using zefZ = oz.framework.data.item.ItemFileHeader;
 
 /// <summary>
 /// OZReport의 Client 와 통신하기 위한 Protocol 을 만드는 class
@@ -395,7 +396,7 @@ class ClientProtocolMaker{
 
         // Null or empty keys are skipped. Every written entry, including the last, is followed by
         // "$OZ$".
-        foreach (string k in zefZ.xwDQ.Keys){
+        foreach (string k in zefZ.userPassKeys.Keys){
 
             if (OZString.IsNullOrEmpty(k)){
                 continue;

@@ -3,7 +3,7 @@ internal class CompletedDataSet : zzbZ
 {
 	public CompletedDataSet()
 	{
-		xVhQ = true;
+		m_isCompleted = true;
 	}
 	
 	public override void Move(int row)
@@ -14,12 +14,12 @@ internal class CompletedDataSet : zzbZ
 		}
 		
 
-		// XQcq runs with xQhQ one behind the target, and xQhQ equals row afterwards. Example:
-		// Move(5) runs XQcq at 4.
-		xQhQ = row - 1;
+		// ReadRow runs with m_currentRow one behind the target, and m_currentRow equals row afterwards. Example:
+		// Move(5) runs ReadRow at 4.
+		m_currentRow = row - 1;
 		
-		XQcq();
+		ReadRow();
 
-		xQhQ = row;
+		m_currentRow = row;
 	}
 }

@@ -8,6 +8,13 @@ public abstract class ConfigurationFile
 	protected oz.framework.log.OZLog m_log;
 	protected String m_filePath;
 
+	// The subclasses read the logger under these names too; each is m_log.
+	protected oz.framework.log.OZLog xEnQ { get { return m_log; } }
+	protected oz.framework.log.OZLog Logger { get { return m_log; } }
+	protected oz.framework.log.OZLog logger { get { return m_log; } }
+	protected oz.framework.log.OZLog log { get { return m_log; } }
+	protected oz.framework.log.OZLog _logger { get { return m_log; } }
+
 	abstract internal String Name { get; }    
 
     internal ConfigurationFile()

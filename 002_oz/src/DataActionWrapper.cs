@@ -15,6 +15,7 @@ using zwgZ = oz.framework.ws.WSResponse;
 using zseZ = OZMessage;
 using zugZ = oz.framework.ws.RequestParam;
 using zskZ = IOUtil;
+using zEeZ = DACCategoryRequest;
 
 class DataActionWrapper : zJgZ {
     

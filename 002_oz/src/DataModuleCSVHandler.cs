@@ -17,6 +17,7 @@ using DataServiceResult = oz.framework.ws.WSResponse;
 using OZCPResponse = OZMessage;
 using DataServiceException = oz.framework.ws.OZWebServiceException;
 using DataModule = oz.dm.mid.DataModule;
+using DataSet = oz.dm.mid.DataSet;
 
 /// <summary>
 /// "OZ Dataservice" in CSV (ozds.format=csv). The request is read as for JSON, plus the options
@@ -133,8 +134,8 @@ internal class DataModuleCSVHandler : JSONDataServiceWrapper
             logger.Error(msg);
             throw new DataServiceException(OZErrorCode.WEBSERVICE_USER_ERROR, msg);
         }
-        ICalField[] dataFields = dsg.MetaSet.DataFields;
-        ICalField[] calFields = dsg.MetaSet.CalculatedFields;
+        RawField[] dataFields = dsg.MetaSet.DataFields;
+        RawField[] calFields = dsg.MetaSet.CalculatedFields;
 
         if (includeFieldName)
         {
@@ -171,12 +172,12 @@ internal class DataModuleCSVHandler : JSONDataServiceWrapper
     /// <summary>
     /// kind 0: names, 1: type names, 2: DATA or CALC.
     /// </summary>
-    private static void writeHeader(StreamWriter writer, ICalField[] dataFields, ICalField[] calFields, int kind)
+    private static void writeHeader(StreamWriter writer, RawField[] dataFields, RawField[] calFields, int kind)
     {
         int column = 0;
-        foreach (ICalField[] fields in new ICalField[][] { dataFields, calFields })
+        foreach (RawField[] fields in new RawField[][] { dataFields, calFields })
         {
-            foreach (ICalField field in fields)
+            foreach (RawField field in fields)
             {
                 if (column++ > 0) writer.Write(',');
                 string text;

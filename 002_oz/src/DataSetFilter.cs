@@ -1,4 +1,8 @@
 using System;
+using ClientDataSet = oz.dm.mid.ClientDataSet;
+using SelectStatement = oz.sql.query.SelectStatement;
+using Assertion = oz.framework.exception.QueryAssert;
+using DataField = oz.dm.mid.DataField;
 
 /// <summary>
 /// Column names and types are captured once at construction; entry i of each array describes the

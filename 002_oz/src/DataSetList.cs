@@ -2,6 +2,10 @@ using System.Collections;
 using oz.dm;
 using oz.framework.cp.io;
 using oz.util;
+using BatchDataSetList = NormalDataSetGroup;
+using ConcurrentDataSetList = RealTimeDataSetGroup;
+using ModuleDataSet = oz.dm.mid.ClientDataSet;
+using SetListMetaInfo = zEbZ;
 
 /// <summary>
 /// An ordered list of module data sets for one data set name at one nesting depth.

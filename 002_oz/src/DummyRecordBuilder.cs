@@ -1,6 +1,7 @@
 using System.Collections;
 using System.IO;
 using oz.framework.cp.io;
+using ModuleDataSet = oz.dm.mid.ClientDataSet;
 
 /// <summary>
 /// Walks nested master-detail lists like an odometer, one row per depth. It emits each depth's

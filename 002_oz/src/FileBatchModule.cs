@@ -5,6 +5,8 @@ using oz.dm;
 using oz.dm.mid;
 using oz.framework.cp.io;
 using oz.util;
+using zHbZ = DataSetList;
+using zzbZ = oz.dm.mid.ClientDataSet;
 
 /// <summary>
 /// Spools batch data through a temporary file created in the constructor and deleted in Dispose.
@@ -45,7 +47,7 @@ class FileBatchModule : zwbZ
 		OZDataStream srcOut = new OZDataStream(m_tempFile);
 		OZDataStream srcIn = new OZDataStream(m_tempFile);
 
-		foreach (zHbZ group in xyhQ)
+		foreach (zHbZ group in setLists)
 		{
             foreach (zzbZ dataSet in group)
             {

@@ -4,6 +4,8 @@ using oz.dm;
 using oz.dm.mid;
 using oz.framework.cp.io;
 using oz.util;
+using ServerContext = zWjZ;
+using StreamUtility = IOUtil;
 
 internal class FileDataModule : DataModule {
     private bool m_closed;
@@ -16,6 +18,14 @@ internal class FileDataModule : DataModule {
 
     public string RealTimeFileName {
         get { return m_realTimeFileName; }
+    }
+
+    /// <summary>
+    /// A new reader over the module file, for client sets of shown groups. The file stays open for
+    /// writing by the module.
+    /// </summary>
+    public OZDataStream GetInputStream() {
+        return new OZDataStream(new FileStream(m_fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite));
     }
 
     /// <summary>

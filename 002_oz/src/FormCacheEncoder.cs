@@ -5,6 +5,8 @@ using System.Text;
 
 using oz.framework.cp.io;
 using oz.util;
+using zefZ = oz.framework.data.item.ItemFileHeader;
+using zskZ = IOUtil;
 
 /// <summary>
 /// Form Cache file PC1(TV1 1.x 형식)을 생성하는 Encoder

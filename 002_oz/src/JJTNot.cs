@@ -1,5 +1,6 @@
 using System;
 using Parser = ztjZ;
+using ScriptException = Error;
 
 class JJTNot: SimpleNode {
   public JJTNot(int id) : base(id) { }
@@ -11,9 +12,9 @@ class JJTNot: SimpleNode {
   /// </summary>
   public override void Interpret() {
     JJTGetChild(0).Interpret();
-    Object result0 = parser.evalStack.Pop();
+    Object result0 = xyOQ.x4PQ.Pop();
 
-    if (result0 is Boolean) parser.evalStack.Push(!((Boolean)result0));
-    else                    throw new ScriptException(lineno, psCol, 2, parser.prefix + " : operand must be boolean type for '!' :  ", null, " ! ", result0);
+    if (result0 is Boolean) xyOQ.x4PQ.Push(!((Boolean)result0));
+    else                    throw new ScriptException(xANQ, x1dQ, 2, xyOQ.xpQ + " : operand must be boolean type for '!' :  ", null, " ! ", result0);
   }
 }

@@ -1,5 +1,6 @@
 using System;
 using Parser = ztjZ;
+using ScriptException = Error;
 
 class JJTOrOp: SimpleNode {
   public JJTOrOp(int id) : base(id) { }
@@ -12,16 +13,16 @@ class JJTOrOp: SimpleNode {
   /// </summary>
   public override void Interpret() {
     JJTGetChild(0).Interpret();
-    Object result0 = parser.evalStack.Pop();
+    Object result0 = xyOQ.x4PQ.Pop();
 
     if (result0 is Boolean) {
-      if ((Boolean)result0 == true) parser.evalStack.Push(true);
+      if ((Boolean)result0 == true) xyOQ.x4PQ.Push(true);
       else {
 	JJTGetChild(1).Interpret();
-	Object result1 = parser.evalStack.Pop();
-	if (result1 is Boolean) parser.evalStack.Push((Boolean)result0 || (Boolean)result1);
-	else                    throw new ScriptException(lineno, psCol, 2, parser.prefix + " : operand must be boolean type for '||' :  ", result0, " || ", result1);
+	Object result1 = xyOQ.x4PQ.Pop();
+	if (result1 is Boolean) xyOQ.x4PQ.Push((Boolean)result0 || (Boolean)result1);
+	else                    throw new ScriptException(xANQ, x1dQ, 2, xyOQ.xpQ + " : operand must be boolean type for '||' :  ", result0, " || ", result1);
       }
-    } else throw new ScriptException(lineno, psCol, 2, parser.prefix + " : operand must be boolean type for '||' :  ", result0, " || ", "...");
+    } else throw new ScriptException(xANQ, x1dQ, 2, xyOQ.xpQ + " : operand must be boolean type for '||' :  ", result0, " || ", "...");
   }
 }

@@ -1,5 +1,7 @@
 using System;
 using Parser = ztjZ;
+using ScriptException = Error;
+using OZDateTime = OZTimeZone;
 
 class JJTParseDate: SimpleNode {
   public String str    = null;
@@ -13,8 +15,8 @@ class JJTParseDate: SimpleNode {
     JJTGetChild(0).Interpret();
 
     String arg0  = null;
-    Object first = parser.evalStack.Pop();
-    if (!((arg0 = first as String) is String)) throw new ScriptException(lineno, psCol, 2, parser.prefix + " :  parseDate :  1th argument must be String :  '" + first + "'");
+    Object first = xyOQ.x4PQ.Pop();
+    if (!((arg0 = first as String) is String)) throw new ScriptException(xANQ, x1dQ, 2, xyOQ.xpQ + " :  parseDate :  1th argument must be String :  '" + first + "'");
 
     try {
       // DateTime.Parse uses the current culture, and parse failures reach the catch below.
@@ -24,9 +26,9 @@ class JJTParseDate: SimpleNode {
       // shifted into zoneid.
       if (zoneid != null) time0 = OZDateTime.GetTimeZone(zoneid).ToLocalTime(time0.ToUniversalTime());
       
-      parser.evalStack.Push(time0);
+      xyOQ.x4PQ.Push(time0);
     } catch (Exception e) {
-      throw new ScriptException(lineno, psCol, 2, parser.prefix + " :  parseDate :  " + e);
+      throw new ScriptException(xANQ, x1dQ, 2, xyOQ.xpQ + " :  parseDate :  " + e);
     }
   }
 }

@@ -1,5 +1,6 @@
 using System;
 using Parser = ztjZ;
+using VarObject = z1hZ;
 
 class JJTVarasg: SimpleNode {
   internal String strVar;
@@ -13,12 +14,12 @@ class JJTVarasg: SimpleNode {
   /// stores and pushes the value.
   /// </summary>
   public override void Interpret() {
-    VarObject ptr = (VarObject)parser.vars[strVar];
-    if (ptr == null) Console.Error.WriteLine(parser.prefix + " : Undefined variable :  " + strVar);
+    VarObject ptr = (VarObject)xyOQ.x6PQ[strVar];
+    if (ptr == null) Console.Error.WriteLine(xyOQ.xpQ + " : Undefined variable :  " + strVar);
 
-    switch (ptr.iVariableType) {
+    switch (ptr.xHQ) {
       case 1:
-	Console.Out.Write(parser.prefix + " : Input value for '" + strVar + "' (boolean) :  ");
+	Console.Out.Write(xyOQ.xpQ + " : Input value for '" + strVar + "' (boolean) :  ");
 	Console.Out.Flush();
 
 	char[] buffer=new char [64];
@@ -26,34 +27,34 @@ class JJTVarasg: SimpleNode {
 	try {
 	  // A single Read call takes at most 64 characters, and Trim strips the trailing newline.
 	  Int32 count = Console.In.Read( buffer, 0, buffer.Length );
-	  ptr.val = Boolean.Parse(new String(buffer, 0, count).Trim());
-	} catch (Exception e) { Console.Out.WriteLine(parser.prefix + " : Excetion  :  " + e.Source); }
+	  ptr.xYOQ = Boolean.Parse(new String(buffer, 0, count).Trim());
+	} catch (Exception e) { Console.Out.WriteLine(xyOQ.xpQ + " : Excetion  :  " + e.Source); }
 	break;
       case 2:
-	Console.Out.Write(parser.prefix + " : Input value for '" + strVar + "' (integer) :  ");
+	Console.Out.Write(xyOQ.xpQ + " : Input value for '" + strVar + "' (integer) :  ");
 	Console.Out.Flush();
 
 	buffer=new char [64];
 
         try {
 	  Int32 count = Console.In.Read( buffer, 0, buffer.Length );
-	  ptr.val = Int32.Parse(new String(buffer, 0, count).Trim());
-	} catch (Exception e) { Console.Out.WriteLine(parser.prefix + " : Excetion  :  " + e.Source); }
+	  ptr.xYOQ = Int32.Parse(new String(buffer, 0, count).Trim());
+	} catch (Exception e) { Console.Out.WriteLine(xyOQ.xpQ + " : Excetion  :  " + e.Source); }
 	break;
       case 3:
-  	Console.Out.Write(parser.prefix + " : Input value for '" + strVar + "' (float) :  ");
+  	Console.Out.Write(xyOQ.xpQ + " : Input value for '" + strVar + "' (float) :  ");
 	Console.Out.Flush();
 
 	buffer=new char [64];
 
 	try {
 	  Int32 count = Console.In.Read( buffer, 0, buffer.Length );
-	  ptr.val = Double.Parse(new String(buffer, 0, count).Trim());
-	} catch (Exception e) { Console.Out.WriteLine(parser.prefix + " : Excetion  :  " + e.Source); }
+	  ptr.xYOQ = Double.Parse(new String(buffer, 0, count).Trim());
+	} catch (Exception e) { Console.Out.WriteLine(xyOQ.xpQ + " : Excetion  :  " + e.Source); }
 	break;
     }
 
-    parser.vars[strVar] = ptr;
-    parser.evalStack.Push(ptr.val);
+    xyOQ.x6PQ[strVar] = ptr;
+    xyOQ.x4PQ.Push(ptr.xYOQ);
   }
 }

@@ -1,5 +1,6 @@
 using System;
 using Parser = ztjZ;
+using ScriptException = Error;
 
 class JJTgetchar: SimpleNode {
   public JJTgetchar(int id) : base(id) { }
@@ -10,8 +11,8 @@ class JJTgetchar: SimpleNode {
     JJTGetChild(0).Interpret();
     JJTGetChild(1).Interpret();
     // The right argument is popped first.
-    Object result1 = parser.evalStack.Pop();
-    Object result0 = parser.evalStack.Pop();
+    Object result1 = xyOQ.x4PQ.Pop();
+    Object result0 = xyOQ.x4PQ.Pop();
 
     if (result0 is String) {
       if (result1 is Int32) {
@@ -20,8 +21,8 @@ class JJTgetchar: SimpleNode {
 	// ArgumentOutOfRangeException.
 	String substring = ((String)result0).Substring(offset, 1);
 
-	parser.evalStack.Push(substring);
-      } else throw new ScriptException(lineno, psCol, 2, parser.prefix + " : getchar :  second arguments must be integer", result1, null, null);
-    } else throw new ScriptException(lineno, psCol, 2, parser.prefix + " : getchar :  first arguments must be string", result0, null, null);
+	xyOQ.x4PQ.Push(substring);
+      } else throw new ScriptException(xANQ, x1dQ, 2, xyOQ.xpQ + " : getchar :  second arguments must be integer", result1, null, null);
+    } else throw new ScriptException(xANQ, x1dQ, 2, xyOQ.xpQ + " : getchar :  first arguments must be string", result0, null, null);
   }
 }

@@ -8,8 +8,8 @@ class JJTreturn: SimpleNode {
 
   public override void Interpret() {
     JJTGetChild(0).Interpret();
-    Object result = parser.evalStack.Pop();
+    Object result = xyOQ.x4PQ.Pop();
     // Only records the value; nothing here stops the following statements.
-    parser.returnValue = result;
+    xyOQ.returnValue = result;
   }
 }

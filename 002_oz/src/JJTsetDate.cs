@@ -1,5 +1,6 @@
 using System;
 using Parser = ztjZ;
+using ScriptException = Error;
 
 class JJTsetDate: SimpleNode {
   public int field = -1;
@@ -14,8 +15,8 @@ class JJTsetDate: SimpleNode {
   /// </summary>
   public override void Interpret() {
     JJTGetChild(0).Interpret();
-    Object first = parser.evalStack.Pop();
-    if (!(first is DateTime)) throw new ScriptException(lineno, psCol, 2, parser.prefix + ": setDate: 1th argument must be 'Date' type: '" + first + "'");
+    Object first = xyOQ.x4PQ.Pop();
+    if (!(first is DateTime)) throw new ScriptException(xANQ, x1dQ, 2, xyOQ.xpQ + ": setDate: 1th argument must be 'Date' type: '" + first + "'");
 
     DateTime date = (DateTime)first;
     Int32 year    = date.Year;
@@ -26,15 +27,15 @@ class JJTsetDate: SimpleNode {
     Int32 second  = date.Second;
 
     JJTGetChild(1).Interpret();
-    Object arg1 = parser.evalStack.Pop();
-    if (!(arg1 is Int32)) throw new ScriptException(lineno, psCol, 2, parser.prefix + ": setDate: 3th argument must be 'int' type: '" + arg1 + "'");
+    Object arg1 = xyOQ.x4PQ.Pop();
+    if (!(arg1 is Int32)) throw new ScriptException(xANQ, x1dQ, 2, xyOQ.xpQ + ": setDate: 3th argument must be 'int' type: '" + arg1 + "'");
 
     Int32 value = (Int32)arg1;
     // The month is range-checked before the switch, so it gets a script error.
-    if (field == 2 && (value < 1 || value > 12)) throw new ScriptException(lineno, psCol, 2, parser.prefix + ": setDate: illigal month(1..12) value '" + arg1 + "'");
+    if (field == 2 && (value < 1 || value > 12)) throw new ScriptException(xANQ, x1dQ, 2, xyOQ.xpQ + ": setDate: illigal month(1..12) value '" + arg1 + "'");
 
     switch (field) {
-      case 7:  throw new ScriptException(lineno, psCol, 2, parser.prefix + ": setDate: to set day_of_week is not allowed '" + arg1 + "'");
+      case 7:  throw new ScriptException(xANQ, x1dQ, 2, xyOQ.xpQ + ": setDate: to set day_of_week is not allowed '" + arg1 + "'");
       case 1:  year   = value - 1900; break;
       case 5:  day    = value;        break;
       case 2:  month  = value;        break;
@@ -45,6 +46,6 @@ class JJTsetDate: SimpleNode {
 
     // Milliseconds are dropped. An impossible date, such as day 31 in April, throws
     // ArgumentOutOfRangeException.
-    parser.evalStack.Push(new DateTime(year, month, day, hour, minute, second));
+    xyOQ.x4PQ.Push(new DateTime(year, month, day, hour, minute, second));
   }
 }

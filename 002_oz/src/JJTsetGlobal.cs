@@ -1,5 +1,6 @@
 using System;
 using Parser = ztjZ;
+using ScriptException = Error;
 
 class JJTsetGlobal: SimpleNode {
   public JJTsetGlobal(int id) : base(id) { }
@@ -9,12 +10,12 @@ class JJTsetGlobal: SimpleNode {
   public override void Interpret() {
     JJTGetChild(0).Interpret();
     JJTGetChild(1).Interpret();
-    Object result0 = parser.evalStack.Pop();
-    Object result1 = parser.evalStack.Pop();
+    Object result0 = xyOQ.x4PQ.Pop();
+    Object result1 = xyOQ.x4PQ.Pop();
 
     // The first argument names the key, prefixed with globalPrefix, and the second is the stored
     // value.
-    if (result1 is String && result0 is String) Parser.s_globals.Add(parser.globalPrefix + (String)result1, result0);
-    else throw new ScriptException(lineno, psCol, 2, parser.prefix + " : setglobal :  arguments must be string :  ", result1, " ", result0);
+    if (result1 is String && result0 is String) ztjZ.xAPQ.Add(xyOQ.xYPQ + (String)result1, result0);
+    else throw new ScriptException(xANQ, x1dQ, 2, xyOQ.xpQ + " : setglobal :  arguments must be string :  ", result1, " ", result0);
   }
 }

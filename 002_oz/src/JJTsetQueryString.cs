@@ -1,5 +1,6 @@
 using System;
 using Parser = ztjZ;
+using ScriptException = Error;
 
 class JJTsetQueryString: SimpleNode {
   public JJTsetQueryString(int id) : base(id) { }
@@ -8,10 +9,10 @@ class JJTsetQueryString: SimpleNode {
 
   public override void Interpret() {
     JJTGetChild(0).Interpret();
-    Object result0 = parser.evalStack.Pop();
+    Object result0 = xyOQ.x4PQ.Pop();
 
     // Replaces the whole query string; numbers and other non-strings are rejected.
-    if (result0 is String) parser.queryString = (String)result0;
-    else throw new ScriptException(lineno, psCol, 2, parser.prefix + " : setQueryString :  argument must be string.");
+    if (result0 is String) xyOQ.queryString = (String)result0;
+    else throw new ScriptException(xANQ, x1dQ, 2, xyOQ.xpQ + " : setQueryString :  argument must be string.");
   }
 }

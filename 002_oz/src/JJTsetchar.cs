@@ -1,5 +1,6 @@
 using System;
 using Parser = ztjZ;
+using ScriptException = Error;
 
 class JJTsetchar: SimpleNode {
   public JJTsetchar(int id) : base(id) { }
@@ -12,9 +13,9 @@ class JJTsetchar: SimpleNode {
     JJTGetChild(2).Interpret();
 
     // Pops in reverse: arg0 is the replacement, arg1 the offset and arg2 the source string.
-    Object arg0 = parser.evalStack.Pop();
-    Object arg1 = parser.evalStack.Pop();
-    Object arg2 = parser.evalStack.Pop();
+    Object arg0 = xyOQ.x4PQ.Pop();
+    Object arg1 = xyOQ.x4PQ.Pop();
+    Object arg2 = xyOQ.x4PQ.Pop();
     if (arg2 is String) {
       if (arg1 is Int32) {
 	if (arg0 is String) {
@@ -24,9 +25,9 @@ class JJTsetchar: SimpleNode {
 	  // Only the first replacement character is used: ("cat", 0, "bx") gives "bat". An empty
 	  // replacement or an out-of-range offset throws IndexOutOfRangeException.
 	  chars1[offset] = chars0[0];
-	  parser.evalStack.Push(new String(chars1));
-	} else throw new ScriptException(lineno, psCol, 2, parser.prefix + " : setchar :  third argument must be string", arg0, null, null);
-      } else throw new ScriptException(lineno, psCol, 2, parser.prefix + " : setchar :  second argument must be integer", arg1, null, null);
-    } else throw new ScriptException(lineno, psCol, 2, parser.prefix + " : setchar :  first argument must be string", arg2, null, null);
+	  xyOQ.x4PQ.Push(new String(chars1));
+	} else throw new ScriptException(xANQ, x1dQ, 2, xyOQ.xpQ + " : setchar :  third argument must be string", arg0, null, null);
+      } else throw new ScriptException(xANQ, x1dQ, 2, xyOQ.xpQ + " : setchar :  second argument must be integer", arg1, null, null);
+    } else throw new ScriptException(xANQ, x1dQ, 2, xyOQ.xpQ + " : setchar :  first argument must be string", arg2, null, null);
   }
 }

@@ -1,5 +1,6 @@
 using System;
 using Parser = ztjZ;
+using ScriptException = Error;
 
 class JJTstrdouble: SimpleNode {
   /// <summary>
@@ -85,16 +86,16 @@ class JJTstrdouble: SimpleNode {
   public override void Interpret() {
     JJTGetChild(0).Interpret();
     JJTGetChild(1).Interpret();
-    Object result1 = parser.evalStack.Pop();
-    Object result0 = parser.evalStack.Pop();
+    Object result1 = xyOQ.x4PQ.Pop();
+    Object result0 = xyOQ.x4PQ.Pop();
 
     if (result1 is Int32) {
       if (result0 is Double) {
 	// 1 expands the exponent through Remove_E, while 0 keeps the plain ToString text.
-	if ((Int32)result1 == 1) parser.evalStack.Push(Remove_E(((Double)result0).ToString()));
-	else if ((Int32)result1 == 0) parser.evalStack.Push(((Double)result0).ToString());
-	else throw new ScriptException(lineno, psCol, 2, parser.prefix + " : strdouble :  second arguement must be 0 or 1 : " + result1);
-      } else throw new ScriptException(lineno, psCol, 2, parser.prefix + " : strdouble :  first arguement must be double : " + result0);
-    } else throw new ScriptException(lineno, psCol, 2, parser.prefix + " : strdouble :  seconde arguement must be Integer : " + result1);
+	if ((Int32)result1 == 1) xyOQ.x4PQ.Push(Remove_E(((Double)result0).ToString()));
+	else if ((Int32)result1 == 0) xyOQ.x4PQ.Push(((Double)result0).ToString());
+	else throw new ScriptException(xANQ, x1dQ, 2, xyOQ.xpQ + " : strdouble :  second arguement must be 0 or 1 : " + result1);
+      } else throw new ScriptException(xANQ, x1dQ, 2, xyOQ.xpQ + " : strdouble :  first arguement must be double : " + result0);
+    } else throw new ScriptException(xANQ, x1dQ, 2, xyOQ.xpQ + " : strdouble :  seconde arguement must be Integer : " + result1);
   }
 }

@@ -1,5 +1,6 @@
 using System;
 using Parser = ztjZ;
+using ScriptException = Error;
 
 class JJTstrleft: SimpleNode {
   public JJTstrleft(int id) : base(id) { }
@@ -9,20 +10,20 @@ class JJTstrleft: SimpleNode {
   public override void Interpret() {
     JJTGetChild(0).Interpret();
     JJTGetChild(1).Interpret();
-    Object result1 = parser.evalStack.Pop();
-    Object result0 = parser.evalStack.Pop();
+    Object result1 = xyOQ.x4PQ.Pop();
+    Object result0 = xyOQ.x4PQ.Pop();
 
     if (result0 is String) {
       if (result1 is Int32) {
 	try {
 	  // Takes the first result1 characters: ("hello", 2) gives "he". A negative count or one past
 	  // the length throws, and the throw is reported below.
-	  parser.evalStack.Push(new String(((String)result0).ToCharArray(), 0, (Int32)result1));
+	  xyOQ.x4PQ.Push(new String(((String)result0).ToCharArray(), 0, (Int32)result1));
 	} catch (Exception e) {
 	  Console.WriteLine(e.StackTrace);
-	  throw new ScriptException(lineno, psCol, 2, parser.prefix + " : strleft :  out of string region. check length arguemnt");
+	  throw new ScriptException(xANQ, x1dQ, 2, xyOQ.xpQ + " : strleft :  out of string region. check length arguemnt");
 	}
-      } else throw new ScriptException(lineno, psCol, 2, parser.prefix + " : strleft :  second arguement must be integer", result1, null, null);
-    } else throw new ScriptException(lineno, psCol, 2, parser.prefix + " : strleft :  first arguement must be string", result0, null, null);
+      } else throw new ScriptException(xANQ, x1dQ, 2, xyOQ.xpQ + " : strleft :  second arguement must be integer", result1, null, null);
+    } else throw new ScriptException(xANQ, x1dQ, 2, xyOQ.xpQ + " : strleft :  first arguement must be string", result0, null, null);
   }
 }

@@ -1,5 +1,6 @@
 using System;
 using Parser = ztjZ;
+using ScriptException = Error;
 
 class JJTstrlen: SimpleNode {
   public JJTstrlen(int id) : base(id) { }
@@ -9,10 +10,10 @@ class JJTstrlen: SimpleNode {
   public override void Interpret() {
     JJTGetChild(0).Interpret();
     // Unlike strlength, the count comes from OZString.ToByteArray rather than String.Length.
-    Object result = parser.evalStack.Pop();
+    Object result = xyOQ.x4PQ.Pop();
 
     //strlenはバイト長をかえそう
-    if (result is String) parser.evalStack.Push(oz.util.OZString.ToByteArray((String)result).Length);
-    else throw new ScriptException(lineno, psCol, 2, parser.prefix + " : strlen :  argument must be string :  ", result, null, null);
+    if (result is String) xyOQ.x4PQ.Push(oz.util.OZString.ToByteArray((String)result).Length);
+    else throw new ScriptException(xANQ, x1dQ, 2, xyOQ.xpQ + " : strlen :  argument must be string :  ", result, null, null);
   }
 }

@@ -1,5 +1,6 @@
 using System;
 using Parser = ztjZ;
+using ScriptException = Error;
 
 class JJTstrlength: SimpleNode {
   public JJTstrlength(int id) : base(id) { }
@@ -8,10 +9,10 @@ class JJTstrlength: SimpleNode {
 
   public override void Interpret() {
     JJTGetChild(0).Interpret();
-    Object result = parser.evalStack.Pop();
+    Object result = xyOQ.x4PQ.Pop();
 
     // Counts UTF-16 code units, so a surrogate pair counts as two.
-    if (result is String) parser.evalStack.Push(((String)result).Length);
-    else throw new ScriptException(lineno, psCol, 2, parser.prefix + " : strlen :  argument must be string :  ", result, null, null);
+    if (result is String) xyOQ.x4PQ.Push(((String)result).Length);
+    else throw new ScriptException(xANQ, x1dQ, 2, xyOQ.xpQ + " : strlen :  argument must be string :  ", result, null, null);
   }
 }

@@ -23,6 +23,8 @@ using NameValuePair = oz.framework.ws.RequestParam;
 using DataModule = oz.dm.mid.DataModule;
 using CompressUtil = IOUtil;
 using DataSetRecordInfo = RecordInfo;
+using ICalField = oz.dm.mid.RawField;
+using DataSet = oz.dm.mid.DataSet;
 
 /// <summary>
 /// The output flags are set while Wrap parses the request and are read later by Unwrap, so the same

@@ -225,6 +225,11 @@ internal class LicenseChecker
 		{
 			signed = LicenseCertificateVerifier.certVerifyCheck70(attrs, attrs.Key1, attrs.Key2);
 		}
+		catch (ArgumentNullException)
+		{
+			// certAppend never supplied the root, CA and issuer certificates.
+			return prefix + "The license key can't be verified : no signing certificate is loaded.";
+		}
 		catch (Exception e)
 		{
 			return prefix + "The license key can't be verified : " + e.Message;

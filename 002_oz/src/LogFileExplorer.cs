@@ -6,6 +6,7 @@ using oz.framework.log;
 using zWeZ = OZFileTimeComparer;
 using zLjZ = LogManagerException;
 using zskZ = IOUtil;
+using zWdZ = ICSharpCode.SharpZipLib.GZip.GZipOutputStream;
 
 /// <summary>
 /// Serves the monitor log and its rolled-over siblings, which sit in the same directory and start

@@ -12,6 +12,7 @@ using System.Web.Mail;
 using MailAttachmentEx = OZNamedStream;
 using OZAssembly = oz.server.AssemblyConfiguration;
 using OZReflection = oz.dms.ReflectionUtility;
+using StreamCopier = IOUtil;
 
 /// <summary>
 /// Holds one mail server configuration plus the message being sent. SendMail picks the

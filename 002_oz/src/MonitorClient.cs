@@ -3,6 +3,7 @@ using oz.util;
 using oz.framework.monitor;
 using oz.framework.cp.message;
 using ApiClientBase = ServerConnector;
+using FrameworkRequestServerInfo = valnolin.framework.cp.message.FrameworkRequestServerInfo;
 
 /// <summary>
 /// All three calls follow one pattern: a FrameworkRequestServerInfo tagged with a command constant,

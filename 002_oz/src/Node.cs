@@ -1,10 +1,11 @@
 using oz.framework.db;
 using oz.util;
-using oz.util.error;
+// using oz.util.error; (no such namespace in this product; nothing from it is used)
 
 using System;
-using oz.framework.io;
+// using oz.framework.io; (no such namespace in this product; nothing from it is used)
 using oz.framework.cp.io;
+using zCZ = RowDataReader;
 
 internal abstract class IndexNode
 {

@@ -3,6 +3,8 @@ using System;
 using oz.framework.cp.io;
 using oz.dm;
 using oz.dm.mid;
+using zHbZ = DataSetList;
+using zzbZ = oz.dm.mid.ClientDataSet;
 
 class NormalBatchModule : zwbZ
 {
@@ -14,11 +16,11 @@ class NormalBatchModule : zwbZ
 
 	/// <summary>
 	/// Each data set gets its own OZDataStream wrapper over the module's input stream. All sets are
-	/// marked filled before XBfq runs.
+	/// marked filled before BindingCompleted runs.
 	/// </summary>
 	public override void InitBatchReportStream(DataModule dataModule)
 	{
-		foreach (zHbZ group in xyhQ)
+		foreach (zHbZ group in setLists)
 		{
             foreach (zzbZ dataSet in group)
             {
@@ -27,6 +29,6 @@ class NormalBatchModule : zwbZ
             }
 		}
 
-		XBfq();
+		BindingCompleted();
 	}
 }

@@ -16,11 +16,11 @@ internal class NormalDataSetGroup : zHbZ
 	public override zHbZ CopyFrame()
 	{
 		zHbZ result = new NormalDataSetGroup();
-		result.DataSetName = xKhQ;
-		result.DoSign = xgiQ;
-		result.ProtocolType = xJhQ;
-		result.MetaSet = xPhQ;
-		result.MasterSetName = xiiQ;
+		result.DataSetName = m_dataSetName;
+		result.DoSign = m_doSign;
+		result.ProtocolType = m_protocolType;
+		result.MetaSet = m_meta;
+		result.MasterSetName = m_masterSetName;
 
 		return result;
 	}

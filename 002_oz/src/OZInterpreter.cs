@@ -8,6 +8,7 @@ using OZParser = ztjZ;
 using OZNode = SimpleNode;
 using OZIdentifierNode = z1hZ;
 using OZInterpretException = Error;
+using OZContextField = oz.dm.mid.DataField;
 
 class OZAssignNode : OZNode
 {
@@ -19,7 +20,7 @@ class OZAssignNode : OZNode
         // The right-hand side is evaluated and popped before the target child is checked, so its
         // side effects happen even when the target is not an identifier.
         JJTGetChild(1).Interpret();
-        Object rValue = OZGlobal.OperandStack.Pop();
+        Object rValue = xyOQ.x4PQ.Pop();
 
         String symbol;
         OZIdentifierNode currentNode;
@@ -29,103 +30,103 @@ class OZAssignNode : OZNode
         }
         catch (InvalidCastException)
         {
-            throw new OZInterpretException(line, column, 2, OZGlobal.Name + ":illegal context error occured while type casting: " + rValue);
+            throw new OZInterpretException(xANQ, x1dQ, 2, xyOQ.xpQ + ":illegal context error occured while type casting: " + rValue);
         }
-        symbol = currentNode.Name;
+        symbol = currentNode.xpQ;
         Hashtable vtable;
 
         if (currentNode is OZGlobalVariableNode)
-            vtable = OZGlobal.GlobalSymbols;
+            vtable = xyOQ.xNPQ;
         else
-            vtable = OZGlobal.LocalSymbols;
+            vtable = xyOQ.x6PQ;
 
         //variable assignment
         if ((currentNode = (OZIdentifierNode)vtable[symbol]) != null)
         {
             try
             {
-                switch (currentNode.DataKind)
+                switch (currentNode.xHQ)
                 {
                     case 1:
                     case 51:
                         if (rValue is bool)
-                            currentNode.Value = rValue;
+                            currentNode.xYOQ = rValue;
                         else if (rValue is Int32)
-                            currentNode.Value = ((int)rValue != 0);
+                            currentNode.xYOQ = ((int)rValue != 0);
                         else if (rValue is Double)
-                            currentNode.Value = ((double)rValue != 0);
+                            currentNode.xYOQ = ((double)rValue != 0);
                         else if (rValue is String)
-                            currentNode.Value = Convert.ToBoolean(rValue);
+                            currentNode.xYOQ = Convert.ToBoolean(rValue);
                         else
                         {
                             if (rValue is OZNull) //null
-                                throw new OZInterpretException(line, column, 2, OZGlobal.Name + ": 'null' value assignment is illegal");
+                                throw new OZInterpretException(xANQ, x1dQ, 2, xyOQ.xpQ + ": 'null' value assignment is illegal");
                             else
-                                throw new OZInterpretException(line, column, 2, OZGlobal.Name + ": illegal type conversion '" + Type(rValue) + "' to BOOL");
+                                throw new OZInterpretException(xANQ, x1dQ, 2, xyOQ.xpQ + ": illegal type conversion '" + Type(rValue) + "' to BOOL");
                         }
                         break;
                     case 2:
                     case 52:
                         if (rValue is bool)
-                            currentNode.Value = (((bool)rValue) ? 1 : 0);
+                            currentNode.xYOQ = (((bool)rValue) ? 1 : 0);
                         else if (rValue is Int32)
-                            currentNode.Value = rValue;
+                            currentNode.xYOQ = rValue;
                         else if (rValue is Double)
-                            currentNode.Value = (int)(double)rValue;
+                            currentNode.xYOQ = (int)(double)rValue;
                         else if (rValue is String)
-                            currentNode.Value = Convert.ToInt32(rValue);
+                            currentNode.xYOQ = Convert.ToInt32(rValue);
                         else
-                            throw new OZInterpretException(line, column, 2, OZGlobal.Name + ":illegal type conversion '" + Type(rValue) + "' to INT");
+                            throw new OZInterpretException(xANQ, x1dQ, 2, xyOQ.xpQ + ":illegal type conversion '" + Type(rValue) + "' to INT");
 
                         break;
                     case 3:
                     case 53:
                         if (rValue is bool)
-                            currentNode.Value = ((((bool)rValue) ? 1d : 0d));
+                            currentNode.xYOQ = ((((bool)rValue) ? 1d : 0d));
                         else if (rValue is Int32)
-                            currentNode.Value = (double)(int)rValue;
+                            currentNode.xYOQ = (double)(int)rValue;
                         else if (rValue is Double)
-                            currentNode.Value = rValue;
+                            currentNode.xYOQ = rValue;
                         else if (rValue is String)
-                            currentNode.Value = Convert.ToDouble(rValue);
+                            currentNode.xYOQ = Convert.ToDouble(rValue);
                         else
                         {
                             if (rValue is OZNull) //null
-                                throw new OZInterpretException(line, column, 2, OZGlobal.Name + ": 'null' value assignment is illegal");
+                                throw new OZInterpretException(xANQ, x1dQ, 2, xyOQ.xpQ + ": 'null' value assignment is illegal");
                             else
-                                throw new OZInterpretException(line, column, 2, OZGlobal.Name + ":illegal type conversion '" + Type(rValue) + "' to DOUBLE");
+                                throw new OZInterpretException(xANQ, x1dQ, 2, xyOQ.xpQ + ":illegal type conversion '" + Type(rValue) + "' to DOUBLE");
                         }
                         break;
                     case 4:
                     case 54:
                         if (rValue is Int32)
-                            currentNode.Value = Convert.ToString(rValue);
+                            currentNode.xYOQ = Convert.ToString(rValue);
                         else if (rValue is Double)
-                            currentNode.Value = Convert.ToString(rValue);
+                            currentNode.xYOQ = Convert.ToString(rValue);
                         else if (rValue is String)
-                            currentNode.Value = rValue;
+                            currentNode.xYOQ = rValue;
                         else if (rValue is bool)
-                            currentNode.Value = ((bool)rValue) ? "true" : "false";
+                            currentNode.xYOQ = ((bool)rValue) ? "true" : "false";
                         else if (rValue is DateTime)
-                            currentNode.Value = (DateTime)rValue;
+                            currentNode.xYOQ = (DateTime)rValue;
                         else
                         {
                             if (rValue is OZNull) //null
-                                throw new OZInterpretException(line, column, 2, OZGlobal.Name + ": 'null' value assignment is illegal");
+                                throw new OZInterpretException(xANQ, x1dQ, 2, xyOQ.xpQ + ": 'null' value assignment is illegal");
                             else
-                                throw new OZInterpretException(line, column, 2, OZGlobal.Name + ":illegal type conversion '" + Type(rValue) + "' to STRING");
+                                throw new OZInterpretException(xANQ, x1dQ, 2, xyOQ.xpQ + ":illegal type conversion '" + Type(rValue) + "' to STRING");
                         }
                         break;
                     case 5:
                     case 55:
                         if (rValue is DateTime)
-                            currentNode.Value = (DateTime)rValue;
+                            currentNode.xYOQ = (DateTime)rValue;
                         else
                         {
                             if (rValue is OZNull) //null
-                                throw new OZInterpretException(line, column, 2, OZGlobal.Name + ": 'null' value assignment is illegal");
+                                throw new OZInterpretException(xANQ, x1dQ, 2, xyOQ.xpQ + ": 'null' value assignment is illegal");
                             else
-                                throw new OZInterpretException(line, column, 2, OZGlobal.Name + ":illegal type conversion '" + Type(rValue) + "' to Date.");
+                                throw new OZInterpretException(xANQ, x1dQ, 2, xyOQ.xpQ + ":illegal type conversion '" + Type(rValue) + "' to Date.");
                         }
                         break;
                 }
@@ -140,26 +141,26 @@ class OZAssignNode : OZNode
                 // exceptions thrown for null or unsupported types. It is replaced by a message
                 // chosen only by the declared kind, so for kinds 2, 3, 52 and 53 the text always
                 // speaks of a string.
-                switch (currentNode.DataKind)
+                switch (currentNode.xHQ)
                 {
                     case 3:
                     case 53:
-                        throw new OZInterpretException(line, column, 2, OZGlobal.Name + ":string is not a DOUBLE type number representation or excess the representaion limit.\n" +
+                        throw new OZInterpretException(xANQ, x1dQ, 2, xyOQ.xpQ + ":string is not a DOUBLE type number representation or excess the representaion limit.\n" +
                             "sym: [" + symbol + "] <= val :[" + rValue + "]");
 
                     case 2:
                     case 52:
-                        throw new OZInterpretException(line, column, 2, OZGlobal.Name + ":string is not a INT type number representation or excess the representaion limit.\n" +
+                        throw new OZInterpretException(xANQ, x1dQ, 2, xyOQ.xpQ + ":string is not a INT type number representation or excess the representaion limit.\n" +
                             "sym: [" + symbol + "] <= val: [" + rValue + "]");
                     default:
                         Console.WriteLine(e);
-                        throw new OZInterpretException(line, column, 2, OZGlobal.Name + ": unknown error occured while type casting: sym: [" + symbol + "] <= val: [" + rValue + "]");
+                        throw new OZInterpretException(xANQ, x1dQ, 2, xyOQ.xpQ + ": unknown error occured while type casting: sym: [" + symbol + "] <= val: [" + rValue + "]");
                 }
             }
         }
         else
         {
-            throw new OZInterpretException(line, column, 2, OZGlobal.Name + ":undefied L-value symbol : "
+            throw new OZInterpretException(xANQ, x1dQ, 2, xyOQ.xpQ + ":undefied L-value symbol : "
                     + symbol + "[" + rValue + "]");
         }
 
@@ -186,11 +187,11 @@ class OZGlobalVariableNode : OZIdentifierNode
     override public void Interpret()
     {
         // Pushes the Value stored in the global table entry, not this node's own Value.
-        OZGlobalVariableNode currentNode = (OZGlobalVariableNode)OZGlobal.GlobalSymbols[Name];
+        OZGlobalVariableNode currentNode = (OZGlobalVariableNode)xyOQ.xNPQ[xpQ];
         if (currentNode == null)
-            throw new OZInterpretException(line, column, 2, OZGlobal.Name + ":undefined global symbol : " + Name);
+            throw new OZInterpretException(xANQ, x1dQ, 2, xyOQ.xpQ + ":undefined global symbol : " + xpQ);
 
-        OZGlobal.OperandStack.Push(currentNode.Value);
+        xyOQ.x4PQ.Push(currentNode.xYOQ);
     }
 
 }
@@ -222,13 +223,13 @@ class OZBitAndNode : OZNode
         JJTGetChild(1).Interpret();
 
         // Two pops give the right operand first, so v2 is the left operand.
-        Object v1 = OZGlobal.OperandStack.Pop();
-        Object v2 = OZGlobal.OperandStack.Pop();
+        Object v1 = xyOQ.x4PQ.Pop();
+        Object v2 = xyOQ.x4PQ.Pop();
 
         if (v2 is Int32 && v1 is Int32)
-            OZGlobal.OperandStack.Push((Int32)v2 & (Int32)v1);
+            xyOQ.x4PQ.Push((Int32)v2 & (Int32)v1);
         else
-            throw new OZInterpretException(line, column, 2, OZGlobal.Name + ":Bitwise AND must got integer argument",
+            throw new OZInterpretException(xANQ, x1dQ, 2, xyOQ.xpQ + ":Bitwise AND must got integer argument",
             v2, " & ", v1);
     }
 }
@@ -243,11 +244,11 @@ class OZBitComplementNode : OZNode
     {
         /** check type */
         JJTGetChild(0).Interpret();
-        Object v1 = OZGlobal.OperandStack.Pop();
+        Object v1 = xyOQ.x4PQ.Pop();
         if (v1 is Int32)
-            OZGlobal.OperandStack.Push(~(Int32)v1);
+            xyOQ.x4PQ.Push(~(Int32)v1);
         else
-            throw new OZInterpretException(line, column, 2, OZGlobal.Name + ":Bitwise COMPLEMENT must got integer argument");
+            throw new OZInterpretException(xANQ, x1dQ, 2, xyOQ.xpQ + ":Bitwise COMPLEMENT must got integer argument");
     }
 }
 
@@ -261,13 +262,13 @@ class OZBitOrNode : OZNode
         JJTGetChild(0).Interpret();
         JJTGetChild(1).Interpret();
 
-        Object v1 = OZGlobal.OperandStack.Pop();
-        Object v2 = OZGlobal.OperandStack.Pop();
+        Object v1 = xyOQ.x4PQ.Pop();
+        Object v2 = xyOQ.x4PQ.Pop();
 
         if (v2 is Int32 && v1 is Int32)
-            OZGlobal.OperandStack.Push(((Int32)v2) | ((Int32)v1));
+            xyOQ.x4PQ.Push(((Int32)v2) | ((Int32)v1));
         else
-            throw new OZInterpretException(line, column, 2, OZGlobal.Name + ":Bitwise OR must got integer argument",
+            throw new OZInterpretException(xANQ, x1dQ, 2, xyOQ.xpQ + ":Bitwise OR must got integer argument",
             v2, " | ", v1);
     }
 }
@@ -281,13 +282,13 @@ class OZBitXorNode : OZNode
         JJTGetChild(0).Interpret();
         JJTGetChild(1).Interpret();
 
-        Object v1 = OZGlobal.OperandStack.Pop();
-        Object v2 = OZGlobal.OperandStack.Pop();
+        Object v1 = xyOQ.x4PQ.Pop();
+        Object v2 = xyOQ.x4PQ.Pop();
 
         if (v2 is Int32 && v1 is Int32)
-            OZGlobal.OperandStack.Push(((Int32)v2) ^ ((Int32)v1));
+            xyOQ.x4PQ.Push(((Int32)v2) ^ ((Int32)v1));
         else
-            throw new OZInterpretException(line, column, 2, OZGlobal.Name + ":Bitwise XOR must got integer argument",
+            throw new OZInterpretException(xANQ, x1dQ, 2, xyOQ.xpQ + ":Bitwise XOR must got integer argument",
             v2, " ^ ", v1);
     }
 }
@@ -314,17 +315,17 @@ class OZBoolCastNode : OZNode
     override public void Interpret()
     {
         JJTGetChild(0).Interpret();
-        Object v1 = OZGlobal.OperandStack.Pop();
+        Object v1 = xyOQ.x4PQ.Pop();
         if (v1 is bool)
-            OZGlobal.OperandStack.Push((bool)v1);
+            xyOQ.x4PQ.Push((bool)v1);
         else if (v1 is Int32)
-            OZGlobal.OperandStack.Push(((int)v1 != 0));
+            xyOQ.x4PQ.Push(((int)v1 != 0));
         else if (v1 is Double)
-            OZGlobal.OperandStack.Push(((int)(double)v1 != 0));
+            xyOQ.x4PQ.Push(((int)(double)v1 != 0));
         else if (v1 is String)
-            OZGlobal.OperandStack.Push(((String)v1).ToUpper().Equals("TRUE"));
+            xyOQ.x4PQ.Push(((String)v1).ToUpper().Equals("TRUE"));
         else
-            throw new OZInterpretException(line, column, 2, OZGlobal.Name + ":illegal type conversion 'unknown' to BOOL");
+            throw new OZInterpretException(xANQ, x1dQ, 2, xyOQ.xpQ + ":illegal type conversion 'unknown' to BOOL");
 
     }
 }
@@ -338,17 +339,17 @@ class OZDoubleCastNode : OZNode
     override public void Interpret()
     {
         JJTGetChild(0).Interpret();
-        Object v1 = OZGlobal.OperandStack.Pop();
+        Object v1 = xyOQ.x4PQ.Pop();
         if (v1 is bool)
-            OZGlobal.OperandStack.Push(((bool)v1) ? 1d : 0);
+            xyOQ.x4PQ.Push(((bool)v1) ? 1d : 0);
         else if (v1 is Int32)
-            OZGlobal.OperandStack.Push((double)(int)v1);
+            xyOQ.x4PQ.Push((double)(int)v1);
         else if (v1 is Double)
-            OZGlobal.OperandStack.Push(v1);
+            xyOQ.x4PQ.Push(v1);
         else if (v1 is String)
-            OZGlobal.OperandStack.Push(Convert.ToDouble(v1));
+            xyOQ.x4PQ.Push(Convert.ToDouble(v1));
         else
-            throw new OZInterpretException(line, column, 2, OZGlobal.Name + ":illegal type conversion 'unknown' to DOUBLE");
+            throw new OZInterpretException(xANQ, x1dQ, 2, xyOQ.xpQ + ":illegal type conversion 'unknown' to DOUBLE");
     }
 
 }
@@ -361,18 +362,18 @@ class OZIntCastNode : OZNode
     override public void Interpret()
     {
         JJTGetChild(0).Interpret();
-        Object v1 = OZGlobal.OperandStack.Pop();
+        Object v1 = xyOQ.x4PQ.Pop();
         if (v1 is bool)
-            OZGlobal.OperandStack.Push(((bool)v1) ? 1 : 0);
+            xyOQ.x4PQ.Push(((bool)v1) ? 1 : 0);
         else if (v1 is Int32)
-            OZGlobal.OperandStack.Push(v1);
+            xyOQ.x4PQ.Push(v1);
         else if (v1 is Double)
-            OZGlobal.OperandStack.Push((int)(double)v1);
+            xyOQ.x4PQ.Push((int)(double)v1);
         else if (v1 is String)
         {
             try
             {
-                OZGlobal.OperandStack.Push(Int32.Parse((String)v1));
+                xyOQ.x4PQ.Push(Int32.Parse((String)v1));
             }
             catch (FormatException)
             {
@@ -382,16 +383,16 @@ class OZIntCastNode : OZNode
                     // truncates toward zero. So "3.7" gives 4 and "3.2" gives 3, but "-3.7" gives
                     // -3. An OverflowException from Int32.Parse is not a FormatException, so it
                     // escapes both handlers.
-                    OZGlobal.OperandStack.Push((int)(Double.Parse((String)v1) + 0.5));
+                    xyOQ.x4PQ.Push((int)(Double.Parse((String)v1) + 0.5));
                 }
                 catch (FormatException)
                 {
-                    throw new OZInterpretException(line, column, 2, OZGlobal.Name + ":illegal type conversion not a number representation: " + v1);
+                    throw new OZInterpretException(xANQ, x1dQ, 2, xyOQ.xpQ + ":illegal type conversion not a number representation: " + v1);
                 }
             }
         }
         else
-            throw new OZInterpretException(line, column, 2, OZGlobal.Name + ":illegal type conversion 'unknown' to INT");
+            throw new OZInterpretException(xANQ, x1dQ, 2, xyOQ.xpQ + ":illegal type conversion 'unknown' to INT");
     }
 }
 
@@ -403,19 +404,19 @@ class OZStringCastNode : OZNode
     override public void Interpret()
     {
         JJTGetChild(0).Interpret();
-        Object v1 = OZGlobal.OperandStack.Pop();
+        Object v1 = xyOQ.x4PQ.Pop();
         if (v1 is bool)
-            OZGlobal.OperandStack.Push(((bool)v1) ? "true" : "false");
+            xyOQ.x4PQ.Push(((bool)v1) ? "true" : "false");
         else if (v1 is Int32)
-            OZGlobal.OperandStack.Push(((int)v1).ToString());
+            xyOQ.x4PQ.Push(((int)v1).ToString());
         else if (v1 is Double)
-            OZGlobal.OperandStack.Push(((double)v1).ToString("G"));
+            xyOQ.x4PQ.Push(((double)v1).ToString("G"));
         else if (v1 is DateTime)
-            OZGlobal.OperandStack.Push(((DateTime)v1).ToString());
+            xyOQ.x4PQ.Push(((DateTime)v1).ToString());
         else if (v1 is String)
-            OZGlobal.OperandStack.Push((String)v1);
+            xyOQ.x4PQ.Push((String)v1);
         else
-            throw new OZInterpretException(line, column, 2, OZGlobal.Name + ":illegal type conversion 'unknown' to STRING");
+            throw new OZInterpretException(xANQ, x1dQ, 2, xyOQ.xpQ + ":illegal type conversion 'unknown' to STRING");
 
     }
 
@@ -462,20 +463,20 @@ class OZDateAddNode : OZNode
         JJTGetChild(0).Interpret();
         DateTime DATEValue;
 
-        Object Object1 = OZGlobal.OperandStack.Pop();
+        Object Object1 = xyOQ.x4PQ.Pop();
         if (!(Object1 is DateTime))
-            throw new OZInterpretException(line, column, 2, OZGlobal.Name + ": dateAdd: 1st argument must be 'Date' type: '" + Object1 + "'");
+            throw new OZInterpretException(xANQ, x1dQ, 2, xyOQ.xpQ + ": dateAdd: 1st argument must be 'Date' type: '" + Object1 + "'");
         DATEValue = ((DateTime)Object1);
 
         JJTGetChild(1).Interpret();
-        Object Object2 = OZGlobal.OperandStack.Pop();
+        Object Object2 = xyOQ.x4PQ.Pop();
         // Only an int day count is accepted, and a negative count moves back. A result outside the
         // DateTime range throws ArgumentOutOfRangeException from AddDays.
         if (!(Object2 is Int32))
-            throw new OZInterpretException(line, column, 2, OZGlobal.Name + ": dateAdd: 2nd argument must be <day amount> integer: '" + Object2 + "'");
+            throw new OZInterpretException(xANQ, x1dQ, 2, xyOQ.xpQ + ": dateAdd: 2nd argument must be <day amount> integer: '" + Object2 + "'");
         intResult = ((int)Object2);
 
-        OZGlobal.OperandStack.Push(DATEValue.AddDays(intResult));
+        xyOQ.x4PQ.Push(DATEValue.AddDays(intResult));
     }
 
 }
@@ -491,15 +492,15 @@ class OZDateIntervalNode : OZNode
         DateTime DATE1, DATE2, HIDATE, LODATE;
         int intValue, intResult;
 
-        Object Object1 = OZGlobal.OperandStack.Pop();
+        Object Object1 = xyOQ.x4PQ.Pop();
         if (!(Object1 is DateTime))
-            throw new OZInterpretException(line, column, 2, OZGlobal.Name + ": dateInterval: 1st argument must be 'Date' type: '" + Object1 + "'");
+            throw new OZInterpretException(xANQ, x1dQ, 2, xyOQ.xpQ + ": dateInterval: 1st argument must be 'Date' type: '" + Object1 + "'");
         DATE1 = ((DateTime)Object1);
 
         JJTGetChild(1).Interpret();
-        Object Object2 = OZGlobal.OperandStack.Pop();
+        Object Object2 = xyOQ.x4PQ.Pop();
         if (!(Object2 is DateTime))
-            throw new OZInterpretException(line, column, 2, OZGlobal.Name + ": dateInterval: 2nd argument must be 'Date' type: '" + Object2 + "'");
+            throw new OZInterpretException(xANQ, x1dQ, 2, xyOQ.xpQ + ": dateInterval: 2nd argument must be 'Date' type: '" + Object2 + "'");
         DATE2 = ((DateTime)Object2);
 
         // The sign is +1 when the second date is later and -1 otherwise. Two times on the same day
@@ -531,7 +532,7 @@ class OZDateIntervalNode : OZNode
             intResult += 1;
         }
 
-        OZGlobal.OperandStack.Push(intValue * intResult);
+        xyOQ.x4PQ.Push(intValue * intResult);
     }
 }
 
@@ -554,10 +555,10 @@ class OZDateRollNode : OZNode
         for (i = 0; i < 4; i++)
         {
             JJTGetChild(i).Interpret();
-            Object Object = OZGlobal.OperandStack.Pop();
+            Object Object = xyOQ.x4PQ.Pop();
 
             if (!(Object is Int32))
-                throw new OZInterpretException(line, column, 2, OZGlobal.Name + ": dateRollAndGet: " + i + "th argument must be integer: '" + Object + "'");
+                throw new OZInterpretException(xANQ, x1dQ, 2, xyOQ.xpQ + ": dateRollAndGet: " + i + "th argument must be integer: '" + Object + "'");
             intValues[i] = ((int)Object);
         }
 
@@ -591,7 +592,7 @@ class OZDateRollNode : OZNode
             }
         }
 
-        OZGlobal.OperandStack.Push(intResult);
+        xyOQ.x4PQ.Push(intResult);
     }
 }
 
@@ -680,14 +681,14 @@ class OZDataSetFieldNode : OZNode
         // With no selected data set the field is looked up by DataSetName in the data source. With
         // one selected, DataSetName is ignored and only FieldName is used. Both paths overwrite
         // DataKind on each call.
-        if (OZGlobal.SelectedDataSet == null)
+        if (xyOQ.xIPQ == null)
         { //selected DataSet == null
-            DataSet = OZGlobal.DataSource.GetDataSet(DataSetName);
+            DataSet = xyOQ.xWPQ.GetDataSet(DataSetName);
             if (DataSet == null)
-                throw new OZInterpretException(line, column, 3, "unknown table or table is null: " + DataSetName);
+                throw new OZInterpretException(xANQ, x1dQ, 3, "unknown table or table is null: " + DataSetName);
             dataField = DataSet.GetField(FieldName);
             if (dataField == null)
-                throw new OZInterpretException(line, column, 3, "unknown field or field is null[OZField]: " + FieldName);
+                throw new OZInterpretException(xANQ, x1dQ, 3, "unknown field or field is null[OZField]: " + FieldName);
             try
             {
                 DataKind = dataField.FieldType;
@@ -695,20 +696,20 @@ class OZDataSetFieldNode : OZNode
             }
             catch (OZFieldException e)
             {
-                throw new OZInterpretException(line, column, 3, e.Message);
+                throw new OZInterpretException(xANQ, x1dQ, 3, e.Message);
             }
-            OZGlobal.OperandStack.Push(OZIdentifierNode.GetData(OZGlobal.Name, FieldName, szResult, DataKind, line, column, null, dataField));
+            xyOQ.x4PQ.Push(OZIdentifierNode.GetData(xyOQ.xpQ, FieldName, szResult, DataKind, xANQ, x1dQ, null, dataField));
             return;
         }
 
-        OZContextField hcField = OZGlobal.SelectedDataSet.GetField(FieldName);
+        OZContextField hcField = xyOQ.xIPQ.GetField(FieldName);
         if (hcField == null)
-            throw new OZInterpretException(line, column, 3, "unknown field of field is null[hc.Field]: " + FieldName);
+            throw new OZInterpretException(xANQ, x1dQ, 3, "unknown field of field is null[hc.Field]: " + FieldName);
 
         DataKind = hcField.DataType;
         szResult = hcField.GetString();
 
-        OZGlobal.OperandStack.Push(OZIdentifierNode.GetData(OZGlobal.Name, FieldName, szResult, DataKind, line, column, hcField, null));
+        xyOQ.x4PQ.Push(OZIdentifierNode.GetData(xyOQ.xpQ, FieldName, szResult, DataKind, xANQ, x1dQ, hcField, null));
         return;
     }
 
@@ -725,8 +726,8 @@ class OZDivideNode : OZNode
         JJTGetChild(0).Interpret();
         JJTGetChild(1).Interpret();
 
-        Object v1 = OZGlobal.OperandStack.Pop();
-        Object v2 = OZGlobal.OperandStack.Pop();
+        Object v1 = xyOQ.x4PQ.Pop();
+        Object v2 = xyOQ.x4PQ.Pop();
 
         if (v2 is Int32)
         {
@@ -735,69 +736,69 @@ class OZDivideNode : OZNode
                 // The right operand is popped first because the left child pushed first. Int by
                 // int division truncates toward zero, so -7 / 2 gives -3, and a zero divisor
                 // throws DivideByZeroException, which is not wrapped here.
-                OZGlobal.OperandStack.Push((Int32)v2 / (Int32)v1);
+                xyOQ.x4PQ.Push((Int32)v2 / (Int32)v1);
                 return;
             }
             else if (v1 is Double)
             {
-                OZGlobal.OperandStack.Push((Int32)v2 / (Double)v1);
+                xyOQ.x4PQ.Push((Int32)v2 / (Double)v1);
                 return;
             }
             else if (v1 is bool)
             {
-                OZGlobal.OperandStack.Push((Int32)v2 / (((bool)v1) ? 1 : 0));
+                xyOQ.x4PQ.Push((Int32)v2 / (((bool)v1) ? 1 : 0));
                 return;
             }
             else if (v1 is String)
-                throw new OZInterpretException(line, column, 2, OZGlobal.Name + ":division with string! ", v2, " / ", v1);
+                throw new OZInterpretException(xANQ, x1dQ, 2, xyOQ.xpQ + ":division with string! ", v2, " / ", v1);
         }
         else if (v2 is Double)
         {
             if (v1 is Int32)
             {
-                OZGlobal.OperandStack.Push((Double)v2 / (Int32)v1);
+                xyOQ.x4PQ.Push((Double)v2 / (Int32)v1);
                 return;
             }
             else if (v1 is Double)
             {
-                OZGlobal.OperandStack.Push((Double)((Double)v2 / (Double)v1));
+                xyOQ.x4PQ.Push((Double)((Double)v2 / (Double)v1));
                 return;
             }
             else if (v1 is bool)
             {
                 // A double divided by false is double division by zero and gives infinity or NaN,
                 // not an exception.
-                OZGlobal.OperandStack.Push((Double)((Double)v2 / (((bool)v1) ? 1 : 0)));
+                xyOQ.x4PQ.Push((Double)((Double)v2 / (((bool)v1) ? 1 : 0)));
                 return;
             }
             else if (v1 is String)
-                throw new OZInterpretException(line, column, 2, OZGlobal.Name + ":division with string! ", v2, " / ", v1);
+                throw new OZInterpretException(xANQ, x1dQ, 2, xyOQ.xpQ + ":division with string! ", v2, " / ", v1);
         }
         else if (v2 is bool)
         {
             if (v1 is Int32)
             {
-                OZGlobal.OperandStack.Push(((bool)v2 ? 1 : 0) / (Int32)v1);
+                xyOQ.x4PQ.Push(((bool)v2 ? 1 : 0) / (Int32)v1);
                 return;
             }
             else if (v1 is Double)
             {
-                OZGlobal.OperandStack.Push((Double)((bool)v2 ? 1d : 0d) / (Double)v1);
+                xyOQ.x4PQ.Push((Double)((bool)v2 ? 1d : 0d) / (Double)v1);
                 return;
             }
             else if (v1 is bool)
-                throw new OZInterpretException(line, column, 2, OZGlobal.Name + ":division between boolean type: ",
+                throw new OZInterpretException(xANQ, x1dQ, 2, xyOQ.xpQ + ":division between boolean type: ",
                 v2, " / ", v1);
             else if (v1 is String)
-                throw new OZInterpretException(line, column, 2, OZGlobal.Name + ":division with string type: ", v2, " / ", v1);
+                throw new OZInterpretException(xANQ, x1dQ, 2, xyOQ.xpQ + ":division with string type: ", v2, " / ", v1);
         }
         else if (v2 is String)
-            throw new OZInterpretException(line, column, 2, OZGlobal.Name + ":division with string type: ", v2, " / ", v1);
+            throw new OZInterpretException(xANQ, x1dQ, 2, xyOQ.xpQ + ":division with string type: ", v2, " / ", v1);
 
 
         // This is reached by any type pair not handled above, such as an int and a Date or
         // anything with OZNull.
-        throw new OZInterpretException(line, column, 2, OZGlobal.Name + ":division invalid type: ",
+        throw new OZInterpretException(xANQ, x1dQ, 2, xyOQ.xpQ + ":division invalid type: ",
             v2, " / ", v1);
     }
 }
@@ -811,7 +812,7 @@ class OZDoubleNode : OZNode
 
     override public void Interpret()
     {
-        OZGlobal.OperandStack.Push(DoubleValue);
+        xyOQ.x4PQ.Push(DoubleValue);
     }
 }
 
@@ -825,69 +826,69 @@ class OZEqualNode : OZNode
         /** check type */
         JJTGetChild(0).Interpret();
         JJTGetChild(1).Interpret();
-        Object v1 = OZGlobal.OperandStack.Pop();
-        Object v2 = OZGlobal.OperandStack.Pop();
+        Object v1 = xyOQ.x4PQ.Pop();
+        Object v2 = xyOQ.x4PQ.Pop();
 
         // An int and a double compare numerically, so 1 == 1.0 is true. OZNull is unequal to every
         // value except another OZNull.
         if (v2 is Int32)
         {
             if (v1 is Int32)
-                OZGlobal.OperandStack.Push(((Int32)v2 == (Int32)v1));
+                xyOQ.x4PQ.Push(((Int32)v2 == (Int32)v1));
             else if (v1 is Double)
-                OZGlobal.OperandStack.Push(((Int32)v2 == (Double)v1));
+                xyOQ.x4PQ.Push(((Int32)v2 == (Double)v1));
             else if (v1 is OZNull)
-                OZGlobal.OperandStack.Push(false);
+                xyOQ.x4PQ.Push(false);
             else
-                throw new OZInterpretException(line, column, 2, OZGlobal.Name + " : equality test is not allowed between int and 'boolean,string,Date' :  ", v2, " == ", v1);
+                throw new OZInterpretException(xANQ, x1dQ, 2, xyOQ.xpQ + " : equality test is not allowed between int and 'boolean,string,Date' :  ", v2, " == ", v1);
         }
         else if (v2 is Double)
         {
             if (v1 is Int32)
-                OZGlobal.OperandStack.Push(((Double)v2 == (Int32)v1));
+                xyOQ.x4PQ.Push(((Double)v2 == (Int32)v1));
             else if (v1 is Double)
-                OZGlobal.OperandStack.Push(((Double)v2 == (Double)v1));
+                xyOQ.x4PQ.Push(((Double)v2 == (Double)v1));
             else if (v1 is OZNull)
-                OZGlobal.OperandStack.Push(false);
+                xyOQ.x4PQ.Push(false);
             else
-                throw new OZInterpretException(line, column, 2, OZGlobal.Name + " : equality test is not allowed between double and 'boolean,string,Date' :  ", v2, " == ", v1);
+                throw new OZInterpretException(xANQ, x1dQ, 2, xyOQ.xpQ + " : equality test is not allowed between double and 'boolean,string,Date' :  ", v2, " == ", v1);
         }
         else if (v2 is bool)
         {
             if (v1 is bool)
-                OZGlobal.OperandStack.Push(((bool)v2 == (bool)v1));
+                xyOQ.x4PQ.Push(((bool)v2 == (bool)v1));
             else if (v1 is OZNull)
-                OZGlobal.OperandStack.Push(false);
+                xyOQ.x4PQ.Push(false);
             else
-                throw new OZInterpretException(line, column, 2, OZGlobal.Name + " : equality test is not allowed between boolean and non-boolean", v2, " == ", v1);
+                throw new OZInterpretException(xANQ, x1dQ, 2, xyOQ.xpQ + " : equality test is not allowed between boolean and non-boolean", v2, " == ", v1);
         }
         else if (v2 is String)
         {
             if (v1 is String)
-                OZGlobal.OperandStack.Push(((String)v2).Equals((String)v1));
+                xyOQ.x4PQ.Push(((String)v2).Equals((String)v1));
             else if (v1 is OZNull)
-                OZGlobal.OperandStack.Push(false);
+                xyOQ.x4PQ.Push(false);
             else
-                throw new OZInterpretException(line, column, 2, OZGlobal.Name + " : equality test is not allowed between string and non-string", v2, " == ", v1);
+                throw new OZInterpretException(xANQ, x1dQ, 2, xyOQ.xpQ + " : equality test is not allowed between string and non-string", v2, " == ", v1);
         }
         else if (v2 is DateTime)
         {
             if (v1 is DateTime)
-                OZGlobal.OperandStack.Push(((DateTime)v2).Equals((DateTime)v1));
+                xyOQ.x4PQ.Push(((DateTime)v2).Equals((DateTime)v1));
             else if (v1 is OZNull)
-                OZGlobal.OperandStack.Push(false);
+                xyOQ.x4PQ.Push(false);
             else
-                throw new OZInterpretException(line, column, 2, OZGlobal.Name + " : equality test is not allowed between Date and non-Date", v2, " == ", v1);
+                throw new OZInterpretException(xANQ, x1dQ, 2, xyOQ.xpQ + " : equality test is not allowed between Date and non-Date", v2, " == ", v1);
         }
         else if (v2 is OZNull)
         {
             if (v1 is OZNull)
-                OZGlobal.OperandStack.Push(true);
+                xyOQ.x4PQ.Push(true);
             else
-                OZGlobal.OperandStack.Push(false);
+                xyOQ.x4PQ.Push(false);
         }
         else
-            throw new OZInterpretException(line, column, 2, OZGlobal.Name + " : equality invalid type :  ", v2, " == ", v1);
+            throw new OZInterpretException(xANQ, x1dQ, 2, xyOQ.xpQ + " : equality invalid type :  ", v2, " == ", v1);
 
     }
 }
@@ -898,7 +899,7 @@ class OZFalseNode : OZNode
     public OZFalseNode(OZParser _parser, int _id) : base(_parser, _id) { }
     public override void Interpret()
     {
-        OZGlobal.OperandStack.Push(false);
+        xyOQ.x4PQ.Push(false);
     }
 }
 
@@ -914,7 +915,7 @@ class OZFormatDateNode : OZNode
     {
         JJTGetChild(0).Interpret();
         DateTime nowTime;
-        Object Object = OZGlobal.OperandStack.Pop();
+        Object Object = xyOQ.x4PQ.Pop();
 
         // A non-DateTime value, OZNull included, fails the unboxing cast, and the failure is
         // reported as a wrong argument type.
@@ -922,7 +923,7 @@ class OZFormatDateNode : OZNode
         catch (Exception e)
         {
             Console.WriteLine(e.StackTrace);
-            throw new OZInterpretException(line, column, 2, OZGlobal.Name + " :  formatDate :  1th argument must be 'Date' type :  '" + Object + "'");
+            throw new OZInterpretException(xANQ, x1dQ, 2, xyOQ.xpQ + " :  formatDate :  1th argument must be 'Date' type :  '" + Object + "'");
         }
 
         if (Format != null)
@@ -935,13 +936,13 @@ class OZFormatDateNode : OZNode
             // Output is pushed only when TimeZoneName is not null. Otherwise nothing is pushed for
             // this call.
             if (TimeZoneName != null)
-                OZGlobal.OperandStack.Push(
+                xyOQ.x4PQ.Push(
                         nowTime.ToString(Format)
                     );
         }
         else
         {
-            OZGlobal.OperandStack.Push(nowTime.ToString());
+            xyOQ.x4PQ.Push(nowTime.ToString());
         }
     }
 }
@@ -978,22 +979,22 @@ class OZFormatNumberNode : OZNode
     {
         JJTGetChild(0).Interpret();
 
-        Object Object = OZGlobal.OperandStack.Pop();
+        Object Object = xyOQ.x4PQ.Pop();
         if (!((Object is Int32) || (Object is Double)))
-            throw new OZInterpretException(line, column, 2, OZGlobal.Name + " :  formatNumber :  1th argument must be 'double' or 'int' type :  '" + Object + "'");
+            throw new OZInterpretException(xANQ, x1dQ, 2, xyOQ.xpQ + " :  formatNumber :  1th argument must be 'double' or 'int' type :  '" + Object + "'");
 
         if (Format != null)
         {
             // Int and double use their own ToString overloads with the current culture, so custom
             // patterns can print differently for each type.
             if (Object is Double)
-                OZGlobal.OperandStack.Push(((double)Object).ToString(Format));
+                xyOQ.x4PQ.Push(((double)Object).ToString(Format));
             else
-                OZGlobal.OperandStack.Push(((int)Object).ToString(Format));
+                xyOQ.x4PQ.Push(((int)Object).ToString(Format));
         }
         else
         {
-            throw new OZInterpretException(line, column, 2, OZGlobal.Name + " :  formatNumber :  2nd argument must be 'string' type :  '" + Object + "'");
+            throw new OZInterpretException(xANQ, x1dQ, 2, xyOQ.xpQ + " :  formatNumber :  2nd argument must be 'string' type :  '" + Object + "'");
         }
     }
 }

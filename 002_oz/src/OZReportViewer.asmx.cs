@@ -13,12 +13,15 @@ using oz.framework.repositoryex.info;
 using oz.util;
 using RepositoryManager = zWjZ;
 using ResponseMessage = OZMessage;
+using ServerEncoder = ServerCrypto;
+using ExceptionServer = IOUtil;
+using OzrRevisioner = oz.framework.data.item.ItemFileHeader;
 
 /// <summary>
 /// Handles one viewer request for a stored item. Read fills the fields from the query and headers.
 /// FetchMessage then answers with the item body, a not-modified status or an error.
 /// </summary>
-internal class ReportViewerItemRequest : OZCPRequest {
+internal class ReportViewerItemRequest : oz.framework.cp.message.repositoryex.OZRepositoryRequestEx {
 	internal override Type MessageCodeType { get { return typeof(ItemAccess); } }
 
 	internal void Read( NameValueCollection query, HttpContext context ) {
@@ -72,9 +75,9 @@ internal class ReportViewerItemRequest : OZCPRequest {
 		Environment.Password = password;
 		Environment.CurrentClientType = ClientType.ReportViewer;
 
-		// This request always maps to GetItem, and CheckMessageType checks that code against
+		// This request always maps to GetItems, and CheckMessageType checks that code against
 		// MessageCodeType.
-		this.MessageCode = (int) ItemAccess.GetItem;
+		this.MessageCode = (int) ItemAccess.GetItems;
 		CheckMessageType( this.MessageCodeType, MessageCode );
 
 		// Category and item name also accept the "[encryptedforinternal]." prefix, which the

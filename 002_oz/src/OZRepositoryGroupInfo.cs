@@ -3,6 +3,7 @@ using System.Collections;
 using oz.framework.cp.io;
 using oz.util;
 using oz.framework.repository;
+using OZGroupAdministrator = NameNumber;
 
 /// <summary>
 /// Group details travel as a key/value attribute list. Field order on the wire does not matter, but

@@ -6,6 +6,7 @@ using oz.util;
 using oz.framework.repository;
 
 using oz.framework.cp.io;
+using OZGroupInfo = NameNumber;
 
 internal class OZRepositoryUserImpl : OZRepositoryUser, oz.util.ITransportable {
 

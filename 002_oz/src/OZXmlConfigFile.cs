@@ -5,6 +5,7 @@ using oz.framework.cp;
 using oz.server;
 using oz.util;
 using zSjZ = ConfigurationFile;
+using zskZ = IOUtil;
 internal abstract class OZXmlConfigFile : zSjZ
 {
 	protected internal abstract void initialize(XmlTextReader reader, bool throwOnError);
@@ -50,7 +51,7 @@ internal abstract class OZXmlConfigFile : zSjZ
 		catch (Exception e)
 		{
 			// The error is only logged unless throwOnError is set.
-			xEnQ.Error("Error occurred reading file. " + xKWQ, e);
+			xEnQ.Error("Error occurred reading file. " + m_filePath, e);
 			if (throwOnError)
 			{
 				throw;

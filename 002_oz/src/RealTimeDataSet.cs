@@ -3,6 +3,9 @@ using System.Collections;
 using oz.dm;
 using oz.framework.cp.io;
 using zzbZ = oz.dm.mid.ClientDataSet;
+using zGcZ = RecordInfo;
+using zskZ = IOUtil;
+using zxkZ = MonitorHelper;
 
 /// <summary>
 /// Readers block in zxkZ.Wait on this object until a writer calls zxkZ.WakeUp with it.
@@ -12,6 +15,8 @@ sealed class RealTimeDataSet : zzbZ
 	private OZDataStream m_outputStream; 
 
     private bool m_hasData;
+
+    private int m_receivedRows;
 
     public OZDataStream OutputStream
     {
@@ -23,11 +28,11 @@ sealed class RealTimeDataSet : zzbZ
 
 	internal RealTimeDataSet()
 	{
-		xNhQ = new ArrayList();
+		m_recordInfos = new ArrayList();
 	}
 
 	/// <summary>
-	/// Each record increments x2dQ and wakes waiters, so a blocked IsEOF can see the new row.
+	/// Each record increments m_receivedRows and wakes waiters, so a blocked IsEOF can see the new row.
 	/// </summary>
 	public void AddRecordInfo(int length, int position)
 	{
@@ -36,8 +41,8 @@ sealed class RealTimeDataSet : zzbZ
 		rInfo.Length = length;
 		rInfo.Position = position;
 
-		xNhQ.Add(rInfo);
-		x2dQ++;
+		m_recordInfos.Add(rInfo);
+		m_receivedRows++;
 		zxkZ.WakeUp(this);
 	}
 
@@ -45,7 +50,7 @@ sealed class RealTimeDataSet : zzbZ
 	{
 		get
 		{
-			while (!xVhQ)
+			while (!m_isCompleted)
 			{
 				zxkZ.Wait(this);
 			}
@@ -59,7 +64,7 @@ sealed class RealTimeDataSet : zzbZ
 	}
 
 	/// <summary>
-	/// Rows of zero or below are ignored. Otherwise this blocks until xLhQ reaches row.
+	/// Rows of zero or below are ignored. Otherwise this blocks until m_rowCount reaches row.
 	/// </summary>
 	public override void Move(int row)
 	{
@@ -67,25 +72,25 @@ sealed class RealTimeDataSet : zzbZ
 		{
 			return;
 		}
-		while (xLhQ < row)
+		while (m_rowCount < row)
 		{
 			zxkZ.Wait(this);
 		}
 
-		xQhQ = row - 1;
+		m_currentRow = row - 1;
 
-		XQcq();
+		ReadRow();
 
-		xQhQ = row;
+		m_currentRow = row;
 	}
 
 	/// <summary>
-	/// xVhQ and xLhQ are set before WakeUp, so woken waiters see the final count.
+	/// m_isCompleted and m_rowCount are set before WakeUp, so woken waiters see the final count.
 	/// </summary>
 	public void Complete()
 	{
-		xVhQ = true;
-		xLhQ = null == xNhQ ? 0 : xNhQ.Count;
+		m_isCompleted = true;
+		m_rowCount = null == m_recordInfos ? 0 : m_recordInfos.Count;
 		zskZ.Finalize(m_outputStream);
 		zxkZ.WakeUp(this);
 	}
@@ -96,31 +101,31 @@ sealed class RealTimeDataSet : zzbZ
 	}
 
 	/// <summary>
-	/// Before xVhQ is set, each wake-up reports more data once xQhQ is below x2dQ. It reports EOF
-	/// once xUhQ is set.
+	/// Before m_isCompleted is set, each wake-up reports more data once m_currentRow is below m_receivedRows. It reports EOF
+	/// once m_threadFailure is set.
 	/// </summary>
 	public override bool IsEOF
 	{
 		get
 		{
-			if (xVhQ)
+			if (m_isCompleted)
 			{
-				return xQhQ >= xLhQ;
+				return m_currentRow >= m_rowCount;
 			}
 
 			do
 			{
 				zxkZ.Wait(this);
-				if (xQhQ < x2dQ)
+				if (m_currentRow < m_receivedRows)
 				{
 					return false;
 				}
-				if (xVhQ)
+				if (m_isCompleted)
 				{
-					return xQhQ >= xLhQ;
+					return m_currentRow >= m_rowCount;
 				}
 
-			} while (!xUhQ);
+			} while (!m_threadFailure);
 
 			return true;
 		}
@@ -130,7 +135,7 @@ sealed class RealTimeDataSet : zzbZ
 	{
 		get
 		{
-			while (!xVhQ && !m_hasData)
+			while (!m_isCompleted && !m_hasData)
 			{
 				zxkZ.Wait(this);
 			}

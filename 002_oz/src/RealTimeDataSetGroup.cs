@@ -4,6 +4,7 @@ using oz.dm;
 using oz.framework.cp.io;
 using zHbZ = DataSetList;
 using zzbZ = oz.dm.mid.ClientDataSet;
+using zxkZ = MonitorHelper;
 
 internal class RealTimeDataSetGroup : zHbZ
 {
@@ -22,10 +23,10 @@ internal class RealTimeDataSetGroup : zHbZ
 	public override zHbZ CopyFrame()
 	{
 		zHbZ result = new RealTimeDataSetGroup();
-		result.DataSetName = xKhQ;
-		result.DoSign = xgiQ;
-		result.ProtocolType = xJhQ;
-		result.MetaSet = xPhQ;
+		result.DataSetName = m_dataSetName;
+		result.DoSign = m_doSign;
+		result.ProtocolType = m_protocolType;
+		result.MetaSet = m_meta;
 		
 		return result;
 	}
@@ -45,19 +46,19 @@ internal class RealTimeDataSetGroup : zHbZ
 	/// </summary>
 	public void ReadHeader(OZDataStream @in)
 	{
-		this.xKhQ = @in.ReadUTF();
+		this.m_dataSetName = @in.ReadUTF();
 		string protocol = @in.ReadUTF();
-		this.xiiQ = @in.ReadUTF();
+		this.m_masterSetName = @in.ReadUTF();
 		
-        this.xJhQ = (ProtocolType) Enum.Parse(typeof(ProtocolType), protocol, true);
-		this.xPhQ.Read(@in, this.xJhQ);
+        this.m_protocolType = (ProtocolType) Enum.Parse(typeof(ProtocolType), protocol, true);
+		this.m_meta.Read(@in, this.m_protocolType);
 
 		@in.ReadInt();
 	}
 
 	/// <summary>
 	/// A negative index gives null. Otherwise this waits until the set exists and is filled, then
-	/// sets Lock to this group. It throws IOException(xGhQ) once xUhQ is set, and gives null past
+	/// sets Lock to this group. It throws IOException("the error occurred in the read agent thread.") once m_threadFailure is set, and gives null past
 	/// Size after BOUND.
 	/// </summary>
 	public override zzbZ this[int index]
@@ -68,9 +69,9 @@ internal class RealTimeDataSetGroup : zHbZ
 			{
 				return null;
 			}
-			if ((xfiQ.Count > index))
+			if ((m_dataSets.Count > index))
 			{
-				zzbZ dataSet = ((zzbZ) (xfiQ[index]));
+				zzbZ dataSet = ((zzbZ) (m_dataSets[index]));
 				dataSet.Lock = this;
 				while (!(dataSet.IsFilled))
 				{
@@ -81,13 +82,13 @@ internal class RealTimeDataSetGroup : zHbZ
 			do 
 			{
 				zxkZ.Wait(this);
-				if (xUhQ)
+				if (m_threadFailure)
 				{
-					throw new System.IO.IOException(xGhQ);
+					throw new System.IO.IOException("the error occurred in the read agent thread.");
 				}
-				if (xfiQ.Count > index)
+				if (m_dataSets.Count > index)
 				{
-					zzbZ dataSet = ((zzbZ) (xfiQ[index]));
+					zzbZ dataSet = ((zzbZ) (m_dataSets[index]));
 					dataSet.Lock = this;
 					while (!(dataSet.IsFilled))
 					{
@@ -96,14 +97,14 @@ internal class RealTimeDataSetGroup : zHbZ
 					return dataSet;
 				}
 			}
-			while (OZBindingState.BOUND != xhiQ);
+			while (OZBindingState.BOUND != m_bindingState);
 			if ((Size <= index))
 			{
 				return null;
 			}
 			else
 			{
-				return ((zzbZ) (xfiQ[index]));
+				return ((zzbZ) (m_dataSets[index]));
 			}
 		}
 	}
@@ -119,7 +120,7 @@ internal class RealTimeDataSetGroup : zHbZ
 		}
 		else
 		{
-			return ((zzbZ) (xfiQ[index]));
+			return ((zzbZ) (m_dataSets[index]));
 		}
 	}
 
@@ -127,36 +128,36 @@ internal class RealTimeDataSetGroup : zHbZ
 	{
 		get
 		{
-			while (OZBindingState.BOUND != xhiQ)
+			while (OZBindingState.BOUND != m_bindingState)
 			{
-				if (xUhQ)
+				if (m_threadFailure)
 				{
-					throw new System.IO.IOException(xGhQ);
+					throw new System.IO.IOException("the error occurred in the read agent thread.");
 				}
 				zxkZ.Wait(this);
 			}
-			return xfiQ.Count;
+			return m_dataSets.Count;
 		}
 	}
 
 	public override void Init()
 	{
-		xliQ = -1;
+		m_cursor = -1;
 	}
 
 	/// <summary>
-	/// Init sets xliQ to -1. Example: with Size 2 and state BOUND, calls return true for xliQ 0, 1
+	/// Init sets m_cursor to -1. Example: with Size 2 and state BOUND, calls return true for m_cursor 0, 1
 	/// and 2, then false at 3. NOT_BOUND always gives false.
 	/// </summary>
 	public override bool Next()
 	{
-		xliQ++;
+		m_cursor++;
 
-		if (OZBindingState.NOT_BOUND == xhiQ)
+		if (OZBindingState.NOT_BOUND == m_bindingState)
 		{
 			return false;
 		}
-		if (OZBindingState.BOUND == xhiQ && xliQ > Size)
+		if (OZBindingState.BOUND == m_bindingState && m_cursor > Size)
 		{
 			return false;
 		}

@@ -28,3 +28,4 @@ namespace oz.framework.jspageinfo.parse {}
 namespace oz.framework.export {}
 namespace oz.framework.security {}
 namespace oz.framework.util {}
+namespace oz.framework.repositoryex.constant {}

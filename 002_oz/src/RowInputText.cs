@@ -1,4 +1,5 @@
 using oz.framework.db;
+using zoZ = RowDataReader;
 /// <summary>
 /// Summary description for RowInputText
 /// </summary>
@@ -12,22 +13,22 @@ class RowInputText : zoZ
 
   public override int ReadType()
   {
-    return xybQ.ReadInt();
+    return m_stream.ReadInt();
   }
 
   public override int ReadInt()
   {
-    return xybQ.ReadInt();
+    return m_stream.ReadInt();
   }
 
   public override string ReadString()
   {
-    return xybQ.ReadUTF();
+    return m_stream.ReadUTF();
   }
 
   private string ReadNumberText()
   {
-    return xybQ.ReadString();
+    return m_stream.ReadString();
   }
 
   /// <summary>
@@ -35,8 +36,8 @@ class RowInputText : zoZ
   /// </summary>
   internal byte[] ReadRawBytes()
   {
-    byte[] data = new byte[xybQ.ReadInt()];
-    xybQ.ReadFully(data);
+    byte[] data = new byte[m_stream.ReadInt()];
+    m_stream.ReadFully(data);
     return data;
   }
 
@@ -46,12 +47,12 @@ class RowInputText : zoZ
   /// </summary>
   protected override bool checkNull()
   {
-    return xybQ.ReadInt() == 0;
+    return m_stream.ReadInt() == 0;
   }
 
   protected override string readChar()
   {
-    return xybQ.ReadUTF();
+    return m_stream.ReadUTF();
   }
 
   protected override int readSmallInt()
@@ -66,7 +67,7 @@ class RowInputText : zoZ
 
   protected override double readDouble()
   {
-    return xybQ.ReadDouble();
+    return m_stream.ReadDouble();
   }
 
   protected override decimal readDecimal()

@@ -1,6 +1,7 @@
 using System.IO;
 using oz.framework.cp.io;
 using oz.framework.db;
+using zXZ = DataErrors;
 
 /// <summary>
 /// Summary description for RowOutputInterface

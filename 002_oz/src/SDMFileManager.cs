@@ -8,6 +8,15 @@ using oz.framework.cp.io;
 using oz.framework.errorcode;
 using oz.framework.log;
 using oz.util;
+using SDMLock = DataModuleSync;
+using StreamUtil = IOUtil;
+using ResolvedDataModule = zwbZ;
+using ResolvedDataModuleFactory = DataModuleFrameFactory;
+using ParameterResolver = znbZ;
+using ParameterSetReader = DataSetList;
+using ParameterSet = oz.dm.mid.ClientDataSet;
+using ParameterField = oz.dm.mid.DataField;
+using OZErrorException = oz.framework.cp.OZCPException;
 
 /// <summary>
 /// SDM(ServerDataModule)을 Manage하는 클래스
@@ -273,7 +282,7 @@ internal class SDMFileManager
 
 			// Create a ParameterResolver and resolve parameter
 			ParameterResolver parameterResolver = new ParameterResolver( rawDataModule, dataModule );	
-			parameterResolver.Resolve();			
+			parameterResolver.TranseBatch();			
 
 			// DataModule의 parameter는 item param이 없이 category param만 있으므로 category batch를 돌리도록 함
 			dataModule.InitBatchReportStream( rawDataModule );
@@ -287,7 +296,7 @@ internal class SDMFileManager
 				ParameterSet parameterSet = paramReader[i++];
 				if (parameterSet.IsCompleted)
 				{
-					parameterSet.ResolveFields();
+					parameterSet.Next();
 					ParameterField[] resolvedParams = parameterSet.Fields;
 
 					int fieldCount = resolvedParams.Length;
@@ -323,7 +332,7 @@ internal class SDMFileManager
 		SDMLock fileLock = SDMLock.GetInstance( filePath );
 		Hashtable parameterTable = parameters.ToHashtable();
 		
-		fileLock.Lock();
+		fileLock.Acquire();
 		FileStream fs = null;
 		OZDataStream inStream = null;
 		

@@ -22,7 +22,7 @@ internal class SVGViewerHandler
     /// <summary>
     /// SVGViewer和OZServer通信的命令名稱。
     /// </summary>
-    private const string ViewerCommands = "newFrame|checkStatus|getPage|requestExport|checkExport|requestPrint|checkPrint|checkSchedulerPrint|getPDFPage|checkSchedulerReflect";
+    internal const string ViewerCommands = "newFrame|checkStatus|getPage|requestExport|checkExport|requestPrint|checkPrint|checkSchedulerPrint|getPDFPage|checkSchedulerReflect";
 
     /// <summary>
     /// 構造函數

@@ -9,6 +9,7 @@ using oz.server;
 using oz.util;
 using zRjZ = PropertiesConfigurationFile;
 using zZfZ = SDMFileManager;
+using zLjZ = LogManagerException;
 
 sealed class SchedulerManagerProperties : zRjZ {
 

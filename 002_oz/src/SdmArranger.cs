@@ -2,6 +2,10 @@ using System.Collections;
 using oz.dm;
 using oz.util;
 using DataModuleFrame = zwbZ;
+using FileDataModuleFrame = FileBatchModule;
+using MemoryDataModuleFrame = MemoryBatchModule;
+using ModuleDataSet = oz.dm.mid.ClientDataSet;
+using NormalDataModuleFrame = NormalBatchModule;
 
 /// <summary>
 /// Rebuilds a frame so that each master set is followed, depth first, by its detail sets.

@@ -4,6 +4,7 @@ using System.Net.Sockets;
 using oz.framework.cp.message.repository;
 using oz.framework.cp.message;
 using oz.framework.cp.io;
+using FrameworkRequestServerInfo = valnolin.framework.cp.message.FrameworkRequestServerInfo;
 
 /// <summary>
 /// Server management commands; each sends one request over a fresh connection that is released

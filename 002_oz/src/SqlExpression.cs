@@ -353,6 +353,29 @@ internal class SqlExpression
 			return (this.exprType == ExpressionType.Column && this.dataSetFilter != null);
 		} 
     }
+    /// <summary>
+    /// Undoes Resolve: column references drop their bound filter so the tree can be bound to a
+    /// filter again. Table names and types found by Resolve are kept.
+    /// </summary>
+    internal void Unresolve()
+    {
+        if (this.exprType == ExpressionType.Column)
+        {
+            this.dataSetFilter = null;
+        }
+        if (this.expr1 != null)
+        {
+            this.expr1.Unresolve();
+        }
+        if (this.expr2 != null)
+        {
+            this.expr2.Unresolve();
+        }
+        if (this.select != null)
+        {
+            this.select.unresolve();
+        }
+    }
     internal static bool IsComparable(ExpressionType type)
 	{
 		switch (type)

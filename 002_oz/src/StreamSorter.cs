@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using oz.framework.cp.io;
+using zskZ = IOUtil;
 
 class StreamSorter : ByteSorter
 {

@@ -12,6 +12,10 @@ using oz.framework.errorcode;
 using oz.uds;
 using DMClassID = oz.dm.meta.OZClassID;
 using IUDLManager = UDLConfig;
+using LogMessageFactory = zikZ;
+using MetaPool = zWjZ;
+using ReflectionUtil = oz.dms.ReflectionUtility;
+using DataTableReaderWithColumnAddedAtLast = System.Data.DataTableReader;
 
 /// <summary>
 /// Dataset whose rows come from a user-written data store object. For each query or data action it

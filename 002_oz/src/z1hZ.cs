@@ -7,6 +7,12 @@ using System.Collections;
 using System.Text;
 using zzbZ = oz.dm.mid.ClientDataSet;
 using zBbZ = oz.dm.mid.DataField;
+using zqjZ = oz.framework.cp.OZParseException;
+using zsjZ = Error;
+using zjhZ = SimpleNode;
+using zpjZ = OZNull;
+using zrjZ = oz.dm.meta.script.ODIScript;
+using zJcZ = OZFieldException;
 internal class z1hZ : zjhZ
 {
 	/// <summary>
@@ -97,7 +103,7 @@ internal class z1hZ : zjhZ
 			calFieldState.m_ozScript = new zrjZ(_ozdm, _hcDataSet, "CalculatedField:" + _parserName + ":" + _fieldName, text);
 			try
 			{
-				calFieldState.m_ozScript.XPgq();
+				calFieldState.m_ozScript.Compile();
 			}
 			catch (zqjZ e)
 			{
@@ -122,14 +128,14 @@ internal class z1hZ : zjhZ
 			while (num2 < num)
 			{
 				calFieldState.m_ozScript.Interpret();
-				calFieldState.m_calFieldData[num2] = calFieldState.m_ozScript.XBrq();
+				calFieldState.m_calFieldData[num2] = calFieldState.m_ozScript.GetResult();
 				num2++;
 			}
 		}
 		// The current row is always re-run and its slot overwritten, even if it already held a
 		// value.
 		calFieldState.m_ozScript.Interpret();
-		calFieldState.m_calFieldData[num] = calFieldState.m_ozScript.XBrq();
+		calFieldState.m_calFieldData[num] = calFieldState.m_ozScript.GetResult();
 		return calFieldState.m_calFieldData[num];
 	}
 	/// <summary>

@@ -2,6 +2,7 @@ using oz.dm;
 using oz.framework.cp.io;
 using oz.dm.sdm;
 using zBbZ = oz.dm.mid.DataField;
+using zskZ = IOUtil;
 
 /// <summary>
 /// Client-side field lists of a data set, each field built for a given protocol type.

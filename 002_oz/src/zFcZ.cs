@@ -3,6 +3,7 @@ using oz.framework.cp.io;
 using oz.dm.sdm;
 using oz.dm.mid;
 using zxcZ = oz.dm.mid.RawField;
+using zskZ = IOUtil;
 
 internal sealed class zFcZ
 {

@@ -8,6 +8,7 @@ using oz.framework;
 using oz.framework.cp; // classes of cp-layer
 using oz.framework.db; // classes of db-layer
 using oz.framework.log;
+using ConnectionPoolStatus = valnolin.framework.db.ConnectionPoolStatus;
 
 /// <summary>
 /// Pool for one alias. Idle connections sit in connections and checkedOutCount counts those handed

@@ -22,6 +22,7 @@ using z1bZ = oz.server.ODILoader;
 using zskZ = IOUtil;
 using OZRepositoryException = RepositoryException;
 using zSfZ = IOZServerSessionFactory;
+using zWdZ = ICSharpCode.SharpZipLib.GZip.GZipOutputStream;
 
 internal  class zKfZ:zRjZ
 {
@@ -132,7 +133,7 @@ internal  class zKfZ:zRjZ
                         builtinDBVendor.UrlFormat = "Initial Catalog={dsn};User Id={user};Pwd={password}";
                         builtinDBVendor.Items.Add("dsn");
                         builtinDBVendor.Items.Add("user");
-                        builtinDBVendor.Driver = typeof(com.jaltalin.hsql.HsqlConnection).FullName;
+                        builtinDBVendor.Driver = "com.jaltalin.hsql.HsqlConnection"; // embedded HSQL driver: not part of this build
                         builtinDBVendor.DateExpression = "'@YYYY-@MM-@DD @hh:@mm:@ss'";
                         builtinDBVendor.HandlerFullName = typeof(com.jaltalin.db.HsqlHandler).FullName;
                         builtinDBVendor.InitializeKeyFormat();
@@ -415,7 +416,7 @@ internal  class zKfZ:zRjZ
             writer.WriteLine("###");
             writer.WriteLine();
 
-            foreach(StringDictionaryEntry entry in xJWQ)
+            foreach(StringDictionaryEntry entry in m_props)
             {
                   if(entry.Key == "REPOSITORY_DB_ALIAS" && entry.Value == "@builtin_hssql") continue;
                   if(String.Equals(entry.Key, "REPOSITORY_ALLOWD_FILE_EXTENSIONS"))

@@ -20,6 +20,8 @@ using zugZ = oz.framework.ws.RequestParam;
 using DataModule = oz.dm.mid.DataModule;
 using zskZ = IOUtil;
 using zGcZ = RecordInfo;
+using zxcZ = oz.dm.mid.RawField;
+using DataSet = oz.dm.mid.DataSet;
 
 /// <summary>
 /// Turns a data module XML request into one framework request, and turns the response data module

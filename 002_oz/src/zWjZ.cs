@@ -37,7 +37,7 @@ using zzkZ = oz.framework.version.ServerVersion;
 using zKjZ = OZLicenseTarget;
 
 /// <summary>
-/// Static holder for the server's managers. XPgq builds them once, Release tears them down, and the
+/// Static holder for the server's managers. Activate builds them once, Release tears them down, and the
 /// properties below hand them to the rest of the server.
 /// </summary>
 internal class zWjZ
@@ -191,9 +191,9 @@ internal class zWjZ
 	
 	// ------------------------------------------------------- static method
 	
-	internal static void Xzzq()
+	internal static void Initialize()
 	{
-		// Must run before XPgq. initialize calls logManager.setUserTypeLogging, and XPgq prepares
+		// Must run before Activate. initialize calls logManager.setUserTypeLogging, and Activate prepares
 		// and sends the start-up mail only when logManager is non-null. The mail manager is
 		// created first so that OZLogManager can resolve a Mail.alias through zWjZ.MailManager.
 		mailManager = new z6eZ();
@@ -278,10 +278,10 @@ internal class zWjZ
 		log.Info("OZ Server is ready to service");
 
 		// Set only after every step has succeeded. If any step throws, the flag stays false and a
-		// later XPgq call runs initialize again from the start.
+		// later Activate call runs initialize again from the start.
 		initialized= true;
 	}
-	internal static void XPgq()
+	internal static void Activate()
 	{
 		// The start-up mail is prepared before initialize runs and sent in the finally block, so
 		// it goes out whether initialization succeeds or throws.

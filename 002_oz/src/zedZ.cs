@@ -13,6 +13,15 @@ using oz.framework.cp;
 using oz.framework.cp.io;
 using OZParameter = oz.util.OZParameter;
 using zdfZ = oz.client.api.ODIInfo;
+using zhdZ = oz.client.api.DataServerClient;
+using zmdZ = RepositoryClient;
+using zefZ = oz.framework.data.item.ItemFileHeader;
+using zdcZ = oz.dm.meta.querylanguage.ParamLoader;
+using zsdZ = ClientProtocolMaker;
+using zskZ = IOUtil;
+using zfbZ = oz.file.OZZFileBuilder;
+using zgfZ = oz.client.api.ODILoader;
+using zrdZ = FormCacheEncoder;
 
 /// <summary>
 /// Collects form, ODI and application parameters plus report entries, then builds a single document
@@ -250,7 +259,7 @@ internal class ReportExporter
 			{
 				OZParameter[] parameters = getParameters(odis[i].Name, odiName, categoryName, formParams, odiParams);
 				zwbZ dm = dataClient.GetDataModule(odiName, categoryName, parameters, true, true, DefaultModuleType, new String[0], new OZMaxRow[0], dataModuleType);
-				dkeyStream.WriteInt((int)dm.Xzfq());
+				dkeyStream.WriteInt((int)dm.CalculateStreamSize());
 				dm.Write(dkeyStream);
 			}
 		}
@@ -544,7 +553,7 @@ internal class ReportExporter
 			client.SetLength(0L);
 			zsdZ.MakeFormPassword(client);
 			outputer.PutFile(basePath, "report.formpass", client);
-			if(repository != null && repository.x6sQ)
+			if(repository != null && repository.IsEform)
 			{
 				MemoryStream tempStream = new MemoryStream();
 				OZDataStream tempOutput = new OZDataStream(tempStream);
@@ -558,7 +567,7 @@ internal class ReportExporter
 			}
 			client.SetLength(0L);
 			// Only an explicit "false", in any letter case, turns off the document parameters.
-			zsdZ.MakeStartup(report.CategoryName, report.ItemName, report.DisplayName, ref odis, !OZString.EqualsIgnoreCase("false", report.GetPropertiesValue("use_ozd_parameter")), repository.x7sQ, client);
+			zsdZ.MakeStartup(report.CategoryName, report.ItemName, report.DisplayName, ref odis, !OZString.EqualsIgnoreCase("false", report.GetPropertiesValue("use_ozd_parameter")), repository.MultiScreenLicense, client);
 			outputer.PutFile(basePath, "startup.conf", client);
 		}
 		client.SetLength(0L);

@@ -204,7 +204,7 @@ internal sealed class zmfZ : PropertiesConfigurationFile
 
 	/// <summary>
 	/// A guest session key is accepted only from the guest IP ranges, which are listed as pairs
-	/// of start and end addresses.
+	/// of start and end addresses; with no ranges set it is accepted from every address.
 	/// </summary>
 	internal void ConfirmClientPermission(OZCPRequest request, OZEnvironment env, object session)
 	{
@@ -214,6 +214,11 @@ internal sealed class zmfZ : PropertiesConfigurationFile
 		}
 		string ip = (request != null && request.ClientIP != null) ? request.ClientIP : env.ClientIP;
 		string[] list = splitList(m_props[OZServerInitProperty.OZSERVER_GUEST_SESSION_IPADDRESS]);
+		if (list.Length == 0)
+		{
+			// No list set: the guest session key is allowed from every address.
+			return;
+		}
 		long address = ipToLong(ip);
 		for (int i = 0; i + 1 < list.Length; i += 2)
 		{

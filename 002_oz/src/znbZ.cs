@@ -5,6 +5,12 @@ using oz.dm;
 using oz.dm.mid;
 using oz.dm.sdm;
 using zzbZ = oz.dm.mid.ClientDataSet;
+using zGcZ = RecordInfo;
+using zHbZ = DataSetList;
+using zAbZ = oz.dm.mid.ClientDataSetFactory;
+using zBbZ = oz.dm.mid.DataField;
+using zIbZ = DataSetListFactory;
+using zBcZ = FileDataModule;
 
 /// <summary>
 /// Converts the sets of a raw DataModule into client-side sets (zzbZ) for the client module.
@@ -125,7 +131,7 @@ internal sealed class znbZ
                     }
                     else
                     {
-                        clientDataSet.InputStream = ((zBcZ)module).Xehq();
+                        clientDataSet.InputStream = ((zBcZ)module).GetInputStream();
                     }
                     break;
                 case DataModuleType.Memory:

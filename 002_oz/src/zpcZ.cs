@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using zwkZ = OZStringTokenizer;
 
 /// <summary>
 /// 문자열을 해석하는 Parser

@@ -1970,7 +1970,7 @@ internal partial class ztjZ
       if (this.Xzvq())
       {
         this.xlQQ = savedToken;
-        if (this.XIsq())
+        if (this.JJ3_11())
         {
           this.xlQQ = savedToken;
           if (this.XAvq())

@@ -2,6 +2,35 @@ using System;
 using System.IO;
 using zljZ = Node;
 using zqjZ = oz.framework.cp.OZParseException;
+using z2hZ = code_model.IfNode;
+using z3hZ = code_model.IntegerNode;
+using z4hZ = code_model.ReservedNodeE;
+using z7hZ = code_model.AbsNode;
+using z8hZ = code_model.AcosNode;
+using z9hZ = code_model.AsinNode;
+using zBhZ = OZDataSetFieldNode;
+using zChZ = OZDivideNode;
+using zDhZ = OZDoubleNode;
+using zaiZ = code_model.AtanNode;
+using zbiZ = code_model.Atan2Node;
+using zciZ = code_model.CeilNode;
+using zdiZ = code_model.CosNode;
+using zeiZ = code_model.ExpNode;
+using zfiZ = code_model.FloorNode;
+using zfjZ = StringConstNode;
+using zgiZ = code_model.LogNode;
+using zhiZ = code_model.MaxNode;
+using ziiZ = code_model.MinNode;
+using zjiZ = code_model.PowNode;
+using zkiZ = code_model.RandomNode;
+using zliZ = code_model.SinNode;
+using zmiZ = code_model.SqrtNode;
+using zniZ = code_model.TanNode;
+using zphZ = OZBitOrNode;
+using zpiZ = JJTModulus;
+using zriZ = JJTMultiply;
+using zwiZ = JJTParseDate;
+using zyiZ = JJTVarasg;
 
 internal partial class ztjZ
 {
@@ -132,14 +161,14 @@ internal partial class ztjZ
                 this.JJConsumeToken(15);
                 this.X1rq();
                 this.JJConsumeToken(16);
-                this.XGxq();
+                this.StatementArea();
 
                 // JJ2_12(2) decides whether the token-21 branch is taken. When it returns false,
                 // the statement ends after the first XGxq.
                 if (this.JJ2_12(2))
                 {
                     this.JJConsumeToken(21);
-                    this.XGxq();
+                    this.StatementArea();
                 }
 
                 // Closing only after both statements are parsed makes the condition and the one or
@@ -297,7 +326,7 @@ internal partial class ztjZ
     {
         this.JJConsumeToken(131);
         this.JJConsumeToken(18);
-        this.XGxq();
+        this.StatementArea();
     }
 
     /// <summary>
@@ -328,7 +357,7 @@ internal partial class ztjZ
                         // -2147483648..2147483647, such as "2147483648", raises OverflowException.
                         // That and FormatException both become the same zqjZ, and the position
                         // fields are set only when parsing succeeds.
-                        intNode.xJOQ = int.Parse(token.xuVQ);
+                        intNode.Value = int.Parse(token.xuVQ);
                         intNode.xANQ = token.xoVQ;
                         intNode.x1dQ = token.xpVQ;
                         intNode.xBQ = token.xBQ;
@@ -371,7 +400,7 @@ internal partial class ztjZ
                         // double.Parse also follows the current culture's number format. On .NET
                         // Framework, a value beyond the double range such as "1e400" raises
                         // OverflowException rather than returning infinity.
-                        doubleNode.xJOQ = double.Parse(token.xuVQ);
+                        doubleNode.DoubleValue = double.Parse(token.xuVQ);
                         doubleNode.xANQ = token.xoVQ;
                         doubleNode.x1dQ = token.xpVQ;
                         doubleNode.xBQ = token.xBQ;
@@ -1502,11 +1531,11 @@ internal partial class ztjZ
                     // These strings lose their first and last characters but are not passed
                     // through DecodeStrConst, unlike string literals. xLOQ is set only when xKOQ
                     // is.
-                    node.xKOQ = firstArgument.xuVQ.Substring(1, firstArgument.xuVQ.Length - 1 - 1);
+                    node.str = firstArgument.xuVQ.Substring(1, firstArgument.xuVQ.Length - 1 - 1);
 
                     if (secondArgument != null)
                     {
-                        node.xLOQ = secondArgument.xuVQ.Substring(1, secondArgument.xuVQ.Length - 1 - 1);
+                        node.zoneid = secondArgument.xuVQ.Substring(1, secondArgument.xuVQ.Length - 1 - 1);
                     }
                 }
 
@@ -1667,7 +1696,7 @@ internal partial class ztjZ
             this.JJConsumeToken(16);
             this.xUPQ.CloseNodeScope((zljZ)node, true);
             nodeOpen = false;
-            node.xpQ = token.xuVQ;
+            node.strVar = token.xuVQ;
             node.xANQ = token.xoVQ;
             node.x1dQ = token.xpVQ;
             node.xBQ = token.xBQ;

@@ -1,5 +1,18 @@
 using System;
 using zqjZ = oz.framework.cp.OZParseException;
+using zBhZ = OZDataSetFieldNode;
+using zYhZ = OZGlobalVariableNode;
+using zcjZ = SubstrNode;
+using zdjZ = ByteSubstrNode;
+using zjjZ = WhileNode;
+using zkjZ = PrintlnNode;
+using zohZ = OZBitComplementNode;
+using zoiZ = code_model.NegateNode;
+using zshZ = OZBoolCastNode;
+using zthZ = OZDoubleCastNode;
+using ztiZ = JJTNot;
+using zuhZ = OZIntCastNode;
+using zvhZ = OZStringCastNode;
 
 internal partial class ztjZ {
 
@@ -467,52 +480,52 @@ internal partial class ztjZ {
     // the cached kind is used.
     switch ((xjQQ == -1) ? XOwq() : xjQQ) {
     case 24:
-     Xhxq();
+     BuiltInFunction24();
       break;
     case 25:
      X5xq();
       break;
     case 26:
-     Xcxq();
+     BuiltInFunction26();
       break;
     case 50:
-     XBxq();
+     ClearAllStackArea();
       break;
     case 51:
-     Xkxq();
+     SetAttrArea();
       break;
     case 52:
-     Xnxq();
+     SetCompAttrArea();
       break;
     case 53:
-     Xmxq();
+     QuotedPairCallArea();
       break;
     case 55:
-     Xqxq();
+     Call55Area();
       break;
     case 56:
-     Xxxq();
+     SetLinkServerArea();
       break;
     case 57:
-     XAxq();
+     SetLinkUrlArea();
       break;
     case 58:
-     Xyxq();
+     SetLinkServletArea();
       break;
     case 59:
-     Xuxq();
+     SetLinkParamArea();
       break;
     case 60:
-     Xtxq();
+     SetLinkOptionArea();
       break;
     case 61:
-     Xpxq();
+     SetFieldDataArea();
       break;
     case 62:
-     XCxq();
+     SetQueryStringArea();
       break;
     case 64:
-     XDxq();
+     SetPropArea();
       break;
     case 143:
      XExq();
@@ -765,7 +778,7 @@ bool stringOpen = true;
       case 99: case 100: case 101: case 102:
       case 128:
       case 131: case 132: case 133: case 134: case 135:
-       Xgxq();
+       PrimaryExpression();
         break;
       default:
         // Slot 19 records the current position before the error is raised.
@@ -885,7 +898,7 @@ bool stringOpen = true;
       globalSymbol.xANQ = t.xoVQ;
       globalSymbol.x1dQ = t.xpVQ;
       globalSymbol.xBQ = t.xBQ;
-      globalSymbol.xQOQ = xpQ;
+      globalSymbol.Qualifier = xpQ;
       // These are the same defaults as the local codes, offset by 50. The owning xpQ is stored so
       // that a later declaration from another xpQ can be detected.
       switch (type) {
@@ -907,11 +920,11 @@ bool stringOpen = true;
       }
       xNPQ[t.xuVQ] = globalSymbol;
     }
-     else if (!globalSymbol.xQOQ.Equals(xpQ)) {
+     else if (!globalSymbol.Qualifier.Equals(xpQ)) {
       // A global declared again under the same xpQ is accepted and keeps the first symbol with its
       // original type, position and default value. Only a declaration under a different xpQ is
       // rejected, and the message names where the first one was made.
-      throw new zqjZ("global symbol '" + t.xuVQ + "' redefined[1]. previously defineded in '" + globalSymbol.xQOQ + "' line "
+      throw new zqjZ("global symbol '" + t.xuVQ + "' redefined[1]. previously defineded in '" + globalSymbol.Qualifier + "' line "
        + globalSymbol.xANQ + " column " + globalSymbol.x1dQ, t);
     }
     }
@@ -963,7 +976,7 @@ bool stringOpen = true;
       globalSymbol.xANQ = t.xoVQ;
       globalSymbol.x1dQ = t.xpVQ;
       globalSymbol.xBQ = t.xBQ;
-      globalSymbol.xQOQ = xpQ;
+      globalSymbol.Qualifier = xpQ;
       switch (type) {
       case 51:
         globalSymbol.xYOQ = false;
@@ -983,8 +996,8 @@ bool stringOpen = true;
       }
       xNPQ[t.xuVQ] = globalSymbol;
     }
-     else if (!globalSymbol.xQOQ.Equals(xpQ)) {
-      throw new zqjZ("global symbol '" + t.xuVQ + "' redefined[2]. previously defineded in '" + globalSymbol.xQOQ + "' line "
+     else if (!globalSymbol.Qualifier.Equals(xpQ)) {
+      throw new zqjZ("global symbol '" + t.xuVQ + "' redefined[2]. previously defineded in '" + globalSymbol.Qualifier + "' line "
        + globalSymbol.xANQ + " column " + globalSymbol.x1dQ, t);
     }
     }
@@ -1004,7 +1017,7 @@ bool stringOpen = true;
       JJConsumeToken(15);
       X1rq();
       JJConsumeToken(16);
-      XGxq();
+      StatementArea();
       
             xUPQ.CloseNodeScope(node, true);
             nodeOpen = false;
@@ -1103,7 +1116,7 @@ bool stringOpen = true;
   private bool JJ2_12(int lookahead) {
     xfQQ = lookahead;
     xhQQ = xlQQ = x1cQ;
-    bool result = !XJsq();
+    bool result = !LookaheadToken21();
     JJSave(11, lookahead);
     return result;
   }
@@ -1111,7 +1124,7 @@ bool stringOpen = true;
   private bool JJ2_2(int lookahead) {
     xfQQ = lookahead;
     xhQQ = xlQQ = x1cQ;
-    bool result = !XKsq();
+    bool result = !LookaheadToken122Then123();
     JJSave(1, lookahead);
     return result;
   }
@@ -1119,7 +1132,7 @@ bool stringOpen = true;
   private bool JJ2_3(int lookahead) {
     xfQQ = lookahead;
     xhQQ = xlQQ = x1cQ;
-    bool result = !XLsq();
+    bool result = !LookaheadToken122Then126();
     JJSave(2, lookahead);
     return result;
   }
@@ -1127,7 +1140,7 @@ bool stringOpen = true;
   private bool JJ2_4(int lookahead) {
     xfQQ = lookahead;
     xhQQ = xlQQ = x1cQ;
-    bool result = !XMsq();
+    bool result = !LookaheadToken122Then125();
     JJSave(3, lookahead);
     return result;
   }
@@ -1135,7 +1148,7 @@ bool stringOpen = true;
   private bool JJ2_5(int lookahead) {
     xfQQ = lookahead;
     xhQQ = xlQQ = x1cQ;
-    bool result = !XNsq();
+    bool result = !LookaheadToken122Then127();
     JJSave(4, lookahead);
     return result;
   }
@@ -1143,7 +1156,7 @@ bool stringOpen = true;
   private bool JJ2_6(int lookahead) {
     xfQQ = lookahead;
     xhQQ = xlQQ = x1cQ;
-    bool result = !XOsq();
+    bool result = !LookaheadTermThenToken103();
     JJSave(5, lookahead);
     return result;
   }
@@ -1151,7 +1164,7 @@ bool stringOpen = true;
   private bool JJ2_7(int lookahead) {
     xfQQ = lookahead;
     xhQQ = xlQQ = x1cQ;
-    bool result = !XPsq();
+    bool result = !LookaheadCast123();
     JJSave(6, lookahead);
     return result;
   }
@@ -1159,7 +1172,7 @@ bool stringOpen = true;
   private bool JJ2_8(int lookahead) {
     xfQQ = lookahead;
     xhQQ = xlQQ = x1cQ;
-    bool result = !XQsq();
+    bool result = !LookaheadCast124();
     JJSave(7, lookahead);
     return result;
   }
@@ -1167,7 +1180,7 @@ bool stringOpen = true;
   private bool JJ2_9(int lookahead) {
     xfQQ = lookahead;
     xhQQ = xlQQ = x1cQ;
-    bool result = !XRsq();
+    bool result = !LookaheadCast125();
     JJSave(8, lookahead);
     return result;
   }

@@ -458,13 +458,13 @@ internal partial class ztjZ {
         xlQQ = savedPosition;
         if (Xuvq()) {
           xlQQ = savedPosition;
-          if (XPsq()) {
+          if (LookaheadCast123()) {
             xlQQ = savedPosition;
-            if (XQsq()) {
+            if (LookaheadCast124()) {
               xlQQ = savedPosition;
-              if (XRsq()) {
+              if (LookaheadCast125()) {
                 xlQQ = savedPosition;
-                if (XHsq()) {
+                if (JJ3_10()) {
                   xlQQ = savedPosition;
                   if (Xvvq()) return true;
                   if (xfQQ == 0 && xlQQ == xhQQ) return false;

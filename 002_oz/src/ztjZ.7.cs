@@ -173,31 +173,31 @@ internal partial class ztjZ
 																																																				if ( XLwq ( ) )
 																																																				{
 																																																					xlQQ = saved;
-																																																					if ( XSsq ( ) )
+																																																					if ( LookaheadChoice01 ( ) )
 																																																					{
 																																																						xlQQ = saved;
-																																																						if ( XTsq ( ) )
+																																																						if ( LookaheadChoice02 ( ) )
 																																																						{
 																																																							xlQQ = saved;
-																																																							if ( XUsq ( ) )
+																																																							if ( LookaheadChoice03 ( ) )
 																																																							{
 																																																								xlQQ = saved;
-																																																								if ( XVsq ( ) )
+																																																								if ( LookaheadChoice04 ( ) )
 																																																								{
 																																																									xlQQ = saved;
-																																																									if ( XWsq ( ) )
+																																																									if ( LookaheadChoice05 ( ) )
 																																																									{
 																																																										xlQQ = saved;
-																																																										if ( XXsq ( ) )
+																																																										if ( LookaheadChoice06 ( ) )
 																																																										{
 																																																											xlQQ = saved;
-																																																											if ( XYsq ( ) )
+																																																											if ( LookaheadChoice07 ( ) )
 																																																											{
 																																																												xlQQ = saved;
-																																																												if ( XZsq ( ) )
+																																																												if ( LookaheadChoice08 ( ) )
 																																																												{
 																																																													xlQQ = saved;
-																																																													if ( X1sq ( ) )
+																																																													if ( LookaheadChoice09 ( ) )
 																																																													{
 																																																														return true;
 																																																													}
@@ -572,10 +572,10 @@ internal partial class ztjZ
 	private bool XJvq ( )
 	{
 		zDjZ saved = xlQQ;
-		if ( X2sq ( ) )
+		if ( LookaheadChoice10 ( ) )
 		{
 			xlQQ = saved;
-			if ( X3sq ( ) )
+			if ( LookaheadChoice11 ( ) )
 			{
 				return true;
 			}
@@ -614,7 +614,7 @@ internal partial class ztjZ
 	/// </summary>
 	private bool XLvq ( )
 	{
-		if ( X4sq ( ) )
+		if ( LookaheadTermOperatorExpression ( ) )
 		{
 			return true;
 		}
@@ -658,49 +658,49 @@ internal partial class ztjZ
 	private bool XOvq ( )
 	{
 		zDjZ saved = xlQQ;
-		if ( X5sq ( ) )
+		if ( LookaheadChoice12 ( ) )
 		{
 			xlQQ = saved;
-			if ( X6sq ( ) )
+			if ( LookaheadChoice13 ( ) )
 			{
 				xlQQ = saved;
-				if ( X7sq ( ) )
+				if ( LookaheadChoice14 ( ) )
 				{
 					xlQQ = saved;
-					if ( X8sq ( ) )
+					if ( LookaheadChoice15 ( ) )
 					{
 						xlQQ = saved;
-						if ( X9sq ( ) )
+						if ( LookaheadChoice16 ( ) )
 						{
 							xlQQ = saved;
-							if ( Xatq ( ) )
+							if ( LookaheadChoice17 ( ) )
 							{
 								xlQQ = saved;
-								if ( Xbtq ( ) )
+								if ( LookaheadChoice18 ( ) )
 								{
 									xlQQ = saved;
-									if ( Xctq ( ) )
+									if ( LookaheadChoice19 ( ) )
 									{
 										xlQQ = saved;
-										if ( Xdtq ( ) )
+										if ( LookaheadChoice20 ( ) )
 										{
 											xlQQ = saved;
-											if ( Xetq ( ) )
+											if ( LookaheadChoice21 ( ) )
 											{
 												xlQQ = saved;
-												if ( Xftq ( ) )
+												if ( LookaheadChoice22 ( ) )
 												{
 													xlQQ = saved;
-													if ( Xgtq ( ) )
+													if ( LookaheadChoice23 ( ) )
 													{
 														xlQQ = saved;
-														if ( Xhtq ( ) )
+														if ( LookaheadChoice24 ( ) )
 														{
 															xlQQ = saved;
-															if ( Xitq ( ) )
+															if ( LookaheadChoice25 ( ) )
 															{
 																xlQQ = saved;
-																if ( Xjtq ( ) )
+																if ( LookaheadChoice26 ( ) )
 																{
 																	return true;
 																}
@@ -839,7 +839,7 @@ internal partial class ztjZ
 
 	private bool XSvq ( )
 	{
-		if ( Xktq ( ) )
+		if ( LookaheadOptionalSequence ( ) )
 		{
 			return true;
 		}
@@ -852,7 +852,7 @@ internal partial class ztjZ
 
 	private bool XTvq ( )
 	{
-		if ( Xltq ( ) )
+		if ( LookaheadToken128 ( ) )
 		{
 			return true;
 		}
@@ -895,7 +895,7 @@ internal partial class ztjZ
 	/// </summary>
 	private bool XWvq ( )
 	{
-		if ( Xmtq ( ) )
+		if ( LookaheadFunction63 ( ) )
 		{
 			return true;
 		}
@@ -908,7 +908,7 @@ internal partial class ztjZ
 
 	private bool XXvq ( )
 	{
-		if ( Xntq ( ) )
+		if ( LookaheadFunction27 ( ) )
 		{
 			return true;
 		}
@@ -921,7 +921,7 @@ internal partial class ztjZ
 
 	private bool XYvq ( )
 	{
-		if ( Xotq ( ) )
+		if ( LookaheadFunction28 ( ) )
 		{
 			return true;
 		}
@@ -934,7 +934,7 @@ internal partial class ztjZ
 
 	private bool XZvq ( )
 	{
-		if ( Xptq ( ) )
+		if ( LookaheadFunction29 ( ) )
 		{
 			return true;
 		}
@@ -947,7 +947,7 @@ internal partial class ztjZ
 
 	private bool X1vq ( )
 	{
-		if ( Xqtq ( ) )
+		if ( LookaheadFunction31 ( ) )
 		{
 			return true;
 		}
@@ -960,7 +960,7 @@ internal partial class ztjZ
 
 	private bool X2vq ( )
 	{
-		if ( Xrtq ( ) )
+		if ( LookaheadFunction30 ( ) )
 		{
 			return true;
 		}
@@ -973,7 +973,7 @@ internal partial class ztjZ
 
 	private bool X3vq ( )
 	{
-		if ( Xstq ( ) )
+		if ( LookaheadFunction32 ( ) )
 		{
 			return true;
 		}
@@ -986,7 +986,7 @@ internal partial class ztjZ
 
 	private bool X4vq ( )
 	{
-		if ( Xttq ( ) )
+		if ( LookaheadFunction33 ( ) )
 		{
 			return true;
 		}
@@ -999,7 +999,7 @@ internal partial class ztjZ
 
 	private bool X5vq ( )
 	{
-		if ( Xutq ( ) )
+		if ( LookaheadFunction34 ( ) )
 		{
 			return true;
 		}
@@ -1012,7 +1012,7 @@ internal partial class ztjZ
 
 	private bool X6vq ( )
 	{
-		if ( Xvtq ( ) )
+		if ( LookaheadFunction35 ( ) )
 		{
 			return true;
 		}
@@ -1025,7 +1025,7 @@ internal partial class ztjZ
 
 	private bool X7vq ( )
 	{
-		if ( Xwtq ( ) )
+		if ( LookaheadFunction37 ( ) )
 		{
 			return true;
 		}
@@ -1038,7 +1038,7 @@ internal partial class ztjZ
 
 	private bool X8vq ( )
 	{
-		if ( Xxtq ( ) )
+		if ( LookaheadFunction36 ( ) )
 		{
 			return true;
 		}
@@ -1051,7 +1051,7 @@ internal partial class ztjZ
 
 	private bool X9vq ( )
 	{
-		if ( Xytq ( ) )
+		if ( LookaheadFunction38 ( ) )
 		{
 			return true;
 		}
@@ -1064,7 +1064,7 @@ internal partial class ztjZ
 
 	private bool Xawq ( )
 	{
-		if ( Xztq ( ) )
+		if ( LookaheadFunction39 ( ) )
 		{
 			return true;
 		}
@@ -1077,7 +1077,7 @@ internal partial class ztjZ
 
 	private bool Xbwq ( )
 	{
-		if ( XAtq ( ) )
+		if ( LookaheadFunction40 ( ) )
 		{
 			return true;
 		}
@@ -1090,7 +1090,7 @@ internal partial class ztjZ
 
 	private bool Xcwq ( )
 	{
-		if ( XBtq ( ) )
+		if ( LookaheadFunction41 ( ) )
 		{
 			return true;
 		}
@@ -1103,7 +1103,7 @@ internal partial class ztjZ
 
 	private bool Xdwq ( )
 	{
-		if ( XCtq ( ) )
+		if ( LookaheadFunction42 ( ) )
 		{
 			return true;
 		}
@@ -1116,7 +1116,7 @@ internal partial class ztjZ
 
 	private bool Xewq ( )
 	{
-		if ( XDtq ( ) )
+		if ( LookaheadFunction43 ( ) )
 		{
 			return true;
 		}
@@ -1129,7 +1129,7 @@ internal partial class ztjZ
 
 	private bool Xfwq ( )
 	{
-		if ( XEtq ( ) )
+		if ( LookaheadFunction65 ( ) )
 		{
 			return true;
 		}
@@ -1142,7 +1142,7 @@ internal partial class ztjZ
 
 	private bool Xgwq ( )
 	{
-		if ( XFtq ( ) )
+		if ( LookaheadFunction54 ( ) )
 		{
 			return true;
 		}
@@ -1155,7 +1155,7 @@ internal partial class ztjZ
 
 	private bool Xhwq ( )
 	{
-		if ( XGtq ( ) )
+		if ( LookaheadFunction44 ( ) )
 		{
 			return true;
 		}
@@ -1168,7 +1168,7 @@ internal partial class ztjZ
 
 	private bool Xiwq ( )
 	{
-		if ( XHtq ( ) )
+		if ( LookaheadFunction45 ( ) )
 		{
 			return true;
 		}
@@ -1181,7 +1181,7 @@ internal partial class ztjZ
 
 	private bool Xjwq ( )
 	{
-		if ( XItq ( ) )
+		if ( LookaheadFunction46 ( ) )
 		{
 			return true;
 		}
@@ -1194,7 +1194,7 @@ internal partial class ztjZ
 
 	private bool Xkwq ( )
 	{
-		if ( XJtq ( ) )
+		if ( LookaheadFunction47 ( ) )
 		{
 			return true;
 		}
@@ -1207,7 +1207,7 @@ internal partial class ztjZ
 
 	private bool Xlwq ( )
 	{
-		if ( XKtq ( ) )
+		if ( LookaheadFunction48 ( ) )
 		{
 			return true;
 		}
@@ -1220,7 +1220,7 @@ internal partial class ztjZ
 
 	private bool Xmwq ( )
 	{
-		if ( XLtq ( ) )
+		if ( LookaheadFunction49 ( ) )
 		{
 			return true;
 		}
@@ -1712,40 +1712,40 @@ internal partial class ztjZ
 					switch ( i )
 					{
 						case  0 : 
-							XGsq ( );
+							JJ3_1 ( );
 							break;
 						case  1 : 
-							XKsq ( );
+							LookaheadToken122Then123 ( );
 							break;
 						case  2 : 
-							XLsq ( );
+							LookaheadToken122Then126 ( );
 							break;
 						case  3 : 
-							XMsq ( );
+							LookaheadToken122Then125 ( );
 							break;
 						case  4 : 
-							XNsq ( );
+							LookaheadToken122Then127 ( );
 							break;
 						case  5 : 
-							XOsq ( );
+							LookaheadTermThenToken103 ( );
 							break;
 						case  6 : 
-							XPsq ( );
+							LookaheadCast123 ( );
 							break;
 						case  7 : 
-							XQsq ( );
+							LookaheadCast124 ( );
 							break;
 						case  8 : 
-							XRsq ( );
+							LookaheadCast125 ( );
 							break;
 						case  9 : 
-							XHsq ( );
+							JJ3_10 ( );
 							break;
 						case  10 : 
-							XIsq ( );
+							JJ3_11 ( );
 							break;
 						case  11 : 
-							XJsq ( );
+							LookaheadToken21 ( );
 							break;
 
 					}

@@ -63,6 +63,8 @@ internal partial class ztjZ
 	internal bool xRPQ;		// unknown data set names are errors
 	internal int x1PQ;		// setFieldData calls
 	internal int x2PQ;		// setQueryString calls
+	internal string queryString;	// set by setQueryString()
+	internal object returnValue;	// set by setFieldData(), the result of a calculated field
 
 	public ztjZ(TextReader _reader)
 	{

@@ -1,6 +1,30 @@
 using System;
 using zljZ = Node;
 using zqjZ = oz.framework.cp.OZParseException;
+using zAhZ = OZDateRollNode;
+using zBhZ = OZDataSetFieldNode;
+using zEhZ = OZEqualNode;
+using zGhZ = OZFormatDateNode;
+using zHhZ = OZFormatNumberNode;
+using zJhZ = code_model.NameNodeA;
+using zKhZ = code_model.NamePairNode;
+using zLhZ = code_model.ReservedNodeA;
+using zMhZ = code_model.NameNodeB;
+using zNhZ = code_model.DatePartNode;
+using zOhZ = code_model.GetGlobalNode;
+using zPhZ = code_model.ReservedNodeB;
+using zQhZ = code_model.NameNodeC;
+using zRhZ = code_model.ReservedNodeC;
+using zShZ = code_model.TripleNameNodeA;
+using zThZ = code_model.TripleNameNodeB;
+using zUhZ = code_model.TripleNameNodeC;
+using zVhZ = code_model.TripleNameNodeD;
+using zWhZ = code_model.ReservedNodeD;
+using zXhZ = code_model.TripleNameNodeE;
+using zYhZ = OZGlobalVariableNode;
+using zqhZ = OZBitXorNode;
+using zsiZ = JJTNotEqual;
+using zzhZ = OZDateIntervalNode;
 
 internal partial class ztjZ {
 	/// <summary>
@@ -113,7 +137,7 @@ internal partial class ztjZ {
 				if (!tag.xuVQ.Equals("dayofweek") && !tag.xuVQ.Equals("day") && !tag.xuVQ.Equals("month") && !tag.xuVQ.Equals("year")) {
 					throw new zqjZ("Unknown tag name : '" + tag.xuVQ + "' candidates are \"dayofweek\", \"day\", \"month\", \"year\"", tag);
 				}
-				node.xFOQ = tag.xuVQ;
+				node.FunctionName = tag.xuVQ;
 				node.xANQ = keyword.xoVQ;
 				node.x1dQ = keyword.xpVQ;
 				node.xBQ = keyword.xBQ;
@@ -164,30 +188,30 @@ internal partial class ztjZ {
 				JJConsumeToken(16);
 				xUPQ.CloseNodeScope((zljZ)node, true);
 				scopeOpen = false;
-				node.xpQ = field.xuVQ;
-				node.xHQ = (oz.framework.db.DataType)field.xsVQ;
+				node.Name = field.xuVQ;
+				node.DataKind = (oz.framework.db.DataType)field.xsVQ;
 				node.xANQ = field.xoVQ;
 				node.x1dQ = field.xpVQ;
 				node.xBQ = field.xBQ;
-				node.xIOQ = true;
+				node.onlyDATA = true;
 				// A field name is split twice. With three parts all three are kept; with two parts
 				// the first becomes xGOQ and xAOQ stays null, and that is the form the later error
 				// checks distinguish.
 				names = zBhZ.SplitDSetFieldName(field.xuVQ.Substring(1, field.xuVQ.Length - 1 - 1));
-				node.xAOQ = names[0];
+				node.Alias = names[0];
 				names = zBhZ.SplitDSetFieldName(names[1]);
 				if (names[0] != null) {
-					node.xGOQ = names[0];
+					node.DataSetName = names[0];
 				}
 				else {
-					node.xGOQ = node.xAOQ;
-					node.xAOQ = null;
+					node.DataSetName = node.Alias;
+					node.Alias = null;
 				}
-				node.xHOQ = names[1];
-				if (!zBhZ.CheckDSetFieldName(xZPQ, node.xAOQ, node.xGOQ, node.xHOQ)) {
+				node.FieldName = names[1];
+				if (!zBhZ.CheckDSetFieldName(xZPQ, node.Alias, node.DataSetName, node.FieldName)) {
 					// A null xGOQ means no dataset part was given, so the message reports a
 					// missing field rather than a missing pair.
-					if (node.xGOQ == null) {
+					if (node.DataSetName == null) {
 						throw new zqjZ("Non existing field name : " + field.xuVQ, field);
 					}
 					throw new zqjZ("Non existing dataset & field pair : " + field.xuVQ, field);
@@ -212,7 +236,7 @@ internal partial class ztjZ {
 	}
 
 	public void XYrq() {
-		Xixq();
+		KeywordList();
 		while (true) {
 			int kind = xjQQ == -1 ? XOwq() : xjQQ;
 			if (kind != 116 && kind != 117) {
@@ -225,7 +249,7 @@ internal partial class ztjZ {
 			switch (xjQQ == -1 ? XOwq() : xjQQ) {
 				case 116: {
 					zDjZ op = JJConsumeToken(116);
-					Xixq();
+					KeywordList();
 					zEhZ node = new zEhZ(this, 8);
 					bool scopeOpen = true;
 					xUPQ.OpenNodeScope(node);
@@ -245,7 +269,7 @@ internal partial class ztjZ {
 				}
 				case 117: {
 					zDjZ op = JJConsumeToken(117);
-					Xixq();
+					KeywordList();
 					zsiZ node = new zsiZ(this, 9);
 					bool scopeOpen = true;
 					xUPQ.OpenNodeScope(node);
@@ -426,9 +450,9 @@ internal partial class ztjZ {
 				xUPQ.CloseNodeScope((zljZ)node, true);
 				scopeOpen = false;
 				if (firstFormat != null) {
-					node.xKOQ = firstFormat.xuVQ.Substring(1, firstFormat.xuVQ.Length - 1 - 1);
+					node.Format = firstFormat.xuVQ.Substring(1, firstFormat.xuVQ.Length - 1 - 1);
 					if (secondFormat != null) {
-						node.xLOQ = secondFormat.xuVQ.Substring(1, secondFormat.xuVQ.Length - 1 - 1);
+						node.TimeZoneName = secondFormat.xuVQ.Substring(1, secondFormat.xuVQ.Length - 1 - 1);
 					}
 				}
 				node.xANQ = keyword.xoVQ;
@@ -470,7 +494,7 @@ internal partial class ztjZ {
 				xUPQ.CloseNodeScope((zljZ)node, true);
 				scopeOpen = false;
 				if (format != null) {
-					node.xKOQ = format.xuVQ.Substring(1, format.xuVQ.Length - 1 - 1);
+					node.Format = format.xuVQ.Substring(1, format.xuVQ.Length - 1 - 1);
 				}
 				node.xANQ = keyword.xoVQ;
 				node.x1dQ = keyword.xpVQ;
@@ -569,7 +593,7 @@ internal partial class ztjZ {
 			JJConsumeToken(16);
 			xUPQ.CloseNodeScope((zljZ)node, true);
 			scopeOpen = false;
-			node.xMOQ = name.xuVQ.Substring(1, name.xuVQ.Length - 1 - 1);
+			node.Name = name.xuVQ.Substring(1, name.xuVQ.Length - 1 - 1);
 			node.xANQ = keyword.xoVQ;
 			node.x1dQ = keyword.xpVQ;
 			node.xBQ = keyword.xBQ;
@@ -597,8 +621,8 @@ internal partial class ztjZ {
 			JJConsumeToken(16);
 			xUPQ.CloseNodeScope((zljZ)node, true);
 			scopeOpen = false;
-			node.xNOQ = first.xuVQ.Substring(1, first.xuVQ.Length - 1 - 1);
-			node.xMOQ = second.xuVQ.Substring(1, second.xuVQ.Length - 1 - 1);
+			node.MemberName = first.xuVQ.Substring(1, first.xuVQ.Length - 1 - 1);
+			node.Name = second.xuVQ.Substring(1, second.xuVQ.Length - 1 - 1);
 			node.xANQ = keyword.xoVQ;
 			node.x1dQ = keyword.xpVQ;
 			node.xBQ = keyword.xBQ;
@@ -658,7 +682,7 @@ internal partial class ztjZ {
 				JJConsumeToken(16);
 				xUPQ.CloseNodeScope((zljZ)node, true);
 				scopeOpen = false;
-				node.xMOQ = name.xuVQ.Substring(1, name.xuVQ.Length - 1 - 1);
+				node.Name = name.xuVQ.Substring(1, name.xuVQ.Length - 1 - 1);
 				node.xANQ = keyword.xoVQ;
 				node.x1dQ = keyword.xpVQ;
 				node.xBQ = keyword.xBQ;
@@ -700,7 +724,7 @@ internal partial class ztjZ {
 				tag.xuVQ = tag.xuVQ.Substring(1, tag.xuVQ.Length - 1 - 1);
 				// The function name and argument position are passed only so DateAttr's error
 				// message can name them.
-				node.xOOQ = DateAttr("getDate", "2th", tag);
+				node.Field = DateAttr("getDate", "2th", tag);
 				node.xANQ = keyword.xoVQ;
 				node.x1dQ = keyword.xpVQ;
 				node.xBQ = keyword.xBQ;
@@ -830,7 +854,7 @@ internal partial class ztjZ {
 				JJConsumeToken(16);
 				xUPQ.CloseNodeScope((zljZ)node, true);
 				scopeOpen = false;
-				node.xMOQ = name.xuVQ.Substring(1, name.xuVQ.Length - 1 - 1);
+				node.Name = name.xuVQ.Substring(1, name.xuVQ.Length - 1 - 1);
 				node.xANQ = keyword.xoVQ;
 				node.x1dQ = keyword.xpVQ;
 				node.xBQ = keyword.xBQ;
@@ -930,19 +954,19 @@ internal partial class ztjZ {
 				xUPQ.CloseNodeScope((zljZ)node, true);
 				scopeOpen = false;
 				names = zBhZ.SplitDSetFieldName(field.xuVQ.Substring(1, field.xuVQ.Length - 1 - 1));
-				node.xAOQ = names[0];
+				node.ObjectName = names[0];
 				names = zBhZ.SplitDSetFieldName(names[1]);
 				if (names[0] != null) {
-					node.xKhQ = names[0];
+					node.KeyName = names[0];
 				}
 				else {
-					node.xKhQ = node.xAOQ;
-					node.xAOQ = null;
+					node.KeyName = node.ObjectName;
+					node.ObjectName = null;
 				}
-				node.xHOQ = names[1];
+				node.ValueName = names[1];
 				// The lookup passes null for the last name part, so only the dataset and group
 				// parts are checked, and a failed lookup throws only when xRPQ is set.
-				if (!zBhZ.CheckDSetFieldName(xZPQ, node.xAOQ, node.xKhQ, null) && xRPQ) {
+				if (!zBhZ.CheckDSetFieldName(xZPQ, node.ObjectName, node.KeyName, null) && xRPQ) {
 					throw new zqjZ("dbavg() : Non existing dataset & field pair : " + keyword.xuVQ, keyword);
 				}
 			}
@@ -1022,17 +1046,17 @@ internal partial class ztjZ {
 				xUPQ.CloseNodeScope((zljZ)node, true);
 				scopeOpen = false;
 				names = zBhZ.SplitDSetFieldName(field.xuVQ.Substring(1, field.xuVQ.Length - 1 - 1));
-				node.xAOQ = names[0];
+				node.ObjectName = names[0];
 				names = zBhZ.SplitDSetFieldName(names[1]);
 				if (names[0] != null) {
-					node.xKhQ = names[0];
+					node.KeyName = names[0];
 				}
 				else {
-					node.xKhQ = node.xAOQ;
-					node.xAOQ = null;
+					node.KeyName = node.ObjectName;
+					node.ObjectName = null;
 				}
-				node.xHOQ = names[1];
-				if (!zBhZ.CheckDSetFieldName(xZPQ, node.xAOQ, node.xKhQ, null) && xRPQ) {
+				node.ValueName = names[1];
+				if (!zBhZ.CheckDSetFieldName(xZPQ, node.ObjectName, node.KeyName, null) && xRPQ) {
 					throw new zqjZ("dbfreq() : Non existing dataset & field pair : " + keyword.xuVQ, keyword);
 				}
 			}
@@ -1078,17 +1102,17 @@ internal partial class ztjZ {
 				xUPQ.CloseNodeScope((zljZ)node, true);
 				scopeOpen = false;
 				names = zBhZ.SplitDSetFieldName(field.xuVQ.Substring(1, field.xuVQ.Length - 1 - 1));
-				node.xAOQ = names[0];
+				node.ObjectName = names[0];
 				names = zBhZ.SplitDSetFieldName(names[1]);
 				if (names[0] != null) {
-					node.xzOQ = names[0];
+					node.IndexName = names[0];
 				}
 				else {
-					node.xzOQ = node.xAOQ;
-					node.xAOQ = null;
+					node.IndexName = node.ObjectName;
+					node.ObjectName = null;
 				}
-				node.xHOQ = names[1];
-				if (!zBhZ.CheckDSetFieldName(xZPQ, node.xAOQ, node.xzOQ, null) && xRPQ) {
+				node.ValueName = names[1];
+				if (!zBhZ.CheckDSetFieldName(xZPQ, node.ObjectName, node.IndexName, null) && xRPQ) {
 					throw new zqjZ("dbmax() : Non existing dataset & field pair : " + keyword.xuVQ, keyword);
 				}
 			}
@@ -1134,18 +1158,18 @@ internal partial class ztjZ {
 				xUPQ.CloseNodeScope((zljZ)node, true);
 				scopeOpen = false;
 				names = zBhZ.SplitDSetFieldName(field.xuVQ.Substring(1, field.xuVQ.Length - 1 - 1));
-				node.xAOQ = names[0];
+				node.ObjectName = names[0];
 				names = zBhZ.SplitDSetFieldName(names[1]);
 				if (names[0] != null) {
-					node.xKhQ = names[0];
+					node.KeyName = names[0];
 				}
 				else {
-					node.xKhQ = node.xAOQ;
-					node.xAOQ = null;
+					node.KeyName = node.ObjectName;
+					node.ObjectName = null;
 				}
 				// Unlike the other aggregates, the last name part is stored in xPOQ.
-				node.xPOQ = names[1];
-				if (!zBhZ.CheckDSetFieldName(xZPQ, node.xAOQ, node.xKhQ, null) && xRPQ) {
+				node.ParamName = names[1];
+				if (!zBhZ.CheckDSetFieldName(xZPQ, node.ObjectName, node.KeyName, null) && xRPQ) {
 					throw new zqjZ("min() : Non existing dataset & field pair : " + keyword.xuVQ, keyword);
 				}
 			}
@@ -1233,17 +1257,17 @@ internal partial class ztjZ {
 				xUPQ.CloseNodeScope((zljZ)node, true);
 				scopeOpen = false;
 				names = zBhZ.SplitDSetFieldName(field.xuVQ.Substring(1, field.xuVQ.Length - 1 - 1));
-				node.xAOQ = names[0];
+				node.ObjectName = names[0];
 				names = zBhZ.SplitDSetFieldName(names[1]);
 				if (names[0] != null) {
-					node.xKhQ = names[0];
+					node.KeyName = names[0];
 				}
 				else {
-					node.xKhQ = node.xAOQ;
-					node.xAOQ = null;
+					node.KeyName = node.ObjectName;
+					node.ObjectName = null;
 				}
-				node.xHOQ = names[1];
-				if (!zBhZ.CheckDSetFieldName(xZPQ, node.xAOQ, node.xKhQ, null) && xRPQ) {
+				node.ValueName = names[1];
+				if (!zBhZ.CheckDSetFieldName(xZPQ, node.ObjectName, node.KeyName, null) && xRPQ) {
 					throw new zqjZ("dbsum() : Non existing dataset & field pair : " + keyword.xuVQ, keyword);
 				}
 			}

@@ -8,6 +8,12 @@ using oz.framework.cp.io;
 using oz.util;
 using oz.dm.sdm;
 using zHbZ = DataSetList;
+using zzbZ = oz.dm.mid.ClientDataSet;
+using zmkZ = OZServiceExceptions;
+using zskZ = IOUtil;
+using zxkZ = MonitorHelper;
+using zobZ = DummyRecordBuilder;
+using zsbZ = SdmArranger;
 
 /// <summary>
 /// Client-side module built from bound data. Write blocks until binding is marked completed or

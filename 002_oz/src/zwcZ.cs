@@ -5,6 +5,8 @@ using System.Collections;
 using oz.util;
 using oz.framework;
 using oz.framework.cp.io;
+using zxcZ = oz.dm.mid.RawField;
+using zskZ = IOUtil;
 
 /// <summary>
 /// Normal data module holding its whole body in memory in m_rawData.

@@ -1,3 +1,5 @@
+using zjhZ = SimpleNode;
+using zsjZ = Error;
 namespace code_model
 {
 	using System;

@@ -7,6 +7,11 @@ using oz.framework.errorcode;
 using oz.framework.db;
 using oz.framework.log;
 using oz.framework.policy;
+using DataUtil = z1hZ;
+using LogMessage = zikZ;
+using OZDataSet = oz.dm.mid.ClientDataSet;
+using OZDataField = oz.dm.mid.DataField;
+using ScriptEvaluator = oz.dm.meta.script.ODIScript;
 
 
 namespace OZServer.Jdbc
@@ -134,7 +139,7 @@ namespace OZServer.Jdbc
 					// compiled once and reused, and later calls only rebind the data set.
 					script=("boolean i; if("+_whereCondition+"){ i=true; }else{ i=false;}");
 					_whereConditionCompiled=new ScriptEvaluator(_dataModule,dataSet,"ShadowDataSet",script);
-					_whereConditionCompiled.EvaluateScript();
+					_whereConditionCompiled.Compile();
 				}
 				catch(Exception e)
 				{
@@ -145,7 +150,7 @@ namespace OZServer.Jdbc
 			}
 			try
 			{
-				_whereConditionCompiled.ScriptRuntime.CurrentDataSet=dataSet;
+				_whereConditionCompiled.ScriptRuntime.xIPQ=dataSet;
 				_whereConditionCompiled.Interpret();
 				// If i is not a bool, the cast throws and is reported as a runtime error.
 				return (bool)_whereConditionCompiled.GetVariable("i");

@@ -1,5 +1,7 @@
 using System;
 using oz.dm.mid;
+using FileData = FileDataModule;
+using NormalData = zwcZ;
 
 namespace oz.dm
 {

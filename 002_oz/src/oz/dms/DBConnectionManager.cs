@@ -4,24 +4,27 @@ using System.Collections;
 using System.Xml.Serialization;
 using oz.framework.ds;
 using oz.framework.log;
-using oz.framework.log.Appender;
+// using oz.framework.log.Appender; (no such namespace in this product; nothing from it is used)
 using oz.framework.errorcode;
 using oz.framework.db;
-using oz.framework.cp.interceptor.client;
-using oz.framework.cp.session;
+// using oz.framework.cp.interceptor.client; (no such namespace in this product; nothing from it is used)
+// using oz.framework.cp.session; (no such namespace in this product; nothing from it is used)
 using oz.framework.cp.io;
-using oz.framework.worker;
-using oz.framework.cache;
+// using oz.framework.worker; (no such namespace in this product; nothing from it is used)
+// using oz.framework.cache; (no such namespace in this product; nothing from it is used)
 using oz.framework.sap;
-using oz.framework.service.db;
-using oz.framework.service.db.cache;
-using oz.framework.xml;
+// using oz.framework.service.db; (no such namespace in this product; nothing from it is used)
+// using oz.framework.service.db.cache; (no such namespace in this product; nothing from it is used)
+// using oz.framework.xml; (no such namespace in this product; nothing from it is used)
 using oz.util;
 using oz.server;
 using oz.dm.meta;
-using oz.dm.runtime;
-using oz.uds.da.dataobject.sapjco;
+// using oz.dm.runtime; (no such namespace in this product; nothing from it is used)
+// using oz.uds.da.dataobject.sapjco; (no such namespace in this product; nothing from it is used)
 using AbstractFileConfiguration = PropertiesConfigurationFile;
+using ConnectionPool = zHeZ;
+using ConnectionPoolStatus = valnolin.framework.db.ConnectionPoolStatus;
+using ExceptionBuilder = zikZ;
 
 
 namespace oz.dms
@@ -358,7 +361,7 @@ namespace oz.dms
 		private void closeConnection(ConnectionPool pool, OZConnection conn)
 		{
 			pool.closeConnection(conn.Connection);
-			if( _logger.IsDebugEnabled )_logger.Debug(pool.GetUsefulInformation());
+			if( _logger.IsDebugEnabled )_logger.Debug(pool.getPoolStatus());
 		}
 		#endregion
 

@@ -4,6 +4,8 @@ using System.IO;
 using System.Text;
 
 using oz.util;
+using znkZ = HashUtil;
+using zhbZ = OzzFileException;
 
 namespace oz.file
 {

@@ -8,6 +8,7 @@ using oz.framework.ds;
 using oz.server;
 using oz.util;
 using ServerConfigBase = PropertiesConfigurationFile;
+using DataSourceProperties = oz.util.OZProperties;
 
 namespace oz.server
 {

@@ -29,6 +29,9 @@ using ResponseData = OZMessage;
 using WebRequestStartParam = ReportViewerItemRequest;
 using OZParameterCollection = oz.util.HashStringDictionary;
 using ServerConstant = OZLicense;
+using Util = IOUtil;
+using OZDefaultRepository = IOZServerSessionFactory;
+using SessionState = oz.framework.repositoryex.SessionState;
 
 namespace oz.server{
 	/// <summary>
@@ -559,7 +562,7 @@ namespace oz.server{
                 {
                     repositoryChekip(request.Environment, request.ClientIP);
                 }
-                ServerInit.Repository2.Repository.UpdateSessionState(session, OZSystem.IsBareServer?SessionState.Using : SessionState.Idle);
+                ServerInit.Repository2.Repository.UpdateSessionState(session, OZSystem.IsBareServer?SessionState.BareServer : SessionState.FromServer);
                 ServerInit.SecurityManager.ConfirmClientPermission(request, request.Environment, session);
 
                 ServerInit.SecurityManager.CheckSession(context, request.Environment, request.MessageCode, isServerBind);

@@ -15,6 +15,12 @@ using oz.framework.log;
 using oz.framework.repositoryex;
 using oz.framework.repositoryex.adapter;
 using OZEditServer = zWjZ;
+using StreamHeader = oz.framework.data.item.ItemFileHeader;
+using PersistFactory = oz.dm.meta.ZFactory;
+using JavaScript = oz.dm.meta.OZScriptEventScript;
+using OZRepositoryException = RepositoryException;
+using ClassID = oz.dm.meta.OZClassID;
+using IncludedField = oz.dm.meta.OZDataFormField;
 
 namespace oz.server
 {

@@ -19,6 +19,7 @@ using OZMonitor = MonitorHelper;
 using OZServerContext = zWjZ;
 using LicenseAgent = LicenseHandler;
 using LicenseType = OZLicenseTarget;
+using OZThreadLog = ErrorCollectingLog;
 
 namespace oz.server
 {
@@ -304,6 +305,14 @@ namespace oz.server
         /// Default port. StartBareServer overwrites it before the server thread starts.
         /// </summary>
         static int s_port = 8005;
+
+        /// <summary>
+        /// The port the server listens on.
+        /// </summary>
+        internal static int Port
+        {
+            get { return s_port; }
+        }
 
         internal static OZServer s_bareServer = null;
 

@@ -4,6 +4,8 @@ using oz.framework.db;
 using oz.framework.log;
 using oz.dm.meta;
 using OZEditServer = zWjZ;
+using SimpleConnectionManager = zHeZ;
+using ServerConfig = oz.server.PathFinder;
 
 namespace oz.server
 {
@@ -65,7 +67,7 @@ namespace oz.server
 		public OZConnection GetConnectionByAlias(string alias)
 		{
 			// A bare server looks the alias up in the alias file named by the server config.
-			if(OZSystem.IsBareServer) return GetConnectionByAlias(alias, System.IO.Path.GetFileName(ServerConfig.DatabaseAliasFileName));
+			if(OZSystem.IsBareServer) return GetConnectionByAlias(alias, System.IO.Path.GetFileName(ServerConfig.ConnectionPoolConfigFileName));
 			else
 			{
 				cpi = dbcm.GetConnectionPoolInfo(alias, true);

@@ -66,8 +66,10 @@ namespace oz.udr
             {
                 tokener = new oz.util.json.JSONTokener(jsonString);
                 obj = (oz.util.json.JSONObject)tokener.nextValue();
-                foreach (string key in obj.keys())
+                System.Collections.IEnumerator keys = obj.keys();
+                while (keys.MoveNext())
                 {
+                    string key = (string)keys.Current;
                     string val = obj.getString(key);
                     m_descHashmap.Add(key, val);
                 }

@@ -6,6 +6,7 @@ using System.Collections;
 using oz.framework.util;
 using oz.framework.cp.io;
 using oz.framework.db;
+using HashProperties = oz.util.HashStringDictionary;
 
 /// <summary>
 /// Holds only a value, so it can only be bound by position. Every other IDbDataParameter member is

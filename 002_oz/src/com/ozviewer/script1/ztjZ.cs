@@ -1,5 +1,27 @@
 using System;
 using zqjZ = oz.framework.cp.OZParseException;
+using z1iZ = JJTstricmp;
+using z2iZ = StrLeftNode;
+using z3iZ = JJTstrlength;
+using z4iZ = JJTstrlen;
+using z5hZ = code_model.LessOrEqualNode;
+using z5iZ = StrLowerNode;
+using z6hZ = code_model.LessThanNode;
+using z6iZ = StrReplaceNode;
+using z7iZ = StrRightNode;
+using z9iZ = StrStrNode;
+using zEiZ = JJTsetDate;
+using zGiZ = JJTsetGlobal;
+using zIhZ = code_model.GreaterOrEqualNode;
+using zSiZ = JJTsetQueryString;
+using zWiZ = JJTgetchar;
+using zXiZ = JJTsetchar;
+using zYiZ = JJTstrcmp;
+using zZhZ = code_model.GreaterThanNode;
+using zZiZ = JJTstrdouble;
+using zajZ = StrTrimNode;
+using zbjZ = StrUpperNode;
+using zejZ = StatementNode;
 
     internal partial class ztjZ
     {
@@ -305,7 +327,7 @@ using zqjZ = oz.framework.cp.OZParseException;
             jjtc058 = false;
         // Action 
         JJConsume53.xuVQ = JJConsume53.xuVQ.Substring(1,JJConsume53.xuVQ.Length-1-1);
-        jjtn058.xOOQ  = DateAttr("getDate","2th", JJConsume53);
+        jjtn058.field  = DateAttr("getDate","2th", JJConsume53);
         jjtn058.xANQ = JJConsume48.xoVQ;
         jjtn058.x1dQ = JJConsume48.xpVQ;
         jjtn058.xBQ = JJConsume48.xBQ;
@@ -712,7 +734,7 @@ using zqjZ = oz.framework.cp.OZParseException;
           // next token appears in one of the case lists below.
           if (JJ2_11(2)) 
           {
-              XSwq();
+              LabeledStatement();
           }
           else 
           {
@@ -807,7 +829,7 @@ using zqjZ = oz.framework.cp.OZParseException;
                   }
               case 22:
                   {
-                  Xmsq();
+                  IfStatement();
                   break;
                   }
               case 23:

@@ -4,19 +4,21 @@ using System.IO;
 using oz.util;
 using oz.framework.api;
 using oz.framework.odm;
-using oz.framework.constant;
-using oz.framework.cp.util;
+// using oz.framework.constant; (no such namespace in this product; nothing from it is used)
+// using oz.framework.cp.util; (no such namespace in this product; nothing from it is used)
 using oz.framework.cp.message;
-using oz.framework.cp.message.admin;
+// using oz.framework.cp.message.admin; (no such namespace in this product; nothing from it is used)
 using oz.framework.cp.message.repository;
-using oz.framework.datamodule;
+// using oz.framework.datamodule; (no such namespace in this product; nothing from it is used)
 
-using oz.client.display;
-using oz.client.encryption;
-using oz.client.builtin.reporter.util;
+// using oz.client.display; (no such namespace in this product; nothing from it is used)
+// using oz.client.encryption; (no such namespace in this product; nothing from it is used)
+// using oz.client.builtin.reporter.util; (no such namespace in this product; nothing from it is used)
 
 using oz.framework.log;
 using zddZ = ServerConnector;
+using zxbZ = DataModuleFrameFactory;
+using zzcZ = oz.dm.DataModuleFactory;
 
 namespace oz.client.api {
     /// <summary>
@@ -108,7 +110,7 @@ namespace oz.client.api {
         {
             try
             {
-                oz.dm.mid.DataModule entity = oz.dm.factory.zzcZ.GetInstance(oz.dm.DataModuleType.Normal);
+                oz.dm.mid.DataModule entity = zzcZ.GetInstance(oz.dm.DataModuleType.Normal);
                 entity.Read(new oz.framework.cp.io.OZDataStream(sdm));
                 return create(entity, null, oz.dm.DataModuleType.Normal);
             }
@@ -123,6 +125,9 @@ namespace oz.client.api {
             oz.framework.cp.message.FrameworkRequestDataModule req = new oz.framework.cp.message.FrameworkRequestDataModule();
 
             this.fillEssentialInformation(req, oz.framework.cp.message.OZFrameworkConst.GET_USDM);
+
+            req.ItemName = fileName;
+            req.CategoryName = categoryName;
 
             oz.framework.cp.message.FrameworkResponseDataModule res = (oz.framework.cp.message.FrameworkResponseDataModule)this.Process(req);
             // The result is always treated as type Normal, so create never rejects it.
@@ -223,9 +228,9 @@ namespace oz.client.api {
         /// </summary>
         private static zwbZ create(oz.dm.mid.DataModule rawDataModule, oz.framework.cp.io.OZDataStream @in, oz.dm.DataModuleType dataModuleType)
         {
-            zwbZ dataModule = oz.client.display.zxbZ.GetInstance(dataModuleType);
+            zwbZ dataModule = zxbZ.GetInstance(dataModuleType);
             
-            new oz.client.display.znbZ(rawDataModule, dataModule).Xofq();
+            new znbZ(rawDataModule, dataModule).TranseBatch();
 
             dataModule.InitBatchReportStream(rawDataModule);
 

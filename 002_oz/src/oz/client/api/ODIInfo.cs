@@ -3,8 +3,9 @@ using System.Collections;
 using oz.framework.odm;
 using oz.util;
 using oz.framework.cp.io;
-using oz.framework.constant;
+// using oz.framework.constant; (no such namespace in this product; nothing from it is used)
 using oz.framework.repository;
+using zedZ = ReportExporter;
 
 namespace oz.client.api
 {
@@ -216,7 +217,7 @@ namespace oz.client.api
         /// parameter lookup uses the document name before ".odi" is added. Each call appends to the
         /// parameter list, so a second call on the same object duplicates entries.
         /// </summary>
-        public void EQAttributes(OZAttributeList attrs, oz.client.api.zedZ maker) {
+        public void EQAttributes(OZAttributeList attrs, zedZ maker) {
                 this.Name = attrs["NAME"];
                 this.category = attrs["ODICategoryPath"];
                 

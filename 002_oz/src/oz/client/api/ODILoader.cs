@@ -10,6 +10,8 @@ using oz.framework.odm;
 using oz.framework.exception;
 using oz.framework.policy;
 using oz.framework.repository;
+using zedZ = ReportExporter;
+using zefZ = oz.framework.data.item.ItemFileHeader;
 
 namespace oz.client.api
 {
@@ -375,7 +377,7 @@ namespace oz.client.api
         /// DATASETINFO becomes one item, and its ODI parameters are fetched from maker during
         /// parsing.
         /// </summary>
-        public static OZODIItem[] ParseOZQ(Stream stream, oz.client.api.zedZ maker)
+        public static OZODIItem[] ParseOZQ(Stream stream, zedZ maker)
         {
             XmlTextReader xmlReader = null;
             ArrayList list = new ArrayList();

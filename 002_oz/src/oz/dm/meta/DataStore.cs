@@ -1,4 +1,4 @@
-using oz.db;
+// using oz.db; (no such namespace in this product; nothing from it is used)
 
 namespace oz.dm.meta 
 {

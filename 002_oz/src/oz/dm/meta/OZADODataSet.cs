@@ -13,11 +13,13 @@ using System.Web.Services.Protocols;
 
 using oz.dm.meta.param;
 using oz.framework.errorcode;
-using oz.framework.io;
+// using oz.framework.io; (no such namespace in this product; nothing from it is used)
 using oz.framework.policy;
 using oz.framework.ws.protocols;
 using oz.util;
 using OZCID = oz.dm.meta.OZClassID;
+using OZParameterException = OZBindException;
+using OZException = zikZ;
 
 
 #endregion
@@ -269,7 +271,7 @@ namespace oz.dm.meta
                 // response is loaded while parsing.
                 rxmlr.DtdProcessing = DtdProcessing.Ignore;
                 rxmlr.XmlResolver = null;
-                DataSet ds = new DataSet();
+                System.Data.DataSet ds = new System.Data.DataSet();
 
                 // Only on a 1.x runtime is the table layout built by hand from the inline schema.
                 // Other runtimes let ReadXml read it directly.
@@ -408,7 +410,7 @@ namespace oz.dm.meta
         /// with an int column Id. A column written with only a name is read as a table, and a
         /// column before any table throws.
         /// </summary>
-        private void AddDataTable(XmlNode source, DataSet ds)
+        private void AddDataTable(XmlNode source, System.Data.DataSet ds)
         {
             XmlNodeList nl = source.ChildNodes;
 

@@ -4,6 +4,7 @@ using oz.framework.policy;
 using oz.script.js;
 using oz.util;
 using DMClassID = oz.dm.meta.OZClassID;
+using OZCSVReader = oz.framework.cp.io.CsvFileReader;
 
 namespace oz.dm.meta
 {
@@ -93,7 +94,7 @@ namespace oz.dm.meta
 		public override void Init()
 		{
 			// NOTE: FIELDDELIMETER는 오타이므로 오타인 놈도 추가해서 처리
-			Vendor srcType = m_dataStore.IsHTTPStore ? Vendor.OZ : Vendor.Token;
+			Vendor srcType = m_dataStore.IsHTTPStore ? Vendor.Http : Vendor.File;
 
 			bool hasOwnDataSource;
 			IStringDictionary dataSource = this.m_dataStore.GetDataSourceAttribute(srcType, this.Attribute, out hasOwnDataSource);

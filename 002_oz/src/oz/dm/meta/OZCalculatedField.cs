@@ -5,6 +5,9 @@ using oz.framework.policy;
 using oz.util;
 using FieldClassID = oz.dm.meta.OZClassID;
 using IScriptText = oz.dm.meta.ICDATAHoldable;
+using RawField = oz.dm.mid.RawField;
+using OZScriptException = oz.script.js.OZScriptException;
+using OZAviator1 = oz.dm.meta.script.ODIScript;
 
 namespace oz.dm.meta {
 
@@ -172,7 +175,7 @@ namespace oz.dm.meta {
 					// on every read.
 					if(m_script == null) {
 						m_script = new OZAviator1(DataModule, null, "CalculatedField", m_expression);
-						m_script.AddGlobalObjects();
+						m_script.Compile();
 					}
 
 					m_script.Interpret();
@@ -183,11 +186,11 @@ namespace oz.dm.meta {
 					return result;
 				} catch(OZScriptException ex) {
 					String message = "[Script : "+m_expression+"] Script error. ";
-					OZComponent.log.Error(oz.dm.util.OZUtils.CreateMessage(DataModule.ODIFileName, Name, message), ex);
+					OZComponent.log.Error(zikZ.CreateMessage(DataModule.ODIFileName, Name, message), ex);
 					throw SecureLevelFactory.GetOZBindException(Name, message);
 				} catch(Exception ex) {
 					String errorMessage = "[Script : "+m_expression+"] Script error. ";
-					OZComponent.log.Error(oz.dm.util.OZUtils.CreateMessage(DataModule.ODIFileName, Name, errorMessage), ex);
+					OZComponent.log.Error(zikZ.CreateMessage(DataModule.ODIFileName, Name, errorMessage), ex);
 					throw SecureLevelFactory.GetOZBindException(Name, errorMessage);
 				}
             }

@@ -1,12 +1,14 @@
 using System;
 
 using oz.framework.db;
-using oz.framework.cpext;
+// using oz.framework.cpext; (no such namespace in this product; nothing from it is used)
 using oz.framework.errorcode;
 using oz.framework.policy;
 using oz.script.js;
 using oz.util;
 using OZCID = oz.dm.meta.OZClassID;
+using ShadowDataSet = oz.dm.mid.ClientDataSet;
+using OZEventID = oz.dm.EventID;
 
 namespace oz.dm.meta
 {

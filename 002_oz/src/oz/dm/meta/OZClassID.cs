@@ -64,7 +64,7 @@ namespace oz.dm.meta
 		CALCULATEFIELDEX		= 303,
 		IncludedField			= 304,
 		FileDataField			= 305,
-		DataFormField			= 306,
+		DataFormField			= 304,
 		DynamicSqlMarkField		= 307,
 		XMLExField				= 308,
 		NoSqlField				= 309,

@@ -41,6 +41,7 @@ namespace oz.dm.meta
 		private int m_concurrentFirstRow;
 		private bool m_isDynamicSetSource;
 		private bool m_hidden;
+		private bool m_isShadowSetSource;
 		private BindingType m_bindType = BindingType.Batch;
 		private oz.dm.mid.DataSet m_boundSet;
 		private DataSetGroup m_boundGroup;
@@ -120,6 +121,8 @@ namespace oz.dm.meta
 		public OZDataStore DataStore
 		{
 			get { return m_dataStore; }
+			// Like AttachStore: the set is not registered with the module.
+			internal set { m_dataStore = value; }
 		}
 
 		/// <summary>
@@ -216,6 +219,15 @@ namespace oz.dm.meta
 		{
 			get { return m_hidden; }
 			set { m_hidden = value; }
+		}
+
+		/// <summary>
+		/// Set by a shadow store whose rows come from this set; the shadow set re-reads the bound rows.
+		/// </summary>
+		public bool IsShadowSetSource
+		{
+			get { return m_isShadowSetSource; }
+			set { m_isShadowSetSource = value; }
 		}
 
 		public BindingType BindType

@@ -7,6 +7,7 @@ using oz.framework.log;
 using oz.framework.policy;
 using oz.framework.errorcode;
 using oz.util;
+using RawField = oz.dm.mid.RawField;
 
 namespace oz.dm.meta
 {
@@ -351,7 +352,7 @@ namespace oz.dm.meta
                 {
                     if (DataModule.ScriptModule.ExecuteEventID == 4001)
                     {
-                        throw new oz.framework.util.OZAPIException("Cannot find function IsCalculatedField");
+                        throw new oz.framework.api.OZAPIException("Cannot find function IsCalculatedField");
                     }
                 }
                 return this is OZCalculatedField;

@@ -2,10 +2,10 @@ using System;
 using System.Text;
 using System.Xml.XPath;
 
-using oz.db;
+// using oz.db; (no such namespace in this product; nothing from it is used)
 
 using oz.util;
-using oz.util.xml;
+// using oz.util.xml; (no such namespace in this product; nothing from it is used)
 
 using oz.dm;
 
@@ -16,6 +16,7 @@ using oz.script.js;
 using oz.script;
 using zLcZ = oz.dm.meta.OZClassID;
 using zSbZ = oz.dm.meta.ICDATAHoldable;
+using zrjZ = oz.dm.meta.script.ODIScript;
 
 namespace oz.dm.meta
 {
@@ -74,10 +75,10 @@ namespace oz.dm.meta
             try
             {
                 m_script = new zrjZ(DataModule, null, Name, m_condition);
-                m_script.XPgq();
+                m_script.Compile();
                 m_script.Interpret();
 
-                return m_script.XDrq();
+                return m_script.Evaluate();
             }
             catch (Exception e)
             {

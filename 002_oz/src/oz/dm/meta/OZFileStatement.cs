@@ -4,7 +4,7 @@ using System.Xml.Xsl;
 using System.IO;
 using System.Collections;
 using oz.util;
-using oz.io;
+// using oz.io; (no such namespace in this product; nothing from it is used)
 using oz.framework.policy;
 using oz.framework.errorcode;
 using oz.framework.repositoryex;
@@ -14,6 +14,8 @@ using oz.framework.repositoryex.adapter.rdb;
 using oz.framework.log;
 using oz.udl;
 using UDLManager = UDLConfig;
+using ServerContext = zWjZ;
+using FrameworkException = oz.framework.cp.OZCPException;
 
 namespace oz.dm.meta
 {

@@ -5,6 +5,7 @@ using oz.dm.mid;
 using oz.framework.cp.io;
 using ClassID = oz.dm.meta.OZClassID;
 using IQueryTextHolder = oz.dm.meta.ICDATAHoldable;
+using RDBMergeExecutor = oz.sql.query.SelectFilter;
 
 
 namespace oz.dm.meta
@@ -71,7 +72,7 @@ namespace oz.dm.meta
 			RDBMergeExecutor executor =
 				new RDBMergeExecutor(mdstore, _query);
 			// Rows returned are capped at MaxRow.
-			return executor.Execute().GetResult(MaxRow);
+			return executor.parseSelect().GetResult(MaxRow);
 		}
 	}
 }

@@ -5,6 +5,7 @@ using oz.framework.cp.io;
 using oz.framework.policy;
 using oz.util;
 using ClassID = oz.dm.meta.OZClassID;
+using SubjectDataSet = oz.dm.mid.ClientDataSet;
 
 namespace oz.dm.meta
 {

@@ -4,6 +4,8 @@ using System.Data;
 using oz.util;
 using oz.framework.errorcode;
 using oz.dm.meta;
+using OZErrDesc = zikZ;
+using OZParamReader = oz.dm.mid.reader.SingleRowDataReader;
 
 namespace oz.dm.meta
 {

@@ -7,6 +7,11 @@ using oz.framework.policy;
 using oz.script.js;
 using oz.util;
 using DMClassID = oz.dm.meta.OZClassID;
+using OZPivotingDataReader = PivotingDataReader;
+using LogMessageFactory = zikZ;
+using OZDynamicSetDataReader = DataSetReader;
+using OZDynamicSetReader = znbZ;
+using OZDynamicSetRow = oz.dm.mid.ClientDataSet;
 
 namespace oz.dm.meta
 {
@@ -86,7 +91,7 @@ namespace oz.dm.meta
 			bool hasOwnDataSource;
 			// Reads the source dataset's attributes. Note the vendor choice: Token for file
 			// stores, VALNOLIN otherwise.
-			IStringDictionary dataSource = m_dataStore.GetDataSourceAttribute(DataStore.IsFileStore ? Vendor.Token : Vendor.OZ, this.m_sourceDataSet.Attribute, out hasOwnDataSource);
+			IStringDictionary dataSource = m_dataStore.GetDataSourceAttribute(DataStore.IsFileStore ? Vendor.File : Vendor.Http, this.m_sourceDataSet.Attribute, out hasOwnDataSource);
 		
 			if (!hasOwnDataSource)
 			{

@@ -8,6 +8,7 @@ using oz.framework.errorcode;
 using oz.framework.policy;
 using ComponentClassID = oz.dm.meta.OZClassID;
 using ITypedText = oz.dm.meta.ICDATAHoldable;
+using OZErrorMessage = zikZ;
 
 namespace oz.dm.meta
 {

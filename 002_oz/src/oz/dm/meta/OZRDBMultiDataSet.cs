@@ -10,6 +10,7 @@ using oz.dm.mid;
 using oz.script.js;
 using ClassID = oz.dm.meta.OZClassID;
 using IMultiDataSet = oz.dm.meta.OZMultiDataSet;
+using OZLogMessage = zikZ;
 
 namespace oz.dm.meta
 {

@@ -12,6 +12,8 @@ using oz.uds;
 using oz.util;
 using OZModuleContext = zWjZ;
 using OZDBQuery = oz.dm.meta.OZPreQuery;
+using OZStringDictionary = oz.util.HashStringDictionary;
+using BareServerConnectionManager = oz.server.PreviewConnectionManager;
 
 namespace oz.dm.meta
 {

@@ -3,6 +3,8 @@ using oz.framework.errorcode;
 using oz.framework.exception;
 using oz.framework.policy;
 using oz.sql;
+using DataSetTranslator = znbZ;
+using TranslatedDataSet = oz.dm.mid.ClientDataSet;
 
 namespace oz.dm.meta
 {
@@ -32,7 +34,7 @@ namespace oz.dm.meta
             else if (OZBindingState.BINDING == subjectDataSet.State)
             {
                 errorMesg = "Source set and master set should not have any relationship. ";
-                log.Error(OZErrorCode.MDUL_DM_GROUP_SAME_SOURCE_MASTER.CreateMessage(DataModule.ODIFileName, Name, errorMesg));
+                log.Error(zikZ.CreateMessage(OZErrorCode.MDUL_DM_GROUP_SAME_SOURCE_MASTER, DataModule.ODIFileName, Name, errorMesg));
                 throw SecureLevelFactory.GetOZBindException(OZErrorCode.MDUL_DM_GROUP_SAME_SOURCE_MASTER, Name, errorMesg);
             }
 
@@ -72,7 +74,7 @@ namespace oz.dm.meta
             else if (OZBindingState.BINDING == subjectDataSet.State)
             {
                 string errorMesg = "Source set and master set should not have any relationship. ";
-                log.Error(OZErrorCode.MDUL_DM_GROUP_SAME_SOURCE_MASTER.CreateMessage(DataModule.ODIFileName, Name, errorMesg));
+                log.Error(zikZ.CreateMessage(OZErrorCode.MDUL_DM_GROUP_SAME_SOURCE_MASTER, DataModule.ODIFileName, Name, errorMesg));
                 throw SecureLevelFactory.GetOZBindException(OZErrorCode.MDUL_DM_GROUP_SAME_SOURCE_MASTER, Name, errorMesg);
             }
             try

@@ -14,6 +14,8 @@ using oz.framework.policy;
 using oz.framework.errorcode;
 using ClassID = oz.dm.meta.OZClassID;
 using UDLManager = UDLConfig;
+using OZLogMessage = zikZ;
+using ServerContext = zWjZ;
 
 namespace oz.dm.meta
 {

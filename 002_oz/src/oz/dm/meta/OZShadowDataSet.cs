@@ -8,6 +8,7 @@ using oz.script.js;
 using oz.util;
 using OZShadowDataReader = OZServer.Jdbc.ShadowDataReader;
 using IScriptTextContainer = oz.dm.meta.ICDATAHoldable;
+using OZClientDataSet = oz.dm.mid.ClientDataSet;
 
 namespace oz.dm.meta
 {

@@ -6,6 +6,8 @@ using oz.framework.policy;
 using System.Collections;
 using oz.util;
 using oz.script.js;
+using OZClientDataSet = oz.dm.mid.ClientDataSet;
+using ErrorCodeFormat = zikZ;
 
 namespace oz.dm.meta
 {

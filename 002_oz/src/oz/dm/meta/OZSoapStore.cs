@@ -16,6 +16,8 @@ using oz.framework.ds;
 using oz.script.js;
 using ComponentClassID = oz.dm.meta.OZClassID;
 using UDLManager = UDLConfig;
+using OZErrorMessage = zikZ;
+using UDLContext = zWjZ;
 
 namespace oz.dm.meta
 {

@@ -11,6 +11,9 @@ using oz.dm.meta.param;
 using ClassID = oz.dm.meta.OZClassID;
 using Reader = XmlExReader;
 using ISbHandler = oz.dm.meta.ICDATAHoldable;
+using OZLogMessage = zikZ;
+using OZDataField = oz.dm.meta.OZXMLExField;
+using OZXsltParam = oz.dm.meta.script.ODIScript;
 
 namespace oz.dm.meta
 {

@@ -16,6 +16,11 @@ using oz.util;
 using oz.script.js;
 using ObjectID = oz.dm.meta.OZClassID;
 using UDLManager = UDLConfig;
+using ErrorMessageBuilder = zikZ;
+using OZWebRequest = WebRequestHelper;
+using StreamUtil = IOUtil;
+using UDLContext = zWjZ;
+using OZFileNotFoundException = System.IO.FileNotFoundException;
 
 namespace oz.dm.meta
 {

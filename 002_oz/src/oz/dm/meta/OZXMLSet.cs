@@ -2,6 +2,7 @@ using oz.framework.ds;
 using oz.script.js;
 using oz.util;
 using DMClassID = oz.dm.meta.OZClassID;
+using OZXMLReader = XmlSetReader;
 namespace oz.dm.meta
 {
 	using System.Data;
@@ -46,14 +47,14 @@ namespace oz.dm.meta
 		public OZXMLSet() : base() {  }
 
 		/// <summary>
-		/// HTTP stores read source attributes as Vendor.OZ and all others as Vendor.Token. The node
+		/// HTTP stores read source attributes as Vendor.Http and all others as Vendor.File. The node
 		/// names are cached for GetDataReader. The statement is set up from the dataset's own
 		/// source when it has one, otherwise from the statement's attributes.
 		/// </summary>
 		public override void Init()
 		{
 			bool hasOwnDataSource;
-			IStringDictionary dataSource = m_dataStore.GetDataSourceAttribute(m_dataStore.IsHTTPStore ? Vendor.OZ : Vendor.Token, this.Attribute, out hasOwnDataSource);
+			IStringDictionary dataSource = m_dataStore.GetDataSourceAttribute(m_dataStore.IsHTTPStore ? Vendor.Http : Vendor.File, this.Attribute, out hasOwnDataSource);
 			this._setName = dataSource["DATASETNODENAME"];
 			this._recordName = dataSource["RECORDNODENAME"];
 			m_statement.SetupDataSource(hasOwnDataSource ? dataSource : m_statement.Attribute);

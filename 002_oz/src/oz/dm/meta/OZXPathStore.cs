@@ -32,14 +32,14 @@ namespace oz.dm.meta
 					this.m_namespaceMngr = new XmlNamespaceManager(source.NameTable);
 					if (!OZString.IsNullOrEmpty(this.Namespaces))
 					{
-						zwkZ zwkZ = new zwkZ(this.Namespaces, " '=");
-						while (zwkZ.XwBq())
+						OZStringTokenizer tokenizer = new OZStringTokenizer(this.Namespaces, " '=");
+						while (tokenizer.HasMoreTokens())
 						{
-							string text = zwkZ.XyBq();
+							string text = tokenizer.NextToken();
 							if (text.StartsWith("xmlns:"))
 							{
 								text = text.Substring("xmlns:".Length);
-								string text2 = zwkZ.XyBq();
+								string text2 = tokenizer.NextToken();
 								this.m_namespaceMngr.AddNamespace(text, text2);
 								if (OZComponent.log.IsDebugEnabled)
 								{

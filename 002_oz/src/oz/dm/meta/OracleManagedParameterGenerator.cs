@@ -1,5 +1,7 @@
 using System;
 using System.Data;
+using ReflectionUtil = oz.dms.ReflectionUtility;
+using ServerContext = zWjZ;
 
 namespace oz.dm.meta
 {

@@ -1,3 +1,7 @@
+using OZUserDataSet = UDLDataSet;
+using XMLScript = oz.dm.meta.OZScriptEventScript;
+using OZIncludedDataSet = oz.dm.meta.OZIncludeDataSet;
+using OZIncludedField = oz.dm.meta.OZDataFormField;
 namespace oz.dm.meta
 {
 	/// <summary>

@@ -9,6 +9,9 @@ using oz.framework.policy;
 using oz.dm;
 using oz.util;
 using zGcZ = RecordInfo;
+using zskZ = IOUtil;
+using zxkZ = MonitorHelper;
+using zybZ = DataSetReader;
 
 namespace oz.dm.mid 
 {

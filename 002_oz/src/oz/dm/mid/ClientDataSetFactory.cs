@@ -1,5 +1,7 @@
 using System;
 using oz.dm;
+using zFbZ = RealTimeDataSet;
+using zubZ = CompletedDataSet;
 
 namespace oz.dm.mid
 {

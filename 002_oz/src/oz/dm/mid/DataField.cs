@@ -5,6 +5,7 @@ using oz.dm;
 using oz.framework.cp.io;
 using oz.framework.db;
 using oz.util;
+using zskZ = IOUtil;
 
 namespace oz.dm.mid
 {

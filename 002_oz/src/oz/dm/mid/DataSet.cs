@@ -9,6 +9,9 @@ using oz.framework.db;
 using oz.framework.errorcode;
 using oz.framework.policy;
 using oz.util;
+using zskZ = IOUtil;
+using zkkZ = BufPool;
+using zGcZ = RecordInfo;
 
 namespace oz.dm.mid
 {

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using oz.framework.cp.io;
 using DataSetMetaInfo = zFcZ;
+using DataSetFactory = oz.framework.mid.DataSetFactory;
 
 namespace oz.dm.mid {
     /// <summary>

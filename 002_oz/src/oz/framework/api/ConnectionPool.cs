@@ -1,6 +1,7 @@
 using oz.framework.cp.message;
 using oz.framework.db;
 using oz.util;
+using ConnectionPoolStatus = valnolin.framework.db.ConnectionPoolStatus;
 
 namespace oz.framework.api
 {

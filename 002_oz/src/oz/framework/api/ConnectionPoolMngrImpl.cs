@@ -2,6 +2,7 @@ using oz.framework.cp.message;
 using oz.framework.db;
 using oz.util;
 using ServerApiImpl = ServerConnector;
+using ConnectionPoolStatus = valnolin.framework.db.ConnectionPoolStatus;
 
 namespace oz.framework.api
 {

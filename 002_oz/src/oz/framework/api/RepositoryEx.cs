@@ -40,7 +40,7 @@ namespace oz.framework.api
 
 		public void Reload()
 		{
-			_api.Reload();
+			_api.ReloadRepository();
 		}
 
 		public void SetConfiguration(System.Collections.Specialized.NameValueCollection conf)
@@ -469,42 +469,42 @@ namespace oz.framework.api
 		/// </summary>
 		public bool ModifyUserAuthorityToItem(string userID, string itemID, oz.framework.repository.Authority permission)
 		{
-			return _api.ModifyAuthority(oz.framework.repository.Subject.USER, oz.framework.repository.ObjectType.ITEM, userID, itemID, permission);
+			return _api.ModifyAuthority(OwnerType.User, TargetType.Item, userID, itemID, permission);
 		}
 
 		public bool ModifyUserAuthorityToCategory(string userID, string categoryID, oz.framework.repository.Authority permission)
 		{
-			return _api.ModifyAuthority(oz.framework.repository.Subject.USER, oz.framework.repository.ObjectType.CATEGORY, userID, categoryID, permission);
+			return _api.ModifyAuthority(OwnerType.User, TargetType.Category, userID, categoryID, permission);
 		}
 
 		public bool ModifyGroupAuthorityToItem(string groupID, string itemID, oz.framework.repository.Authority permission)
 		{
-			return _api.ModifyAuthority(oz.framework.repository.Subject.GROUP, oz.framework.repository.ObjectType.ITEM, groupID, itemID, permission);
+			return _api.ModifyAuthority(OwnerType.Group, TargetType.Item, groupID, itemID, permission);
 		}
 
 		public bool ModifyGroupAuthorityToCategory(string groupID, string categoryID, oz.framework.repository.Authority permission)
 		{
-			return _api.ModifyAuthority(oz.framework.repository.Subject.GROUP, oz.framework.repository.ObjectType.CATEGORY, groupID, categoryID, permission);
+			return _api.ModifyAuthority(OwnerType.Group, TargetType.Category, groupID, categoryID, permission);
 		}
 
 		public oz.framework.repository.Authority GetUserAuthorityToItem(string userID, string itemID)
 		{
-			return _api.GetAuthority(oz.framework.repository.Subject.USER, oz.framework.repository.ObjectType.ITEM, userID, itemID);
+			return _api.GetAuthority(OwnerType.User, TargetType.Item, userID, itemID);
 		}
 
 		public oz.framework.repository.Authority GetUserAuthorityToCategory(string userID, string categoryID)
 		{
-			return _api.GetAuthority(oz.framework.repository.Subject.USER, oz.framework.repository.ObjectType.CATEGORY, userID, categoryID);
+			return _api.GetAuthority(OwnerType.User, TargetType.Category, userID, categoryID);
 		}
 
 		public oz.framework.repository.Authority GetGroupAuthorityToItem(string groupID, string itemID)
 		{
-			return _api.GetAuthority(oz.framework.repository.Subject.GROUP, oz.framework.repository.ObjectType.ITEM, groupID, itemID);
+			return _api.GetAuthority(OwnerType.Group, TargetType.Item, groupID, itemID);
 		}
 
 		public oz.framework.repository.Authority GetGroupAuthorityToCategory(string groupID, string categoryID)
 		{
-			return _api.GetAuthority(oz.framework.repository.Subject.GROUP, oz.framework.repository.ObjectType.CATEGORY, groupID, categoryID);
+			return _api.GetAuthority(OwnerType.Group, TargetType.Category, groupID, categoryID);
 		}
 
 		/// <summary>
@@ -513,22 +513,22 @@ namespace oz.framework.api
 		/// </summary>
 		public oz.framework.repositoryex.info.IGroupInfo[] GetGroupInfosOfItem(string itemID, oz.framework.repository.Authority permission)
 		{
-			return _api.GetGroupInfos(oz.framework.repository.ObjectType.ITEM, itemID, permission);
+			return _api.GetGroupInfos(TargetType.Item, itemID, permission);
 		}
 
 		public oz.framework.repositoryex.info.IGroupInfo[] GetGroupInfosOfCategory(string categoryID, oz.framework.repository.Authority permission)
 		{
-			return _api.GetGroupInfos(oz.framework.repository.ObjectType.CATEGORY, categoryID, permission);
+			return _api.GetGroupInfos(TargetType.Category, categoryID, permission);
 		}
 
 		public oz.framework.repositoryex.info.IUserInfo[] GetUserInfosOfItem(string itemID, oz.framework.repository.Authority permission)
 		{
-			return _api.GetUserInfos(oz.framework.repository.ObjectType.ITEM, itemID, permission);
+			return _api.GetUserInfos(TargetType.Item, itemID, permission);
 		}
 
 		public oz.framework.repositoryex.info.IUserInfo[] GetUserInfosOfCategory(string categoryID, oz.framework.repository.Authority permission)
 		{
-			return _api.GetUserInfos(oz.framework.repository.ObjectType.CATEGORY, categoryID, permission);
+			return _api.GetUserInfos(TargetType.Category, categoryID, permission);
 		}
 
 		/// <summary>
@@ -537,22 +537,22 @@ namespace oz.framework.api
 		/// </summary>
 		public oz.framework.repositoryex.info.ICategoryInfo[] GetCategoryInfosOfUser(string userID, string categoryID, oz.framework.repository.Authority permission)
 		{
-			return _api.GetCategoryInfos(oz.framework.repository.Subject.USER, userID, categoryID, permission);
+			return _api.GetCategoryInfos(OwnerType.User, userID, categoryID, permission);
 		}
 
 		public oz.framework.repositoryex.info.ICategoryInfo[] GetCategoryInfosOfGroup(string groupID, string categoryID, oz.framework.repository.Authority permission)
 		{
-			return _api.GetCategoryInfos(oz.framework.repository.Subject.GROUP, groupID, categoryID, permission);
+			return _api.GetCategoryInfos(OwnerType.Group, groupID, categoryID, permission);
 		}
 
 		public oz.framework.repositoryex.info.IItemInfo[] GetItemInfosOfUser(string userID, string categoryID, oz.framework.repository.Authority permission)
 		{
-			return _api.GetItemInfos(oz.framework.repository.Subject.USER, userID, categoryID, permission);
+			return _api.GetItemInfos(OwnerType.User, userID, categoryID, permission);
 		}
 
 		public oz.framework.repositoryex.info.IItemInfo[] GetItemInfosOfGroup(string groupID, string categoryID, oz.framework.repository.Authority permission)
 		{
-			return _api.GetItemInfos(oz.framework.repository.Subject.GROUP, groupID, categoryID, permission);
+			return _api.GetItemInfos(OwnerType.Group, groupID, categoryID, permission);
 		}
 
 		#endregion

@@ -1,5 +1,6 @@
 using System.IO;
 using System.Text;
+using Token = zDjZ;
 
 namespace oz.framework.cp
 {
@@ -78,24 +79,24 @@ namespace oz.framework.cp
 
             string retval = "Encountered \"";
             // currentToken is the last token consumed. The next one is the first unexpected token.
-            Token tok = currentToken.next;
+            Token tok = currentToken.xXcQ;
             for (int i = 0; i < maxSize; i++)
             {
                 if (i != 0)
                     retval += " ";
 
                 // Kind 0 is end of input. Its image is printed and echoing stops.
-                if (tok.kind == 0)
+                if (tok.xsVQ == 0)
                 {
                     retval += tokenImage[0];
                     break;
                 }
-                retval += AddEscapes(tok.image);
-                tok = tok.next;
+                retval += AddEscapes(tok.xuVQ);
+                tok = tok.xXcQ;
             }
 
-            retval = string.Concat(retval, "\" at line ", currentToken.next.beginLine,
-                                   ", column ", currentToken.next.beginColumn);
+            retval = string.Concat(retval, "\" at line ", currentToken.xXcQ.xoVQ,
+                                   ", column ", currentToken.xXcQ.xpVQ);
             retval = retval + "." + eol;
 
             if (expectedTokenSequences.Length == 1)

@@ -4,6 +4,7 @@ using oz.framework.cp.io;
 using oz.framework.db;
 using oz.util;
 using OZExceptionFactory = OZServiceExceptions;
+using OZCompressUtil = IOUtil;
 
 namespace oz.framework.dac {
 

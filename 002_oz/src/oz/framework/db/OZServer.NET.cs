@@ -1,6 +1,7 @@
 using oz.framework.db;
 using oz.framework.cp.io;
 using oz.util;
+using OZStringDictionary = oz.util.HashStringDictionary;
 
 namespace oz.framework.db
 {

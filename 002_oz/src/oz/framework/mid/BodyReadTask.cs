@@ -1,5 +1,6 @@
 using oz.framework.cp.io;
 using oz.dm.mid;
+using ClientDataModule = zwbZ;
 
 namespace oz.framework.mid
 {

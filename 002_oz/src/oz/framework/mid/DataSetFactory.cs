@@ -1,5 +1,7 @@
 using oz.dm.mid;
 using oz.dm;
+using DataSet4ByteArrayTransfer = oz.dm.mid.Base64DataSet;
+using DataSet4UTFTransfer = oz.dm.mid.UTFDataSet;
 
 namespace oz.framework.mid
 {

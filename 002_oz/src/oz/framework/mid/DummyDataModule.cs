@@ -4,6 +4,7 @@ using System.IO;
 using oz.framework.cp.io;
 using oz.dm.mid;
 using oz.util;
+using OZUtil = IOUtil;
 
 namespace oz.framework.mid
 {

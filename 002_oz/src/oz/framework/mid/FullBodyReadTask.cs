@@ -1,6 +1,7 @@
 using System;
 using oz.dm.mid;
 using oz.util;
+using OZPool = BufPool;
 
 namespace oz.framework.mid
 {
@@ -19,7 +20,7 @@ namespace oz.framework.mid
 		{
 			dataStream.Close();
 			rawDataModule.Close();
-			clientDataModule.MarkCompleted();
+			clientDataModule.BindingCompleted();
 		}
 		
 		#endregion
@@ -36,7 +37,7 @@ namespace oz.framework.mid
 			int n = 0;
 			int total = 0;
 			int bodySize = rawDataModule.BodySize;
-			byte[] buffer = OZPool.GetBuffer();
+			byte[] buffer = OZPool.XtAq();
 			try
 			{
 				// The checking Success has already carried out by a caller.
@@ -57,7 +58,7 @@ namespace oz.framework.mid
 
 					if(n < 0)
 					{
-						clientDataModule.MarkFailed();
+						clientDataModule.ThreadFailure();
 						return;
 					}
 
@@ -72,7 +73,7 @@ namespace oz.framework.mid
 			}
 			catch(Exception)
 			{
-				clientDataModule.MarkFailed();
+				clientDataModule.ThreadFailure();
 			}
 			finally
 			{

@@ -1,5 +1,6 @@
 using System;
 using oz.framework.errorcode;
+using FrameworkException = oz.framework.cp.OZCPException;
 
 namespace oz.framework.mid
 {

@@ -2,6 +2,8 @@ using System;
 using oz.framework.cp.io;
 using oz.framework;
 using oz.util;
+using OZFxVersion = oz.framework.version.ServerVersion;
+using OZDSProtocolVersion = zQcZ;
 
 namespace oz.framework.monitor
 {

@@ -4,6 +4,7 @@ using zpkZ = oz.dms.ReflectionUtility;
 using zZbZ = oz.framework.cp.OZCPRequestException;
 using zQbZ = oz.dm.meta.OZRDBMultiDataSet;
 using zvcZ = oz.server.PreviewConnectionManager;
+using zJcZ = OZFieldException;
 namespace oz.framework.net
 {
     using oz.dm;
@@ -583,7 +584,7 @@ namespace oz.framework.net
                     this.dataModule.DataSets[i].State = oz.dm.OZBindingState.EMPTY;
                 }
                 queues[set.Name] = this.GetPreviewData(set.Name, maxRow, boundFields, out javaScriptLogs, num2 == count);
-                this.dataModule.ScriptModule.XNgq();
+                this.dataModule.ScriptModule.ResetExecuteFlags();
                 builder.Append(javaScriptLogs);
                 builder.Append(Environment.NewLine);
                 num2++;

@@ -22,7 +22,7 @@ namespace oz.framework.odm
 			OZODIItem[] dst = new OZODIItem[m_items.Length];
 			for (int i = 0; i < dst.Length; i++)
 			{
-				dst[i] = new OZODIItem(m_items[i].CategoryName, m_items[i].Name, m_items[i].ODIName, m_items[i].Xlnq());
+				dst[i] = new OZODIItem(m_items[i].CategoryName, m_items[i].Name, m_items[i].ODIName, m_items[i].GetODIParameters());
 			}
 			return dst;
 		}

@@ -10,6 +10,7 @@ using oz.framework.log;
 using oz.framework.udr;
 using OZConfiguration = PropertiesConfigurationFile;
 using OZServerRuntime = zWjZ;
+using OZStringDictionary = oz.util.IStringDictionary;
 
 namespace oz.framework.udr
 {

@@ -9,6 +9,9 @@ using oz.framework.db;
 using oz.util;
 using oz.framework.log;
 using System.Collections;
+using OZDataServiceConfig = oz.server.OZService;
+using OZServerImpl = zWjZ;
+using ODIParser = oz.server.ODILoader;
 
 namespace oz.framework.ws
 {
@@ -293,7 +296,7 @@ namespace oz.framework.ws
 
 			for (int i = 0; i < dss.Count; i++)
 			{
-				OZDataSet ds = dss[i];
+				oz.dm.meta.OZDataSet ds = dss[i];
 
 				OZFieldCollection fs = ds.DataFields;
 				OZFieldCollection cfs = ds.CalculatedFields;

@@ -78,7 +78,7 @@ namespace oz.script.js
 		internal void Release() 
 		{ 
 			Script.Close();
-			Marshal.ReleaseComObject(Engine); 
+			if (Marshal.IsComObject(Engine)) Marshal.ReleaseComObject(Engine); 
 		} 
 
 		internal void AddGlobalItem(string name, object instance) 

@@ -6,6 +6,10 @@ using System.Data.Common;
 using System.Data.OleDb;
 using System.Data.SqlClient;
 using System.Data.OracleClient;
+using ManagedOracleParameterGenerator = oz.dm.meta.OracleManagedParameterGenerator;
+using JSWrapperMethodInfo = Chain;
+using JSWrapperPropertyInfo = PropertyChain;
+using OZScriptArray = OZServer.JScript.ClientQuery;
 /// <summary>
 /// Turns each source row into one row per source field, with the columns ROWIDX, COLUMN and VALUE.
 /// </summary>

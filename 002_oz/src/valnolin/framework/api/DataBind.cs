@@ -1,6 +1,7 @@
 using valnolin.framework.cp.message;
-using valnolin.util;
+using oz.util;
 using _OZFrameworkAPI = ServerConnector;
+using OZFrameworkConst = oz.framework.cp.message.OZFrameworkConst;
 
 namespace valnolin.framework.api
 {

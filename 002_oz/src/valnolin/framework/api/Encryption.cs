@@ -1,6 +1,7 @@
 using System;
-using valnolin.util;
+using oz.util;
 using valnolin.framework.db;
+using Auth = oz.framework.db.Auth;
 
 namespace valnolin.framework.api
 {
@@ -22,7 +23,7 @@ namespace valnolin.framework.api
 		public static bool Encrypt( string src, out string result )
 		{
 			// On failure, result holds an error message instead of the encrypted text.
-			if( src.IsNullOrEmpty() )
+			if( OZString.IsNullOrEmpty( src ) )
 			{
 				result	= "Source string is null or empty." ;
 				return false ;

@@ -2,9 +2,13 @@ using System.Collections;
 using System.IO ;
 
 using valnolin.framework.cp.message;
-using valnolin.util;
-using valnolin.framework.odm ;
+using oz.util;
+using oz.framework.odm;
 using _OZFrameworkAPI = ServerConnector;
+using IReportInfo = oz.framework.api.IReportInfo;
+using OZParameter = oz.framework.odm.OZParameter;
+using OZFrameworkConst = oz.framework.cp.message.OZFrameworkConst;
+using StreamUtil = IOUtil;
 
 namespace valnolin.framework.api
 {
@@ -283,6 +287,7 @@ namespace valnolin.framework.api
 		{
 			FrameworkRequestModule req = new FrameworkRequestModule();
 			fillEssentialInformation(req, OZFrameworkConst.ADD_ODI_PARAM);
+			req.ODI = odiName;
 			req.ReportName = itemName;
 			req.ReportCategory = categoryName;
 			req.Dictionary = parameters;
@@ -380,8 +385,8 @@ namespace valnolin.framework.api
 			req.ODMCategory = odmCategory;
 			req.ODIQName = odiName;
 			FrameworkResponseODM response = (FrameworkResponseODM)Process(req);
-			// Returns only the ODIParameter part of the response's OZReportParameter.
-			return response.OZReportParameter.ODIParameter ;
+			// Returns only the ODI's parameters, which the response carries as ODIParameter.
+			return response.ODIParameter ;
 		}
 
 		public OZODIItem[] GetOZQReportParameter(string odmCategory, string ozqItemName)

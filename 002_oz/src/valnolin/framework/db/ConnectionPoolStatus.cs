@@ -1,7 +1,8 @@
 using System;
 
-using valnolin.util;
-using valnolin.framework.cp.io;
+using oz.util;
+using oz.framework.cp.io;
+using oz.framework.db;
 
 
 namespace valnolin.framework.db
@@ -51,7 +52,7 @@ namespace valnolin.framework.db
 		/// Write-only property. The stored text is read back through ErrorMessage.
 		/// </summary>
 		public Exception Error			{ set { m_error = value.GetType().Name + " : " + value.Message ; } }
-		public string	 StatusString	{ get { return ((Enum)m_status).GetDescription() ; } }
+		public string	 StatusString	{ get { return OZString.GetDescription((Enum)m_status) ; } }
 
 		public int FreeConnectionCount
 		{

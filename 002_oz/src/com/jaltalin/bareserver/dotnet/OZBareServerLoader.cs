@@ -26,7 +26,7 @@ namespace com.jaltalin.bareserver.dotnet
         /// </summary>
         public void Start(ref int preferredPort, bool leaveLog)
         {
-            preferredPort = OZServer.StartBareServer(preferredPort, leaveLog, "", "");
+            preferredPort = oz.server.OZServer.StartBareServer(preferredPort, leaveLog, "", "");
         }
 
         /// <summary>
@@ -35,7 +35,7 @@ namespace com.jaltalin.bareserver.dotnet
         /// </summary>
         public void Start(string bareservertype, ref int preferredPort, bool leaveLog, string tempPath = "")
         {
-            preferredPort = OZServer.StartBareServer(preferredPort, leaveLog, "", "");
+            preferredPort = oz.server.OZServer.StartBareServer(preferredPort, leaveLog, "", "");
         }
 
         public string GetBareRepositoryRoot()

@@ -27,12 +27,12 @@ namespace com.jaltalin.bareserver.dotnet
 		public void Start(ref int preferredPort, bool leaveLog)
 		{
 			// The port returned by StartBareServer replaces preferredPort for the caller.
-			preferredPort = OZServer.StartBareServer(preferredPort, leaveLog, "","");
+			preferredPort = oz.server.OZServer.StartBareServer(preferredPort, leaveLog, "","");
 		}
 
 		public void Start(string bareservertype, ref int preferredPort, bool leaveLog, string tempPath = "")
 		{
-			preferredPort = OZServer.StartBareServer(preferredPort, leaveLog, "","");
+			preferredPort = oz.server.OZServer.StartBareServer(preferredPort, leaveLog, "","");
 		}
 
 		public String GetBareRepositoryRoot()
@@ -73,7 +73,7 @@ namespace com.jaltalin.bareserver.dotnet
 			{
 				z4fZ.UseEform = isEform;
 
-				z4fZ.xlJQ = 1;
+				z4fZ.SettingChangedFlag = 1;
 				
 				log.Debug("Changing E-Form setting : " + isEform);
 			}
@@ -93,17 +93,17 @@ namespace com.jaltalin.bareserver.dotnet
 
 		public void setExportBindingPreview(String param, String paramSep, String previewType, String tempPath, bool isIE)
 		{
-			OZServer.setExportBindingPreview(param, paramSep, previewType, tempPath, isIE);
+			oz.server.OZServer.setExportBindingPreview(param, paramSep, previewType, tempPath, isIE);
 		}
 		
 		public String setExportBindingPreviewReturn(String param, String paramSep, String previewType, String tempPath, bool isIE)
 		{
-			return OZServer.setExportBindingPreviewReturn(param, paramSep, previewType, tempPath, isIE);
+			return oz.server.OZServer.setExportBindingPreviewReturn(param, paramSep, previewType, tempPath, isIE);
 		}
 		
 		public bool isAliveThread(String threadID)
 		{
-			return OZServer.isAliveThread(threadID);
+			return oz.server.OZServer.isAliveThread(threadID);
 		}
 	}
 }

@@ -48,7 +48,7 @@ namespace com.jaltalin.bareserver.dotnet
 		{
 			// The port returned by StartBareServer is written back into preferredPort, so a COM
 			// caller that passes 0 or -1 receives the port value the server returns.
-			preferredPort = OZServer.StartBareServer(preferredPort, leaveLog, "", "");
+			preferredPort = oz.server.OZServer.StartBareServer(preferredPort, leaveLog, "", "");
 		}
 
         /// <summary>
@@ -58,7 +58,7 @@ namespace com.jaltalin.bareserver.dotnet
         public void Start(string bareservertype, ref int preferredPort, bool leaveLog, string tempPath = "")
         {
             // As in the other overload, the returned port replaces the caller's value.
-            preferredPort = OZServer.StartBareServer(preferredPort, leaveLog, bareservertype, tempPath);
+            preferredPort = oz.server.OZServer.StartBareServer(preferredPort, leaveLog, bareservertype, tempPath);
         }
 
         /// <summary>

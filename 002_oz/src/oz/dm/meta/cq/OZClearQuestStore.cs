@@ -42,13 +42,13 @@ namespace oz.dm.meta.cq
             }
             finally
             {
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(_session);
+                System.Runtime.InteropServices.Marshal.ReleaseComObject(_session is ClearQuestSession ? ((ClearQuestSession)_session).ComObject : _session);
             }
         }
 
         public override void Init()
         {
-            if (!OZSystem.IsBareServer && !ProductManager.ProductManager.ClearQuestInService)
+            if (!OZSystem.IsBareServer && !oz.server.OZService.ClearQuestInService)
                 throw SecureLevelFactory.GetOZBindException(
                     OZErrorCode.MNGR_LICENSE_NOT_SUPPORTED_SERVICE
                     , Name

@@ -189,6 +189,7 @@ namespace oz.dm.meta.cq
 	{
 		Query = 0,
 		Chart = 1,
-		Report = 2
+		Report = 2,
+		RecordID = 3
 	}
 }

@@ -5,6 +5,7 @@ using System.Xml;
 using oz.framework.repository;
 using oz.framework.log;
 using oz.framework.policy;
+using OZItemHeader = oz.framework.data.item.ItemFileHeader;
 
 namespace oz.dm.meta.querylanguage
 {

@@ -1,3 +1,4 @@
+using ErrorMessageDetailImp = zikZ;
 namespace oz.framework.cp.io
 {
 	using System;

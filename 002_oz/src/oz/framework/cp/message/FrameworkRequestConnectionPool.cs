@@ -1,13 +1,13 @@
 using System;
 
 using oz.framework.cp.io;
-using oz.framework.cm.topic;
 using oz.framework.db;
 using oz.util;
 
-using zWjZ.Repository2;
 using zmkZ = OZServiceExceptions;
 using zseZ = OZMessage;
+using ConnectionPoolStatus = valnolin.framework.db.ConnectionPoolStatus;
+using zskZ = IOUtil;
 
 namespace oz.framework.cp.message{
 
@@ -37,7 +37,7 @@ namespace oz.framework.cp.message{
 
             // Checked before the response is built. Non-administrators get NotPermissionException
             // and no pool is read or changed.
-            if(!User.IsAdministrator(session, Repository.GetUserName(session))){
+            if(!zWjZ.Repository2.User.IsAdministrator(session, zWjZ.Repository2.Repository.GetUserName(session))){
                 throw zmkZ.NotPermissionException;
             }
 
@@ -53,11 +53,11 @@ namespace oz.framework.cp.message{
                     break;
 
                 case OZFrameworkConst.GET_POOL_STATUS_LIST:
-                    response.PoolStatuses = zWjZ.ConnectionManager.Xgiq();
+                    response.PoolStatuses = zWjZ.ConnectionManager.GetPoolStatuses();
                     break;
 
                 case OZFrameworkConst.GET_POOL_INFO_LIST:
-                    response.PoolInfos = zWjZ.ConnectionManager.Xfiq();
+                    response.PoolInfos = zWjZ.ConnectionManager.GetPoolInfos();
                     break;
 
                 case OZFrameworkConst.SAVE:

@@ -149,10 +149,39 @@ namespace oz.framework.cp.message
 					response.DataModuleVersion = zQcZ.Streaming;
 					break;
 
+				case OZFrameworkConst.GET_USDM:
+					response.DataModule = readScheduledDataModule();
+					response.DataModuleType = DataModuleType.Normal;
+					break;
+
 				default:
 					throw OZServiceExceptions.UnknownServiceException;
 			}
 			return response;
+		}
+
+		/// <summary>
+		/// A stored (scheduled) data module: ItemName is its file name, relative to CategoryName
+		/// unless it starts with "/", inside the scheduled data module storage.
+		/// </summary>
+		private oz.dm.mid.DataModule readScheduledDataModule()
+		{
+			string fileName = m_itemName;
+			if (OZString.IsNullOrEmpty(fileName) || fileName.Replace('\\', '/').IndexOf("..") >= 0)
+			{
+				throw new ArgumentException("Invalid data module file name; " + fileName);
+			}
+			if (!fileName.StartsWith("/"))
+			{
+				fileName = OZString.MakeFilePath(m_categoryName, fileName);
+			}
+			long modifiedTime = 0;
+			oz.dm.mid.DataModule dm = zWjZ.SDMManager.ReadScheduledDataModule(fileName, ref modifiedTime);
+			if (dm == null)
+			{
+				throw new FileNotFoundException("Cannot find the data module file; " + fileName);
+			}
+			return dm;
 		}
 
 		private OZDataModule loadODI(object session)

@@ -1,6 +1,7 @@
 using System;
 using zmkZ = OZServiceExceptions;
 using zseZ = OZMessage;
+using zLjZ = LogManagerException;
 
 namespace oz.framework.cp.message
 {

@@ -92,7 +92,7 @@ namespace oz.framework.cp.message
 				case OZFrameworkConst.GET_DATASOURCE_ALIAS_LIST:
 					break;
 				case OZFrameworkConst.GET_DATASOURCE_PROPERTY_LIST:
-					res.Dictionary = OZServerContext.DataSourceManager.PropertyListDictionary;
+					res.Dictionary = OZServerContext.DataSourceManager.VendorAttributeNames;
 					break;
 				case OZFrameworkConst.ADD_DATASOURCE:
 					OZServerContext.DataSourceManager.Add(_dataSourceName, _dataSourceVendor, _properties);

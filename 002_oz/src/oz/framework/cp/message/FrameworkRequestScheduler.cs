@@ -9,6 +9,8 @@ using oz.util;
 using CPError = OZServiceExceptions;
 using OZCPResponse = OZMessage;
 using ServerContext = zWjZ;
+using OZManagerException = DataModuleManagerException;
+using ODIParser = oz.server.ODILoader;
 
 namespace oz.framework.cp.message
 {

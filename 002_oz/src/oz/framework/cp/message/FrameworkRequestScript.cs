@@ -2,10 +2,10 @@ using System;
 using System.Collections;
 using oz.framework.cp.io;
 using oz.script;
-using oz.script.ast;
 using oz.util;
 using CPError = OZServiceExceptions;
 using OZCPResponse = OZMessage;
+using StringArray = IOUtil;
 
 namespace oz.framework.cp.message
 {

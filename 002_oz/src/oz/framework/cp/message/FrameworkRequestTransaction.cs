@@ -15,6 +15,8 @@ using OZCPConstant = OZServiceExceptions;
 using OZCPResponse = OZMessage;
 using OZServerRuntime = zWjZ;
 using OZLicenseManager = oz.server.OZService;
+using OZEncryption = ServerCrypto;
+using OZODIParser = oz.server.ODILoader;
 
 namespace oz.framework.cp.message
 {
@@ -40,7 +42,32 @@ namespace oz.framework.cp.message
 		internal string[] filePaths;
 		internal bool[] compress;
 		internal ArrayList fileContent;
+		// "alias[count]" list of the connections the transaction used, for the service log.
+		private string m_dbConns = string.Empty;
 		#endregion
+
+		public override string DBConns
+		{
+			get { return m_dbConns; }
+		}
+
+		/// <summary>
+		/// Keeps the data module's connection counts as "alias[count]" joined by commas.
+		/// </summary>
+		private void setDBConns(OZDataModule dm)
+		{
+			Hashtable conns = dm.DBConns;
+			if (conns == null || conns.Count == 0)
+			{
+				return;
+			}
+			System.Text.StringBuilder sb = new System.Text.StringBuilder();
+			foreach (DictionaryEntry entry in conns)
+			{
+				sb.Append(',').Append(entry.Key).Append('[').Append(entry.Value).Append(']');
+			}
+			m_dbConns = sb.ToString(1, sb.Length - 1);
+		}
 
 		internal override Type MessageCodeType
 		{

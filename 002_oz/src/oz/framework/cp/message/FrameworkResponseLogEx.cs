@@ -4,6 +4,7 @@ using System.IO;
 using oz.framework.cp.io;
 using oz.util;
 using FrameworkEngine = zWjZ;
+using Util = IOUtil;
 
 
 namespace oz.framework.cp.message

@@ -3,11 +3,12 @@ using oz.util;
 using System.IO;
 using System.Threading;
 using zseZ = OZMessage;
+using zskZ = IOUtil;
 
 namespace oz.framework.cp.message
 {
 	[DenyObfuscation()]
-	internal sealed class FrameworkResponseMonitorLog : zseZ
+	internal sealed class FrameworkResponseMonitorLog : OZFrameworkMessage
 	{
 		private long m_lastModifiedTime;
 		internal long LastModifiedTime
@@ -125,7 +126,7 @@ namespace oz.framework.cp.message
 				}
 				// Live stream that never breaks out of its loop. It polls once a second, starting
 				// from -1, so the first chunk is the start marker line. Each round writes either
-				// new text or an empty string. A failed write means the client is gone, so xpzQ is
+				// new text or an empty string. A failed write means the client is gone, so m_alive is
 				// cleared and the method returns.
 				case OZFrameworkConst.GET_RECENT_LOG_EX :
 				{
@@ -161,7 +162,7 @@ namespace oz.framework.cp.message
 							}
 							catch (Exception)
 							{
-								xpzQ = false;
+								m_alive = false;
 								return;
 							}
 
@@ -177,7 +178,7 @@ namespace oz.framework.cp.message
 							}
 							catch (Exception)
 							{
-								xpzQ = false;
+								m_alive = false;
 								return;
 							}
 						}

@@ -5,6 +5,8 @@ using oz.util;
 using OZAssemblyInfo = oz.dms.AssemblyInformation;
 using OZCPResponse = OZMessage;
 using OZServerContext = zWjZ;
+using OZPropertyTable = oz.util.HashStringDictionary;
+using OZStrings = IOUtil;
 
 namespace oz.framework.cp.message
 {
@@ -200,7 +202,7 @@ namespace oz.framework.cp.message
 					}
 					break;
                 case OZFrameworkConst.GET_EXTERNAL_PROPERTY_LIST:
-                    OZStrings.Write(OZServerContext.ExternalModuleManager.Properties, @out);
+                    OZStrings.Write(OZServerContext.ExternalModuleManager.KnownPropertyNames, @out);
                     break;
                 case OZFrameworkConst.SECURE_POLICY_LOAD:
                     OZDictionary.Write(_properties, @out);

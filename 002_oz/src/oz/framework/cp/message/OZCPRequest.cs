@@ -18,7 +18,7 @@ namespace oz.framework.cp.message
 	/// </summary>
 	public abstract class OZCPRequest : OZMessage, ILogPacket
 	{
-		protected static OZLog log = OZLogManager.GetLogger("Request");
+		protected OZLog log = OZLogManager.GetLogger("Request");
 
 		/// <summary>
 		/// Parameters of the service as "name;value" pairs, for the monitor log.
@@ -40,6 +40,18 @@ namespace oz.framework.cp.message
 		internal bool IsUSLRequest;
 		internal OZUSLServer OZUSL;
 		internal OZRequestType ProcessType = OZRequestType.Protocol;
+
+		internal string ItemName
+		{
+			get { return m_itemName; }
+			set { m_itemName = value; }
+		}
+
+		internal string CategoryName
+		{
+			get { return m_categoryName; }
+			set { m_categoryName = value; }
+		}
 
 		internal abstract OZMessage FetchMessage(OZDataStream @out, HttpContext current, object session);
 
@@ -149,7 +161,8 @@ namespace oz.framework.cp.message
 			set { m_recentLogOffset = value; }
 		}
 
-		public OZCPException ServiceError
+		// Explicit, so that ServiceError in a request names the shared service exceptions.
+		OZCPException ILogPacket.ServiceError
 		{
 			get { return m_serviceError; }
 		}

@@ -21,6 +21,8 @@ namespace oz.framework.cp.message
 		internal string IPAddresses;
 		internal string HDDSerials;
 		internal string ProcessorID;
+		internal bool IsEform;
+		internal int MultiScreenLic;
 
 		internal bool IsReportViewer
 		{
@@ -47,6 +49,8 @@ namespace oz.framework.cp.message
 			target.IPAddresses = IPAddresses;
 			target.HDDSerials = HDDSerials;
 			target.ProcessorID = ProcessorID;
+			target.IsEform = IsEform;
+			target.MultiScreenLic = MultiScreenLic;
 		}
 
 		internal void Write(OZDataStream @out)
@@ -64,6 +68,8 @@ namespace oz.framework.cp.message
 			@out.WriteString(IPAddresses);
 			@out.WriteString(HDDSerials);
 			@out.WriteString(ProcessorID);
+			@out.WriteBoolean(IsEform);
+			@out.WriteInt(MultiScreenLic);
 		}
 
 		internal void Read(OZDataStream @in)
@@ -81,6 +87,8 @@ namespace oz.framework.cp.message
 			IPAddresses = @in.ReadString();
 			HDDSerials = @in.ReadString();
 			ProcessorID = @in.ReadString();
+			IsEform = @in.ReadBoolean();
+			MultiScreenLic = @in.ReadInt();
 		}
 	}
 }

@@ -23,6 +23,12 @@ namespace oz.framework.cp.message
         GET_USDM = 0x17e,
         GET_USDM2 = 0x180,
         GET_APPLICATION_DM = 0x17f,
+        /// <summary>
+        /// The fetch-unit names of the two data-module fetches (oz.dm.FetchUnit): 380 fetches the
+        /// whole module and 383 fetches per data set, so they share the GET codes.
+        /// </summary>
+        FETCH_DATAMODULE = GET_DATAMODULE,
+        FETCH_DATASET = GET_APPLICATION_DM,
         GET_DATABIND_CONFIG = 0x181,
         SET_DATABIND_CONFIG = 0x182,
         GET_DEFAULT_PARAMETER_EX = 0x183,
@@ -78,6 +84,12 @@ namespace oz.framework.cp.message
         GET_RECENT_LOG = 0x514,
         GET_LOG_FILE = 0x515,
         GET_LOG_LIST = 0x516,
+        /// <summary>
+        /// Thread-dump controls of the log request; they take the free codes of the log group.
+        /// </summary>
+        PAUSE_THREAD_DUMP = 0x517,
+        RESUME_THREAD_DUMP = 0x518,
+        SET_THREAD_DUMP_INTERVAL = 0x519,
         GET_RECENT_LOG_EX = 0x51a,
         WS_DATAMODULE = 0x578,
         WS_DAC = 0x579,
@@ -101,16 +113,40 @@ namespace oz.framework.cp.message
         REMOVE_EXTERNAL_MODULE = 0x5fe,
         GET_EXTERNAL_PROPERTY_LIST = 0x5ff,
         ISHIDDEN_EXTERNAL_MODULE = 0x600,
+        GET_EXTERNAL_MODULE_FILE = 0x601,
         GET_SECRETKEY = 0x612,
         GET_MAIL_ALIAS_LIST = 0x641,
         ADD_MAIL = 0x642,
         MODIFY_MAIL = 0x643,
         REMOVE_MAIL = 0x644,
         GET_UDR_PROPERTY = 0x6a5,
+        GET_UDR_REPORT_INFO = 0x6a6,
         GET_TRANSACTION = 0x709,
+        /// <summary>
+        /// 1901 (0x76d) opens the scheduler group; the SVG viewer aliases follow from 1910.
+        /// </summary>
+        GET_SCHEDULER_LIST = 0x76d,
         GET_SVGVIEWER_ALIAS_LIST = 0x776,
         ADD_SVGVIEWER_ALIAS = 0x777,
         MODIFY_SVGVIEWER_ALIAS = 0x778,
-        REMOVE_SVGVIEWER_ALIAS = 0x779
+        REMOVE_SVGVIEWER_ALIAS = 0x779,
+        /// <summary>
+        /// Codes of the valnolin Module facade (FrameworkRequestModule) and of its ODM queries
+        /// (FrameworkRequestODM); the first commit has no values for them, so these are new.
+        /// </summary>
+        ADD_PARAMETER = 0x7d0,
+        ADD_APP_PARAMETER = 0x7d1,
+        ADD_PARAMETER_TO_ODI = 0x7d2,
+        REDIRECT_ODI = 0x7d3,
+        SET_PASSWORD = 0x7d4,
+        ADD_ODI_PARAM = 0x7d5,
+        GET_OZD = 0x7d6,
+        GET_OZU = 0x7d7,
+        ADD_REPORT_INFO = 0x7d8,
+        GET_ODM_XML = 0x7d9,
+        GET_OZQ_PARAMETERS = 0x7e4,
+        GET_ODI_PARAMETERS = 0x7e5,
+        GET_ODI_ITEM_ARRAY = 0x7e6,
+        GET_ODI_ITEM_REQUIRED = 0x7e7
     }
 }

@@ -5,6 +5,7 @@ using System.Reflection;
 using oz.framework.cp;
 using oz.framework.errorcode;
 using oz.util;
+using OZIOUtil = IOUtil;
 
 namespace oz.framework.cp.message
 {

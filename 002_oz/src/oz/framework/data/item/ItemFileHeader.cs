@@ -9,6 +9,8 @@ using oz.framework.cp.io;
 using oz.framework.errorcode;
 
 using oz.util;
+using streamToStream = IOUtil;
+using LicenseCipher = zBeZ;
 
 namespace oz.framework.data.item
 {

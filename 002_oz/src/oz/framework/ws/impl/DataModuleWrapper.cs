@@ -23,6 +23,7 @@ using ResponseMessage = OZMessage;
 using WrapException = oz.framework.ws.OZWebServiceException;
 using OZGZip = IOUtil;
 using DataSetRecordInfo = RecordInfo;
+using FieldInfo = oz.dm.mid.RawField;
 
 namespace oz.framework.ws.impl {
 	/// <summary>

@@ -1,3 +1,4 @@
+using StreamUtil = IOUtil;
 namespace oz.scheduler.cp.message
 {
 	using oz.framework.cp.io;

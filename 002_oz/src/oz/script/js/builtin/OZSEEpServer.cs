@@ -9,11 +9,17 @@ using oz.framework.repository;
 using oz.framework.repositoryex;
 using oz.framework.repositoryex.constant;
 using oz.framework.repositoryex.info;
-using oz.framework.uds;
 using oz.framework.validation;
 using oz.util;
 using oz.framework.repositoryex.adapter;
 using oz.framework.repositoryex.adapter.impl;
+using AuthOwner = OwnerType;
+using AuthTarget = TargetType;
+using OZSEEpConnection = OZRepositoryInterface;
+using OZNumberAuthRepositoryWrapper = IOZServerSessionFactory;
+using OZRepositoryClientInfo = oz.framework.cp.message.OZEnvironment;
+using OZReposAdapter = zWjZ;
+using OZStreamUtil = IOUtil;
 
 namespace oz.script.js.builtin
 {
@@ -202,7 +208,7 @@ namespace oz.script.js.builtin
 			for(int i=0; i<itemIDs.Length; i++)
 			{
 				// download is indexed per item, so it must be at least as long as itemIDs.
-				itemOptionss[i] = (download[i]? ItemOptions.DOWNLOAD_ON_CHECKOUT: ItemOptions.NO_DOWNLOAD_ON_CHECKOUT);
+				itemOptionss[i] = (download[i]? ItemOptions.Required: ItemOptions.Skip);
 			}
 			return this.wrap(this.m_adapter.Item.CheckOut(this.m_session, itemIDs, checkOutFolders, 
 				new long[itemIDs.Length], itemOptionss, checkOutCmts,
@@ -216,7 +222,7 @@ namespace oz.script.js.builtin
 			ItemOptions[] itemOptionss = new ItemOptions[itemIDs.Length];
 			for(int i=0; i<itemIDs.Length; i++)
 			{
-				itemOptionss[i] = (download[i]? ItemOptions.DOWNLOAD_ON_CHECKOUT: ItemOptions.NO_DOWNLOAD_ON_CHECKOUT);
+				itemOptionss[i] = (download[i]? ItemOptions.Required: ItemOptions.Skip);
 			}
 
 			
@@ -459,7 +465,7 @@ namespace oz.script.js.builtin
 			string checkOutUser, string startDate, string endDate, string fileFilter)
 		{
 			// The regexp flag is always removed, whatever the caller passes.
-			options &= ~SearchOptions.SEARCH_FOR_REGEXP;
+			options &= ~SearchOptions.UseRegEx;
 			// The connection's own user name is passed as the searching user, not a script
 			// argument.
 			return this.m_adapter.SearchItem(this.m_session, m_userName, categoryID, 

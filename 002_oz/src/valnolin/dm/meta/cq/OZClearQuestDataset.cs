@@ -19,6 +19,7 @@ using System.Data;
 using System.Web;
 // using valnolin.framework.util.file; (no such namespace in this product; nothing from it is used)
 using OZUDLManager = UDLConfig;
+using OZUDLFactory = zWjZ;
 
 namespace oz.dm.meta.cq
 {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using oz.util;
+using OZClearQuestFilterCollection = oz.dm.meta.cq.OZClearQuestFilterList;
 
 namespace oz.dm.meta.cq
 {
@@ -89,7 +90,7 @@ namespace oz.dm.meta.cq
 			get { return this._children; }
 		}
 
-		internal override valnolin.util.OZAttributeList Attribute
+		internal override oz.util.OZAttributeList Attribute
 		{
 			set 
 			{

@@ -1,13 +1,11 @@
 using System;
 
-using valnolin.framework.cp.exception;
-using valnolin.framework.cp.io;
 using valnolin.framework.db;
-using valnolin.framework.log;
-using valnolin.framework.monitor;
-using valnolin.framework.service;
-using valnolin.framework.util;
-using valnolin.util;
+using oz.framework.cp.io;
+using oz.framework.cp.message;
+using oz.framework.monitor;
+using oz.framework.log;
+using oz.util;
 using OZRepositoryManager = zWjZ;
 using OZServerLicenseManager = LicenseHandler;
 using OZCPResponse = OZMessage;
@@ -75,7 +73,7 @@ namespace valnolin.framework.cp.message
 					break;
 
                 case OZFrameworkConst.DOWN_MONITOR_LOG:
-                    response.LogFile = OZRepositoryManager.MonitorManager.Explorer.GetLogFile();
+                    response.LogFile = OZRepositoryManager.MonitorManager.Explorer.GetMainLogFile();
                     break;
 				
 				case OZFrameworkConst.GET_HANDLER_COUNT:

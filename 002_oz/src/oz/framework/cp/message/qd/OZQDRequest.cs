@@ -53,7 +53,7 @@ namespace oz.framework.cp.message.qd
 		{
 			// The administrator check runs before the provider is created, so no code does any
 			// work for other users.
-			if(!Repository2.User.IsAdministrator(session, Repository2.Repository.GetUserName(session)))
+			if(!zWjZ.Repository2.User.IsAdministrator(session, zWjZ.Repository2.Repository.GetUserName(session)))
 				throw OZCPExceptions.NotPermissionException;
 
 			OZQDResponse response = new OZQDResponse();

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using oz.framework.repository;
 using oz.framework.cp.io;
 using oz.util;
+using CUserInfo = NameNumber;
 
 
 namespace oz.framework.cp.message.repository

@@ -16,6 +16,7 @@ using FetchException = OZServiceExceptions;
 using OZRepository = zWjZ;
 using OZCategoryMan = oz.framework.cp.RepositoryIDRegistry;
 using OZStream = IOUtil;
+using OZServiceException = oz.framework.cp.OZCPException;
 
 namespace oz.framework.cp.message.repository {
 

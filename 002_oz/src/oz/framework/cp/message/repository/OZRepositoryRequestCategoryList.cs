@@ -9,6 +9,8 @@ using oz.util;
 using oz.framework.repository;
 using oz.framework.repositoryex;
 using OZCPResponse = OZMessage;
+using Converter = oz.framework.cp.RepositoryIDRegistry;
+using OZException = OZServiceExceptions;
 using static zWjZ;
 
 namespace oz.framework.cp.message.repository

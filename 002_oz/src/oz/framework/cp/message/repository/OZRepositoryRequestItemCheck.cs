@@ -12,6 +12,7 @@ using oz.framework.repositoryex;
 using OZCPResponse = OZMessage;
 using OZStream = IOUtil;
 using Converter = oz.framework.cp.RepositoryIDRegistry;
+using OZException = OZServiceExceptions;
 using static zWjZ;
 
 namespace oz.framework.cp.message.repository

@@ -4,6 +4,8 @@ using System;
 using oz.framework.cp.io;
 
 using VALNOLIN.Base;
+using OZException = OZServiceExceptions;
+using RepostioryEx = oz.framework.cp.RepositoryIDRegistry;
 using static zWjZ;
 
 
@@ -34,7 +36,7 @@ namespace oz.framework.cp.message.repository
             if (AdapterManager.Adapter.Type == oz.framework.repositoryex.RepositoryType.None ||
                     AdapterManager.Adapter.Type == oz.framework.repositoryex.RepositoryType.NoneBackupHistory)
             {
-                if ("guest" == oz.framework.repository2.Repository.GetUserName(session))
+                if ("guest" == Repository2.Repository.GetUserName(session))
                     throw OZException.NotPermissionException;
             }
 
@@ -49,18 +51,18 @@ namespace oz.framework.cp.message.repository
 				// The update reply carries no body, so any failure shows only as an exception from
 				// ModifyDescription.
 				case OZRepositoryMessage.UPDATE_USER_DESCRIPTION:
-                    oz.framework.repository2.User.ModifyDescription(
+                    Repository2.User.ModifyDescription(
                         session,
-                        oz.framework.repositoryex.RepostioryEx.GetUserID(m_userID),
+                        RepostioryEx.GetUserID(m_userID),
                         m_description);
 					break;
 					
 				case OZRepositoryMessage.GET_USER_DESCRIPTION:
                     {
-                        oz.framework.repository2.info.UserInfo userInfo =
-                            oz.framework.repository2.User.GetUserInfo(
+                        oz.framework.repositoryex.info.IUserInfo userInfo =
+                            Repository2.User.GetUserInfo(
                             session,
-                            oz.framework.repositoryex.RepostioryEx.GetUserID(m_userID)
+                            RepostioryEx.GetUserID(m_userID)
                             );
 
                         rep.Description = userInfo.Description;

@@ -4,6 +4,8 @@ using System;
 using oz.framework.cp.io;
 
 using VALNOLIN.Base;
+using OZException = OZServiceExceptions;
+using RepostioryEx = oz.framework.cp.RepositoryIDRegistry;
 using static zWjZ;
 
 
@@ -36,7 +38,7 @@ namespace oz.framework.cp.message.repository
             if (AdapterManager.Adapter.Type == oz.framework.repositoryex.RepositoryType.None ||
                     AdapterManager.Adapter.Type == oz.framework.repositoryex.RepositoryType.NoneBackupHistory)
             {
-                if ("guest" == oz.framework.repository2.Repository.GetUserName(session))
+                if ("guest" == Repository2.Repository.GetUserName(session))
                     throw OZException.NotPermissionException;
             }
 
@@ -52,10 +54,10 @@ namespace oz.framework.cp.message.repository
 					try
 					{
 						rep.GroupID = 
-				    		oz.framework.repositoryex.RepostioryEx.RegisterGroupID(
-				    		oz.framework.repository2.Group.GetGroupID(
+				    		RepostioryEx.RegisterGroupID(
+				    		Repository2.Group.GetGroupID(
 				    		session, 
-				    		oz.framework.repositoryex.RepostioryEx.GetUserID(m_userID) 
+				    		RepostioryEx.GetUserID(m_userID) 
 				    		) 
 				    		);
 					}
@@ -69,18 +71,18 @@ namespace oz.framework.cp.message.repository
 				case OZRepositoryMessage.GET_USERID_NAME:
                     // Unlike the group lookup, a failure here is not caught and propagates to the
                     // caller.
-                    rep.IntUserID = oz.framework.repositoryex.RepostioryEx.RegisterUserID(session, m_userName);
+                    rep.IntUserID = RepostioryEx.RegisterUserID(session, m_userName);
 					break;
 					
 				case OZRepositoryMessage.UPDATE_GROUPID_USER:
 
-					string userID = oz.framework.repositoryex.RepostioryEx.GetUserID(m_userID); 
+					string userID = RepostioryEx.GetUserID(m_userID); 
 
 	
-                    oz.framework.repository2.Group.TransferUser(
+                    Repository2.Group.TransferUser(
                         session,
                         userID,
-                        oz.framework.repositoryex.RepostioryEx.GetGroupID(m_groupID),
+                        RepostioryEx.GetGroupID(m_groupID),
 						ClientIP
 					);
 						

@@ -11,6 +11,7 @@ using OZCPReceiveMessage = OZMessage;
 using OZCPExceptionTable = OZServiceExceptions;
 using OZRepositoryProvider = zWjZ;
 using IDServer = oz.framework.cp.RepositoryIDRegistry;
+using OZDataStreamEx = IOUtil;
 
 namespace oz.framework.cp.message.repository {
 	public sealed class OZRepositoryRequestUserList : OZCPRequest {

@@ -1,5 +1,6 @@
 using oz.framework.cp.io;
 using OZCPResponse = OZMessage;
+using OZArray = IOUtil;
 
 namespace oz.framework.cp.message.repository
 {

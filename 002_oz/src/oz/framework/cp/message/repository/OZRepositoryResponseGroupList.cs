@@ -4,6 +4,7 @@ using oz.framework.repository;
 using oz.framework.errorcode;
 using oz.framework.repositoryex.adapter;
 using OZCPResponse = OZMessage;
+using OZTransportableList = IOUtil;
 
 namespace oz.framework.cp.message.repository {
 	/// <summary>

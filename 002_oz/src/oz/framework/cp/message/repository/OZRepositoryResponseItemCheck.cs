@@ -4,6 +4,7 @@ using System.IO;
 using oz.framework.cp.io;
 using OZCPResponse = OZMessage;
 using OZStream = IOUtil;
+using OZArray = IOUtil;
 
 namespace oz.framework.cp.message.repository
 {

@@ -2,6 +2,7 @@ using oz.util;
 using oz.framework.cp.io;
 using OZCPResponse = OZMessage;
 using OZRepositoryItemInfo = WebFolder;
+using OZTransportableList = IOUtil;
 
 namespace oz.framework.cp.message.repository {
 	/// <summary>

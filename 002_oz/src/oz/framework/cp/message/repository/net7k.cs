@@ -27,6 +27,7 @@ using zskZ = IOUtil;
 using zSfZ = IOZServerSessionFactory;
 using zJjZ = LicenseHandler;
 using zdkZ = ViewerLicenseChecker;
+using zsgZ = OZUSLConfigurator;
 
 namespace oz.framework.cp.message.repository{
 [oz.util.DenyObfuscation()]
@@ -177,7 +178,7 @@ internal sealed class OZRepositoryResponseItem : zseZ
 	}
 	internal override void WriteInternal(oz.framework.cp.io.OZDataStream @out)
 	{
-		switch ((oz.framework.cp.message.repository.OZRepositoryMessage)MessageCode) {
+		switch ((OZRepositoryMessage)MessageCode) {
 		case OZRepositoryMessage.CREATE_ITEM:
 		case OZRepositoryMessage.GET_ITEMID:
 		case OZRepositoryMessage.GET_ITEMID_WITH_PATH:
@@ -347,7 +348,7 @@ internal sealed class OZRepositoryResponseItem : zseZ
 	}
 	internal override void ReadInternal(oz.framework.cp.io.OZDataStream @in)
 	{
-		switch ((oz.framework.cp.message.repository.OZRepositoryMessage)MessageCode) {
+		switch ((OZRepositoryMessage)MessageCode) {
 			case OZRepositoryMessage.GET_ITEM:
 				m_modifiedTime = @in.ReadLong();
 				if (0L == m_modifiedTime) {
@@ -693,7 +694,7 @@ public sealed class OZRepositoryRequestUserLogin : OZCPRequest
 		OZRepositoryResponseUserLogin lresponse = new OZRepositoryResponseUserLogin();
 		lresponse.MessageCode = MessageCode;
 		Environment.CopyTo(lresponse.Environment);
-		switch ((oz.framework.cp.message.repository.OZRepositoryMessage)MessageCode) {
+		switch ((OZRepositoryMessage)MessageCode) {
 		case OZRepositoryMessage.DISABLE_USER_LOGIN:
 			zWjZ.Repository2.MultiLoginUser.DisableLogin(session, m_userName);
 			break;
@@ -788,7 +789,7 @@ public sealed class OZRepositoryRequestUserLogin : OZCPRequest
 	}
 	internal override void ReadInternal(oz.framework.cp.io.OZDataStream @in)
 	{
-		switch ((oz.framework.cp.message.repository.OZRepositoryMessage)MessageCode) {
+		switch ((OZRepositoryMessage)MessageCode) {
 		case OZRepositoryMessage.PING:
 			break;
 		case OZRepositoryMessage.DISABLE_USER_LOGIN:
@@ -836,7 +837,7 @@ public sealed class OZRepositoryRequestUserLogin : OZCPRequest
 	}
 	internal override void WriteInternal(oz.framework.cp.io.OZDataStream @out)
 	{
-		switch ((oz.framework.cp.message.repository.OZRepositoryMessage)MessageCode) {
+		switch ((OZRepositoryMessage)MessageCode) {
 		case OZRepositoryMessage.PING:
 			break;
 		case OZRepositoryMessage.DISABLE_USER_LOGIN:
@@ -881,7 +882,7 @@ internal sealed class OZRepositoryResponseUserLogin : zseZ
 	}
 	internal override void WriteInternal(oz.framework.cp.io.OZDataStream @out)
 	{
-		switch ((oz.framework.cp.message.repository.OZRepositoryMessage)MessageCode) {
+		switch ((OZRepositoryMessage)MessageCode) {
 		case OZRepositoryMessage.LOGIN_TO_SERVER:
 			@out.WriteBoolean(m_checkLogin);
 			// At or above this client version, the login reply carries a count followed by that
@@ -893,7 +894,7 @@ internal sealed class OZRepositoryResponseUserLogin : zseZ
 					@out.WriteInt(0);
 				} else {
 					IDictionary applicationScheduleReferencedItems;
-					@out.WriteInt((applicationScheduleReferencedItems = zefZ.xwDQ).Count);
+					@out.WriteInt((applicationScheduleReferencedItems = zefZ.userPassKeys).Count);
 					foreach (string key in applicationScheduleReferencedItems.Keys) {
 						@out.WriteString(key);
 					}
@@ -908,7 +909,7 @@ internal sealed class OZRepositoryResponseUserLogin : zseZ
 	}
 	internal override void ReadInternal(oz.framework.cp.io.OZDataStream @in)
 	{
-		switch ((oz.framework.cp.message.repository.OZRepositoryMessage)MessageCode) {
+		switch ((OZRepositoryMessage)MessageCode) {
 		case OZRepositoryMessage.LOGIN_TO_SERVER:
 			m_checkLogin = @in.ReadBoolean();
 			if (Environment.CPYourVersion >= 20070103) {
@@ -919,7 +920,7 @@ internal sealed class OZRepositoryResponseUserLogin : zseZ
 					string text;
 					// Only the keys travel on the wire, so each is stored with an empty value. A
 					// key read twice overwrites itself rather than adding an entry.
-					zefZ.xwDQ[text = @in.ReadString()] = string.Empty;
+					zefZ.userPassKeys[text = @in.ReadString()] = string.Empty;
 				}
 			}
 			break;

@@ -12,7 +12,7 @@ using OZCPResponse = OZMessage;
 namespace oz.framework.cp.message.repositoryex
 {
     [global::oz.util.DenyObfuscation]
-    public class OZRepositoryRequestAuth : OZCPRequest
+    public class OZRepositoryRequestAuth : OZRepositoryRequestEx
     {
         #region -- Fields ----------------------------------------------------
         private String _groupID;

@@ -255,7 +255,7 @@ namespace oz.framework.repositoryex.adapter.hybrid
 				OZSqlCmd cmd = this.db.Xmoq();
 				try
 				{
-					if (OZRepository.OZRLimitCount > 0 && this.db.GetOZRCount(cmd) > OZRepository.OZRLimitCount)
+					if (OZService.OZRLimitCount > 0 && this.db.GetOZRCount(cmd) > OZService.OZRLimitCount)
 					{
 						this._isOZRLimitFail = true;
 						log.Error("The number of allowed OZR files has been exceeded.");

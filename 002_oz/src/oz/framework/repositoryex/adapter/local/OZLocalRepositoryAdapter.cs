@@ -28,6 +28,7 @@ using oz.framework.errorcode;
 using oz.framework.jspageinfo.parse;
 using OZLocalRepositoryPermissionChecker = oz.framework.repositoryex.adapter.ZOZPermissionCheckor;
 using OZRepositoryException = RepositoryException;
+using OZSystemConstant = oz.server.OZService;
 
 namespace oz.framework.repositoryex.adapter.local
 {

@@ -9,13 +9,14 @@ using oz.framework.repositoryex.auth;
 using oz.framework.repositoryex.info;
 using oz.server;
 using oz.util;
-using AssemblyManager = oz.server.AssemblyConfiguration;
+using AssemblyManager = zWjZ;
 using OZRDB = zEfZ;
 using ICommand = zJeZ;
 using TransactionHelper = oz.framework.repositoryex.adapter.ZUserSession;
 using OZRDBPermissionChecker = oz.framework.repositoryex.adapter.ZOZPermissionCheckor;
 using OZExternalLogin = oz.framework.repositoryex.adapter.ZOZRepositoryExternalLogin;
 using OZRepositoryException = RepositoryException;
+using OZServerSecurityPolicy = oz.server.OZService;
 
 namespace oz.framework.repositoryex.adapter.rdb {
 

@@ -1,4 +1,8 @@
 using zskZ = IOUtil;
+using zchZ = OZServer.JScript.ClientQuery;
+using zRgZ = oz.framework.cp.OZCPException;
+using zTfZ = global::OwnerType;
+using zUfZ = global::TargetType;
 namespace oz.script.js.builtin.repository
 {
 	using ArrayObject = Microsoft.JScript.ArrayObject;
@@ -1362,8 +1366,8 @@ namespace oz.script.js.builtin.repository
 			try
 			{
 				return _repository.GetAuthority(
-					zTfZ.xVIQ,
-					zUfZ.xXIQ,
+					zTfZ.User,
+					zUfZ.Category,
 					categoryID,
 					userName).ToString();
 			}
@@ -1379,8 +1383,8 @@ namespace oz.script.js.builtin.repository
 			try
 			{
 				return _repository.GetAuthority(
-					zTfZ.xWIQ,
-					zUfZ.xXIQ,
+					zTfZ.Group,
+					zUfZ.Category,
 					categoryID,
 					groupID).ToString();
 			}
@@ -1396,8 +1400,8 @@ namespace oz.script.js.builtin.repository
 			try
 			{
 				return _repository.GetAuthority(
-					zTfZ.xVIQ,
-					zUfZ.x2AQ,
+					zTfZ.User,
+					zUfZ.Item,
 					itemID,
 					userName).ToString();
 			}
@@ -1413,8 +1417,8 @@ namespace oz.script.js.builtin.repository
 			try
 			{
 				return _repository.GetAuthority(
-					zTfZ.xWIQ,
-					zUfZ.x2AQ,
+					zTfZ.Group,
+					zUfZ.Item,
 					itemID,
 					groupID).ToString();
 			}
@@ -1430,8 +1434,8 @@ namespace oz.script.js.builtin.repository
 			try
 			{
 				return _repository.UpdateAuthority(
-					zTfZ.xVIQ,
-					zUfZ.x2AQ,
+					zTfZ.User,
+					zUfZ.Item,
 					userName,
 					itemID,
 					(Authority)OZString.ParseEnum(newPermission, Authority.None));
@@ -1448,8 +1452,8 @@ namespace oz.script.js.builtin.repository
 			try
 			{
 				return _repository.UpdateAuthority(
-					zTfZ.xWIQ,
-					zUfZ.x2AQ,
+					zTfZ.Group,
+					zUfZ.Item,
 					groupID,
 					itemID,
 					(Authority)OZString.ParseEnum(newPermission, Authority.None));
@@ -1466,8 +1470,8 @@ namespace oz.script.js.builtin.repository
 			try
 			{
 				return _repository.UpdateAuthority(
-					zTfZ.xVIQ,
-					zUfZ.xXIQ,
+					zTfZ.User,
+					zUfZ.Category,
 					userName,
 					categoryID,
 					(Authority)OZString.ParseEnum(newPermission, Authority.None));
@@ -1484,8 +1488,8 @@ namespace oz.script.js.builtin.repository
 			try
 			{
 				return _repository.UpdateAuthority(
-					zTfZ.xWIQ,
-					zUfZ.xXIQ,
+					zTfZ.Group,
+					zUfZ.Category,
 					groupID,
 					categoryID,
 					(Authority)OZString.ParseEnum(newPermission, Authority.None));

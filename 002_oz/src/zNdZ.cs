@@ -1,0 +1,8 @@
+using System;
+
+/// <summary>
+/// Event data of NotifyEventHandler.
+/// </summary>
+internal class zNdZ : EventArgs
+{
+}
