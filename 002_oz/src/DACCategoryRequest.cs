@@ -42,6 +42,16 @@ class DACCategoryRequest : IEnumerator, IEnumerable {
         OZDACItem.ReadArray2(@in, out m_requests);
     }
 
+    /// <summary>
+    /// The client half of Read2.
+    /// </summary>
+    internal void Write2(OZDataStream @out) {
+        @out.WriteString(m_categoryName);
+        @out.WriteString(m_odiName);
+        OZDictionary.Write(m_paramSource, @out);
+        OZDACItem.WriteArray2(@out, m_requests);
+    }
+
     public void Read3(OZDataStream @in) {
         m_categoryName = @in.ReadString();
         m_odiName = @in.ReadString();

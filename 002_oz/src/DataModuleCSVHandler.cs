@@ -73,7 +73,7 @@ internal class DataModuleCSVHandler : JSONDataServiceWrapper
             throw new DataServiceException(OZErrorCode.WEBSERVICE_USER_ERROR, msg);
         }
 
-        return new CSVDataModule(BuildCSV(response.DataModule));
+        return new CSVDataModule(BuildCSV(rewind(response.DataModule)));
     }
 
     internal MemoryStream BuildCSV(DataModule dm)

@@ -19,8 +19,8 @@ class JJTParseDate: SimpleNode {
     if (!((arg0 = first as String) is String)) throw new ScriptException(xANQ, x1dQ, 2, xyOQ.xpQ + " :  parseDate :  1th argument must be String :  '" + first + "'");
 
     try {
-      // DateTime.Parse uses the current culture, and parse failures reach the catch below.
-      DateTime time0 = DateTime.Parse(arg0);
+      // Without a pattern DateTime.Parse uses the current culture; parse failures reach the catch below.
+      DateTime time0 = str == null ? DateTime.Parse(arg0) : DateTime.ParseExact(arg0, str, System.Globalization.CultureInfo.InvariantCulture);
       
       // ToUniversalTime treats the unspecified parsed value as machine-local time before it is
       // shifted into zoneid.

@@ -97,7 +97,7 @@ class JSONDataServiceWrapper : DataServiceWrapper
             throw new DataServiceException(OZErrorCode.WEBSERVICE_USER_ERROR, msg);
         }
 
-        return new JSONDataModule(BuildJSON(response.DataModule));
+        return new JSONDataModule(BuildJSON(rewind(response.DataModule)));
     }
 
     /// <summary>

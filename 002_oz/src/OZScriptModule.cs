@@ -30,6 +30,7 @@ internal class OZScriptModule : OZComponent
     private OZDataModule _dataModule;
     private OZScriptLog _scriptLogger;
     private TextWriter _logWriter;
+    private OZScriptException _compileError;
 
     internal OZBuiltinObjectCreator BuiltinObjectCreator { get { return _builtinCreator; } }
 
@@ -163,11 +164,14 @@ internal class OZScriptModule : OZComponent
         }
         catch (COMException ce)
         {
-            throw new OZScriptException(_engine.Exception, _engine.LineNumber, _engine.CharPosition, ce);
+            // Kept: an event that runs later fails with this error.
+            _compileError = new OZScriptException(_engine.Exception, _engine.LineNumber, _engine.CharPosition, ce);
+            throw _compileError;
         }
         catch (Exception e)
         {
-            throw new OZScriptException(e.Message);
+            _compileError = new OZScriptException(e.Message);
+            throw _compileError;
         }
     }
 
@@ -207,6 +211,9 @@ internal class OZScriptModule : OZComponent
 
     public bool ExecuteScriptEvent(EventID id, string targetName, object targetObject)
     {
+        // The scripts did not compile: a registered event reports that error.
+        if (_compileError != null && _events != null && _events.Contains(makeKey(id, targetName)))
+            throw _compileError;
         try
         {
             if (_events == null || _events.Count == 0) return false;

@@ -23,7 +23,7 @@ internal sealed class OZWSHandler : OZWSHandlerBase
 	static OZWSHandler()
 	{
 		#region 서비스 핸들러 등록
-		// One handler instance per request type is shared by all requests.
+		// One handler per request type; FetchMessage gives each request its own of that type.
 		handlers = new Hashtable();
 
 		// message fetchers (existed)
@@ -80,6 +80,8 @@ internal sealed class OZWSHandler : OZWSHandlerBase
 		{
 			throw new System.Web.Services.Protocols.SoapException("Unknown service type; " + requestType, System.Web.Services.Protocols.SoapException.ClientFaultCode);
 		}
+		// A handler keeps what Wrap read until Unwrap, so each request gets its own of that type.
+		handler = (IOZWSProtocolHandler)System.Activator.CreateInstance(handler.GetType(), true);
 
 		ServiceCode = (int)serviceCodes[requestType];
 

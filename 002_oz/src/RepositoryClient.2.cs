@@ -1207,14 +1207,13 @@ internal class RepositoryExClient : zddZ
                                            OwnerTYPE owner, TargetTYPE target,
                                            String ownerID, String targetID)
     {
-        // The message code is the base code shifted 8 bits left for a user owner and 4 more for a
-        // category target. With a base b, a group owner on an item sends b, and a user owner on an
-        // item sends b << 8 (b × 256). A group owner on a category sends b << 4 (b × 16), and a
-        // user owner on a category sends b << 12 (b × 4096). Owner or target values other than
-        // User and Category add no shift.
+        // The message code is the base code (a ...ToCategory code of a group) shifted 8 bits left
+        // for a user owner and 4 more for an item target, as AuthorityAccess lays them out. With a
+        // base b, a group owner on a category sends b, a group owner on an item b << 4, a user
+        // owner on a category b << 8 and a user owner on an item b << 12.
         int msgCode = (int)@base;
         if (OwnerTYPE.User == owner) msgCode <<= 8;
-        if (TargetTYPE.Category == target) msgCode <<= 4;
+        if (TargetTYPE.Item == target) msgCode <<= 4;
 
         request.MessageCode = msgCode;
         // Both owner fields get ownerID and both target fields get targetID. Only the message code

@@ -25,6 +25,11 @@ internal class SVGViewerHandler
     internal const string ViewerCommands = "newFrame|checkStatus|getPage|requestExport|checkExport|requestPrint|checkPrint|checkSchedulerPrint|getPDFPage|checkSchedulerReflect";
 
     /// <summary>
+    /// Every operation the viewer service answers; a request naming one of them goes to this handler.
+    /// </summary>
+    internal const string AllCommands = "newFrame|checkStatus|getPage|requestExport|checkExport|getExport|requestPrint|checkPrint|getPrint|requestSchedulerPrint|checkSchedulerPrint|getSchedulerPrint|requestSchedulerExport|checkSchedulerExport|getSchedulerExport|getMHTPage|getPDFPage|getIMAGE|requestSchedulerReflect|checkSchedulerReflect|getSchedulerReflect";
+
+    /// <summary>
     /// 構造函數
     /// </summary>
     internal SVGViewerHandler()

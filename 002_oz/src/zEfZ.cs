@@ -447,6 +447,7 @@ internal class zEfZ {
 
     private bool isNewTable ( zJeZ cmd, string[] tableSchema, bool preventTableCreation ) {
         IDataReader reader = null;
+        bool savepoint = trySql ( cmd, "SAVEPOINT oz_probe" );
         try {
             cmd.Command.CommandText = "SELECT * FROM " + tableSchema[0];
             reader = cmd.Command.ExecuteReader ();
@@ -473,11 +474,28 @@ internal class zEfZ {
 
             return false;
         } catch ( Exception ) {
+            close ( reader );
+            if ( savepoint ) trySql ( cmd, "ROLLBACK TO SAVEPOINT oz_probe" );
+            if ( savepoint ) trySql ( cmd, "RELEASE SAVEPOINT oz_probe" );
+            savepoint = false;
             if ( preventTableCreation ) return true;
             CreateTable ( cmd, tableSchema );
             return true;
         } finally {
             close ( reader );
+            if ( savepoint ) trySql ( cmd, "RELEASE SAVEPOINT oz_probe" );
+        }
+    }
+
+    // A failed probe aborts the whole transaction on some databases (PostgreSQL); rolling back
+    // to a savepoint keeps the work done before it. Where the syntax is unknown it is skipped.
+    private bool trySql ( zJeZ cmd, string sql ) {
+        try {
+            cmd.Command.CommandText = sql;
+            cmd.Command.ExecuteNonQuery ();
+            return true;
+        } catch ( Exception ) {
+            return false;
         }
     }
 

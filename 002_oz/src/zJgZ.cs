@@ -13,5 +13,18 @@ internal abstract class zJgZ
     internal abstract OZCPRequest[] Wrap(XmlTextReader reader);
     internal abstract zwgZ Unwrap(zseZ[] responses);
 
+    /// <summary>
+    /// Restarts the set counter of every group. A module bound in this process leaves the counters
+    /// where binding stopped, while the builders take each group's sets in order from the first.
+    /// </summary>
+    protected static oz.dm.mid.DataModule rewind(oz.dm.mid.DataModule dm)
+    {
+        for (int i = 0; i < dm.DataSetGroupSize; i++)
+        {
+            dm.GetDataSetGroup(i).ResetSetID();
+        }
+        return dm;
+    }
+
     protected internal static oz.framework.log.OZLog logger = oz.framework.log.OZLogManager.GetLogger("OZWSRequest");
 }

@@ -80,7 +80,7 @@ internal sealed class zNgZ : zJgZ
         // document element. So a fresh document is needed per call, and it must exist before
         // BuildXML runs.
         xmlDocument = new XmlDocument();
-		return new XMLDataModule(BuildXML(response.DataModule));
+		return new XMLDataModule(BuildXML(rewind(response.DataModule)));
     }
 
     /// <summary>

@@ -71,7 +71,15 @@ internal class zbgZ
 	{
 		XQq();
 		request.Write(m_stream);
-		return OZSCHDResponse.ReadResponse(m_stream);
+		try
+		{
+			return OZSCHDResponse.ReadResponse(m_stream);
+		}
+		catch (oz.scheduler.cp.OZSCHDCPException e)
+		{
+			// The manager refused the request (an error status): a failed viewer call.
+			throw new zggZ(e.ErrorCode, e.Message);
+		}
 	}
 
 	internal void XQhq()

@@ -196,7 +196,7 @@ namespace oz.script.js
 			catch (Exception e)
 			{
 				exceptionInfo = Fail(e, code);
-				throw new COMException(exceptionInfo.bstrDescription);
+				throw new COMException(exceptionInfo.bstrDescription, (Exception)JintBridge.Unwrap(e));
 			}
 			finally
 			{
@@ -246,7 +246,7 @@ namespace oz.script.js
 			catch (Exception e)
 			{
 				EXCEPINFO info = Fail(e, null);
-				throw new COMException(info.bstrDescription);
+				throw new COMException(info.bstrDescription, (Exception)JintBridge.Unwrap(e));
 			}
 			finally
 			{

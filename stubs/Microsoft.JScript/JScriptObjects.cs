@@ -159,7 +159,12 @@ namespace Microsoft.JScript
 				code = "(" + code + ")";
 			lock (engine)
 			{
-				return JintBridge.ToClr(engine.Jint.Execute(code).GetCompletionValue());
+				Jint.Native.JsValue value = engine.Jint.Execute(code).GetCompletionValue();
+				// JScript gives a var statement the value of its initializer ("var json={...}").
+				System.Text.RegularExpressions.Match var = System.Text.RegularExpressions.Regex.Match(trimmed, @"^var\s+([A-Za-z_$][\w$]*)\s*=");
+				if ((value == null || value.IsUndefined()) && var.Success)
+					value = engine.Jint.GetValue(var.Groups[1].Value);
+				return JintBridge.ToClr(value);
 			}
 		}
 	}

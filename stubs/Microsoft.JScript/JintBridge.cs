@@ -33,7 +33,7 @@ namespace Microsoft.JScript
 				result = null;
 				if (Engine == null)
 					return false;
-				if (value is ScriptObject || (value is IReflect && !(value is Type)))
+				if (value is ScriptObject || (value is IReflect && !(value is Type)) || ClrObjectInstance.Wraps(value))
 				{
 					result = FromClr(Engine, value);
 					return true;
@@ -77,6 +77,8 @@ namespace Microsoft.JScript
 			}
 			if (value is Enum)
 				return new JsValue(Convert.ToDouble(value, CultureInfo.InvariantCulture));
+			if (ClrObjectInstance.Wraps(value))
+				return new ClrObjectInstance(engine, value);
 			return JsValue.FromObject(engine, value);
 		}
 
@@ -101,6 +103,8 @@ namespace Microsoft.JScript
 			ObjectInstance obj = value.AsObject();
 			if (obj is ReflectObjectInstance)
 				return ((ReflectObjectInstance)obj).Target;
+			if (obj is ClrObjectInstance)
+				return ((ClrObjectInstance)obj).Target;
 			if (obj is ObjectWrapper)
 				return ((ObjectWrapper)obj).Target;
 			if (value.IsArray())
@@ -128,6 +132,25 @@ namespace Microsoft.JScript
 			for (int i = 0; i < values.Length; i++)
 				result[i] = ToClr(values[i]);
 			return result;
+		}
+
+		/// <summary>
+		/// Script arrays are passed by reference in JScript: what the CLR side stored in the
+		/// ArrayObject it was given goes back into the script's array.
+		/// </summary>
+		internal static void CopyBack(JsValue[] args, object[] values)
+		{
+			for (int i = 0; i < args.Length && i < values.Length; i++)
+			{
+				ArrayObject array = values[i] as ArrayObject;
+				if (array == null || args[i] == null || !args[i].IsArray())
+					continue;
+				ObjectInstance target = args[i].AsObject();
+				int n = Convert.ToInt32(array.length);
+				for (int j = 0; j < n; j++)
+					target.Put(j.ToString(CultureInfo.InvariantCulture), FromClr(target.Engine, array[j]), false);
+				target.Put("length", new JsValue(n), false);
+			}
 		}
 
 		internal static object Unwrap(Exception e)
@@ -191,7 +214,9 @@ namespace Microsoft.JScript
 
 		internal JsValue Invoke(string name, JsValue[] args)
 		{
-			object result = Target.InvokeMember(name, BindingFlags.InvokeMethod, null, Target, JintBridge.ToClr(args), null, CultureInfo.InvariantCulture, null);
+			object[] values = JintBridge.ToClr(args);
+			object result = Target.InvokeMember(name, BindingFlags.InvokeMethod, null, Target, values, null, CultureInfo.InvariantCulture, null);
+			JintBridge.CopyBack(args, values);
 			return JintBridge.FromClr(Engine, result);
 		}
 

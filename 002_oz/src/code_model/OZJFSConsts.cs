@@ -34,11 +34,11 @@ namespace code_model
             {
                 if (value2 is int)
                 {
-                    xyOQ.x4PQ.Push(((int)value1 >= (int)value2));
+                    xyOQ.x4PQ.Push(((int)value1 >= (int)value2)); return;
                 }
                 else if (value2 is double)
                 {
-                    xyOQ.x4PQ.Push(((int)value1 >= (double)value2));
+                    xyOQ.x4PQ.Push(((int)value1 >= (double)value2)); return;
                 }
                 else if (value2 is bool)
                 {
@@ -53,11 +53,11 @@ namespace code_model
             {
                 if (value2 is int)
                 {
-                    xyOQ.x4PQ.Push(((double)value1 >= (int)value2));
+                    xyOQ.x4PQ.Push(((double)value1 >= (int)value2)); return;
                 }
                 else if (value2 is double)
                 {
-                    xyOQ.x4PQ.Push(((double)value1 >= (double)value2));
+                    xyOQ.x4PQ.Push(((double)value1 >= (double)value2)); return;
                 }
                 else if (value2 is bool)
                 {
@@ -487,11 +487,11 @@ namespace code_model
             {
                 if (value2 is int)
                 {
-                    xyOQ.x4PQ.Push(((int)value1 > (int)value2));
+                    xyOQ.x4PQ.Push(((int)value1 > (int)value2)); return;
                 }
                 else if (value2 is double)
                 {
-                    xyOQ.x4PQ.Push(((int)value1 > (double)value2));
+                    xyOQ.x4PQ.Push(((int)value1 > (double)value2)); return;
                 }
                 else if (value2 is bool)
                 {
@@ -506,11 +506,11 @@ namespace code_model
             {
                 if (value2 is int)
                 {
-                    xyOQ.x4PQ.Push(((double)value1 > (int)value2));
+                    xyOQ.x4PQ.Push(((double)value1 > (int)value2)); return;
                 }
                 else if (value2 is double)
                 {
-                    xyOQ.x4PQ.Push(((double)value1 > (double)value2));
+                    xyOQ.x4PQ.Push(((double)value1 > (double)value2)); return;
                 }
                 else if (value2 is bool)
                 {
@@ -747,11 +747,11 @@ namespace code_model
             {
                 if (value2 is int)
                 {
-                    xyOQ.x4PQ.Push(((int)value1 < (int)value2));
+                    xyOQ.x4PQ.Push(((int)value1 < (int)value2)); return;
                 }
                 else if (value2 is double)
                 {
-                    xyOQ.x4PQ.Push(((int)value1 < (double)value2));
+                    xyOQ.x4PQ.Push(((int)value1 < (double)value2)); return;
                 }
                 else if (value2 is bool)
                 {
@@ -767,11 +767,11 @@ namespace code_model
             {
                 if (value2 is int)
                 {
-                    xyOQ.x4PQ.Push(((double)value1 < (int)value2));
+                    xyOQ.x4PQ.Push(((double)value1 < (int)value2)); return;
                 }
                 else if (value2 is double)
                 {
-                    xyOQ.x4PQ.Push(((double)value1 < (double)value2));
+                    xyOQ.x4PQ.Push(((double)value1 < (double)value2)); return;
                 }
                 else if (value2 is bool)
                 {

@@ -16,7 +16,8 @@ namespace oz.script
 		/// <summary>Message with the position, as shown to the designer.</summary>
 		public string GetErrorMessage()
 		{
-			if (CurrentToken == null)
+			// The parser's own text already names the position.
+			if (CurrentToken == null || Message.IndexOf(" at line ") >= 0)
 			{
 				return Message;
 			}

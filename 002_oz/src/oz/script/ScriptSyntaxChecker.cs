@@ -1,13 +1,17 @@
 using System.Collections;
-using System.Text;
+using System.IO;
+using oz.dm.meta;
+using oz.dm.mid;
+using oz.framework.cp;
 
 namespace oz.script
 {
 	/// <summary>
-	/// Checks the structure of one report script component before it is stored: string literals
-	/// and block comments must be closed (else ScriptLexicalException) and brackets must pair up
-	/// (else ScriptParseException). With m_bCheckDup, a component name may be loaded only once
-	/// into m_loadedScriptComponents.
+	/// Checks one script (a report component's script or a calculated field) with the OZ-script
+	/// parser ztjZ before it is stored: a syntax error is thrown as ScriptParseException at the
+	/// token where it was found, a lexical one as ScriptLexicalException. Components checked with
+	/// one m_loadedScriptComponents table share their global variables, so a global declared again
+	/// by another component is an error.
 	/// </summary>
 	internal class ScriptSyntaxChecker
 	{
@@ -45,125 +49,56 @@ namespace oz.script
 		/// <summary>Runs the check; returns normally when the script is well formed.</summary>
 		internal void Check()
 		{
-			if (m_options.m_bCheckDup && m_options.m_loadedScriptComponents != null && m_componentName != null)
+			// The '!' that marks a calculated-field script is not part of the language.
+			ztjZ parser = new ztjZ(new StringReader(m_code.StartsWith("!") ? " " + m_code.Substring(1) : m_code));
+			parser.xpQ = m_componentName;
+			parser.xWPQ = m_dataModule as OZDataModule;
+			parser.xIPQ = m_dataSet as ClientDataSet;
+			// Globals are shared by the components checked together (m_bCheckDup): the parser
+			// itself refuses a global declared again under another component name, and one used
+			// but declared nowhere.
+			if (m_options.m_bCheckDup && m_options.m_loadedScriptComponents != null)
 			{
-				if (m_options.m_loadedScriptComponents.ContainsKey(m_componentName))
-				{
-					throw new ScriptParseException("Component '" + m_componentName + "' is loaded twice", newToken(1, 1, 0, m_componentName));
-				}
-				m_options.m_loadedScriptComponents[m_componentName] = m_code;
+				parser.xNPQ = m_options.m_loadedScriptComponents;
+				parser.xGPQ = true;
 			}
-			Stack open = new Stack();
-			int line = 1;
-			int column = 1;
-			int i = 0;
-			while (i < m_code.Length)
+			// Known "dataset.field" names; without them data set references are not checked.
+			parser.xZPQ = m_options.m_arrIgnoredScannedFunctions;
+			parser.xRPQ = m_options.m_arrIgnoredScannedFunctions != null;
+			// A calculated field (checked alone) may call setFieldData() but no shape or link
+			// function; a report component the other way round.
+			parser.xOPQ = m_options.m_bLoadedComponent;
+			parser.xPPQ = !m_options.m_bIgnoredUsingFunction;
+			parser.xQPQ = !m_options.m_bIgnoredUsingFunction;
+			try
 			{
-				char ch = m_code[i];
-				if (ch == '/' && i + 1 < m_code.Length && m_code[i + 1] == '/')
-				{
-					// Line comment: skip to the end of the line.
-					while (i < m_code.Length && m_code[i] != '\n')
-					{
-						i++;
-						column++;
-					}
-					continue;
-				}
-				if (ch == '/' && i + 1 < m_code.Length && m_code[i + 1] == '*')
-				{
-					int startLine = line, startColumn = column, start = i;
-					i += 2;
-					column += 2;
-					while (i + 1 < m_code.Length && !(m_code[i] == '*' && m_code[i + 1] == '/'))
-					{
-						advance(m_code[i], ref line, ref column);
-						i++;
-					}
-					if (i + 1 >= m_code.Length)
-					{
-						throw new ScriptLexicalException(true, startLine, startColumn, m_code.Substring(start), '\0', ScriptLexicalException.LEXICAL_ERROR, start);
-					}
-					i += 2;
-					column += 2;
-					continue;
-				}
-				if (ch == '"' || ch == '\'')
-				{
-					int startLine = line, startColumn = column, start = i;
-					i++;
-					column++;
-					while (i < m_code.Length && m_code[i] != ch && m_code[i] != '\n')
-					{
-						if (m_code[i] == '\\' && i + 1 < m_code.Length)
-						{
-							i++;
-							column++;
-						}
-						i++;
-						column++;
-					}
-					if (i >= m_code.Length || m_code[i] != ch)
-					{
-						bool eof = i >= m_code.Length;
-						throw new ScriptLexicalException(eof, startLine, startColumn, m_code.Substring(start, i - start), eof ? '\0' : m_code[i], ScriptLexicalException.LEXICAL_ERROR, start);
-					}
-					i++;
-					column++;
-					continue;
-				}
-				if (ch == '(' || ch == '[' || ch == '{')
-				{
-					open.Push(newToken(line, column, i, ch.ToString()));
-				}
-				else if (ch == ')' || ch == ']' || ch == '}')
-				{
-					Token here = newToken(line, column, i, ch.ToString());
-					if (open.Count == 0)
-					{
-						throw new ScriptParseException("Unexpected '" + ch + "'", here);
-					}
-					Token opened = (Token)open.Pop();
-					if (opened.Image != pairOf(ch))
-					{
-						throw new ScriptParseException("'" + ch + "' does not close '" + opened.Image + "' of line " + opened.BeginLine + ", column " + opened.BeginColumn, here);
-					}
-				}
-				advance(ch, ref line, ref column);
-				i++;
+				parser.XPrq();
 			}
-			if (open.Count > 0)
+			catch (OZParseException e)
 			{
-				Token opened = (Token)open.Pop();
-				throw new ScriptParseException("'" + opened.Image + "' is not closed", opened);
+				zDjZ at = e.currentToken;
+				// The generated form names the last good token; the error is at the next one.
+				if (e.expectedTokenSequences != null && at != null && at.xXcQ != null)
+				{
+					at = at.xXcQ;
+				}
+				throw new ScriptParseException(e.GetParseMessage(), newToken(at));
 			}
 		}
 
-		private static void advance(char _ch, ref int _line, ref int _column)
-		{
-			if (_ch == '\n')
-			{
-				_line++;
-				_column = 1;
-			}
-			else
-			{
-				_column++;
-			}
-		}
-
-		private static string pairOf(char _close)
-		{
-			return _close == ')' ? "(" : _close == ']' ? "[" : "{";
-		}
-
-		private static Token newToken(int _line, int _column, int _position, string _image)
+		private static Token newToken(zDjZ _token)
 		{
 			Token token = new Token();
-			token.BeginLine = token.EndLine = _line;
-			token.BeginColumn = token.EndColumn = _column;
-			token.Position = _position;
-			token.Image = _image;
+			if (_token != null)
+			{
+				token.Kind = _token.xsVQ;
+				token.BeginLine = _token.xoVQ;
+				token.BeginColumn = _token.xpVQ;
+				token.EndLine = _token.EndLine;
+				token.EndColumn = _token.xBQ;
+				token.Position = _token.Position;
+				token.Image = _token.xuVQ;
+			}
 			return token;
 		}
 	}

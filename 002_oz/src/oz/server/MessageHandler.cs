@@ -196,6 +196,11 @@ namespace oz.server{
                 monParam.SetServiceOK();
 
             }
+            catch(System.Threading.ThreadAbortException)
+            {
+                // Response.End in Util.SendMessage has already answered.
+                throw;
+            }
             catch(Exception e)
             {
                 OZCPException oe = e is OZCPException ? (OZCPException)e : new OZCPException(e.Message, e);
@@ -251,6 +256,12 @@ namespace oz.server{
                     session = createSession(request, current, isServerBind);
 						
                     response = request.FetchMessage(out1, current, session);
+
+                    // The repository session is committed before the answer goes out, so the
+                    // client's next request sees this one's changes.
+                    request.SetServiceOK();
+                    destroySession(request, session);
+                    session = null;
 						
                     response.Write(out1);
                     if(response.DoFlush)
@@ -448,6 +459,10 @@ namespace oz.server{
                     session = createSession(request, current, false);
 
                     response = request.FetchMessage(out1, current, session);
+
+                    request.SetServiceOK();
+                    destroySession(request, session);
+                    session = null;
 
                     response.Write(out1);
                     if(response.DoFlush)

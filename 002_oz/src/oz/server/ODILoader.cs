@@ -214,7 +214,7 @@ namespace oz.server
 						}
 					}
 				}
-				else if(XmlNodeType.Text == reader.NodeType && stack.Count != 0 )
+				else if((XmlNodeType.Text == reader.NodeType || XmlNodeType.CDATA == reader.NodeType) && stack.Count != 0 )
 				{
 					// Text inside elements that do not hold CDATA is dropped.
 					ICDATAHoldable cdatahold = stack.Peek() as ICDATAHoldable;

@@ -73,7 +73,11 @@ namespace oz.server
 			try
 			{
 				MultipartRequestHandler multipart = new MultipartRequestHandler();
-				if (request.HttpMethod == "POST" && multipart.IsMultipartContent(request))
+				if (OZHttpViewerRoutes.Handle(context))
+				{
+					// HTML5/SVG viewer relay, server export and print.
+				}
+				else if (request.HttpMethod == "POST" && multipart.IsMultipartContent(request))
 				{
 					multipart.ParseRequest(request, response);
 				}
@@ -92,7 +96,7 @@ namespace oz.server
 				log.Error("Failed to handle " + request.Url, e);
 				try
 				{
-					response.StatusCode = (int)HttpStatusCode.InternalServerError;
+					IOUtil.SendMessage(response, HttpStatusCode.InternalServerError, e.Message);
 				}
 				catch (Exception)
 				{
@@ -115,9 +119,9 @@ namespace oz.server
 			string relative = Uri.UnescapeDataString(request.Url.AbsolutePath).TrimStart('/');
 			string root = Path.GetFullPath(m_docRoot);
 			string path = Path.GetFullPath(Path.Combine(root, relative));
-			if (!path.StartsWith(root) || !File.Exists(path))
+			if (!path.StartsWith(root + Path.DirectorySeparatorChar) || !File.Exists(path))
 			{
-				response.StatusCode = (int)HttpStatusCode.NotFound;
+				IOUtil.SendMessage(response, HttpStatusCode.NotFound, "Cannot find " + request.Url.AbsolutePath);
 				return;
 			}
 			byte[] data = File.ReadAllBytes(path);

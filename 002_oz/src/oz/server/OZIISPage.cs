@@ -37,11 +37,18 @@ namespace oz.server
 
 			HttpRequest request = context.Request;
 			MultipartRequestHandler multipart = new MultipartRequestHandler();
-			if (request.Headers["SOAPAction"] != null || request.Params["ozds.enable"] != null)
+			if (request.HttpMethod == "GET" && String.Equals(request.Url.Query, "?wsdl", StringComparison.OrdinalIgnoreCase))
+			{
+				// "<page>/ODIService?wsdl": the last path segment names the service.
+				context.Response.ContentType = "text/xml; charset=utf-8";
+				context.Response.ContentEncoding = System.Text.Encoding.UTF8;
+				context.Response.Write(oz.framework.ws.WSDLGenerator.GenerateWSDL(request.Url.GetLeftPart(UriPartial.Path)));
+			}
+			else if (request.Headers["SOAPAction"] != null || request.Params["ozds.enable"] != null)
 			{
 				new WSHandler().ProcessRequest(context, this);
 			}
-			else if (Regex.IsMatch(request.Url.Query, SVGViewerHandler.ViewerCommands))
+			else if (Regex.IsMatch(request.Url.Query, SVGViewerHandler.AllCommands))
 			{
 				new SVGViewerHandler().FetchMessage(context, request.Url.Query.TrimStart('?'));
 			}
@@ -87,7 +94,8 @@ namespace oz.server
 				{
 					log.Fatal("OZ Server failed to start. " + e.Message);
 					OZServerContext.Release();
-					s_startError = e.Message;
+					// The reply names the error but carries no stack trace.
+					s_startError = e.Message.Split('\n')[0].Trim();
 				}
 			}
 		}

@@ -286,9 +286,17 @@ namespace oz.server
 
         public void Stop()
         {
-            // Expects a listener opened by openSocket. m_listener is dereferenced without a check.
+            // Stops the HTTP server in web server mode, else the listener opened by openSocket.
+            if (httpServer != null)
+            {
+                httpServer.Stop();
+                httpServer = null;
+            }
+            if (m_listener != null)
+            {
             m_listener.Stop();
             m_listener = null;
+            }
             end();
         }
 
@@ -338,6 +346,8 @@ namespace oz.server
                 OZBareServerConfiguration.Log.Clear();
             }
 
+            // Each start picks its own mode; the flag is static.
+            isWebServer = false;
             if (bareservertype.Equals("-DoBareHttpServer"))
             {
                 isWebServer = true;
@@ -597,7 +607,7 @@ namespace oz.server
                 printibgPrinterParamHash.Add("svg.savemultipage", "true");
 
                 // The saved file keeps the export file name, placed under _tempPath\preview\.
-                savedFilePath = _tempPath + "\\preview\\" + fileExportPath;
+                savedFilePath = Path.Combine(Path.Combine(_tempPath, "preview"), fileExportPath);
                 log.Debug("Save File Path = " + savedFilePath);
 
                 Type type = null;

@@ -241,6 +241,11 @@ namespace oz.server
 					s_useBraille = attribute.UseBRAILLE;
 				}
 			}
+			else if (s_webServiceIsInService)
+			{
+				// A bare server runs under the all-products licence it is given at start.
+				s_serviceTarget = oz.system2.ServiceTarget.All;
+			}
 
 			Logger.Info("OZ Server is" + (s_serverIsInService ? string.Empty : " not") + " in service");
 			Logger.Info("OZ WebService is" + (s_webServiceIsInService ? string.Empty : " not") + " in service");

@@ -66,8 +66,8 @@ namespace oz.server
 
 		public OZConnection GetConnectionByAlias(string alias)
 		{
-			// A bare server looks the alias up in the alias file named by the server config.
-			if(OZSystem.IsBareServer) return GetConnectionByAlias(alias, System.IO.Path.GetFileName(ServerConfig.ConnectionPoolConfigFileName));
+			// A bare server looks the alias up in the server's pool file (OZ_HOME/config/db.properties).
+			if(OZSystem.IsBareServer) return GetConnectionByAlias(alias, ServerConfig.ConnectionPoolConfigFileName);
 			else
 			{
 				cpi = dbcm.GetConnectionPoolInfo(alias, true);

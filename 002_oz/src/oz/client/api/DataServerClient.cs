@@ -103,6 +103,49 @@ namespace oz.client.api {
         }
 
         /// <summary>
+        /// Runs an ODI the caller holds (its bytes go with the request; the server accepts them
+        /// from an administrator) instead of one from the repository. odiName names it in the
+        /// server's messages.
+        /// </summary>
+        public zwbZ GetDataModule(
+            Stream odi,
+            string odiName,
+            oz.util.OZParameter[] parameters,
+            bool compressed,
+            oz.dm.DataModuleType dmType)
+        {
+            oz.framework.cp.message.FrameworkRequestDataModule req = new oz.framework.cp.message.FrameworkRequestDataModule();
+
+            this.fillEssentialInformation(req, oz.framework.cp.message.OZFrameworkConst.GET_DATAMODULE);
+
+            MemoryStream bytes = new MemoryStream();
+            byte[] buffer = new byte[8192];
+            for (int n; (n = odi.Read(buffer, 0, buffer.Length)) > 0; )
+            {
+                bytes.Write(buffer, 0, n);
+            }
+            req.ODI = bytes.ToArray();
+            req.ItemName = odiName;
+            req.ItemType = oz.framework.repository.OZItemType.ODI;
+            req.CategoryName = string.Empty;
+            req.Parameters = new oz.util.OZAttributeList(parameters);
+            req.Compress = compressed;
+            req.ForceRefresh = true;
+            req.DataModuleType = dmType;
+            req.FetchMode = oz.dm.BindingType.Batch;
+
+            try
+            {
+                oz.framework.cp.message.FrameworkResponseDataModule res = (oz.framework.cp.message.FrameworkResponseDataModule)this.Process(req, false);
+                return create(res.DataModule, res.InputStream, res.DataModuleType);
+            }
+            catch (Exception e)
+            {
+                throw new oz.framework.api.OZAPIException(e.Message);
+            }
+        }
+
+        /// <summary>
         /// Builds a Normal module from a stream the caller already holds. The stream is read but
         /// not closed here, so the caller keeps ownership of it.
         /// </summary>

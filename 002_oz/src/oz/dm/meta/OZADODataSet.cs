@@ -29,7 +29,7 @@ namespace oz.dm.meta
     /// <summary>
     /// OZADODataSet has responsibility to handle Web Service.
     /// </summary>
-    public sealed class OZADODataSet : OZDataSet, IOZComponentWithParent
+    public sealed class OZADODataSet : OZDataSet, IOZComponentWithParent, OZMultiDataSet
     {
         //
         // attribute

@@ -169,11 +169,11 @@ namespace oz.dm.meta
 
 			m_dataSets.Add(set);
 
-			OZRDBMultiDataSet multi = set as OZRDBMultiDataSet;
+			OZMultiDataSet multi = set as OZMultiDataSet;
 			if (multi != null)
 			{
 				// A multi set without MULTISETNAME (a single procedure set) is a group of its own.
-				string groupName = OZString.IsNullOrEmpty(multi.GroupName) ? multi.Name : multi.GroupName;
+				string groupName = OZString.IsNullOrEmpty(multi.GroupName) ? set.Name : multi.GroupName;
 				OZMultiDataSetGroup group = (OZMultiDataSetGroup)m_multiGroups[groupName];
 				if (group == null)
 				{
@@ -181,7 +181,14 @@ namespace oz.dm.meta
 					m_multiGroups[groupName] = group;
 				}
 				group.Add(multi);
-				multi.Group = group;
+				if (set is OZRDBMultiDataSet)
+				{
+					((OZRDBMultiDataSet)set).Group = group;
+				}
+				else if (set is OZADODataSet)
+				{
+					((OZADODataSet)set).Group = group;
+				}
 			}
 		}
 

@@ -628,7 +628,9 @@ namespace oz.dm.meta
 		/// </summary>
 		private void writeRows(IDataReader reader, oz.dm.mid.DataSet dtSet, OZDataStream realTime)
 		{
-			string[] columns = OZData.ExtractColumnNames(reader.GetSchemaTable());
+			// A reader without a schema (shadow, some user readers) is read by field name.
+			DataTable schema = reader.GetSchemaTable();
+			string[] columns = schema == null ? new string[0] : OZData.ExtractColumnNames(schema);
 			Hashtable pool = new Hashtable();
 			for (int i = 0; i < columns.Length; i++)
 			{
@@ -664,6 +666,8 @@ namespace oz.dm.meta
 				{
 					foreach (OZCalculatedField calcField in _calculatedFields.Values)
 					{
+						// Computed afresh for each row: a value left from the last row would be returned as is.
+						calcField.Value = null;
 						if (realTime == null)
 						{
 							calcField.Value = dtSet.FillData(calcField.Value, calcField.FieldName, calcField.FieldType);

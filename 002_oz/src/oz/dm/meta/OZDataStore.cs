@@ -196,10 +196,11 @@ namespace oz.dm.meta {
 			// A bare server reloads the alias file on every call; otherwise the application-wide
 			// manager is used.
 			if (OZSystem.IsBareServer) {
-				string filename = OZString.GetAbsolutePathConvert(attrs["ALIASFILENAME"]);
+				// Without ALIASFILENAME the server's own data source file is read.
+				string filename = OZString.IsNullOrEmpty(attrs["ALIASFILENAME"]) ? oz.server.PathFinder.DataSourceConfigFileName : OZString.GetAbsolutePathConvert(attrs["ALIASFILENAME"]);
 				var prop = new OZProperties();
 				prop.Load(filename);
-				manager = new OZDataSourceManager(OZString.GetAbsolutePathConvert(attrs["ALIASFILENAME"]), prop);
+				manager = new OZDataSourceManager(filename, prop);
 			} else {
 				manager = OZApplication.DataSourceManager;
 			}

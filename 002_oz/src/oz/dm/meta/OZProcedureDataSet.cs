@@ -140,6 +140,7 @@ namespace oz.dm.meta
 			reader.SetParameterIndexes(indexes);
 			if (m_returnValue || !OZString.IsNullOrEmpty(m_targetParameter))
 			{
+				reader.TargetName = OZString.IsNullOrEmpty(m_targetParameter) ? ProcedureName : m_targetParameter;
 				reader.InternalDataReader = m_command.ExecuteReader();
 			}
 			else

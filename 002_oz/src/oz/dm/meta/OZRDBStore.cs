@@ -482,6 +482,8 @@ namespace oz.dm.meta
             if (OZSystem.IsBareServer)
             {
                 string pwd = m_items["password"];
+                if (pwd == null)
+                    pwd = string.Empty;
                 if (!m_useParam && pwd.IndexOf("encripted_") >= 0)
                 {
                     pwd = Auth.Decode(m_password.Substring(m_password.IndexOf("encripted_") + 10));

@@ -152,9 +152,14 @@ namespace oz.dm.meta
                     SAPNCO sapNco = (SAPNCO)Activator.CreateInstance(type);
 
                     // bind stored procedure columns
+                    // Parameter references (#OZParam.x#) in the input values are resolved here;
+                    // the connector gets plain values.
+                    string[] paramValues = new string[m_paramValues.Length];
+                    for (int i = 0; i < paramValues.Length; i++)
+                        paramValues[i] = sapStore.ReplaceParameters(m_paramValues[i]);
                     _reader = sapNco.GetDataReader(this.DataModule, sapStore, this,
                                                    m_tableNames, m_tableValues,
-                                                   m_paramNames, m_paramValues,
+                                                   m_paramNames, paramValues,
                                                    m_functionName);
                 }
                 catch (Exception e)

@@ -192,6 +192,11 @@ namespace oz.dm.meta
                 OZTransactionSet set = this.DataModule.TranasctionSet[i];
                 // Each set's store must be an OZRDBStore; this cast sits outside the try block.
                 OZRDBStore store = (OZRDBStore)set.DataStore;
+                // A store that no statement opened has nothing to end.
+                if (store.GetConnection() == null)
+                {
+                    continue;
+                }
                 try
                 {
                     // Sets with no open transaction skip the commit but are still reset below.
@@ -249,6 +254,11 @@ namespace oz.dm.meta
                 OZTransactionSet set = this.DataModule.TranasctionSet[i];
                 // Each set's store must be an OZRDBStore; this cast sits outside the try block.
                 OZRDBStore store = (OZRDBStore)set.DataStore;
+                // A store that no statement opened has nothing to end.
+                if (store.GetConnection() == null)
+                {
+                    continue;
+                }
     
                 try
                 {

@@ -26,6 +26,9 @@ namespace oz.dm.meta
 				// OZQUERY and OZRDBSET build the same data set type.
 				case "OZQUERY" : return new OZRDBDataSet();
 				case "OZRDBSET" : return new OZRDBDataSet();
+				// A store's pre- and post-query (SQL, or OZ script with SCRIPT="true").
+				case "PREQUERY" : return new OZPreQuery(true);
+				case "POSTQUERY" : return new OZPreQuery(false);
 				case "OZUDSET" : return new OZUserDataSet();
 				case "OZSHADOWDATASET" : return new OZShadowDataSet();
 				case "OZPARAMETERSET" : return new OZParameterSet();

@@ -407,6 +407,10 @@ namespace oz.dm.mid
 
 				for (int i = 0; i < rawFieldCount; i++)
 					m_metaSet.DataFields[i].Read(m_stream);
+				// Values of calculated fields the server bound follow in the same record.
+				DataField[] calcs = m_metaSet.CalculatedFields;
+				for (int i = 0; calcs != null && i < calcs.Length && m_stream.Position < offset + length; i++)
+					calcs[i].Read(m_stream);
 
 				m_stream.Seek(orgPosition, SeekOrigin.Begin);
 			}

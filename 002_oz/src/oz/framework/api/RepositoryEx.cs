@@ -368,7 +368,7 @@ namespace oz.framework.api
 		public bool ModifyGroupDescription(string groupID, string description)
 		{
 			//Admin
-			return _api.ModifyItemDescription(groupID, description);
+			return _api.ModifyGroupDescription(groupID, description);
 		}
 
 		public bool DeleteGroup(string groupID)

@@ -158,6 +158,12 @@ namespace oz.framework.cp
             return sb.ToString();
         }
 
+        /// <summary>The parse message (with line and column for the generated form), filtered by the security level.</summary>
+        public override string Message
+        {
+            get { return oz.framework.policy.SecureLevelFactory.GetSecureMessage(GetParseMessage()); }
+        }
+
         public override string ToString()
         {
             StringWriter sw = new StringWriter();

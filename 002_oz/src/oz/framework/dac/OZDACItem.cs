@@ -43,14 +43,14 @@ namespace oz.framework.dac
 			set { m_extraArgument = value; }
 		}
 
-		/// <summary>Row before the action (key values of a delete or an update).</summary>
+		/// <summary>New values: the row of an insert, the values set by an update.</summary>
 		public OZDACData[] Source
 		{
 			get { return m_source; }
 			set { m_source = value; }
 		}
 
-		/// <summary>Row after the action (values of an insert or an update).</summary>
+		/// <summary>Condition: the key values of a delete or of the row an update changes.</summary>
 		public OZDACData[] Destination
 		{
 			get { return m_destination; }
@@ -119,6 +119,122 @@ namespace oz.framework.dac
 				row[i].Read(@in);
 			}
 			return row;
+		}
+
+		/// <summary>The client half of Read4.</summary>
+		internal void Write4(OZDataStream @out)
+		{
+			@out.WriteInt((int)m_type);
+			@out.WriteString(m_dataSetName);
+			@out.WriteString(m_extraArgument);
+			writeRow(@out, m_source);
+			writeRow(@out, m_destination);
+			if (m_referencingFields == null)
+			{
+				@out.WriteInt(-1);
+				return;
+			}
+			@out.WriteInt(m_referencingFields.Count);
+			for (int i = 0; i < m_referencingFields.Count; i++)
+			{
+				OZFieldCollection fields = m_referencingFields[i];
+				@out.WriteInt(fields.Count);
+				for (int j = 0; j < fields.Count; j++)
+				{
+					OZField field = fields[j];
+					@out.WriteString(field.FieldName);
+					@out.WriteInt((int)field.FieldType);
+					@out.WriteString(field.Value == null ? null : field.Value.ToString());
+				}
+			}
+		}
+
+		private static void writeRow(OZDataStream @out, OZDACData[] row)
+		{
+			if (row == null)
+			{
+				@out.WriteInt(-1);
+				return;
+			}
+			@out.WriteInt(row.Length);
+			foreach (OZDACData data in row)
+			{
+				writeData(@out, data);
+			}
+		}
+
+		/// <summary>One field in the layout OZDACData.Read takes.</summary>
+		private static void writeData(OZDataStream @out, OZDACData data)
+		{
+			object value = data.FieldData;
+			bool isNull = data.IsNull || value == null || value is DBNull;
+			@out.WriteString(data.FieldName);
+			@out.WriteInt((int)data.FieldType);
+			@out.WriteBoolean(isNull);
+			if (isNull)
+			{
+				return;
+			}
+			switch (data.FieldType)
+			{
+				case DataType.TINYINT:
+				case DataType.SMALLINT:
+					@out.WriteShort(Convert.ToInt16(value));
+					break;
+				case DataType.INTEGER:
+					@out.WriteInt(Convert.ToInt32(value));
+					break;
+				case DataType.BIGINT:
+					@out.WriteLong(Convert.ToInt64(value));
+					break;
+				case DataType.REAL:
+					@out.WriteFloat(Convert.ToSingle(value));
+					break;
+				case DataType.FLOAT:
+				case DataType.DOUBLE:
+					@out.WriteDouble(Convert.ToDouble(value));
+					break;
+				case DataType.BIT:
+					@out.WriteBoolean(Convert.ToBoolean(value));
+					break;
+				case DataType.LONGVARBINARY:
+				case DataType.VARBINARY:
+				case DataType.BINARY:
+				case DataType.BLOB:
+					IOUtil.WriteGZip(new System.IO.MemoryStream((byte[])value), @out);
+					break;
+				case DataType.NUMERIC:
+				case DataType.DECIMAL:
+					@out.WriteUTF(Convert.ToDecimal(value).ToString(System.Globalization.CultureInfo.InvariantCulture));
+					break;
+				case DataType.DATE:
+				case DataType.TIME:
+				case DataType.TIMESTAMP:
+					@out.WriteLong(OZSystem.CalculateTimeInMillis(Convert.ToDateTime(value)));
+					break;
+				case DataType.CLOB:
+					System.IO.MemoryStream text = new System.IO.MemoryStream();
+					new OZDataStream(text).WriteUTF(value.ToString());
+					text.Position = 0;
+					IOUtil.WriteGZip(text, @out);
+					break;
+				default:
+					@out.WriteUTF(value.ToString());
+					break;
+			}
+		}
+
+		/// <summary>Count, then items in Read4 layout (the client half of ReadArray2).</summary>
+		internal static void WriteArray2(OZDataStream @out, OZDACItem[] items)
+		{
+			@out.WriteInt(items == null ? 0 : items.Length);
+			if (items != null)
+			{
+				foreach (OZDACItem item in items)
+				{
+					item.Write4(@out);
+				}
+			}
 		}
 
 		/// <summary>Count, then items in Read3 layout.</summary>

@@ -15,7 +15,8 @@ namespace oz.framework.ws
 	
 		static WSHandlerFactory()
 		{
-			// Filled once in the static constructor and only read afterwards.
+			// Filled once in the static constructor and only read afterwards; the entries are
+			// patterns for GetHandler.
 			handlers["ODIService"] = new ODIServiceHandler();
 
 		}
@@ -48,7 +49,9 @@ namespace oz.framework.ws
 					oz.framework.errorcode.OZErrorCode.WEBSERVICE_USER_ERROR ,
 					msg );
 			}
-			return handler ; 
+			// A handler keeps one request's parameters, client and status for the monitor, so
+			// each request gets its own of the registered type.
+			return (WSHandler)System.Activator.CreateInstance( handler.GetType(), true ) ; 
 		}
 	}
 } 

@@ -212,6 +212,21 @@ class ProcedureDataReader : oz.framework.db.DataReader
 			this.m_internalCommand = value;
 		}
 	}
+	/// <summary>
+	/// Set when the rows come from the returned result set (or cursor) rather than from the
+	/// output parameters.
+	/// </summary>
+	internal string TargetName
+	{
+		get
+		{
+			return this.m_targetName;
+		}
+		set
+		{
+			this.m_targetName = value;
+		}
+	}
 	internal void SetParameterIndexes(IDictionary indexes)
 	{
 		this.m_parameterIndexes = indexes;

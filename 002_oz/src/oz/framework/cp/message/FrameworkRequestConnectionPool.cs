@@ -50,6 +50,7 @@ namespace oz.framework.cp.message{
             switch((OZFrameworkConst) MessageCode){
                 case OZFrameworkConst.GET_POOL_INFO:
                     response.PoolInfo = zWjZ.ConnectionManager.GetPoolInfo(m_alias);
+                    if(response.PoolInfo == null) throw unknownPool(m_alias);
                     break;
 
                 case OZFrameworkConst.GET_POOL_STATUS_LIST:
@@ -69,11 +70,19 @@ namespace oz.framework.cp.message{
                     break;
 
                 case OZFrameworkConst.REMOVE_POOL:
+                    if(zWjZ.ConnectionManager.GetPoolInfo(m_alias) == null) throw unknownPool(m_alias);
                     zWjZ.ConnectionManager.RemovePool(m_alias);
                     break;
             }
 
             return response;
+        }
+
+        /// <summary>
+        /// An alias that names no pool comes back as the server's error, not as an empty reply.
+        /// </summary>
+        private static oz.dms.ManagerException unknownPool(string alias){
+            return new oz.dms.ManagerException(oz.framework.errorcode.OZErrorCode.MDUL_DM_RDB_CONNECTION_BY_ALIAS, "CONPOOL", "No connection pool has the alias '" + alias + "'.");
         }
 
         internal override Type MessageCodeType{

@@ -23,6 +23,8 @@ namespace oz.framework.cp.message
 	public sealed class FrameworkRequestDAC : OZCPRequest
 	{
 		private zEeZ m_transaction = new zEeZ();
+		// Data sets already initialized in this request.
+		private ArrayList m_initializedSets = new ArrayList();
 
 		public FrameworkRequestDAC()
 		{
@@ -147,9 +149,18 @@ namespace oz.framework.cp.message
 			{
 				store.Init();
 				store.InitDelegate();
-				store.InitDataAction();
+				// A delegate that takes the actions runs its own transaction on the store's
+				// connection; the store begins one only for the set's own actions.
+				if (!store.UseDelegate || store.EnableSetDataAction)
+				{
+					store.InitDataAction();
+				}
 				stores.Add(store);
+			}
+			if (!m_initializedSets.Contains(set))
+			{
 				set.Init();
+				m_initializedSets.Add(set);
 			}
 
 			Hashtable parameters = new Hashtable(odi.Parameters);
@@ -181,6 +192,10 @@ namespace oz.framework.cp.message
 				}
 			}
 
+			// Text actions take the row through "#set.field#" references: the fields hold the
+			// condition row, overlaid by the new values.
+			setFieldValues(set, item.Destination);
+			setFieldValues(set, item.Source);
 			string insert = readerSet == null ? null : readerSet.InsertQuery;
 			string delete = readerSet == null ? null : readerSet.DeleteQuery;
 			string update = readerSet == null ? null : readerSet.UpdateQuery;
@@ -192,6 +207,22 @@ namespace oz.framework.cp.message
 					return set.DeleteRow(store.ReplaceParameters(delete), item, parameters);
 				default:
 					return set.UpdateRow(store.ReplaceParameters(update), item, parameters);
+			}
+		}
+
+		private static void setFieldValues(OZDataSet set, OZDACData[] row)
+		{
+			if (row == null)
+			{
+				return;
+			}
+			foreach (OZDACData data in row)
+			{
+				OZField field = set.GetField(data.FieldName);
+				if (field != null)
+				{
+					field.Value = data.FieldData;
+				}
 			}
 		}
 
@@ -223,8 +254,7 @@ namespace oz.framework.cp.message
 
 		internal override void WriteInternal(OZDataStream @out)
 		{
-			// Only built on the server (CP stream or web service); never sent from here.
-			throw OZServiceExceptions.NotSupportedMethodException;
+			m_transaction.Write2(@out);
 		}
 	}
 }

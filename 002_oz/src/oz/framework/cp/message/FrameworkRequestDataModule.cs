@@ -14,6 +14,7 @@ using oz.framework.repository;
 using oz.server;
 using oz.util;
 using OZCPResponse = OZMessage;
+using OZCacheManager = oz.framework.mid.OZCacheManager;
 
 namespace oz.framework.cp.message
 {
@@ -35,6 +36,7 @@ namespace oz.framework.cp.message
 		private DataModuleType m_cacheDataModuleType = DataModuleType.MemoryCache;
 		private string m_dataSetName = string.Empty;
 		private OZFieldCollections m_referencingFields;
+		private byte[] m_odi;
 
 		#region properties
 
@@ -120,6 +122,16 @@ namespace oz.framework.cp.message
 			set { m_referencingFields = value; }
 		}
 
+		/// <summary>
+		/// An ODI sent with the request (380/383); when set, the repository is not asked and
+		/// ItemName only names the module in messages.
+		/// </summary>
+		internal byte[] ODI
+		{
+			get { return m_odi; }
+			set { m_odi = value; }
+		}
+
 		internal override Type MessageCodeType
 		{
 			get { return typeof(OZFrameworkConst); }
@@ -137,7 +149,7 @@ namespace oz.framework.cp.message
 			{
 				case OZFrameworkConst.GET_DATAMODULE:
 				case OZFrameworkConst.GET_APPLICATION_DM:
-					response.DataModule = bind(current, session);
+					response.DataModule = bindOrCached(current, session);
 					response.DataModuleType = m_dataModuleType;
 					break;
 
@@ -184,10 +196,73 @@ namespace oz.framework.cp.message
 			return dm;
 		}
 
+		/// <summary>
+		/// A repository ODI whose path has a cache entry in cachemngr.properties (the longest
+		/// configured name that starts the key "/category/item?p1=v1&...") is answered from the
+		/// cache until the entry expires or the client asks ForceRefresh; every bind refreshes it.
+		/// </summary>
+		private oz.dm.mid.DataModule bindOrCached(HttpContext current, object session)
+		{
+			OZCacheManager cache = zWjZ.CacheManager;
+			if (cache == null || m_odi != null || !OZString.IsNullOrEmpty(m_dataSetName) || m_notUsedSets.Length > 0 || m_maxRows.Length > 0)
+			{
+				return bind(current, session);
+			}
+
+			DataModuleCacheEntry entry = new DataModuleCacheEntry(cacheKey());
+			CacheResult cached = cache.GetCacheData(entry);
+			if (cached.CacheHit && !m_forceRefresh)
+			{
+				Stream data = cached.CacheData;
+				cache.StartRead(data);
+				try
+				{
+					oz.dm.mid.DataModule dm = DataModuleFactory.GetInstance(DataModuleType.Normal);
+					dm.Read(new OZDataStream(data));
+					return dm;
+				}
+				finally
+				{
+					cache.FinishRead(data);
+					data.Close();
+				}
+			}
+
+			oz.dm.mid.DataModule bound = bind(current, session);
+			if (cached.CacheInfo != null && cached.CacheInfo.UseCache)
+			{
+				MemoryStream buffer = new MemoryStream();
+				bound.Write(new OZDataStream(buffer));
+				entry.CacheData = buffer.ToArray();
+				cache.RegisterCacheData(entry, cached);
+				// The module was written once already: the reply is read back from the bytes.
+				bound = DataModuleFactory.GetInstance(DataModuleType.Normal);
+				bound.Read(new OZDataStream(new MemoryStream(entry.CacheData, false)));
+			}
+			return bound;
+		}
+
+		private string cacheKey()
+		{
+			ArrayList names = new ArrayList();
+			foreach (StringDictionaryEntry p in m_parameters)
+			{
+				names.Add(p.Key + "=" + p.Value);
+			}
+			names.Sort(StringComparer.Ordinal);
+			return OZString.MakeCategoryPath(m_categoryName, m_itemName) + "?" + string.Join("&", (string[])names.ToArray(typeof(string)));
+		}
+
 		private OZDataModule loadODI(object session)
 		{
 			string path = OZString.MakeCategoryPath(m_categoryName, m_itemName);
-			using (Stream odi = zWjZ.Repository2.GetItem(session, path, Environment.IsApplicationViewer || Environment.IsReportViewer))
+			// A definition sent by the client runs its own queries: administrators only, as for
+			// the query designer.
+			if (m_odi != null && !zWjZ.Repository2.User.IsAdministrator(session, zWjZ.Repository2.Repository.GetUserName(session)))
+			{
+				throw OZServiceExceptions.NotPermissionException;
+			}
+			using (Stream odi = m_odi != null ? new MemoryStream(m_odi, false) : zWjZ.Repository2.GetItem(session, path, Environment.IsApplicationViewer || Environment.IsReportViewer))
 			{
 				OZDataModule dm = ODILoader.ParseODI(odi, session, false);
 				dm.ODIFileName = path;
@@ -197,6 +272,17 @@ namespace oz.framework.cp.message
 
 		private oz.dm.mid.DataModule bind(HttpContext current, object session)
 		{
+			// A module the scheduler stored for these parameters (SET_USDM) is served as is,
+			// unless the client asks for fresh data.
+			if ((OZFrameworkConst)MessageCode == OZFrameworkConst.GET_DATAMODULE && !m_forceRefresh
+				&& zWjZ.SDMManager != null && zWjZ.SDMManager.UseScheduledDataModule)
+			{
+				oz.dm.mid.DataModule scheduled = zWjZ.SDMManager.ReadScheduledDataModule(m_categoryName, m_itemName, m_parameters);
+				if (scheduled != null)
+				{
+					return scheduled;
+				}
+			}
 			OZDataModule odi = loadODI(session);
 			try
 			{
@@ -260,7 +346,8 @@ namespace oz.framework.cp.message
 
 		/// <summary>
 		/// Field order for 380/383: item, category, item type, parameters, compress, refresh,
-		/// module type, fetch mode, unused sets, max rows, cache type, set name, master fields.
+		/// module type, fetch mode, unused sets, max rows, cache type, set name, master fields,
+		/// ODI bytes.
 		/// The other codes carry item and category only.
 		/// </summary>
 		internal override void ReadInternal(OZDataStream @in)
@@ -283,6 +370,7 @@ namespace oz.framework.cp.message
 					m_cacheDataModuleType = (DataModuleType)@in.ReadInt();
 					m_dataSetName = @in.ReadString();
 					m_referencingFields = readFields(@in);
+					m_odi = readBytes(@in);
 					m_svcParams.AppendFormat("report name;{0},category name;{1},data set;{2},report parameter;{3}", m_itemName, m_categoryName, m_dataSetName, m_parameters.ToKeyString());
 					break;
 				case OZFrameworkConst.GET_EMPTY_DATAMODULE:
@@ -313,6 +401,7 @@ namespace oz.framework.cp.message
 					@out.WriteInt((int)m_cacheDataModuleType);
 					@out.WriteString(m_dataSetName);
 					writeFields(@out, m_referencingFields);
+					writeBytes(@out, m_odi);
 					break;
 				default:
 					break;
@@ -320,6 +409,30 @@ namespace oz.framework.cp.message
 		}
 
 		#region stream helpers
+
+		/// <summary>-1 for none, else the length and the bytes.</summary>
+		private static byte[] readBytes(OZDataStream @in)
+		{
+			int length = @in.ReadInt();
+			if (length < 0)
+			{
+				return null;
+			}
+			byte[] bytes = new byte[length];
+			@in.ReadFully(bytes);
+			return bytes;
+		}
+
+		private static void writeBytes(OZDataStream @out, byte[] bytes)
+		{
+			if (bytes == null)
+			{
+				@out.WriteInt(-1);
+				return;
+			}
+			@out.WriteInt(bytes.Length);
+			@out.Write(bytes);
+		}
 
 		private static string[] readStrings(OZDataStream @in)
 		{
@@ -410,6 +523,29 @@ namespace oz.framework.cp.message
 		}
 
 		#endregion
+	}
+
+	/// <summary>A bound data module in its stream form, under its cache key.</summary>
+	internal sealed class DataModuleCacheEntry : ICacheEntry
+	{
+		private readonly string m_key;
+		private byte[] m_data;
+
+		internal DataModuleCacheEntry(string key)
+		{
+			m_key = key;
+		}
+
+		public string CacheKey
+		{
+			get { return m_key; }
+		}
+
+		public byte[] CacheData
+		{
+			get { return m_data; }
+			set { m_data = value; }
+		}
 	}
 
 	/// <summary>

@@ -53,6 +53,16 @@ namespace oz.framework.cp.message
             }
         }
 
+        // The names of the data source, external module and SVG viewer entries this request adds,
+        // modifies or removes (WriteInternal sends them).
+        internal string DataSourceName { set { _dataSourceName = value; } }
+        internal string ModifiedDataSourceName { set { _modifiedDataSourceName = value; } }
+        internal string DataSourceVendor { set { _dataSourceVendor = value; } }
+        internal string ExternalModuleName { set { _externalModuleName = value; } }
+        internal string ModifiedExternalModuleName { set { _modifiedExternalModuleName = value; } }
+        internal string AliasName { set { _aliasName = value; } }
+        internal string ModifiedAliasName { set { _modifiedAliasName = value; } }
+
         internal override OZCPResponse FetchMessage(OZDataStream @out, System.Web.HttpContext current, object session)
 		{
             OZFrameworkConst code = (OZFrameworkConst)MessageCode;

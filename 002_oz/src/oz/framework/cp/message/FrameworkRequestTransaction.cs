@@ -168,8 +168,9 @@ namespace oz.framework.cp.message
 			OZFrameworkConst code = (OZFrameworkConst)MessageCode;
 			if (code == OZFrameworkConst.GET_TRANSACTION)
 			{
-				// Field order: input data, parameters, file count, then per file its name, path,
-				// compress flag and raw bytes.
+				// Field order: ODI name, input data, parameters, file count, then per file its name,
+				// path, compress flag and length-prefixed bytes (the order ReadInternal takes).
+				@out.WriteString(m_odiName);
 				@out.WriteString(m_inputdata);
 
 				OZDictionary.Write(m_params, @out);
@@ -182,6 +183,7 @@ namespace oz.framework.cp.message
 					@out.WriteBoolean(compress[i]);
 					
 					byte[] buffer = (byte[]) fileContent[i];
+					@out.WriteInt(buffer.Length);
 					@out.Write(buffer, 0, buffer.Length);
 				}
 			}
@@ -260,6 +262,8 @@ namespace oz.framework.cp.message
 				
 				dataModule.Parameters = paramHash;
 				dataModule.ConnectionManager = OZServerRuntime.ConnectionManager;
+				// Every statement of a store runs in the one transaction of its one connection.
+				dataModule.RequiresSingleConnection = true;
 				dataModule.CurrentHttpContext = current;
 				Environment.CopyTo(response.Environment);
 				transaction = dataModule.GetTransaction("");
@@ -339,6 +343,11 @@ namespace oz.framework.cp.message
 						// rollback if need.
 						OZTransactionSet ts = dataModule.TranasctionSet[i];
 						OZRDBStore store = (OZRDBStore)ts.DataStore;
+						// A store that no statement opened has no connection to clean up.
+						if (store.GetConnection() == null)
+						{
+							continue;
+						}
 						try 
 						{
 							if (store.GetConnection().Transaction != null && ts.RollBack)

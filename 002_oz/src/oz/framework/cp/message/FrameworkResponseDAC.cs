@@ -26,8 +26,11 @@ namespace oz.framework.cp.message {
         }
 
         internal override void ReadInternal(OZDataStream @in) {
-            // This response is only written on this side; reading it is not supported.
-            throw zmkZ.NotSupportedMethodException;
+            // MessageCode carries the number of results (see AddResult).
+            m_result.Clear();
+            for (int i = 0; i < MessageCode; i++) {
+                m_result.Add(@in.ReadString());
+            }
         }
 
         internal override void WriteInternal(OZDataStream @out) {

@@ -94,6 +94,7 @@ namespace oz.framework.cp.message
 			{
 				case OZFrameworkConst.GET_UDL_PROPERTY:
                 case OZFrameworkConst.GET_USL_PROPERTY:
+                case OZFrameworkConst.SECURE_POLICY_LOAD:
                     _properties = new OZAttributeList();
 					OZDictionary.Read(_properties, @in);
 					break;

@@ -5,8 +5,7 @@ using OZCPResponse = OZMessage;
 namespace oz.framework.cp.message
 {
 	/// <summary>
-	/// Result of a GET_TRANSACTION request: success flag, error code and message. The properties
-	/// are write-only, so the values leave only through the stream.
+	/// Result of a GET_TRANSACTION request: success flag, error code and message.
 	/// </summary>
 	[DenyObfuscation]
 	internal class FrameworkResponseTransaction : OZCPResponse
@@ -20,6 +19,10 @@ namespace oz.framework.cp.message
 		#region [ property ]
 		public bool ExcuteError
 		{
+			get
+			{
+				return m_excuteError;
+			}
 			set
 			{
 				m_excuteError = value;
@@ -28,6 +31,10 @@ namespace oz.framework.cp.message
 		
 		public string ErrMsg
 		{
+			get
+			{
+				return m_errMsg;
+			}
 			set
 			{
 				m_errMsg = value;
@@ -36,6 +43,10 @@ namespace oz.framework.cp.message
 		
 		public int ErrCode
 		{
+			get
+			{
+				return m_errrCode;
+			}
 			set
 			{
 				m_errrCode = value;

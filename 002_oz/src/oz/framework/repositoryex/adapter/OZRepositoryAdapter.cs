@@ -470,7 +470,7 @@ namespace oz.framework.repositoryex.adapter
 			DateTime dt;
 			if (!DateTime.TryParse(s, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out dt)) return 0;
 			if (endOfDay && dt.TimeOfDay == TimeSpan.Zero) dt = dt.AddDays(1).AddTicks(-1);
-			return dt.ToFileTime();
+			return oz.util.OZSystem.CalculateTimeInMillis(dt);
 		}
 
 		private static Regex makeMatcher(string text, SearchOptions options)
@@ -623,7 +623,7 @@ namespace oz.framework.repositoryex.adapter
 				try
 				{
 					IItemInfo info = _repository.Item.GetItemInfo(session, itemIDs[i]);
-					if (info != null && info.UpdateTime > 0) entry.DateTime = DateTime.FromFileTime(info.UpdateTime);
+					if (info != null && info.UpdateTime > 0) entry.DateTime = oz.util.OZSystem.ToDateTime(info.UpdateTime);
 				}
 				catch (Exception)
 				{

@@ -70,8 +70,9 @@ namespace oz.framework.repositoryex.adapter
 			//
 			String stringError = this.externallogin.CreateUser(log, userid, pwd);
 			
-			if (!OZString.IsNullOrEmpty(stringError))
-				throw new OZRepositoryException(OZErrorCode.MNGR_REPOSITORY_USER_CREATE, stringError);
+			// The plug-in answers the ID on success and null on failure (OZRepositoryExternalLogin).
+			if (OZString.IsNullOrEmpty(stringError))
+				throw new OZRepositoryException(OZErrorCode.MNGR_REPOSITORY_USER_CREATE, "The external login refused the user; " + userid);
 
 			OZSqlCmd command = this.db.Xmoq();
 			
@@ -112,9 +113,11 @@ namespace oz.framework.repositoryex.adapter
 			// Try External Login
 			//
 			String stringError = this.externallogin.Login(log, userID, password);
-			if (!OZString.IsNullOrEmpty(stringError))
-				throw new OZRepositoryException(OZErrorCode.MNGR_REPOSITORY_USER_CREATE, stringError);
-			return stringError;
+			// The plug-in answers the ID on success and null on failure; the adapter takes an
+			// empty answer as success.
+			if (OZString.IsNullOrEmpty(stringError))
+				throw new OZRepositoryException(OZErrorCode.MNGR_REPOSITORY_USER_LOGIN, "Invalid ID or Password. ");
+			return null;
 			}
 		#endregion
 		#region External Login Creat User in a Group
@@ -126,8 +129,9 @@ namespace oz.framework.repositoryex.adapter
 			//
 			String stringError = this.externallogin.CreateUser(log, userName, password);
 			
-			if (!OZString.IsNullOrEmpty(stringError))
-				throw new OZRepositoryException(OZErrorCode.MNGR_REPOSITORY_USER_CREATE, stringError);
+			// The plug-in answers the ID on success and null on failure (OZRepositoryExternalLogin).
+			if (OZString.IsNullOrEmpty(stringError))
+				throw new OZRepositoryException(OZErrorCode.MNGR_REPOSITORY_USER_CREATE, "The external login refused the user; " + userName);
 
 			log.Info("Creating user '" + userName + "' under '" + groupID + "'.");
 

@@ -218,7 +218,9 @@ namespace oz.framework.cp.message.repository {
 
 				case OZRepositoryMessage.UPDATE_ITEMNAME: {
 					string id = OZRepositoryIDConverter.GetItemID(m_itemID);
-					string newID = zWjZ.Repository2.Item.ModifyItemName(session, id, m_itemName, string.Empty, ClientIP);
+					// A name given without extension keeps the item's type.
+					string name = m_itemName != null && m_itemName.IndexOf('.') < 0 ? m_itemName + System.IO.Path.GetExtension(id) : m_itemName;
+					string newID = zWjZ.Repository2.Item.ModifyItemName(session, id, name, string.Empty, ClientIP);
 					if(string.IsNullOrEmpty(newID))
 						throw new OZCPException(OZErrorCode.MNGR_REPOSITORY_GENERAL, "Failed to rename item; " + id);
 					OZRepositoryIDConverter.UpdateItemID(id, newID);

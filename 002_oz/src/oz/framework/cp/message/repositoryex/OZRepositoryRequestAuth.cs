@@ -46,7 +46,7 @@ namespace oz.framework.cp.message.repositoryex
                     response.IsSuccessful = Repository.Repository2.GroupAuthorityToCategory.Modify(session, _categoryID, _groupID, _permission, ClientIP);
                     break;
                 case AuthorityAccess.GetGroupAuthToCategory:
-                    response.Permission = Repository.Repository2.GroupAuthorityToCategory.GetAuthority(session, _categoryID, _groupID);
+                    response.Permission = Repository.Repository2.GroupAuthorityToCategory.GetAuthority(session, _groupID, _categoryID);
                     break;
                 case AuthorityAccess.GetGroupInfosOfCategory:
                     response.GroupInfos = Repository.Repository2.GroupAuthorityToCategory.GetGroupInfos(session, _categoryID, _permission);

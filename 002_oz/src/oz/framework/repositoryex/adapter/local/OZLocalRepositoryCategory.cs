@@ -93,7 +93,7 @@ namespace oz.framework.repositoryex.adapter.local
 			}
 			info.Description = string.Empty;
 			info.Comment = string.Empty;
-			info.UpdateTime = Directory.GetLastWriteTime(dirOf(categoryID)).ToFileTime();
+			info.UpdateTime = oz.util.OZSystem.CalculateTimeInMillis(Directory.GetLastWriteTime(dirOf(categoryID)));
 			info.CreatedUserID = string.Empty;
 			info.CreatedUserName = string.Empty;
 			info.Permission = permissionOf(session);

@@ -95,7 +95,7 @@ namespace oz.framework.repositoryex.adapter.local
 			info.CommentFilePath = Path.Combine(dir, version + ".comment");
 			if (!File.Exists(info.ItemFilePath))
 				throw new OZRepositoryException(OZErrorCode.MNGR_REPOSITORY_GENERAL, "History version does not exist; " + itemID + " " + version);
-			info.CheckInTime = File.GetLastWriteTime(info.ItemFilePath).ToFileTime();
+			info.CheckInTime = oz.util.OZSystem.CalculateTimeInMillis(File.GetLastWriteTime(info.ItemFilePath));
 			if (File.Exists(info.CommentFilePath))
 			{
 				string[] lines = File.ReadAllLines(info.CommentFilePath, Encoding.UTF8);
@@ -142,7 +142,7 @@ namespace oz.framework.repositoryex.adapter.local
 			OZHistoryInfo info = new OZHistoryInfo();
 			info.ItemFilePath = Path.Combine(dir, version + ".item");
 			info.CommentFilePath = Path.Combine(dir, version + ".comment");
-			info.CheckInTime = File.GetLastWriteTime(itemFile).ToFileTime();
+			info.CheckInTime = oz.util.OZSystem.CalculateTimeInMillis(File.GetLastWriteTime(itemFile));
 			info.CheckInUser = user;
 			info.CheckInComment = comment;
 			File.Copy(itemFile, info.ItemFilePath, true);
@@ -281,8 +281,13 @@ namespace oz.framework.repositoryex.adapter.local
 				OZHistoryInfo info = read(itemID, v);
 				if (info.CheckInTime <= datetime && (found == null || info.CheckInTime >= found.CheckInTime)) found = info;
 			}
+			// The current content is the latest version; its file time is its check-in time.
+			string current = ((OZLocalRepositoryItem)_repository.Item).FilePath(itemID);
+			long currentTime = oz.util.OZSystem.CalculateTimeInMillis(File.GetLastWriteTime(current));
+			if (File.Exists(current) && currentTime <= datetime && (found == null || currentTime >= found.CheckInTime))
+				return OZLocalRepositoryItem.ReadFile(current);
 			if (found == null)
-				throw new OZRepositoryException(OZErrorCode.MNGR_REPOSITORY_GENERAL, "No version of " + itemID + " at " + DateTime.FromFileTime(datetime));
+				throw new OZRepositoryException(OZErrorCode.MNGR_REPOSITORY_GENERAL, "No version of " + itemID + " at " + oz.util.OZSystem.ToDateTime(datetime));
 			return OZLocalRepositoryItem.ReadFile(found.ItemFilePath);
 		}
 
@@ -301,7 +306,7 @@ namespace oz.framework.repositoryex.adapter.local
 			itemID = OZLocalRepositoryItem.Normalize(itemID);
 			assertItem(session, itemID, Authority.Write);
 			OZLocalRepositoryItem item = (OZLocalRepositoryItem)_repository.Item;
-			File.SetLastWriteTime(item.FilePath(itemID), DateTime.FromFileTime(datetime));
+			File.SetLastWriteTime(item.FilePath(itemID), oz.util.OZSystem.ToDateTime(datetime));
 		}
 
 		#endregion

@@ -51,7 +51,7 @@ namespace oz.framework.repositoryex.adapter.local
 		{
 			get
 			{
-				return ItemAccess.ModifyItemName | ItemAccess.DeleteItems | ItemAccess.ModifyItemDescription
+				return ItemAccess.CreateItems | ItemAccess.CreateItemTime | ItemAccess.GetItemsUnconditionally | ItemAccess.ModifyItemName | ItemAccess.DeleteItems | ItemAccess.ModifyItemDescription
 					| ItemAccess.GetItemInfo | ItemAccess.HasItem | ItemAccess.GetItems | ItemAccess.CheckOut
 					| ItemAccess.CheckIn | ItemAccess.UndoCheckOut | ItemAccess.IsCheckOutUser
 					| ItemAccess.ModifyItemTime | ItemAccess.CheckInItemTime | ItemAccess.GetItemInfoListInCategory;
@@ -256,7 +256,7 @@ namespace oz.framework.repositoryex.adapter.local
 			info.Name = fi.Name;
 			info.CategoryID = ParentOf(itemID);
 			info.CategoryName = NameOf(info.CategoryID);
-			info.UpdateTime = fi.LastWriteTime.ToFileTime();
+			info.UpdateTime = oz.util.OZSystem.CalculateTimeInMillis(fi.LastWriteTime);
 			info.Size = fi.Length;
 			info.Description = (string)meta["description"] ?? string.Empty;
 			info.Comment = (string)meta["comment"] ?? string.Empty;
@@ -340,7 +340,7 @@ namespace oz.framework.repositoryex.adapter.local
 				throw new OZRepositoryException(OZErrorCode.MNGR_REPOSITORY_GENERAL, "Item already exists; " + id);
 
 			WriteFile(FilePath(id), content);
-			if (createdTime != 0) File.SetLastWriteTime(FilePath(id), DateTime.FromFileTime(createdTime));
+			if (createdTime != 0) File.SetLastWriteTime(FilePath(id), oz.util.OZSystem.ToDateTime(createdTime));
 			Hashtable meta = new Hashtable();
 			meta["description"] = description;
 			meta["comment"] = comment;
@@ -446,7 +446,7 @@ namespace oz.framework.repositoryex.adapter.local
 					assertItem(session, id, Authority.Read);
 					assertExists(id);
 					string file = FilePath(id);
-					if (modifiedTimes != null && modifiedTimes[i] != 0 && File.GetLastWriteTime(file).ToFileTime() == modifiedTimes[i])
+					if (modifiedTimes != null && modifiedTimes[i] != 0 && oz.util.OZSystem.CalculateTimeInMillis(File.GetLastWriteTime(file)) == modifiedTimes[i])
 					{
 						if (options != null) options[i] = ItemOptions.Skip;
 						continue;
@@ -488,7 +488,7 @@ namespace oz.framework.repositoryex.adapter.local
 					WriteMeta(id, meta);
 
 					bool wanted = options == null || (options[i] & ItemOptions.Skip) != ItemOptions.Skip;
-					long current = File.GetLastWriteTime(FilePath(id)).ToFileTime();
+					long current = oz.util.OZSystem.CalculateTimeInMillis(File.GetLastWriteTime(FilePath(id)));
 					if (wanted && (localFileTimes == null || localFileTimes[i] != current))
 						result[i] = ReadFile(FilePath(id));
 					else
@@ -533,7 +533,7 @@ namespace oz.framework.repositoryex.adapter.local
 					if (items != null && items[i] != null)
 						WriteFile(FilePath(id), items[i]);
 					if (datetimes != null && datetimes[i] != 0)
-						File.SetLastWriteTime(FilePath(id), DateTime.FromFileTime(datetimes[i]));
+						File.SetLastWriteTime(FilePath(id), oz.util.OZSystem.ToDateTime(datetimes[i]));
 
 					meta["comment"] = comment;
 					meta["checkin.user"] = user;
@@ -605,7 +605,7 @@ namespace oz.framework.repositoryex.adapter.local
 			itemID = Normalize(itemID);
 			assertItem(session, itemID, Authority.Write);
 			assertExists(itemID);
-			File.SetLastWriteTime(FilePath(itemID), DateTime.FromFileTime(datetime));
+			File.SetLastWriteTime(FilePath(itemID), oz.util.OZSystem.ToDateTime(datetime));
 			return true;
 		}
 
@@ -672,7 +672,7 @@ namespace oz.framework.repositoryex.adapter.local
 					string id = Normalize(itemIDs[i]);
 					assertItem(session, id, Authority.Read);
 					assertExists(id);
-					if (File.GetLastWriteTime(FilePath(id)).ToFileTime() <= datetime)
+					if (oz.util.OZSystem.CalculateTimeInMillis(File.GetLastWriteTime(FilePath(id))) <= datetime)
 						result[i] = ReadFile(FilePath(id));
 					else
 						result[i] = history.GetHistoryItemByDatetime(session, id, datetime);

@@ -51,7 +51,7 @@ namespace oz.framework.repositoryex.adapter.local
 		{
 			get
 			{
-				return UserAccess.ModifyPassword | UserAccess.DeleteUser | UserAccess.GetUserInfo | UserAccess.CheckPassword
+				return UserAccess.CreateUser | UserAccess.ModifyName | UserAccess.ModifyPassword | UserAccess.DeleteUser | UserAccess.GetUserInfo | UserAccess.CheckPassword
 					| UserAccess.GetUserInfos | UserAccess.IsAdministrator;
 			}
 		}
@@ -132,7 +132,7 @@ namespace oz.framework.repositoryex.adapter.local
 			info.Description = isAdmin ? "administrator" : string.Empty;
 			info.IsLoginEnabled = true;
 			info.Permission = isAdmin ? Authority.ReadWrite : Authority.View;
-			if (isAdmin && File.Exists(_passwordFile)) info.UpdateTime = File.GetLastWriteTime(_passwordFile).ToFileTime();
+			if (isAdmin && File.Exists(_passwordFile)) info.UpdateTime = oz.util.OZSystem.CalculateTimeInMillis(File.GetLastWriteTime(_passwordFile));
 			return info;
 		}
 

@@ -143,7 +143,7 @@ namespace oz.framework.repositoryex.adapter.rdb
 		{
 			ICommand cmd = Cmd(session);
 			_security.AssertItemPermission(session, UserOf(session), Normalize(itemID), Authority.Write);
-			return Exec(cmd, "UPDATE oz_item_history_ex SET chkin_time = {0} WHERE id = {1} AND version = {2}", DateTime.FromFileTime(datetime), idOf(cmd, itemID), version) > 0;
+			return Exec(cmd, "UPDATE oz_item_history_ex SET chkin_time = {0} WHERE id = {1} AND version = {2}", oz.util.OZSystem.ToDateTime(datetime), idOf(cmd, itemID), version) > 0;
 		}
 
 		/// <summary>
@@ -155,9 +155,9 @@ namespace oz.framework.repositoryex.adapter.rdb
 			itemID = Normalize(itemID);
 			_security.AssertItemPermission(session, UserOf(session), itemID, Authority.Read);
 			int id = idOf(cmd, itemID);
-			int version = Int(Scalar(cmd, "SELECT max(version) FROM oz_item_history_ex WHERE id = {0} AND chkin_time <= {1}", id, DateTime.FromFileTime(datetime)));
+			int version = Int(Scalar(cmd, "SELECT max(version) FROM oz_item_history_ex WHERE id = {0} AND chkin_time <= {1}", id, oz.util.OZSystem.ToDateTime(datetime)));
 			if (version == -1)
-				throw new OZRepositoryException(OZErrorCode.MNGR_REPOSITORY_GENERAL, "No version of " + itemID + " at " + DateTime.FromFileTime(datetime));
+				throw new OZRepositoryException(OZErrorCode.MNGR_REPOSITORY_GENERAL, "No version of " + itemID + " at " + oz.util.OZSystem.ToDateTime(datetime));
 			return ReadFile(HistoryFile(id, itemID, version));
 		}
 

@@ -143,7 +143,7 @@ namespace oz.framework.repositoryex.adapter.rdb
 			if (IdOf(cmd, "oz_item", itemID) != -1)
 				throw new OZRepositoryException(OZErrorCode.MNGR_REPOSITORY_GENERAL, "Item already exists; " + itemID);
 			int id = db.GetUniqueID(cmd, "oz_item", db.GetIDs(itemID));
-			DateTime time = createdTime == 0 ? DateTime.Now : DateTime.FromFileTime(createdTime);
+			DateTime time = createdTime == 0 ? DateTime.Now : oz.util.OZSystem.ToDateTime(createdTime);
 			Exec(cmd, "INSERT INTO oz_item VALUES({0}, {1}, {2}, {3}, {4}, {5}, 1, {6}, {7}, 0, '', -1, 1, {8})",
 				id, catID, name, itemID, description ?? string.Empty, time, UserIdOf(cmd, user), itemType(name), comment ?? string.Empty);
 			storeVersion(cmd, id, itemID, 1, content, user, string.Empty, comment, time);
@@ -325,7 +325,7 @@ namespace oz.framework.repositoryex.adapter.rdb
 					if (Int(r[7]) == 1 && Int(r[9]) != uid)
 						throw new OZRepositoryException(OZErrorCode.MNGR_REPOSITORY_GENERAL, "Item is checked out by another user; " + itemID);
 					int version = Int(r[10]) + 1;
-					DateTime time = datetimes != null && datetimes[i] != 0 ? DateTime.FromFileTime(datetimes[i]) : DateTime.Now;
+					DateTime time = datetimes != null && datetimes[i] != 0 ? oz.util.OZSystem.ToDateTime(datetimes[i]) : DateTime.Now;
 					storeVersion(cmd, id, itemID, version, items == null ? null : items[i], user, Str(r[8]), comment, time);
 					bool keep = keepCheckOut != null && keepCheckOut[i];
 					Exec(cmd, "UPDATE oz_item SET version = {0}, update_time = {1}, is_chked_out = {2}, chkout_uid = {3} WHERE id = {4}",
@@ -389,7 +389,7 @@ namespace oz.framework.repositoryex.adapter.rdb
 			itemID = Normalize(itemID);
 			_security.AssertItemPermission(session, UserOf(session), itemID, Authority.Write);
 			object[] r = row(cmd, itemID);
-			DateTime time = DateTime.FromFileTime(datetime);
+			DateTime time = oz.util.OZSystem.ToDateTime(datetime);
 			Exec(cmd, "UPDATE oz_item SET update_time = {0} WHERE id = {1}", time, Int(r[0]));
 			Exec(cmd, "UPDATE oz_item_history_ex SET chkin_time = {0} WHERE id = {1} AND version = {2}", time, Int(r[0]), Int(r[10]));
 			string file = ItemFile(cmd, Int(r[0]), itemID);
@@ -442,8 +442,8 @@ namespace oz.framework.repositoryex.adapter.rdb
 					int id = Int(r[0]);
 					if (datetime != 0 && Time(r[5]) > datetime)
 					{
-						int version = Int(Scalar(cmd, "SELECT max(version) FROM oz_item_history_ex WHERE id = {0} AND chkin_time <= {1}", id, DateTime.FromFileTime(datetime)));
-						if (version == -1) throw new OZRepositoryException(OZErrorCode.MNGR_REPOSITORY_GENERAL, "No version of " + itemID + " at " + DateTime.FromFileTime(datetime));
+						int version = Int(Scalar(cmd, "SELECT max(version) FROM oz_item_history_ex WHERE id = {0} AND chkin_time <= {1}", id, oz.util.OZSystem.ToDateTime(datetime)));
+						if (version == -1) throw new OZRepositoryException(OZErrorCode.MNGR_REPOSITORY_GENERAL, "No version of " + itemID + " at " + oz.util.OZSystem.ToDateTime(datetime));
 						result[i] = ReadFile(HistoryFile(id, itemID, version));
 					}
 					else if (modifiedTimes != null && modifiedTimes[i] != 0 && modifiedTimes[i] == Time(r[5]))

@@ -183,9 +183,9 @@ namespace oz.framework.repositoryex.adapter.rdb
 
 		internal static long Time(object v)
 		{
-			if (v is DateTime) return ((DateTime)v).ToFileTime();
+			if (v is DateTime) return oz.util.OZSystem.CalculateTimeInMillis(((DateTime)v));
 			DateTime dt;
-			if (v != null && DateTime.TryParse(Convert.ToString(v), out dt)) return dt.ToFileTime();
+			if (v != null && DateTime.TryParse(Convert.ToString(v), out dt)) return oz.util.OZSystem.CalculateTimeInMillis(dt);
 			return 0;
 		}
 

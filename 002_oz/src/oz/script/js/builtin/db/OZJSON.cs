@@ -285,6 +285,7 @@ namespace oz.script.js.builtin.db
 				Object value = json[key];
 				if (value is JSObject)
 				{
+					if (sb.Length > 2) sb.Append(COMMA);
 					//多次节点
 					sb.Append(QUOTATIONMARK);
 					sb.Append(EscapeValue(key));
@@ -297,8 +298,7 @@ namespace oz.script.js.builtin.db
 				else
 				{
 					// After the opening brace sb.Length is 1, and any written member leaves it
-					// above 2. So a comma precedes every leaf except one written first, and a
-					// nested object is never preceded by a comma.
+					// above 2. So a comma precedes every member except the one written first.
 					if (sb.Length > 2) sb.Append(COMMA);
 					//最终节点
 					sb.Append(QUOTATIONMARK);
@@ -317,8 +317,8 @@ namespace oz.script.js.builtin.db
 		//把JSON中的对象转换成字符串
 		public void GetJSONToString(JSObject json, StringBuilder builder)
 		{
-			// Set only by leaves, so within one level a comma goes before a leaf only when an
-			// earlier leaf was written. Nested objects and arrays get none.
+			// Set once a member is written, so within one level a comma goes before every member
+			// but the first.
 			bool ison = false;
 			foreach (String key in json)
 			{
@@ -329,6 +329,7 @@ namespace oz.script.js.builtin.db
 				if (value is ArrayObject)
 				{
 					ArrayObject ao = (ArrayObject)value;
+					if (ison) builder.Append(COMMA);
 					//多次节点
 					builder.Append(QUOTATIONMARK);
 					builder.Append(EscapeValue(key));
@@ -352,6 +353,7 @@ namespace oz.script.js.builtin.db
 						comma = true;
 					}
 					builder.Append(SQUAREBRACKET2);
+					ison = true;
 				}
 				else
 				{
@@ -359,6 +361,7 @@ namespace oz.script.js.builtin.db
 					// JSObject. Reversed, arrays would be written as plain objects.
 					if (value is JSObject)
 					{
+						if (ison) builder.Append(COMMA);
 						//多次节点
 						builder.Append(QUOTATIONMARK);
 						builder.Append(EscapeValue(key));
@@ -367,6 +370,7 @@ namespace oz.script.js.builtin.db
 						builder.Append(BRACE1);
 						GetJSONToString((JSObject)value, builder);
 						builder.Append(BRACE2);
+						ison = true;
 					}
 					else
 					{

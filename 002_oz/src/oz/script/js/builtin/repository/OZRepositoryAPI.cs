@@ -1368,8 +1368,8 @@ namespace oz.script.js.builtin.repository
 				return _repository.GetAuthority(
 					zTfZ.User,
 					zUfZ.Category,
-					categoryID,
-					userName).ToString();
+					userName,
+					categoryID).ToString();
 			}
 			catch (System.Exception e)
 			{
@@ -1385,8 +1385,8 @@ namespace oz.script.js.builtin.repository
 				return _repository.GetAuthority(
 					zTfZ.Group,
 					zUfZ.Category,
-					categoryID,
-					groupID).ToString();
+					groupID,
+					categoryID).ToString();
 			}
 			catch (System.Exception e)
 			{
@@ -1402,8 +1402,8 @@ namespace oz.script.js.builtin.repository
 				return _repository.GetAuthority(
 					zTfZ.User,
 					zUfZ.Item,
-					itemID,
-					userName).ToString();
+					userName,
+					itemID).ToString();
 			}
 			catch (System.Exception e)
 			{
@@ -1419,8 +1419,8 @@ namespace oz.script.js.builtin.repository
 				return _repository.GetAuthority(
 					zTfZ.Group,
 					zUfZ.Item,
-					itemID,
-					groupID).ToString();
+					groupID,
+					itemID).ToString();
 			}
 			catch (System.Exception e)
 			{

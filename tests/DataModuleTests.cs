@@ -1,0 +1,568 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Net;
+using System.Text;
+using oz.client.api;
+using oz.dm;
+using oz.framework.api;
+using Xunit;
+
+namespace tests
+{
+    /// <summary>
+    /// Data modules (ODI) run by the bare server and read by the client API: each kind of data
+    /// set against data made for the run.
+    /// </summary>
+    public class DataModuleTests
+    {
+        internal const string Category = "dmtests";
+
+        [Fact]
+        public void PostgreSqlQueriesThroughAPoolReturnTheirRowsWithAParameter()
+        {
+            Db.Pg("drop table if exists dm_emp; create table dm_emp(empno int, ename varchar(20), deptno int, hired date);"
+                + "insert into dm_emp values (1,'KING',10,'2001-02-03'),(2,'CLARK',10,'2002-03-04'),(3,'SMITH',20,'2003-04-05');");
+            string odi = Odi(Params("deptno", "12")
+                + "<OZDBSTORE NAME=\"pg\" VENDOR=\"POSTGRESQL\" USEALIAS=\"true\" POOLALIAS=\"oztest_pg\">"
+                + "<OZQUERY NAME=\"emp\"><![CDATA[select empno, ename, hired from dm_emp where deptno = #OZParam.deptno# order by empno]]>"
+                + "<DATAFIELD NAME=\"empno\" TYPE=\"4\"/><DATAFIELD NAME=\"ename\" TYPE=\"12\"/><DATAFIELD NAME=\"hired\" TYPE=\"91\"/></OZQUERY>"
+                + "<OZQUERY NAME=\"depts\"><![CDATA[select deptno, count(*) as n from dm_emp group by deptno order by deptno]]>"
+                + "<DATAFIELD NAME=\"deptno\" TYPE=\"4\"/><DATAFIELD NAME=\"n\" TYPE=\"4\"/></OZQUERY></OZDBSTORE>");
+            using (BareServer server = new BareServer())
+            {
+                Put("pg_emp.odi", odi);
+                zwbZ dm = Fetch(server, "pg_emp.odi", "deptno", "10");
+                List<object[]> rows = Rows(dm, "emp", "empno", "ename", "hired");
+                Assert.Equal(2, rows.Count);
+                Assert.Equal("1|KING", rows[0][0] + "|" + rows[0][1]);
+                Assert.Equal("2|CLARK", rows[1][0] + "|" + rows[1][1]);
+                Assert.Equal(new DateTime(2001, 2, 3), Convert.ToDateTime(rows[0][2]).Date);
+                Assert.Equal(new[] { "10:2", "20:1" }, Rows(dm, "depts", "deptno", "n").ConvertAll(r => r[0] + ":" + r[1]).ToArray());
+            }
+        }
+
+        [Fact]
+        public void MariaDbStoreWithItsOwnConnectionReadsSeveralResultSets()
+        {
+            Db.Maria("drop table if exists dm_item; create table dm_item(id int, name varchar(20), price decimal(8,2));"
+                + "insert into dm_item values (1,'pen',1.50),(2,'book',12.00),(3,'bag',30.25);");
+            string odi = Odi(Params("minprice", "3")
+                + "<OZDBSTORE NAME=\"maria\" VENDOR=\"MARIADB\" serverAddress=\"127.0.0.1\" portNo=\"3306\" dbName=\"oztest\" USERNAME=\"oz\" PASSWORD=\"oz\">"
+                + "<OZRDBMULTISET NAME=\"cheap\" MULTISETNAME=\"g\" MULTIINDEX=\"0\"><![CDATA[select id, name from dm_item where price < #OZParam.minprice# order by id; select id, name from dm_item where price >= #OZParam.minprice# order by id]]>"
+                + "<DATAFIELD NAME=\"id\" TYPE=\"4\"/><DATAFIELD NAME=\"name\" TYPE=\"12\"/></OZRDBMULTISET>"
+                + "<OZRDBMULTISET NAME=\"dear\" MULTISETNAME=\"g\" MULTIINDEX=\"1\">"
+                + "<DATAFIELD NAME=\"id\" TYPE=\"4\"/><DATAFIELD NAME=\"name\" TYPE=\"12\"/></OZRDBMULTISET></OZDBSTORE>");
+            using (BareServer server = new BareServer())
+            {
+                Put("maria_items.odi", odi);
+                zwbZ dm = Fetch(server, "maria_items.odi", "minprice", "10");
+                Assert.Equal(new[] { "pen" }, Rows(dm, "cheap", "name").ConvertAll(r => r[0].ToString()).ToArray());
+                Assert.Equal(new[] { "book", "bag" }, Rows(dm, "dear", "name").ConvertAll(r => r[0].ToString()).ToArray());
+            }
+        }
+
+        [Fact]
+        public void MariaDbStoredProcedureReturnsItsResultSet()
+        {
+            Db.Maria("drop table if exists dm_proc_t; create table dm_proc_t(id int, name varchar(20));"
+                + "insert into dm_proc_t values (1,'a'),(2,'b'),(3,'c');"
+                + "drop procedure if exists dm_proc; create procedure dm_proc(IN minid INT) select id, name from dm_proc_t where id >= minid order by id;");
+            string odi = Odi(Params("minid", "4")
+                + "<OZDBSTORE NAME=\"maria\" VENDOR=\"MARIADB\" USEALIAS=\"true\" POOLALIAS=\"oztest_maria\">"
+                + "<OZPROCEDURESET NAME=\"proc\" PROCEDURENAME=\"dm_proc\" RETURNVALUE=\"true\">"
+                + "<PROCEDUREPARAMETER NAME=\"minid\" TYPE=\"4\" DIRECTION=\"1\" VALUE=\"#OZParam.minid#\"/>"
+                + "<DATAFIELD NAME=\"id\" TYPE=\"4\"/><DATAFIELD NAME=\"name\" TYPE=\"12\"/></OZPROCEDURESET></OZDBSTORE>");
+            using (BareServer server = new BareServer())
+            {
+                Put("maria_proc.odi", odi);
+                zwbZ dm = Fetch(server, "maria_proc.odi", "minid", "2");
+                Assert.Equal(new[] { "b", "c" }, Rows(dm, "proc", "name").ConvertAll(r => r[0].ToString()).ToArray());
+            }
+        }
+
+        [Fact]
+        public void OdiSentWithTheRequestRuns()
+        {
+            Db.Pg("drop table if exists dm_req; create table dm_req(v int); insert into dm_req values (5),(6),(7);");
+            string odi = Odi(Params("lo", "4")
+                + "<OZDBSTORE NAME=\"pg\" VENDOR=\"POSTGRESQL\" USEALIAS=\"true\" POOLALIAS=\"oztest_pg\">"
+                + "<OZQUERY NAME=\"vals\"><![CDATA[select v from dm_req where v > #OZParam.lo# order by v]]>"
+                + "<DATAFIELD NAME=\"v\" TYPE=\"4\"/></OZQUERY></OZDBSTORE>");
+            using (BareServer server = new BareServer())
+            {
+                DataServerClient client = Client(server);
+                zwbZ dm = client.GetDataModule(new MemoryStream(Encoding.UTF8.GetBytes(odi)), "sent.odi",
+                    new[] { new oz.util.OZParameter("lo", "5") }, false, DataModuleType.Normal);
+                Assert.Equal(new[] { "6", "7" }, Rows(dm, "vals", "v").ConvertAll(r => r[0].ToString()).ToArray());
+            }
+        }
+
+        [Fact]
+        public void BadSqlAndMissingOdiComeBackAsServerErrors()
+        {
+            string odi = Odi("<OZDBSTORE NAME=\"pg\" VENDOR=\"POSTGRESQL\" USEALIAS=\"true\" POOLALIAS=\"oztest_pg\">"
+                + "<OZQUERY NAME=\"bad\"><![CDATA[select nosuchcolumn from nosuchtable_dm]]><DATAFIELD NAME=\"x\" TYPE=\"4\"/></OZQUERY></OZDBSTORE>");
+            string policy = Path.Combine(BareServer.Home, "config", "spmgr.properties");
+            File.WriteAllText(policy, "client_message_secure_level=MIDDLE\n");
+            try
+            {
+                using (BareServer server = new BareServer())
+                {
+                    Put("bad_sql.odi", odi);
+                    OZAPIException bad = Assert.Throws<OZAPIException>(() => Fetch(server, "bad_sql.odi"));
+                    Assert.Contains("execute query", bad.Message);
+                    OZAPIException missing = Assert.Throws<OZAPIException>(() => Fetch(server, "no_such.odi"));
+                    Assert.False(string.IsNullOrWhiteSpace(missing.Message));
+                }
+            }
+            finally
+            {
+                File.Delete(policy);
+            }
+        }
+
+        [Fact]
+        public void CsvFileSetReadsItsRows()
+        {
+            string csv = TempFile("dm_items.csv", "id,name,price\n1,pen,1.5\n2,\"book, red\",12\n3,NULL,30\n");
+            string odi = Odi("<OZFILESTORE NAME=\"files\"><OZCSVSET NAME=\"items\" FIELDDELIMETER=\",\" NULLMARK=\"NULL\" HASDOUBLEQUOTES=\"true\" CHARACTERSET=\"UTF-8\">"
+                + "<OZFILESTATEMENT FILENAME=\"" + csv + "\"/>"
+                + "<DATAFIELD NAME=\"id\" TYPE=\"4\"/><DATAFIELD NAME=\"name\" TYPE=\"12\"/><DATAFIELD NAME=\"price\" TYPE=\"8\"/></OZCSVSET></OZFILESTORE>");
+            using (BareServer server = new BareServer())
+            {
+                Put("csv_items.odi", odi);
+                List<object[]> rows = Rows(Fetch(server, "csv_items.odi"), "items", "id", "name", "price");
+                Assert.Equal(3, rows.Count);
+                Assert.Equal("book, red", rows[1][1]);
+                Assert.Equal(12.0, Convert.ToDouble(rows[1][2]));
+                // The null mark reads as null, which the client shows as an empty text.
+                Assert.Equal("", rows[2][1]);
+            }
+        }
+
+        [Fact]
+        public void XmlFileSetReadsItsRecords()
+        {
+            string xml = TempFile("dm_items.xml", "<?xml version=\"1.0\"?><root><items><item><id>1</id><name>pen</name></item><item><id>2</id><name>book</name></item></items></root>");
+            string odi = Odi("<OZFILESTORE NAME=\"files\"><OZXMLSET NAME=\"items\" DATASETNODENAME=\"items\" RECORDNODENAME=\"item\">"
+                + "<OZFILESTATEMENT FILENAME=\"" + xml + "\"/>"
+                + "<DATAFIELD NAME=\"id\" TYPE=\"4\"/><DATAFIELD NAME=\"name\" TYPE=\"12\"/></OZXMLSET></OZFILESTORE>");
+            using (BareServer server = new BareServer())
+            {
+                Put("xml_items.odi", odi);
+                Assert.Equal(new[] { "1:pen", "2:book" }, Rows(Fetch(server, "xml_items.odi"), "items", "id", "name").ConvertAll(r => r[0] + ":" + r[1]).ToArray());
+            }
+        }
+
+        [Fact]
+        public void XPathSetReadsAFileWithACondition()
+        {
+            string xml = TempFile("dm_orders.xml", "<?xml version=\"1.0\"?><orders><order no=\"1\"><who>ann</who><sum>10</sum></order><order no=\"2\"><who>bob</who><sum>20</sum></order><order no=\"3\"><who>cid</who><sum>30</sum></order></orders>");
+            string odi = Odi(Params("min", "4")
+                + "<OZXMLEXSTORE NAME=\"x\" XMLURL=\"" + xml + "\">"
+                + "<OZXMLEXSET NAME=\"orders\" BASEXPATH=\"/orders/order[sum &gt;= #OZParam.min#]\">"
+                + "<OZXMLEXFIELD NAME=\"no\" TYPE=\"4\" XPATH=\"@no\"/><OZXMLEXFIELD NAME=\"who\" TYPE=\"12\" XPATH=\"who\"/></OZXMLEXSET></OZXMLEXSTORE>");
+            using (BareServer server = new BareServer())
+            {
+                Put("xpath_orders.odi", odi);
+                Assert.Equal(new[] { "2:bob", "3:cid" }, Rows(Fetch(server, "xpath_orders.odi", "min", "15"), "orders", "no", "who").ConvertAll(r => r[0] + ":" + r[1]).ToArray());
+            }
+        }
+
+        [Fact]
+        public void HttpCsvSetFromADataSourceAliasSendsTheParameter()
+        {
+            string aliases = Path.Combine(BareServer.Home, "config", "datasource.properties");
+            using (LoopbackHttp http = new LoopbackHttp(body => "id,name\n7,seven\n8,eight\n"))
+            {
+                File.WriteAllText(aliases, "dm_http.VENDOR=HTTP\ndm_http.URL=" + http.Url + "items.csv?min=#OZParam.min#\n"
+                    + "dm_http.FIELDDELIMETER=,\ndm_http.CHARACTERSET=UTF-8\n");
+                try
+                {
+                    string odi = Odi(Params("min", "4")
+                        + "<OZHTTPSTORE NAME=\"web\"><OZCSVSET NAME=\"items\" USEALIAS=\"true\" ALIAS=\"dm_http\"><OZHTTPSTATEMENT/>"
+                        + "<DATAFIELD NAME=\"id\" TYPE=\"4\"/><DATAFIELD NAME=\"name\" TYPE=\"12\"/></OZCSVSET></OZHTTPSTORE>");
+                    using (BareServer server = new BareServer())
+                    {
+                        Put("http_items.odi", odi);
+                        List<object[]> rows = Rows(Fetch(server, "http_items.odi", "min", "7"), "items", "id", "name");
+                        Assert.Equal(new[] { "7:seven", "8:eight" }, rows.ConvertAll(r => r[0] + ":" + r[1]).ToArray());
+                        Assert.Equal("/items.csv?min=7", http.LastPath);
+                    }
+                }
+                finally
+                {
+                    File.Delete(aliases);
+                }
+            }
+        }
+
+        [Fact]
+        public void SoapStoreReadsTheReplyByXPath()
+        {
+            string reply = "<?xml version=\"1.0\"?><soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Body>"
+                + "<GetCitiesResponse><city><name>Oslo</name><pop>700</pop></city><city><name>Bergen</name><pop>290</pop></city></GetCitiesResponse>"
+                + "</soap:Body></soap:Envelope>";
+            string request = "<soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Body><GetCities><country>#OZParam.country#</country></GetCities></soap:Body></soap:Envelope>";
+            using (LoopbackHttp http = new LoopbackHttp(body => reply))
+            {
+                string odi = Odi(Params("country", "12")
+                    + "<OZSOAPSTORE NAME=\"soap\" ENDPOINT=\"" + http.Url + "cities\" SOAPACTION=\"urn:GetCities\" REQUEST=\"" + Convert.ToBase64String(Encoding.UTF8.GetBytes(request)) + "\">"
+                    + "<OZXMLEXSET NAME=\"cities\" BASEXPATH=\"//city\">"
+                    + "<OZXMLEXFIELD NAME=\"name\" TYPE=\"12\" XPATH=\"name\"/><OZXMLEXFIELD NAME=\"pop\" TYPE=\"4\" XPATH=\"pop\"/></OZXMLEXSET></OZSOAPSTORE>");
+                using (BareServer server = new BareServer())
+                {
+                    Put("soap_cities.odi", odi);
+                    List<object[]> rows = Rows(Fetch(server, "soap_cities.odi", "country", "NO"), "cities", "name", "pop");
+                    Assert.Equal(new[] { "Oslo:700", "Bergen:290" }, rows.ConvertAll(r => r[0] + ":" + r[1]).ToArray());
+                    Assert.Contains("<country>NO</country>", http.LastBody);
+                }
+            }
+        }
+
+        [Fact]
+        public void AdoDataSetOverSoapReturnsItsTable()
+        {
+            DataSet ds = new DataSet("Result");
+            DataTable table = ds.Tables.Add("Fruit");
+            table.Columns.Add("id", typeof(int));
+            table.Columns.Add("name", typeof(string));
+            table.Rows.Add(1, "apple");
+            table.Rows.Add(2, "pear");
+            StringWriter sw = new StringWriter();
+            ds.WriteXml(sw, XmlWriteMode.WriteSchema);
+            string reply = "<?xml version=\"1.0\"?><soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Body><GetFruitResponse><GetFruitResult>"
+                + System.Text.RegularExpressions.Regex.Replace(sw.ToString(), "^<\\?xml[^>]*>", "") + "</GetFruitResult></GetFruitResponse></soap:Body></soap:Envelope>";
+            using (LoopbackHttp http = new LoopbackHttp(body => reply))
+            {
+                string request = Convert.ToBase64String(Encoding.UTF8.GetBytes("<soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Body><GetFruit/></soap:Body></soap:Envelope>"));
+                string odi = Odi("<OZADODATASETSTORE NAME=\"ado\">"
+                    + "<OZADODATASET NAME=\"fruit\" ENDPOINT=\"" + http.Url + "fruit\" SOAPACTION=\"urn:GetFruit\" REQUEST=\"" + request + "\" MULTISETNAME=\"g\" MULTIINDEX=\"0\">"
+                    + "<DATAFIELD NAME=\"id\" TYPE=\"4\"/><DATAFIELD NAME=\"name\" TYPE=\"12\"/></OZADODATASET></OZADODATASETSTORE>");
+                using (BareServer server = new BareServer())
+                {
+                    Put("ado_fruit.odi", odi);
+                    List<object[]> rows = Rows(Fetch(server, "ado_fruit.odi"), "fruit", "id", "name");
+                    Assert.Equal(new[] { "1:apple", "2:pear" }, rows.ConvertAll(r => r[0] + ":" + r[1]).ToArray());
+                }
+            }
+        }
+
+        [Fact]
+        public void UserDataStoreClassGetsTheCommandAndTheParameters()
+        {
+            string odi = Odi(Params("prefix", "12")
+                + "<OZUDSTORE NAME=\"uds\" CLASSNAME=\"tests.DmUserStore\">"
+                + "<OZUDSET NAME=\"made\"><![CDATA[rows=#OZParam.rows#]]>"
+                + "<DATAFIELD NAME=\"n\" TYPE=\"4\"/><DATAFIELD NAME=\"label\" TYPE=\"12\"/></OZUDSET></OZUDSTORE>");
+            using (BareServer server = new BareServer())
+            {
+                Put("uds_made.odi", odi);
+                List<object[]> rows = Rows(Fetch(server, "uds_made.odi", "prefix", "x", "rows", "3"), "made", "n", "label");
+                Assert.Equal(new[] { "1:x1", "2:x2", "3:x3" }, rows.ConvertAll(r => r[0] + ":" + r[1]).ToArray());
+            }
+        }
+
+        [Fact]
+        public void IncludedOdiAddsItsDataSets()
+        {
+            Put("inc_part.odi", Odi("<OZFILESTORE NAME=\"partfiles\"><OZCSVSET NAME=\"part\" FIELDDELIMETER=\",\">"
+                + "<OZFILESTATEMENT FILENAME=\"" + TempFile("dm_part.csv", "k,v\na,1\nb,2\n") + "\"/>"
+                + "<DATAFIELD NAME=\"k\" TYPE=\"12\"/><DATAFIELD NAME=\"v\" TYPE=\"4\"/></OZCSVSET></OZFILESTORE>"));
+            string odi = Odi("<OZINCLUDESTORE NAME=\"inc\"><OZINCLUDESET NAME=\"included\">"
+                + "<OZINCLUDEFIELD NAME=\"partodi\" OZURL=\"ozp://" + Category + "/inc_part.odi\"/></OZINCLUDESET></OZINCLUDESTORE>");
+            using (BareServer server = new BareServer())
+            {
+                Put("inc_main.odi", odi);
+                Assert.Equal(new[] { "a:1", "b:2" }, Rows(Fetch(server, "inc_main.odi"), "part", "k", "v").ConvertAll(r => r[0] + ":" + r[1]).ToArray());
+            }
+        }
+
+        [Fact]
+        public void PivotAndShadowSetsRereadAnotherSet()
+        {
+            string csv = TempFile("dm_pivot.csv", "a,b\n1,2\n3,4\n");
+            string odi = Odi("<OZFILESTORE NAME=\"files\"><OZCSVSET NAME=\"grid\" FIELDDELIMETER=\",\">"
+                + "<OZFILESTATEMENT FILENAME=\"" + csv + "\"/>"
+                + "<DATAFIELD NAME=\"a\" TYPE=\"4\"/><DATAFIELD NAME=\"b\" TYPE=\"4\"/></OZCSVSET>"
+                + "<OZPIVOTINGSET NAME=\"pivot\" SOURCESET=\"grid\" STARTINDEX=\"1\">"
+                + "<DATAFIELD NAME=\"ROWIDX\" TYPE=\"4\"/><DATAFIELD NAME=\"COLUMN\" TYPE=\"12\"/><DATAFIELD NAME=\"VALUE\" TYPE=\"12\"/></OZPIVOTINGSET></OZFILESTORE>"
+                + "<OZSHADOWDATAGROUP NAME=\"shadows\" SUBJECTSET=\"grid\"><OZSHADOWDATASET NAME=\"copy\" CONSUMESUBJECTSETROW=\"true\"><![CDATA[#grid.a# > 0]]>"
+                + "<DATAFIELD NAME=\"a\" TYPE=\"12\"/><DATAFIELD NAME=\"b\" TYPE=\"12\"/></OZSHADOWDATASET></OZSHADOWDATAGROUP>");
+            using (BareServer server = new BareServer())
+            {
+                Put("pivot_shadow.odi", odi);
+                zwbZ dm = Client(server).GetDataModule("pivot_shadow.odi", Category, new oz.util.OZParameter[0], false, true, DataModuleType.Normal,
+                    new string[0], new[] { new oz.util.OZMaxRow("pivot", 10), new oz.util.OZMaxRow("copy", 10) }, DataModuleType.MemoryCache);
+                Assert.Equal(new[] { "1:a:1", "1:b:2", "2:a:3", "2:b:4" }, Rows(dm, "pivot", "ROWIDX", "COLUMN", "VALUE").ConvertAll(r => r[0] + ":" + r[1] + ":" + r[2]).ToArray());
+                Assert.Equal(new[] { "1:2", "3:4" }, Rows(dm, "copy", "a", "b").ConvertAll(r => r[0] + ":" + r[1]).ToArray());
+            }
+        }
+
+        [Fact]
+        public void CachedModuleIsServedUntilTheClientForcesARefresh()
+        {
+            Db.Pg("drop table if exists dm_cached; create table dm_cached(v int); insert into dm_cached values (1),(2);");
+            string odi = Odi("<OZDBSTORE NAME=\"pg\" VENDOR=\"POSTGRESQL\" USEALIAS=\"true\" POOLALIAS=\"oztest_pg\">"
+                + "<OZQUERY NAME=\"vals\"><![CDATA[select v from dm_cached order by v]]><DATAFIELD NAME=\"v\" TYPE=\"4\"/></OZQUERY></OZDBSTORE>");
+            string config = Path.Combine(BareServer.Home, "config", "cachemngr.properties");
+            string key = "/" + Category + "/cached.odi";
+            File.WriteAllText(config, key + ".active=true\n" + key + ".memoryCacheValidTime=600\n" + key + ".freeMemoryPercentage=0\n");
+            try
+            {
+                using (BareServer server = new BareServer())
+                {
+                    Put("cached.odi", odi);
+                    DataServerClient client = Client(server);
+                    Func<bool, int> count = force => Rows(client.GetDataModule("cached.odi", Category, new oz.util.OZParameter[0], false, force, DataModuleType.Normal), "vals", "v").Count;
+                    Assert.Equal(2, count(false));
+                    Db.Pg("insert into dm_cached values (3);");
+                    Assert.Equal(2, count(false));
+                    Assert.Equal(3, count(true));
+                    Assert.Equal(3, count(false));
+                }
+            }
+            finally
+            {
+                File.Delete(config);
+            }
+        }
+
+        [Fact]
+        public void SapSetRunsItsFunctionOnTheStandInConnector()
+        {
+            const string sep = "#%$oz*&amp;^";
+            string odi = Odi(Params("plant", "12")
+                + "<OZSAPSTORE NAME=\"sap\" HOSTNAME=\"127.0.0.1\" CLIENT=\"100\" USERNAME=\"u\" PASSWORD=\"p\">"
+                + "<OZSAPSET NAME=\"rfc\" FUNCTIONNAME=\"Z_MATERIALS\" INPUTPARAMETERNAME=\"PLANT" + sep + "LANG\" INPUTPARAMETERVALUE=\"#OZParam.plant#" + sep + "EN\">"
+                + "<DATAFIELD NAME=\"FUNCTION\" TYPE=\"12\"/><DATAFIELD NAME=\"PARAMETER\" TYPE=\"12\"/><DATAFIELD NAME=\"VALUE\" TYPE=\"12\"/></OZSAPSET></OZSAPSTORE>");
+            using (new ExtraAssembly("OZSAPConnector", "OZSAPConnector.dll"))
+            using (BareServer server = new BareServer())
+            {
+                Put("sap_rfc.odi", odi);
+                List<object[]> rows = Rows(Fetch(server, "sap_rfc.odi", "plant", "P01"), "rfc", "FUNCTION", "PARAMETER", "VALUE");
+                Assert.Equal(new[] { "Z_MATERIALS:PLANT:P01", "Z_MATERIALS:LANG:EN" }, rows.ConvertAll(r => r[0] + ":" + r[1] + ":" + r[2]).ToArray());
+            }
+        }
+
+        #region fixture
+
+        /// <summary>Writes a data file for the run under the temp folder and returns its path.</summary>
+        internal static string TempFile(string name, string content)
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "oz-dmtests");
+            Directory.CreateDirectory(dir);
+            string path = Path.Combine(dir, name);
+            File.WriteAllText(path, content, new UTF8Encoding(false));
+            return path;
+        }
+
+        internal static string Params(params string[] nameType)
+        {
+            StringBuilder sb = new StringBuilder("<OZPARAMETERSTORE NAME=\"paramStore\"><OZPARAMETERSET NAME=\"OZParam\">");
+            for (int i = 0; i < nameType.Length; i += 2)
+            {
+                sb.Append("<PARAMFIELD NAME=\"" + nameType[i] + "\" TYPE=\"" + nameType[i + 1] + "\"/>");
+            }
+            return sb.Append("</OZPARAMETERSET></OZPARAMETERSTORE>").ToString();
+        }
+
+        internal static string Odi(string body)
+        {
+            return "<?xml version=\"1.0\" encoding=\"UTF-8\"?><OZDATAMODULE NAME=\"dm\">" + body + "</OZDATAMODULE>";
+        }
+
+        /// <summary>Puts an ODI into the bare server's local repository.</summary>
+        internal static void Put(string name, string odi)
+        {
+            string dir = Path.Combine(BareServer.Home, "repository_oztmp", Category);
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(Path.Combine(dir, name), odi, new UTF8Encoding(false));
+        }
+
+        internal static DataServerClient Client(BareServer server)
+        {
+            return new DataServerClient("127.0.0.1", server.Port, BareServer.Admin, BareServer.AdminPassword, true, false);
+        }
+
+        internal static zwbZ Fetch(BareServer server, string odiName, params string[] parameters)
+        {
+            DataServerClient client = Client(server);
+            oz.util.OZParameter[] ps = new oz.util.OZParameter[parameters.Length / 2];
+            for (int i = 0; i < ps.Length; i++)
+            {
+                ps[i] = new oz.util.OZParameter(parameters[2 * i], parameters[2 * i + 1]);
+            }
+            return client.GetDataModule(odiName, Category, ps, false, true, DataModuleType.Normal);
+        }
+
+        /// <summary>The values of the named fields, row by row, as the client reads them.</summary>
+        internal static List<object[]> Rows(zwbZ dm, string setName, params string[] fields)
+        {
+            List<object[]> rows = new List<object[]>();
+            using (IDataReader reader = dm.GetSetList(setName)[0].GetDataReader())
+            {
+                while (reader.Read())
+                {
+                    object[] row = new object[fields.Length];
+                    for (int i = 0; i < fields.Length; i++)
+                    {
+                        row[i] = reader[fields[i]];
+                    }
+                    rows.Add(row);
+                }
+            }
+            return rows;
+        }
+
+        #endregion
+    }
+
+    /// <summary>
+    /// Registers one more assembly alias (a stand-in beside the server) in the server's
+    /// assembly.properties for the life of the object.
+    /// </summary>
+    internal sealed class ExtraAssembly : IDisposable
+    {
+        private readonly string m_file = Path.Combine(BareServer.Home, "config", "assembly.properties");
+        private readonly string m_original;
+
+        internal ExtraAssembly(string alias, string fileName)
+        {
+            m_original = File.Exists(m_file) ? File.ReadAllText(m_file) : null;
+            File.AppendAllText(m_file, "\n" + alias + ".filepath=%OZ_HOME%/" + fileName + "\n");
+        }
+
+        public void Dispose()
+        {
+            if (m_original == null)
+            {
+                File.Delete(m_file);
+            }
+            else
+            {
+                File.WriteAllText(m_file, m_original);
+            }
+        }
+    }
+
+    /// <summary>
+    /// A user data store (oz.uds) as a user assembly would define it: the set's text is its
+    /// command ("rows=N"), the report parameters come through IParameterRef.
+    /// </summary>
+    public class DmUserStore : oz.uds.IDataTableStore, oz.uds.IParameterRef
+    {
+        private System.Collections.IDictionary m_parameters;
+
+        public System.Collections.IDictionary Parameters
+        {
+            set { m_parameters = value; }
+        }
+
+        public void Init()
+        {
+        }
+
+        public void Close()
+        {
+        }
+
+        public DataTable GetDataTable(string command)
+        {
+            DataTable table = new DataTable("made");
+            table.Columns.Add("n", typeof(int));
+            table.Columns.Add("label", typeof(string));
+            int rows = int.Parse(command.Substring(command.IndexOf('=') + 1));
+            for (int i = 1; i <= rows; i++)
+            {
+                table.Rows.Add(i, m_parameters["prefix"] + i.ToString());
+            }
+            return table;
+        }
+
+        public void Release(DataTable table)
+        {
+        }
+    }
+
+    /// <summary>
+    /// A loopback HTTP endpoint standing in for a remote web or SOAP service: every request gets
+    /// the text the reply function makes from the request body.
+    /// </summary>
+    internal sealed class LoopbackHttp : IDisposable
+    {
+        private readonly HttpListener m_listener = new HttpListener();
+        private readonly Func<string, string> m_reply;
+        internal readonly string Url;
+        internal volatile string LastPath;
+        internal volatile string LastBody;
+
+        internal LoopbackHttp(Func<string, string> reply)
+        {
+            m_reply = reply;
+            int port = BareServer.FreePort();
+            Url = "http://127.0.0.1:" + port + "/";
+            m_listener.Prefixes.Add(Url);
+            m_listener.Start();
+            m_listener.BeginGetContext(serve, null);
+        }
+
+        private void serve(IAsyncResult ar)
+        {
+            HttpListenerContext ctx;
+            try
+            {
+                ctx = m_listener.EndGetContext(ar);
+                m_listener.BeginGetContext(serve, null);
+            }
+            catch (Exception)
+            {
+                return;
+            }
+            using (StreamReader reader = new StreamReader(ctx.Request.InputStream, Encoding.UTF8))
+            {
+                LastBody = reader.ReadToEnd();
+            }
+            LastPath = ctx.Request.RawUrl;
+            byte[] bytes = Encoding.UTF8.GetBytes(m_reply(LastBody));
+            ctx.Response.ContentType = "text/xml; charset=utf-8";
+            ctx.Response.ContentLength64 = bytes.Length;
+            ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
+            ctx.Response.Close();
+        }
+
+        public void Dispose()
+        {
+            m_listener.Close();
+        }
+    }
+
+    /// <summary>Test tables on the local PostgreSQL and MariaDB (see .ci/databases).</summary>
+    internal static class Db
+    {
+        internal static void Pg(string sql)
+        {
+            Run(new Npgsql.NpgsqlConnection("Host=127.0.0.1;Port=5432;Database=oztest;Username=oz;Password=oz"), sql);
+        }
+
+        internal static void Maria(string sql)
+        {
+            Run(new MySqlConnector.MySqlConnection("Server=127.0.0.1;Port=3306;Database=oztest;User ID=oz;Password=oz;AllowUserVariables=true"), sql);
+        }
+
+        private static void Run(IDbConnection conn, string sql)
+        {
+            using (conn)
+            {
+                conn.Open();
+                using (IDbCommand cmd = conn.CreateCommand())
+                {
+                    cmd.CommandText = sql;
+                    cmd.ExecuteNonQuery();
+                }
+            }
+        }
+    }
+}

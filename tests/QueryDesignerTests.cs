@@ -1,0 +1,400 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Net.Sockets;
+using System.Text;
+using com.jaltalin.db;
+using oz.dm;
+using oz.framework.cp.io;
+using oz.framework.cp.message;
+using oz.framework.cp.message.qd;
+using oz.framework.db;
+using oz.framework.errorcode;
+using oz.util;
+using Xunit;
+
+namespace tests
+{
+    /// <summary>
+    /// The query designer's requests (OZQDRequest) sent to the bare server as the designer sends
+    /// them, against a PostgreSQL and a MariaDB schema made for the run; the vendor handlers of
+    /// comjaltalindb loaded by class name.
+    /// </summary>
+    public class QueryDesignerTests : IClassFixture<QueryDesignerTests.Schema>
+    {
+        [Theory]
+        [InlineData("pg")]
+        [InlineData("maria")]
+        public void ConnectionCheckPassesAndAFailedOneReportsTheServerError(string db)
+        {
+            Action<OZDataStream> store = s => { s.WriteString("db"); s.WriteInt(0); };
+            using (BareServer server = new BareServer())
+            {
+                Assert.True(Send(server, OZQDMessage.CHECK_CONNECTION, Odi(db), store).ReadBoolean());
+
+                // The error code always goes out; the text only as the security policy allows.
+                DesignerError failed = Assert.Throws<DesignerError>(() => Send(server, OZQDMessage.CHECK_CONNECTION, Odi(db, "wrong"), store));
+                Assert.Equal(OZErrorCode.MDUL_DM_RDB_CONNECTION_ETC, failed.Code);
+            }
+
+            // With the client message level of the security policy at MIDDLE, the database's own
+            // message reaches the designer.
+            string policy = Path.Combine(BareServer.Home, "config", "spmgr.properties");
+            string shipped = File.Exists(policy) ? File.ReadAllText(policy) : null;
+            File.WriteAllText(policy, "user.multilogin=true\nuser.sessionTimeout=10000\nclient_message_secure_level=MIDDLE\n");
+            try
+            {
+                using (BareServer server = new BareServer())
+                {
+                    DesignerError failed = Assert.Throws<DesignerError>(() => Send(server, OZQDMessage.CHECK_CONNECTION, Odi(db, "wrong"), store));
+                    Assert.Equal(OZErrorCode.MDUL_DM_RDB_CONNECTION_ETC, failed.Code);
+                    Assert.Contains(db == "pg" ? "password authentication failed for user \"oz\"" : "Access denied for user 'oz'", failed.Message);
+                }
+            }
+            finally
+            {
+                if (shipped == null)
+                    File.Delete(policy);
+                else
+                    File.WriteAllText(policy, shipped);
+            }
+        }
+
+        [Theory]
+        [InlineData("pg")]
+        [InlineData("maria")]
+        public void TablesAndViewsAreListedBySchemaAndByType(string db)
+        {
+            using (BareServer server = new BareServer())
+            {
+                Listing all = ReadListing(Send(server, OZQDMessage.GET_ALL_TABLE_INFO, Odi(db), s => { s.WriteString("db"); s.WriteInt(0); }));
+                Assert.Equal(db == "pg" ? "POSTGRESQL" : "MARIADB", all.Vendor);
+                Assert.Equal(SchemaOf(db), all.CurrentSchema);
+                IDictionary<string, TableType> tables = all.Schemas[SchemaOf(db)];
+                Assert.Equal(TableType.TABLE, tables["qd7_customer"]);
+                Assert.Equal(TableType.TABLE, tables["qd7_order"]);
+                Assert.Equal(TableType.VIEW, tables["qd7_order_view"]);
+
+                // Only the kinds asked for.
+                Listing views = ReadListing(Send(server, OZQDMessage.GET_PARTIAL_TABLE_INFO, Odi(db), s =>
+                {
+                    s.WriteString("db");
+                    s.WriteInt(0);
+                    s.WriteBoolean(false);
+                    IOUtil.Write(new string[] { "VIEW" }, s);
+                }));
+                tables = views.Schemas[SchemaOf(db)];
+                Assert.Contains("qd7_order_view", tables.Keys);
+                Assert.DoesNotContain("qd7_customer", tables.Keys);
+                Assert.All(tables.Values, t => Assert.Equal(TableType.VIEW, t));
+            }
+        }
+
+        [Theory]
+        [InlineData("pg")]
+        [InlineData("maria")]
+        public void ColumnsAndTheKeysThatReferToATableAreRead(string db)
+        {
+            using (BareServer server = new BareServer())
+            {
+                OZTableInfo customer = TableInfo(server, db, "qd7_customer", true);
+                Assert.True(customer.Validity);
+                Assert.Equal(new object[] { "id", "name" }, ToArray(customer.ColumnNames));
+                CrossReference key = (CrossReference)Assert.Single(References(customer));
+                Assert.Equal("id", key.PrimaryKey);
+                Assert.Equal("qd7_order", key.ForeignTable);
+                Assert.Equal("customer_id", key.ForeignKey);
+
+                // Without the cross flag no keys are read; a table nobody refers to has none.
+                Assert.Empty(References(TableInfo(server, db, "qd7_customer", false)));
+                OZTableInfo order = TableInfo(server, db, "qd7_order", true);
+                Assert.Equal(new object[] { "id", "customer_id", "amount" }, ToArray(order.ColumnNames));
+                Assert.Empty(References(order));
+            }
+        }
+
+        [Theory]
+        [InlineData("pg")]
+        [InlineData("maria")]
+        public void ProceduresAreListedWithTheirParameters(string db)
+        {
+            using (BareServer server = new BareServer())
+            {
+                OZDataStream reply = Send(server, OZQDMessage.GET_PROCEDURE_INFO, Odi(db), s => { s.WriteString("db"); s.WriteString(SchemaOf(db)); });
+                Dictionary<string, DBProcedureInfo> procedures = new Dictionary<string, DBProcedureInfo>();
+                int count = reply.ReadInt();
+                for (int i = 0; i < count; i++)
+                {
+                    ITransportable info = new DBProcedureInfo();
+                    info.Read(reply);
+                    procedures[((DBProcedureInfo)info).Name] = (DBProcedureInfo)info;
+                }
+
+                ArrayList parameters = procedures["qd7_touch"].GetParamList();
+                Assert.Equal(2, parameters.Count);
+                DBProcedureInfo.ProcedureParamInfo id = (DBProcedureInfo.ProcedureParamInfo)parameters[0];
+                DBProcedureInfo.ProcedureParamInfo name = (DBProcedureInfo.ProcedureParamInfo)parameters[1];
+                Assert.Equal("p_id", id.ParamName);
+                Assert.Equal(DBProcedureInfo.PARAM_IN, id.Direction);
+                Assert.Equal((int)DataType.INTEGER, id.ParamType);
+                Assert.Equal("p_name", name.ParamName);
+                Assert.Equal(db == "pg" ? DBProcedureInfo.PARAM_IN_OUT : DBProcedureInfo.PARAM_OUT, name.Direction);
+            }
+        }
+
+        [Theory]
+        [InlineData("pg")]
+        [InlineData("maria")]
+        public void AQueryPreviewReturnsItsFirstRows(string db)
+        {
+            using (BareServer server = new BareServer())
+            {
+                OZDataStream reply = Send(server, OZQDMessage.GET_PREVIEW_DATA, Odi(db), s =>
+                {
+                    s.WriteString("customers");
+                    s.WriteInt(2);
+                    s.WriteInt(0);
+                });
+                oz.dm.mid.DataModule raw = DataModuleFactory.GetInstance(DataModuleType.Normal);
+                raw.Read(reply);
+                zwbZ module = DataModuleFrameFactory.GetInstance(DataModuleType.Normal);
+                new znbZ(raw, module).TranseBatch();
+                module.InitBatchReportStream(raw);
+
+                // The client's data set reader reads fields by name.
+                List<string> names = new List<string>();
+                using (IDataReader reader = module.GetSetList("customers")[0].GetDataReader())
+                {
+                    while (reader.Read())
+                    {
+                        names.Add(reader["id"] + ":" + reader["name"]);
+                    }
+                }
+                Assert.Equal(new string[] { "1:Ann", "2:Bob" }, names);
+            }
+        }
+
+        [Fact]
+        public void OnlyAnAdministratorMayUseTheDesignerServices()
+        {
+            using (BareServer server = new BareServer())
+            {
+                DesignerError refused = Assert.Throws<DesignerError>(() => Send(server, OZQDMessage.CHECK_CONNECTION, Odi("pg"), s => { s.WriteString("db"); s.WriteInt(0); }, "guest", "guest"));
+                Assert.Equal(OZServiceExceptions.NotPermissionException.ErrorCode, refused.Code);
+            }
+        }
+
+        [Fact]
+        public void EveryVendorHandlerLoadsByClassName()
+        {
+            using (BareServer server = new BareServer())
+            {
+                // The servers of most of these can't be had here: each is loaded and joined.
+                foreach (string name in new string[] { "OZGeneralHandler", "OZMssqlHandler", "OZOracleHandler", "OZDb2Handler", "OZInformixHandler", "OZSybaseHandler", "OZTiberoHandler", "OZOLEDBHandler", "HsqlHandler" })
+                {
+                    object handler = zWjZ.AssemblyManager.Load("com.jaltalin.db." + name);
+                    Assert.IsAssignableFrom<IVendorHandler>(handler);
+                }
+                Assert.IsAssignableFrom<IResolveProcedures>(zWjZ.VendorManager.GetVendorInfo("MSSQL").LoadHandler());
+                Assert.IsAssignableFrom<IVendorHandlerEx>(zWjZ.VendorManager.GetVendorInfo("ORACLE").LoadHandler());
+
+                // The SQL Server handler's INFORMATION_SCHEMA listing runs on both servers.
+                IVendorHandler mssql = (IVendorHandler)zWjZ.AssemblyManager.Load("com.jaltalin.db.OZMssqlHandler");
+                foreach (string db in new string[] { "pg", "maria" })
+                {
+                    using (IDbConnection conn = Schema.Connect(db))
+                    {
+                        IList tables = (IList)mssql.GetAllTables(conn, "oz").Schemas[SchemaOf(db)];
+                        Assert.Contains(tables.Cast<OZTableInfo>(), t => t.Name == "qd7_customer");
+                    }
+                }
+            }
+        }
+
+        #region fixture
+
+        private static string SchemaOf(string db)
+        {
+            return db == "pg" ? "public" : "oztest";
+        }
+
+        /// <summary>
+        /// A data module with one RDB store "db" (the vendor's own items, no pool alias) and one
+        /// query "customers".
+        /// </summary>
+        private static string Odi(string db, string password = "oz")
+        {
+            string vendor = db == "pg" ? "POSTGRESQL\" portNo=\"5432" : "MARIADB\" portNo=\"3306";
+            return "<?xml version=\"1.0\" encoding=\"UTF-8\"?><OZDATAMODULE NAME=\"qd\">"
+                + "<OZDBSTORE NAME=\"db\" VENDOR=\"" + vendor + "\" serverAddress=\"127.0.0.1\" dbName=\"oztest\" USERNAME=\"oz\" PASSWORD=\"" + password + "\">"
+                + "<OZQUERY NAME=\"customers\"><![CDATA[select id, name from qd7_customer order by id]]>"
+                + "<DATAFIELD NAME=\"id\" TYPE=\"4\"/><DATAFIELD NAME=\"name\" TYPE=\"12\"/></OZQUERY>"
+                + "</OZDBSTORE></OZDATAMODULE>";
+        }
+
+        /// <summary>
+        /// One designer exchange: protocol version, the request header, the ODI content and the
+        /// message's own fields; the reply is read up to its body. A server error is thrown as
+        /// DesignerError.
+        /// </summary>
+        private static OZDataStream Send(BareServer server, OZQDMessage code, string odi, Action<OZDataStream> fields, string user = BareServer.Admin, string password = BareServer.AdminPassword)
+        {
+            OZQDRequest request = new OZQDRequest();
+            request.Environment.UserName = user;
+            request.Environment.Password = password;
+            request.Environment.CPYourVersion = 20201209;
+            request.MessageCode = (int)code;
+
+            TcpClient client = new TcpClient("127.0.0.1", server.Port);
+            OZDataStream stream = new OZDataStream(new BufferedStream(client.GetStream()));
+            stream.WriteInt((int)OZFrameworkConst.OZOLAP_CP_VERSION);
+            request.Write(stream);
+            IOUtil.Write(new MemoryStream(Encoding.UTF8.GetBytes(odi)), stream);
+            fields(stream);
+            stream.Flush();
+
+            Assert.Equal((int)OZFrameworkConst.OZOLAP_CP_VERSION, stream.ReadInt());
+            string type = stream.ReadString();
+            if (type == typeof(OZCPExceptionMessage).FullName)
+            {
+                OZCPExceptionMessage error = new OZCPExceptionMessage();
+                error.Read(stream);
+                client.Close();
+                throw new DesignerError(error.Code, error.Message);
+            }
+            Assert.Equal(typeof(OZQDResponse).FullName, type);
+            new OZEnvironment().Read(stream);
+            Assert.Equal((int)code, stream.ReadInt());
+            return stream;
+        }
+
+        /// <summary>The server's error reply: its code and message.</summary>
+        private sealed class DesignerError : Exception
+        {
+            internal readonly OZErrorCode Code;
+
+            internal DesignerError(OZErrorCode code, string message) : base(message)
+            {
+                Code = code;
+            }
+        }
+
+        private sealed class Listing
+        {
+            internal string Vendor;
+            internal string CurrentSchema;
+            internal Dictionary<string, Dictionary<string, TableType>> Schemas = new Dictionary<string, Dictionary<string, TableType>>();
+        }
+
+        private static Listing ReadListing(OZDataStream reply)
+        {
+            Listing listing = new Listing();
+            reply.ReadBoolean();
+            for (int i = 0; i < 4; i++)
+            {
+                reply.ReadString();
+            }
+            listing.Vendor = reply.ReadString();
+            listing.CurrentSchema = reply.ReadString();
+            int schemas = reply.ReadInt();
+            for (int i = 0; i < schemas; i++)
+            {
+                Dictionary<string, TableType> tables = new Dictionary<string, TableType>();
+                listing.Schemas[reply.ReadString()] = tables;
+                int count = reply.ReadInt();
+                for (int j = 0; j < count; j++)
+                {
+                    OZTableInfo table = new OZTableInfo();
+                    table.Read(reply);
+                    tables[table.Name] = TypeOf(table);
+                }
+            }
+            return listing;
+        }
+
+        private static TableType TypeOf(OZTableInfo table)
+        {
+            return (TableType)typeof(OZTableInfo).GetField("m_type", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(table);
+        }
+
+        private static IList References(OZTableInfo table)
+        {
+            return (IList)typeof(OZTableInfo).GetField("m_references", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(table);
+        }
+
+        private static object[] ToArray(IList list)
+        {
+            object[] items = new object[list.Count];
+            list.CopyTo(items, 0);
+            return items;
+        }
+
+        private static OZTableInfo TableInfo(BareServer server, string db, string table, bool crossReference)
+        {
+            OZDataStream reply = Send(server, OZQDMessage.GET_TABLE_INFO, Odi(db), s =>
+            {
+                s.WriteString("db");
+                OZDictionary.Write(new OZAttributeList(), s);
+                s.WriteString(SchemaOf(db));
+                new OZTableInfo(table, TableType.TABLE).Write(s);
+                s.WriteBoolean(crossReference);
+            });
+            OZTableInfo info = new OZTableInfo();
+            info.Read(reply);
+            return info;
+        }
+
+        /// <summary>
+        /// The tables, view and procedure the designer tests read, made in PostgreSQL (schema
+        /// public) and MariaDB (database oztest) for the run and dropped after it.
+        /// </summary>
+        public sealed class Schema : IDisposable
+        {
+            private const string PgDrop = "drop view if exists qd7_order_view; drop table if exists qd7_order; drop table if exists qd7_customer; drop procedure if exists qd7_touch(integer, text);";
+            private const string MariaDrop = "drop view if exists qd7_order_view; drop table if exists qd7_order; drop table if exists qd7_customer; drop procedure if exists qd7_touch;";
+            private const string Tables = "create table qd7_customer(id int primary key, name varchar(30));"
+                + "create table qd7_order(id int primary key, customer_id int, amount int, foreign key (customer_id) references qd7_customer(id));"
+                + "insert into qd7_customer values (1, 'Ann'), (2, 'Bob'), (3, 'Cid');"
+                + "insert into qd7_order values (1, 1, 10), (2, 3, 20);"
+                + "create view qd7_order_view as select o.id, c.name from qd7_order o join qd7_customer c on c.id = o.customer_id;";
+
+            public Schema()
+            {
+                Run("pg", PgDrop + Tables
+                    + "create procedure qd7_touch(p_id integer, inout p_name text) language plpgsql as $$ begin p_name := p_name || p_id; end $$;");
+                Run("maria", MariaDrop + Tables
+                    + "create procedure qd7_touch(in p_id int, out p_name varchar(40)) select concat('x', p_id) into p_name;");
+            }
+
+            internal static IDbConnection Connect(string db)
+            {
+                IDbConnection conn = db == "pg"
+                    ? (IDbConnection)new Npgsql.NpgsqlConnection("Host=127.0.0.1;Port=5432;Database=oztest;Username=oz;Password=oz")
+                    : new MySqlConnector.MySqlConnection("Server=127.0.0.1;Port=3306;Database=oztest;User ID=oz;Password=oz");
+                conn.Open();
+                return conn;
+            }
+
+            private static void Run(string db, string sql)
+            {
+                using (IDbConnection conn = Connect(db))
+                using (IDbCommand cmd = conn.CreateCommand())
+                {
+                    cmd.CommandText = sql;
+                    cmd.ExecuteNonQuery();
+                }
+            }
+
+            public void Dispose()
+            {
+                Run("pg", PgDrop);
+                Run("maria", MariaDrop);
+            }
+        }
+
+        #endregion
+    }
+}
