@@ -347,6 +347,41 @@ namespace tests
             }
         }
 
+        [Fact]
+        public void ClearQuestQueryAndSqlSetsRunOnTheStandInServer()
+        {
+            string odi = Odi(Params("state", "12")
+                + "<OZCQSTORE NAME=\"cq\" SCHEMA=\"CQMS\" DATABASE=\"SAMPL\" USERNAME=\"admin\" PASSWORD=\"\">"
+                + "<OZCQSET NAME=\"open\" TYPE=\"Query\" SUBTYPE=\"Query\">Defect"
+                + "<CQFILTER NAME=\"1\" TYPE=\"CONDITION\"><CQFILTER NAME=\"State\" TYPE=\"FIELD\" OPERATOR=\"1\" VALUE=\"Open\"/></CQFILTER>"
+                + "<DATAFIELD NAME=\"id\" TYPE=\"12\"/><DATAFIELD NAME=\"Owner\" TYPE=\"12\"/></OZCQSET>"
+                + "<OZCQSET NAME=\"bysql\" TYPE=\"SQL\"><![CDATA[select id, Headline from Defect where State = '#OZParam.state#']]>"
+                + "<DATAFIELD NAME=\"id\" TYPE=\"12\"/><DATAFIELD NAME=\"Headline\" TYPE=\"12\"/></OZCQSET></OZCQSTORE>");
+            using (new ExtraAssembly("ClearQuest", "ClearQuest.dll"))
+            using (BareServer server = new BareServer())
+            {
+                Put("cq_defects.odi", odi);
+                zwbZ dm = Fetch(server, "cq_defects.odi", "state", "Resolved");
+                Assert.Equal(new[] { "SAMPL00000001:ann", "SAMPL00000003:cid" }, Rows(dm, "open", "id", "Owner").ConvertAll(r => r[0] + ":" + r[1]).ToArray());
+                Assert.Equal(new[] { "SAMPL00000004:Wrong total" }, Rows(dm, "bysql", "id", "Headline").ConvertAll(r => r[0] + ":" + r[1]).ToArray());
+            }
+        }
+
+        [Fact]
+        public void CalculatedFieldIsEvaluatedForEachRow()
+        {
+            string csv = TempFile("dm_calc.csv", "id,price\n1,10\n2,20\n3,30\n");
+            string odi = Odi("<OZFILESTORE NAME=\"files\"><OZCSVSET NAME=\"items\" FIELDDELIMETER=\",\">"
+                + "<OZFILESTATEMENT FILENAME=\"" + csv + "\"/>"
+                + "<DATAFIELD NAME=\"id\" TYPE=\"4\"/><DATAFIELD NAME=\"price\" TYPE=\"4\"/>"
+                + "<CALCULATEFIELD NAME=\"total\" TYPE=\"4\"><![CDATA[!setFieldData(#items.price# * 2 + #items.id#);]]></CALCULATEFIELD></OZCSVSET></OZFILESTORE>");
+            using (BareServer server = new BareServer())
+            {
+                Put("calc_items.odi", odi);
+                Assert.Equal(new[] { "1:21", "2:42", "3:63" }, Rows(Fetch(server, "calc_items.odi"), "items", "id", "total").ConvertAll(r => r[0] + ":" + r[1]).ToArray());
+            }
+        }
+
         #region fixture
 
         /// <summary>Writes a data file for the run under the temp folder and returns its path.</summary>

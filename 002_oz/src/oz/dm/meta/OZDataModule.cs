@@ -26,6 +26,7 @@ namespace oz.dm.meta
 		private OZTransactionSetCollection m_transactionSets = new OZTransactionSetCollection();
 		private OZTransactionCollection m_transactions = new OZTransactionCollection();
 		private Hashtable m_multiGroups = new Hashtable();
+		private Hashtable m_nestedDetails = new Hashtable();
 
 		private OZLocalDataStore m_localStore;
 		private OZDataSet m_parameterSet;
@@ -629,7 +630,8 @@ namespace oz.dm.meta
 			foreach (OZDataSet set in m_dataSets.Values)
 			{
 				bool needed = false;
-				for (OZDataSet s = target; s != null; s = s.MasterSet)
+				// A master whose values came with the request (ReferencingFields) is not bound.
+				for (OZDataSet s = target; s != null && (s == target || s.State != OZBindingState.BOUND); s = s.MasterSet)
 				{
 					if (s == set)
 					{
@@ -720,19 +722,34 @@ namespace oz.dm.meta
 				initStores();
 
 				// Masters before details, so a detail set can read its master's values.
-				ArrayList sets = new ArrayList(m_dataSets.Values);
+				ArrayList sets = new ArrayList();
+				foreach (OZDataSet set in m_dataSets.Values)
+				{
+					if (set != m_includeSet && (notUsedSets == null || Array.IndexOf(notUsedSets, set.Name) < 0))
+					{
+						sets.Add(set);
+					}
+				}
 				sets.Sort(new DepthComparer(this));
+
+				// A detail whose master is bound here is bound once per master row, inside the
+				// master's row loop; it is initialized first.
+				m_nestedDetails.Clear();
 				foreach (OZDataSet set in sets)
 				{
-					if (set == m_includeSet)
+					if (set.MasterSet != null && sets.Contains(set.MasterSet))
 					{
-						continue;
+						m_nestedDetails[set] = set;
+						FireScriptEvent(EventID.OnSetInitialize, set);
+						set.Init();
 					}
-					if (notUsedSets != null && Array.IndexOf(notUsedSets, set.Name) >= 0)
+				}
+				foreach (OZDataSet set in sets)
+				{
+					if (!m_nestedDetails.Contains(set))
 					{
-						continue;
+						bindSet(set, module);
 					}
-					bindSet(set, module);
 				}
 				m_isBindingSuccess = true;
 			}
@@ -743,6 +760,12 @@ namespace oz.dm.meta
 			}
 			module.Flush();
 			return module;
+		}
+
+		/// <summary>True for a detail set bound per row of its master in the bind in progress.</summary>
+		internal bool IsNestedDetail(OZDataSet set)
+		{
+			return m_nestedDetails.Contains(set);
 		}
 
 		private void initStores()

@@ -45,6 +45,7 @@ namespace oz.dm.meta
 		private BindingType m_bindType = BindingType.Batch;
 		private oz.dm.mid.DataSet m_boundSet;
 		private DataSetGroup m_boundGroup;
+		private oz.dm.mid.DataModule m_bindingModule;
 		private int m_boundRows;
 
 		protected OZDataSet()
@@ -561,6 +562,7 @@ namespace oz.dm.meta
 				DataSetGroup group = GetDataSetGroup(module);
 				oz.dm.mid.DataSet dtSet = GetDataSet();
 				dtSet.OutputStream = module.GetOutputStream(group.Hidden, Name);
+				m_bindingModule = module;
 				writeRows(reader, dtSet, null);
 				EndBind(dtSet);
 				group.AddDataSet(dtSet);
@@ -668,13 +670,16 @@ namespace oz.dm.meta
 					{
 						// Computed afresh for each row: a value left from the last row would be returned as is.
 						calcField.Value = null;
+						// The value is evaluated for each row and not kept: a stored value would be
+						// returned for every later row.
+						object calcValue = calcField.Value;
 						if (realTime == null)
 						{
-							calcField.Value = dtSet.FillData(calcField.Value, calcField.FieldName, calcField.FieldType);
+							dtSet.FillData(calcValue, calcField.FieldName, calcField.FieldType);
 						}
 						else
 						{
-							calcField.Value = dtSet.FillDataRealTime(realTime, calcField.Value, calcField.FieldName, calcField.FieldType);
+							dtSet.FillDataRealTime(realTime, calcValue, calcField.FieldName, calcField.FieldType);
 						}
 					}
 				}
@@ -682,6 +687,15 @@ namespace oz.dm.meta
 				if (realTime == null)
 				{
 					dtSet.Next();
+					// Each master row binds its detail sets with its own values: detail set n of
+					// a group belongs to master row n.
+					foreach (OZDataSet detail in m_detailSets.Values)
+					{
+						if (DataModule.IsNestedDetail(detail))
+						{
+							detail.Bind(m_bindingModule);
+						}
+					}
 				}
 				else
 				{

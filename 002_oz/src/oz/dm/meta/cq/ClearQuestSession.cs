@@ -27,10 +27,57 @@ namespace oz.dm.meta.cq
 			}
 			if (type == null)
 			{
+				type = findManagedServer();
+			}
+			if (type == null)
+			{
 				throw new NotSupportedException("The ClearQuest COM server (" + ProgID + ") is not installed.");
 			}
 			m_comObject = Activator.CreateInstance(type);
 			m_session = (IClearQuestSession)m_comObject;
+		}
+
+		/// <summary>
+		/// Where no COM registry serves the ProgID: a managed class carrying
+		/// [ProgId("ClearQuest.Session")] in an assembly registered in assembly.properties or
+		/// already loaded.
+		/// </summary>
+		private static Type findManagedServer()
+		{
+			System.Collections.ArrayList assemblies = new System.Collections.ArrayList();
+			oz.server.AssemblyConfiguration manager = zWjZ.AssemblyManager;
+			if (manager != null)
+			{
+				foreach (string alias in manager.Assemblies.Keys)
+				{
+					if (manager.Assemblies[alias].Assembly != null)
+					{
+						assemblies.Add(manager.Assemblies[alias].Assembly);
+					}
+				}
+			}
+			assemblies.AddRange(AppDomain.CurrentDomain.GetAssemblies());
+			foreach (System.Reflection.Assembly assembly in assemblies)
+			{
+				Type[] types;
+				try
+				{
+					types = assembly.GetExportedTypes();
+				}
+				catch (Exception)
+				{
+					continue;
+				}
+				foreach (Type t in types)
+				{
+					ProgIdAttribute progId = (ProgIdAttribute)Attribute.GetCustomAttribute(t, typeof(ProgIdAttribute));
+					if (progId != null && progId.Value == ProgID && typeof(IClearQuestSession).IsAssignableFrom(t))
+					{
+						return t;
+					}
+				}
+			}
+			return null;
 		}
 
 		/// <summary>The COM object, for Marshal.ReleaseComObject.</summary>

@@ -42,7 +42,11 @@ namespace oz.dm.meta.cq
             }
             finally
             {
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(_session is ClearQuestSession ? ((ClearQuestSession)_session).ComObject : _session);
+                object com = _session is ClearQuestSession ? ((ClearQuestSession)_session).ComObject : _session;
+                // A managed stand-in of the session is no COM object and has nothing to release.
+                if (com != null && System.Runtime.InteropServices.Marshal.IsComObject(com))
+                    System.Runtime.InteropServices.Marshal.ReleaseComObject(com);
+                _session = null;
             }
         }
 
