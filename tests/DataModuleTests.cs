@@ -104,22 +104,14 @@ namespace tests
         {
             string odi = Odi("<OZDBSTORE NAME=\"pg\" VENDOR=\"POSTGRESQL\" USEALIAS=\"true\" POOLALIAS=\"oztest_pg\">"
                 + "<OZQUERY NAME=\"bad\"><![CDATA[select nosuchcolumn from nosuchtable_dm]]><DATAFIELD NAME=\"x\" TYPE=\"4\"/></OZQUERY></OZDBSTORE>");
-            string policy = Path.Combine(BareServer.Home, "config", "spmgr.properties");
-            File.WriteAllText(policy, "client_message_secure_level=MIDDLE\n");
-            try
+            using (new ServerSetting("spmgr.properties", "client_message_secure_level=MIDDLE\n"))
+            using (BareServer server = new BareServer())
             {
-                using (BareServer server = new BareServer())
-                {
-                    Put("bad_sql.odi", odi);
-                    OZAPIException bad = Assert.Throws<OZAPIException>(() => Fetch(server, "bad_sql.odi"));
-                    Assert.Contains("execute query", bad.Message);
-                    OZAPIException missing = Assert.Throws<OZAPIException>(() => Fetch(server, "no_such.odi"));
-                    Assert.False(string.IsNullOrWhiteSpace(missing.Message));
-                }
-            }
-            finally
-            {
-                File.Delete(policy);
+                Put("bad_sql.odi", odi);
+                OZAPIException bad = Assert.Throws<OZAPIException>(() => Fetch(server, "bad_sql.odi"));
+                Assert.Contains("execute query", bad.Message);
+                OZAPIException missing = Assert.Throws<OZAPIException>(() => Fetch(server, "no_such.odi"));
+                Assert.Contains("no_such.odi", missing.Message);
             }
         }
 
@@ -174,28 +166,18 @@ namespace tests
         [Fact]
         public void HttpCsvSetFromADataSourceAliasSendsTheParameter()
         {
-            string aliases = Path.Combine(BareServer.Home, "config", "datasource.properties");
+            string odi = Odi(Params("min", "4")
+                + "<OZHTTPSTORE NAME=\"web\"><OZCSVSET NAME=\"items\" USEALIAS=\"true\" ALIAS=\"dm_http\"><OZHTTPSTATEMENT/>"
+                + "<DATAFIELD NAME=\"id\" TYPE=\"4\"/><DATAFIELD NAME=\"name\" TYPE=\"12\"/></OZCSVSET></OZHTTPSTORE>");
             using (LoopbackHttp http = new LoopbackHttp(body => "id,name\n7,seven\n8,eight\n"))
+            using (new ServerSetting("datasource.properties", "dm_http.VENDOR=HTTP\ndm_http.URL=" + http.Url + "items.csv?min=#OZParam.min#\n"
+                + "dm_http.FIELDDELIMETER=,\ndm_http.CHARACTERSET=UTF-8\n"))
+            using (BareServer server = new BareServer())
             {
-                File.WriteAllText(aliases, "dm_http.VENDOR=HTTP\ndm_http.URL=" + http.Url + "items.csv?min=#OZParam.min#\n"
-                    + "dm_http.FIELDDELIMETER=,\ndm_http.CHARACTERSET=UTF-8\n");
-                try
-                {
-                    string odi = Odi(Params("min", "4")
-                        + "<OZHTTPSTORE NAME=\"web\"><OZCSVSET NAME=\"items\" USEALIAS=\"true\" ALIAS=\"dm_http\"><OZHTTPSTATEMENT/>"
-                        + "<DATAFIELD NAME=\"id\" TYPE=\"4\"/><DATAFIELD NAME=\"name\" TYPE=\"12\"/></OZCSVSET></OZHTTPSTORE>");
-                    using (BareServer server = new BareServer())
-                    {
-                        Put("http_items.odi", odi);
-                        List<object[]> rows = Rows(Fetch(server, "http_items.odi", "min", "7"), "items", "id", "name");
-                        Assert.Equal(new[] { "7:seven", "8:eight" }, rows.ConvertAll(r => r[0] + ":" + r[1]).ToArray());
-                        Assert.Equal("/items.csv?min=7", http.LastPath);
-                    }
-                }
-                finally
-                {
-                    File.Delete(aliases);
-                }
+                Put("http_items.odi", odi);
+                List<object[]> rows = Rows(Fetch(server, "http_items.odi", "min", "7"), "items", "id", "name");
+                Assert.Equal(new[] { "7:seven", "8:eight" }, rows.ConvertAll(r => r[0] + ":" + r[1]).ToArray());
+                Assert.Equal("/items.csv?min=7", http.LastPath);
             }
         }
 
@@ -307,26 +289,18 @@ namespace tests
             Db.Pg("drop table if exists dm_cached; create table dm_cached(v int); insert into dm_cached values (1),(2);");
             string odi = Odi("<OZDBSTORE NAME=\"pg\" VENDOR=\"POSTGRESQL\" USEALIAS=\"true\" POOLALIAS=\"oztest_pg\">"
                 + "<OZQUERY NAME=\"vals\"><![CDATA[select v from dm_cached order by v]]><DATAFIELD NAME=\"v\" TYPE=\"4\"/></OZQUERY></OZDBSTORE>");
-            string config = Path.Combine(BareServer.Home, "config", "cachemngr.properties");
             string key = "/" + Category + "/cached.odi";
-            File.WriteAllText(config, key + ".active=true\n" + key + ".memoryCacheValidTime=600\n" + key + ".freeMemoryPercentage=0\n");
-            try
+            using (new ServerSetting("cachemngr.properties", key + ".active=true\n" + key + ".memoryCacheValidTime=600\n" + key + ".freeMemoryPercentage=0\n"))
+            using (BareServer server = new BareServer())
             {
-                using (BareServer server = new BareServer())
-                {
-                    Put("cached.odi", odi);
-                    DataServerClient client = Client(server);
-                    Func<bool, int> count = force => Rows(client.GetDataModule("cached.odi", Category, new oz.util.OZParameter[0], false, force, DataModuleType.Normal), "vals", "v").Count;
-                    Assert.Equal(2, count(false));
-                    Db.Pg("insert into dm_cached values (3);");
-                    Assert.Equal(2, count(false));
-                    Assert.Equal(3, count(true));
-                    Assert.Equal(3, count(false));
-                }
-            }
-            finally
-            {
-                File.Delete(config);
+                Put("cached.odi", odi);
+                DataServerClient client = Client(server);
+                Func<bool, int> count = force => Rows(client.GetDataModule("cached.odi", Category, new oz.util.OZParameter[0], false, force, DataModuleType.Normal), "vals", "v").Count;
+                Assert.Equal(2, count(false));
+                Db.Pg("insert into dm_cached values (3);");
+                Assert.Equal(2, count(false));
+                Assert.Equal(3, count(true));
+                Assert.Equal(3, count(false));
             }
         }
 
@@ -338,7 +312,7 @@ namespace tests
                 + "<OZSAPSTORE NAME=\"sap\" HOSTNAME=\"127.0.0.1\" CLIENT=\"100\" USERNAME=\"u\" PASSWORD=\"p\">"
                 + "<OZSAPSET NAME=\"rfc\" FUNCTIONNAME=\"Z_MATERIALS\" INPUTPARAMETERNAME=\"PLANT" + sep + "LANG\" INPUTPARAMETERVALUE=\"#OZParam.plant#" + sep + "EN\">"
                 + "<DATAFIELD NAME=\"FUNCTION\" TYPE=\"12\"/><DATAFIELD NAME=\"PARAMETER\" TYPE=\"12\"/><DATAFIELD NAME=\"VALUE\" TYPE=\"12\"/></OZSAPSET></OZSAPSTORE>");
-            using (new ExtraAssembly("OZSAPConnector", "OZSAPConnector.dll"))
+            using (ServerSetting.Assembly("OZSAPConnector", "OZSAPConnector.dll"))
             using (BareServer server = new BareServer())
             {
                 Put("sap_rfc.odi", odi);
@@ -357,7 +331,7 @@ namespace tests
                 + "<DATAFIELD NAME=\"id\" TYPE=\"12\"/><DATAFIELD NAME=\"Owner\" TYPE=\"12\"/></OZCQSET>"
                 + "<OZCQSET NAME=\"bysql\" TYPE=\"SQL\"><![CDATA[select id, Headline from Defect where State = '#OZParam.state#']]>"
                 + "<DATAFIELD NAME=\"id\" TYPE=\"12\"/><DATAFIELD NAME=\"Headline\" TYPE=\"12\"/></OZCQSET></OZCQSTORE>");
-            using (new ExtraAssembly("ClearQuest", "ClearQuest.dll"))
+            using (ServerSetting.Assembly("ClearQuest", "ClearQuest.dll"))
             using (BareServer server = new BareServer())
             {
                 Put("cq_defects.odi", odi);
@@ -379,6 +353,51 @@ namespace tests
             {
                 Put("calc_items.odi", odi);
                 Assert.Equal(new[] { "1:21", "2:42", "3:63" }, Rows(Fetch(server, "calc_items.odi"), "items", "id", "total").ConvertAll(r => r[0] + ":" + r[1]).ToArray());
+            }
+        }
+
+        [Fact]
+        public void DetailSetIsBoundForEachMasterRowAndAloneForAnApplication()
+        {
+            Db.Pg("drop table if exists dm_dept; drop table if exists dm_staff; create table dm_dept(deptno int, dname varchar(10)); create table dm_staff(name varchar(10), deptno int);"
+                + "insert into dm_dept values (10,'SALES'),(20,'IT'); insert into dm_staff values ('ann',10),('bob',20),('cid',20);");
+            string odi = Odi("<OZDBSTORE NAME=\"pg\" VENDOR=\"POSTGRESQL\" USEALIAS=\"true\" POOLALIAS=\"oztest_pg\">"
+                + "<OZQUERY NAME=\"dept\"><![CDATA[select deptno, dname from dm_dept order by deptno]]><DATAFIELD NAME=\"deptno\" TYPE=\"4\"/><DATAFIELD NAME=\"dname\" TYPE=\"12\"/></OZQUERY>"
+                + "<OZQUERY NAME=\"staff\" MASTERSET=\"dept\"><![CDATA[select name from dm_staff where deptno = #dept.deptno# order by name]]><DATAFIELD NAME=\"name\" TYPE=\"12\"/></OZQUERY></OZDBSTORE>");
+            using (BareServer server = new BareServer())
+            {
+                Put("pg_master.odi", odi);
+                zwbZ dm = Fetch(server, "pg_master.odi");
+                Assert.Equal(new[] { "SALES", "IT" }, Rows(dm, "dept", "dname").ConvertAll(r => r[0].ToString()).ToArray());
+                Assert.Equal(new[] { "ann" }, Rows(dm, "staff", 0, "name").ConvertAll(r => r[0].ToString()).ToArray());
+                Assert.Equal(new[] { "bob", "cid" }, Rows(dm, "staff", 1, "name").ConvertAll(r => r[0].ToString()).ToArray());
+
+                zwbZ one = Client(server).GetDataSet("pg_master.odi", Category, new oz.util.OZParameter[0], "staff", "dept",
+                    new[] { new oz.util.OZParameter("deptno", "20") });
+                Assert.Equal(new[] { "bob", "cid" }, Rows(one, "staff", "name").ConvertAll(r => r[0].ToString()).ToArray());
+            }
+        }
+
+        [Fact]
+        public void UserDefinedLoggerTracesEachQueryThroughAPoolConnection()
+        {
+            Db.Pg("drop table if exists dm_udl_log; create table dm_udl_log(odi varchar(100), setname varchar(20), query varchar(200));"
+                + "drop table if exists dm_udl_t; create table dm_udl_t(v int); insert into dm_udl_t values (1);");
+            string odi = Odi("<OZDBSTORE NAME=\"pg\" VENDOR=\"POSTGRESQL\" USEALIAS=\"true\" POOLALIAS=\"oztest_pg\">"
+                + "<OZQUERY NAME=\"logged\"><![CDATA[select v from dm_udl_t]]><DATAFIELD NAME=\"v\" TYPE=\"4\"/></OZQUERY></OZDBSTORE>");
+            using (new ServerSetting("ozudl.properties", "OZ_USER_DEFINED_LOG.Active=true\nOZ_USER_DEFINED_LOG.Class=tests.DmUdlLogger\n"))
+            using (BareServer server = new BareServer())
+            {
+                Put("udl_logged.odi", odi);
+                Assert.Single(Rows(Fetch(server, "udl_logged.odi"), "logged", "v"));
+                // The trace runs asynchronously.
+                string logged = null;
+                for (int i = 0; i < 50 && logged == null; i++)
+                {
+                    System.Threading.Thread.Sleep(100);
+                    logged = Db.PgScalar("select odi || '|' || setname || '|' || query from dm_udl_log") as string;
+                }
+                Assert.Equal("/" + Category + "/udl_logged.odi|logged|select v from dm_udl_t", logged);
             }
         }
 
@@ -436,8 +455,14 @@ namespace tests
         /// <summary>The values of the named fields, row by row, as the client reads them.</summary>
         internal static List<object[]> Rows(zwbZ dm, string setName, params string[] fields)
         {
+            return Rows(dm, setName, 0, fields);
+        }
+
+        /// <summary>The rows of one set of the list: detail sets have one per master row.</summary>
+        internal static List<object[]> Rows(zwbZ dm, string setName, int index, params string[] fields)
+        {
             List<object[]> rows = new List<object[]>();
-            using (IDataReader reader = dm.GetSetList(setName)[0].GetDataReader())
+            using (IDataReader reader = dm.GetSetList(setName)[index].GetDataReader())
             {
                 while (reader.Read())
                 {
@@ -456,18 +481,25 @@ namespace tests
     }
 
     /// <summary>
-    /// Registers one more assembly alias (a stand-in beside the server) in the server's
-    /// assembly.properties for the life of the object.
+    /// Writes (or appends to) a settings file of the server home's config folder for the life
+    /// of the object, then puts back what was there.
     /// </summary>
-    internal sealed class ExtraAssembly : IDisposable
+    internal sealed class ServerSetting : IDisposable
     {
-        private readonly string m_file = Path.Combine(BareServer.Home, "config", "assembly.properties");
+        private readonly string m_file;
         private readonly string m_original;
 
-        internal ExtraAssembly(string alias, string fileName)
+        internal ServerSetting(string fileName, string content, bool append = false)
         {
+            m_file = Path.Combine(BareServer.Home, "config", fileName);
             m_original = File.Exists(m_file) ? File.ReadAllText(m_file) : null;
-            File.AppendAllText(m_file, "\n" + alias + ".filepath=%OZ_HOME%/" + fileName + "\n");
+            File.WriteAllText(m_file, (append && m_original != null ? m_original + "\n" : "") + content);
+        }
+
+        /// <summary>Registers a stand-in assembly beside the server under an alias.</summary>
+        internal static ServerSetting Assembly(string alias, string fileName)
+        {
+            return new ServerSetting("assembly.properties", alias + ".filepath=%OZ_HOME%/" + fileName + "\n", true);
         }
 
         public void Dispose()
@@ -479,6 +511,43 @@ namespace tests
             else
             {
                 File.WriteAllText(m_file, m_original);
+            }
+        }
+    }
+
+    /// <summary>
+    /// A user-defined logger (oz.udl): writes each traced query into dm_udl_log through a
+    /// connection of the server's pool oztest_pg.
+    /// </summary>
+    public class DmUdlLogger : oz.udl.IUserDefinedLogger
+    {
+        public string DbAlias
+        {
+            get { return "oztest_pg"; }
+        }
+
+        public void Init(oz.framework.db.OZConnection con, oz.framework.log.OZLog log)
+        {
+        }
+
+        public void Trace(oz.udl.IUserDefinedLogTarget target, oz.framework.db.OZConnection con, oz.framework.log.OZLog log)
+        {
+            oz.udl.IRDBLogTarget rdb = target as oz.udl.IRDBLogTarget;
+            if (rdb == null)
+            {
+                return;
+            }
+            using (IDbCommand cmd = con.Connection.CreateCommand())
+            {
+                cmd.CommandText = "insert into dm_udl_log values (@o, @s, @q)";
+                foreach (string[] p in new[] { new[] { "o", rdb.ODIName }, new[] { "s", rdb.DataSetName }, new[] { "q", rdb.Query } })
+                {
+                    IDbDataParameter parameter = cmd.CreateParameter();
+                    parameter.ParameterName = p[0];
+                    parameter.Value = p[1];
+                    cmd.Parameters.Add(parameter);
+                }
+                cmd.ExecuteNonQuery();
             }
         }
     }
@@ -580,6 +649,19 @@ namespace tests
         internal static void Pg(string sql)
         {
             Run(new Npgsql.NpgsqlConnection("Host=127.0.0.1;Port=5432;Database=oztest;Username=oz;Password=oz"), sql);
+        }
+
+        internal static object PgScalar(string sql)
+        {
+            using (IDbConnection conn = new Npgsql.NpgsqlConnection("Host=127.0.0.1;Port=5432;Database=oztest;Username=oz;Password=oz"))
+            {
+                conn.Open();
+                using (IDbCommand cmd = conn.CreateCommand())
+                {
+                    cmd.CommandText = sql;
+                    return cmd.ExecuteScalar();
+                }
+            }
         }
 
         internal static void Maria(string sql)

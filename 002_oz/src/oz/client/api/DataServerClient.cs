@@ -103,6 +103,58 @@ namespace oz.client.api {
         }
 
         /// <summary>
+        /// Binds one data set of an ODI for an application (GET_APPLICATION_DM): the set and its
+        /// masters, or, when masterValues are given, the set alone with those values of its
+        /// master set's fields.
+        /// </summary>
+        public zwbZ GetDataSet(
+            string odiName,
+            string categoryName,
+            oz.util.OZParameter[] parameters,
+            string dataSetName,
+            string masterSetName,
+            oz.util.OZParameter[] masterValues)
+        {
+            oz.framework.cp.message.FrameworkRequestDataModule req = new oz.framework.cp.message.FrameworkRequestDataModule();
+
+            this.fillEssentialInformation(req, oz.framework.cp.message.OZFrameworkConst.GET_APPLICATION_DM);
+
+            req.ItemName = odiName;
+            req.ItemType = oz.framework.repository.OZItemType.ODI;
+            req.CategoryName = categoryName;
+            req.Parameters = new oz.util.OZAttributeList(parameters);
+            req.ForceRefresh = true;
+            req.DataModuleType = oz.dm.DataModuleType.Normal;
+            req.FetchMode = oz.dm.BindingType.Batch;
+            req.DataSetName = dataSetName;
+            if (masterValues != null && !string.IsNullOrEmpty(masterSetName))
+            {
+                oz.dm.meta.OZFieldCollection fields = new oz.dm.meta.OZFieldCollection();
+                foreach (oz.util.OZParameter p in masterValues)
+                {
+                    oz.dm.meta.OZBasicDataField field = new oz.dm.meta.OZBasicDataField();
+                    field.FieldName = p.Key;
+                    field.FieldType = oz.framework.db.DataType.VARCHAR;
+                    field.Value = p.Value;
+                    fields.Add(field);
+                }
+                oz.dm.meta.OZFieldCollections sets = new oz.dm.meta.OZFieldCollections();
+                sets[masterSetName] = fields;
+                req.ReferencingFields = sets;
+            }
+
+            try
+            {
+                oz.framework.cp.message.FrameworkResponseDataModule res = (oz.framework.cp.message.FrameworkResponseDataModule)this.Process(req, false);
+                return create(res.DataModule, res.InputStream, res.DataModuleType);
+            }
+            catch (Exception e)
+            {
+                throw new oz.framework.api.OZAPIException(e.Message);
+            }
+        }
+
+        /// <summary>
         /// Runs an ODI the caller holds (its bytes go with the request; the server accepts them
         /// from an administrator) instead of one from the repository. odiName names it in the
         /// server's messages.

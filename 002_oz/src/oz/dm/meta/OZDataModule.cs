@@ -258,11 +258,12 @@ namespace oz.dm.meta
 		}
 
 		/// <summary>
-		/// Number of master links above the set: 0 for a set without a master.
+		/// Level of the set in its master chain: 1 for a set without a master, 2 for its details,
+		/// and so on (a store needs that many connections for nested reading).
 		/// </summary>
 		internal int GetDepth(OZDataSet set)
 		{
-			int depth = 0;
+			int depth = 1;
 			OZDataSet master = set == null ? null : set.MasterSet;
 			while (master != null && depth < m_dataSets.Count)
 			{

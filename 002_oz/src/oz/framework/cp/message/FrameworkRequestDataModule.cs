@@ -474,7 +474,8 @@ namespace oz.framework.cp.message
 		}
 
 		/// <summary>
-		/// -1 for none; else per master set its name and fields (name, type, value text).
+		/// -1 for none; else the set count, then per master set its name, the field count and the
+		/// fields (name, type, value text).
 		/// </summary>
 		private static OZFieldCollections readFields(OZDataStream @in)
 		{
@@ -486,6 +487,7 @@ namespace oz.framework.cp.message
 			OZFieldCollections result = new OZFieldCollections(sets);
 			for (int i = 0; i < sets; i++)
 			{
+				string setName = @in.ReadString();
 				OZFieldCollection fields = new OZFieldCollection();
 				int count = @in.ReadInt();
 				for (int j = 0; j < count; j++)
@@ -496,7 +498,7 @@ namespace oz.framework.cp.message
 					field.Value = @in.ReadString();
 					fields.Add(field);
 				}
-				result.Add(fields);
+				result[setName] = fields;
 			}
 			return result;
 		}
@@ -509,9 +511,11 @@ namespace oz.framework.cp.message
 				return;
 			}
 			@out.WriteInt(sets.Count);
+			string[] names = sets.Keys;
 			for (int i = 0; i < sets.Count; i++)
 			{
 				OZFieldCollection fields = sets[i];
+				@out.WriteString(names[i]);
 				@out.WriteInt(fields.Count);
 				foreach (OZField field in fields.Values)
 				{
