@@ -25,6 +25,8 @@ internal class DataSetFilter
         }
 
         this.clientDataSet = clientDataSet;
+        // Without an alias in the query the set is named by its data set name.
+        this.name = clientDataSet.Name;
     }
     internal DataSetFilter(SelectStatement select)
     {

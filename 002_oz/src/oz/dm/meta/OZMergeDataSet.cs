@@ -67,7 +67,8 @@ namespace oz.dm.meta
 		{
 			// The data store must be an OZMergeDataStore, or the cast throws.
 			OZMergeDataStore mdstore = (OZMergeDataStore)this.DataStore;
-			mdstore.PrepareReferencingDataSets(this, _rawDataModule, _out);
+			// The reader is opened before the group is made: the module of the bind in progress.
+			mdstore.PrepareReferencingDataSets(this, _rawDataModule != null ? _rawDataModule : DataModule.BindModule, _out);
 
 			RDBMergeExecutor executor =
 				new RDBMergeExecutor(mdstore, _query);

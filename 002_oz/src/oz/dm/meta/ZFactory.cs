@@ -31,6 +31,8 @@ namespace oz.dm.meta
 				case "POSTQUERY" : return new OZPreQuery(false);
 				case "OZUDSET" : return new OZUserDataSet();
 				case "OZSHADOWDATASET" : return new OZShadowDataSet();
+				// Merge sets (SQL over other bound sets) had no tag; named like the other kinds.
+				case "OZMERGESET" : return new OZMergeDataSet();
 				case "OZPARAMETERSET" : return new OZParameterSet();
 				case "OZXMLSET" : return new OZXMLSet();
 				case "OZCSVSET" : return new OZCSVSet();
@@ -47,6 +49,7 @@ namespace oz.dm.meta
 				case "OZUDSTORE" : return new OZUserDataStore();
 				// OZSHADOWDATAGROUP builds the shadow data store.
 				case "OZSHADOWDATAGROUP" : return new OZShadowDataStore();
+				case "OZMERGESTORE" : return new OZMergeDataStore();
 				case "OZFILESTORE" : return new OZFileStore();
 				case "OZHTTPSTORE" : return new OZHTTPStore();
 				case "OZSAPSTORE" : return new OZSAPDataStore();
