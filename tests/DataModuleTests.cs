@@ -86,7 +86,8 @@ namespace tests
         public void OdiSentWithTheRequestRuns()
         {
             Db.Pg("drop table if exists dm_req; create table dm_req(v int); insert into dm_req values (5),(6),(7);");
-            string odi = Odi(Params("lo", "4")
+            // The parameter field's VALUE is the default when the client sends none.
+            string odi = Odi("<OZPARAMETERSTORE NAME=\"paramStore\"><OZPARAMETERSET NAME=\"OZParam\"><PARAMFIELD NAME=\"lo\" TYPE=\"4\" VALUE=\"6\"/></OZPARAMETERSET></OZPARAMETERSTORE>"
                 + "<OZDBSTORE NAME=\"pg\" VENDOR=\"POSTGRESQL\" USEALIAS=\"true\" POOLALIAS=\"oztest_pg\">"
                 + "<OZQUERY NAME=\"vals\"><![CDATA[select v from dm_req where v > #OZParam.lo# order by v]]>"
                 + "<DATAFIELD NAME=\"v\" TYPE=\"4\"/></OZQUERY></OZDBSTORE>");
@@ -96,6 +97,12 @@ namespace tests
                 zwbZ dm = client.GetDataModule(new MemoryStream(Encoding.UTF8.GetBytes(odi)), "sent.odi",
                     new[] { new oz.util.OZParameter("lo", "5") }, false, DataModuleType.Normal);
                 Assert.Equal(new[] { "6", "7" }, Rows(dm, "vals", "v").ConvertAll(r => r[0].ToString()).ToArray());
+                dm = client.GetDataModule(new MemoryStream(Encoding.UTF8.GetBytes(odi)), "sent.odi", new oz.util.OZParameter[0], false, DataModuleType.Normal);
+                Assert.Equal(new[] { "7" }, Rows(dm, "vals", "v").ConvertAll(r => r[0].ToString()).ToArray());
+
+                // Only an administrator may run a definition of its own.
+                DataServerClient guest = new DataServerClient("127.0.0.1", server.Port, "guest", "guest", true, false);
+                Assert.Throws<OZAPIException>(() => guest.GetDataModule(new MemoryStream(Encoding.UTF8.GetBytes(odi)), "sent.odi", new oz.util.OZParameter[0], false, DataModuleType.Normal));
             }
         }
 
@@ -104,7 +111,7 @@ namespace tests
         {
             string odi = Odi("<OZDBSTORE NAME=\"pg\" VENDOR=\"POSTGRESQL\" USEALIAS=\"true\" POOLALIAS=\"oztest_pg\">"
                 + "<OZQUERY NAME=\"bad\"><![CDATA[select nosuchcolumn from nosuchtable_dm]]><DATAFIELD NAME=\"x\" TYPE=\"4\"/></OZQUERY></OZDBSTORE>");
-            using (new ServerSetting("spmgr.properties", "client_message_secure_level=MIDDLE\n"))
+            using (new DmSetting("spmgr.properties", "client_message_secure_level=MIDDLE\n"))
             using (BareServer server = new BareServer())
             {
                 Put("bad_sql.odi", odi);
@@ -169,8 +176,8 @@ namespace tests
             string odi = Odi(Params("min", "4")
                 + "<OZHTTPSTORE NAME=\"web\"><OZCSVSET NAME=\"items\" USEALIAS=\"true\" ALIAS=\"dm_http\"><OZHTTPSTATEMENT/>"
                 + "<DATAFIELD NAME=\"id\" TYPE=\"4\"/><DATAFIELD NAME=\"name\" TYPE=\"12\"/></OZCSVSET></OZHTTPSTORE>");
-            using (LoopbackHttp http = new LoopbackHttp(body => "id,name\n7,seven\n8,eight\n"))
-            using (new ServerSetting("datasource.properties", "dm_http.VENDOR=HTTP\ndm_http.URL=" + http.Url + "items.csv?min=#OZParam.min#\n"
+            using (DmHttp http = new DmHttp(body => "id,name\n7,seven\n8,eight\n"))
+            using (new DmSetting("datasource.properties", "dm_http.VENDOR=HTTP\ndm_http.URL=" + http.Url + "items.csv?min=#OZParam.min#\n"
                 + "dm_http.FIELDDELIMETER=,\ndm_http.CHARACTERSET=UTF-8\n"))
             using (BareServer server = new BareServer())
             {
@@ -188,7 +195,7 @@ namespace tests
                 + "<GetCitiesResponse><city><name>Oslo</name><pop>700</pop></city><city><name>Bergen</name><pop>290</pop></city></GetCitiesResponse>"
                 + "</soap:Body></soap:Envelope>";
             string request = "<soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Body><GetCities><country>#OZParam.country#</country></GetCities></soap:Body></soap:Envelope>";
-            using (LoopbackHttp http = new LoopbackHttp(body => reply))
+            using (DmHttp http = new DmHttp(body => reply))
             {
                 string odi = Odi(Params("country", "12")
                     + "<OZSOAPSTORE NAME=\"soap\" ENDPOINT=\"" + http.Url + "cities\" SOAPACTION=\"urn:GetCities\" REQUEST=\"" + Convert.ToBase64String(Encoding.UTF8.GetBytes(request)) + "\">"
@@ -217,7 +224,7 @@ namespace tests
             ds.WriteXml(sw, XmlWriteMode.WriteSchema);
             string reply = "<?xml version=\"1.0\"?><soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Body><GetFruitResponse><GetFruitResult>"
                 + System.Text.RegularExpressions.Regex.Replace(sw.ToString(), "^<\\?xml[^>]*>", "") + "</GetFruitResult></GetFruitResponse></soap:Body></soap:Envelope>";
-            using (LoopbackHttp http = new LoopbackHttp(body => reply))
+            using (DmHttp http = new DmHttp(body => reply))
             {
                 string request = Convert.ToBase64String(Encoding.UTF8.GetBytes("<soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Body><GetFruit/></soap:Body></soap:Envelope>"));
                 string odi = Odi("<OZADODATASETSTORE NAME=\"ado\">"
@@ -290,7 +297,7 @@ namespace tests
             string odi = Odi("<OZDBSTORE NAME=\"pg\" VENDOR=\"POSTGRESQL\" USEALIAS=\"true\" POOLALIAS=\"oztest_pg\">"
                 + "<OZQUERY NAME=\"vals\"><![CDATA[select v from dm_cached order by v]]><DATAFIELD NAME=\"v\" TYPE=\"4\"/></OZQUERY></OZDBSTORE>");
             string key = "/" + Category + "/cached.odi";
-            using (new ServerSetting("cachemngr.properties", key + ".active=true\n" + key + ".memoryCacheValidTime=600\n" + key + ".freeMemoryPercentage=0\n"))
+            using (new DmSetting("cachemngr.properties", key + ".active=true\n" + key + ".memoryCacheValidTime=600\n" + key + ".freeMemoryPercentage=0\n"))
             using (BareServer server = new BareServer())
             {
                 Put("cached.odi", odi);
@@ -312,7 +319,7 @@ namespace tests
                 + "<OZSAPSTORE NAME=\"sap\" HOSTNAME=\"127.0.0.1\" CLIENT=\"100\" USERNAME=\"u\" PASSWORD=\"p\">"
                 + "<OZSAPSET NAME=\"rfc\" FUNCTIONNAME=\"Z_MATERIALS\" INPUTPARAMETERNAME=\"PLANT" + sep + "LANG\" INPUTPARAMETERVALUE=\"#OZParam.plant#" + sep + "EN\">"
                 + "<DATAFIELD NAME=\"FUNCTION\" TYPE=\"12\"/><DATAFIELD NAME=\"PARAMETER\" TYPE=\"12\"/><DATAFIELD NAME=\"VALUE\" TYPE=\"12\"/></OZSAPSET></OZSAPSTORE>");
-            using (ServerSetting.Assembly("OZSAPConnector", "OZSAPConnector.dll"))
+            using (DmSetting.Assembly("OZSAPConnector", "OZSAPConnector.dll"))
             using (BareServer server = new BareServer())
             {
                 Put("sap_rfc.odi", odi);
@@ -331,7 +338,7 @@ namespace tests
                 + "<DATAFIELD NAME=\"id\" TYPE=\"12\"/><DATAFIELD NAME=\"Owner\" TYPE=\"12\"/></OZCQSET>"
                 + "<OZCQSET NAME=\"bysql\" TYPE=\"SQL\"><![CDATA[select id, Headline from Defect where State = '#OZParam.state#']]>"
                 + "<DATAFIELD NAME=\"id\" TYPE=\"12\"/><DATAFIELD NAME=\"Headline\" TYPE=\"12\"/></OZCQSET></OZCQSTORE>");
-            using (ServerSetting.Assembly("ClearQuest", "ClearQuest.dll"))
+            using (DmSetting.Assembly("ClearQuest", "ClearQuest.dll"))
             using (BareServer server = new BareServer())
             {
                 Put("cq_defects.odi", odi);
@@ -385,7 +392,7 @@ namespace tests
                 + "drop table if exists dm_udl_t; create table dm_udl_t(v int); insert into dm_udl_t values (1);");
             string odi = Odi("<OZDBSTORE NAME=\"pg\" VENDOR=\"POSTGRESQL\" USEALIAS=\"true\" POOLALIAS=\"oztest_pg\">"
                 + "<OZQUERY NAME=\"logged\"><![CDATA[select v from dm_udl_t]]><DATAFIELD NAME=\"v\" TYPE=\"4\"/></OZQUERY></OZDBSTORE>");
-            using (new ServerSetting("ozudl.properties", "OZ_USER_DEFINED_LOG.Active=true\nOZ_USER_DEFINED_LOG.Class=tests.DmUdlLogger\n"))
+            using (new DmSetting("ozudl.properties", "OZ_USER_DEFINED_LOG.Active=true\nOZ_USER_DEFINED_LOG.Class=tests.DmUdlLogger\n"))
             using (BareServer server = new BareServer())
             {
                 Put("udl_logged.odi", odi);
@@ -484,12 +491,12 @@ namespace tests
     /// Writes (or appends to) a settings file of the server home's config folder for the life
     /// of the object, then puts back what was there.
     /// </summary>
-    internal sealed class ServerSetting : IDisposable
+    internal sealed class DmSetting : IDisposable
     {
         private readonly string m_file;
         private readonly string m_original;
 
-        internal ServerSetting(string fileName, string content, bool append = false)
+        internal DmSetting(string fileName, string content, bool append = false)
         {
             m_file = Path.Combine(BareServer.Home, "config", fileName);
             m_original = File.Exists(m_file) ? File.ReadAllText(m_file) : null;
@@ -497,9 +504,9 @@ namespace tests
         }
 
         /// <summary>Registers a stand-in assembly beside the server under an alias.</summary>
-        internal static ServerSetting Assembly(string alias, string fileName)
+        internal static DmSetting Assembly(string alias, string fileName)
         {
-            return new ServerSetting("assembly.properties", alias + ".filepath=%OZ_HOME%/" + fileName + "\n", true);
+            return new DmSetting("assembly.properties", alias + ".filepath=%OZ_HOME%/" + fileName + "\n", true);
         }
 
         public void Dispose()
@@ -595,7 +602,7 @@ namespace tests
     /// A loopback HTTP endpoint standing in for a remote web or SOAP service: every request gets
     /// the text the reply function makes from the request body.
     /// </summary>
-    internal sealed class LoopbackHttp : IDisposable
+    internal sealed class DmHttp : IDisposable
     {
         private readonly HttpListener m_listener = new HttpListener();
         private readonly Func<string, string> m_reply;
@@ -603,7 +610,7 @@ namespace tests
         internal volatile string LastPath;
         internal volatile string LastBody;
 
-        internal LoopbackHttp(Func<string, string> reply)
+        internal DmHttp(Func<string, string> reply)
         {
             m_reply = reply;
             int port = BareServer.FreePort();
