@@ -214,7 +214,187 @@ namespace tests
             }
         }
 
+        [Theory]
+        [InlineData("pg")]
+        [InlineData("maria")]
+        public void FieldInfoReadsASetsFieldsFromTheDatabase(string db)
+        {
+            using (BareServer server = new BareServer())
+            {
+                // The set "orders" declares no fields: they come from its reader.
+                OZDataStream reply = Send(server, OZQDMessage.GET_FIELD_INFO, Odi(db), s => s.WriteString("orders"));
+                Assert.Equal(new string[] { "id", "customer_id", "amount" }, ReadFieldNames(reply));
+            }
+        }
+
+        [Theory]
+        [InlineData("pg")]
+        [InlineData("maria")]
+        public void ProcedureOutputNamesOneProcedure(string db)
+        {
+            using (BareServer server = new BareServer())
+            {
+                OZDataStream reply = Send(server, OZQDMessage.GET_PROCEDURE_OUTPUT, Odi(db), s => { s.WriteString("db"); s.WriteString(SchemaOf(db)); s.WriteString("qd7_touch"); });
+                ITransportable info = new DBProcedureInfo();
+                Assert.Equal(1, reply.ReadInt());
+                info.Read(reply);
+                Assert.Equal("qd7_touch", ((DBProcedureInfo)info).Name);
+                Assert.Equal(2, ((DBProcedureInfo)info).GetParamList().Count);
+            }
+        }
+
+        [Theory]
+        [InlineData("pg")]
+        [InlineData("maria")]
+        public void AMultiSetGroupIsReadAndPreviewedSetBySet(string db)
+        {
+            using (BareServer server = new BareServer())
+            {
+                OZDataStream meta = Send(server, OZQDMessage.GET_MULTISET_META, Odi(db), s => { s.WriteInt(0); s.WriteString("both"); });
+                Assert.Equal(2, meta.ReadInt());
+                Assert.Equal(new string[] { "id", "name" }, ReadFieldCollection(meta, "both_1"));
+                Assert.Equal(new string[] { "id", "amount" }, ReadFieldCollection(meta, "both_2"));
+
+                OZDataStream reply = Send(server, OZQDMessage.GET_PREVIEW_MULTIDATA, Odi(db), s => { s.WriteInt(0); s.WriteString("both"); s.WriteInt(2); });
+                Assert.Equal(2, reply.ReadInt());
+                // One module per member. The mid module reader takes the rest of the stream as
+                // its body, so only the first can be read back here.
+                Assert.Equal(new string[] { "1:Ann", "2:Bob" }, ReadRows(reply, "both_customers", "id", "name"));
+            }
+        }
+
+        [Theory]
+        [InlineData("pg")]
+        [InlineData("maria")]
+        public void TheDataModulePreviewBindsEverySet(string db)
+        {
+            using (BareServer server = new BareServer())
+            {
+                OZDataStream reply = Send(server, OZQDMessage.GET_DATAMODULE, Odi(db), s => OZDictionary.Write(new OZAttributeList(), s));
+                Assert.Equal(new string[] { "1:Ann", "2:Bob", "3:Cid" }, ReadRows(reply, "customers", "id", "name"));
+            }
+        }
+
+        [Theory]
+        [InlineData("pg")]
+        [InlineData("maria")]
+        public void ADamoMetaPreviewReturnsItsFirstRows(string db)
+        {
+            using (BareServer server = new BareServer())
+            {
+                OZDataStream reply = Send(server, OZQDMessage.GET_DAMO_META_INFO, Odi(db), s => { s.WriteString("customers"); s.WriteInt(1); s.WriteInt(0); });
+                Assert.Equal(new string[] { "1:Ann" }, ReadRows(reply, "customers", "id", "name"));
+            }
+        }
+
+        [Theory]
+        [InlineData("pg")]
+        [InlineData("maria")]
+        public void ATransactionQueryRunsWithTheArgumentsGiven(string db)
+        {
+            using (BareServer server = new BareServer())
+            {
+                OZDataStream reply = Send(server, OZQDMessage.GET_TRANSACTION_QUERY, Odi(db), s =>
+                {
+                    s.WriteString("pick");
+                    s.WriteInt(5);
+                    s.WriteInt(0);
+                    s.WriteInt(1);
+                    s.WriteString("cid");
+                    s.WriteString("3");
+                });
+                Assert.Equal(new string[] { "3:Cid" }, ReadRows(reply, "pick", "id", "name"));
+            }
+        }
+
+        [Fact]
+        public void AnalyzeLibraryFindsTheDelegateClassesOfAnAssembly()
+        {
+            using (BareServer server = new BareServer())
+            {
+                string path = typeof(QueryDesignerTests).Assembly.Location;
+                OZDataStream reply = Send(server, OZQDMessage.ANALYZE_LIBRARY, Odi("pg"), s => { s.WriteInt((int)LibraryType.RDBDelegate); s.WriteString(path); });
+                string[] classes;
+                IOUtil.Read(out classes, reply);
+                Assert.Contains(typeof(QD7AttributedDelegate).FullName, classes);
+                Assert.Contains(typeof(QD7Delegate).FullName, classes);
+                Assert.DoesNotContain(typeof(QueryDesignerTests).FullName, classes);
+
+                // A SAP library search doesn't take RDB delegates; an unknown type is refused.
+                reply = Send(server, OZQDMessage.ANALYZE_LIBRARY, Odi("pg"), s => { s.WriteInt((int)LibraryType.SAPDelegate); s.WriteString(path); });
+                IOUtil.Read(out classes, reply);
+                Assert.DoesNotContain(typeof(QD7Delegate).FullName, classes);
+                Assert.Throws<DesignerError>(() => Send(server, OZQDMessage.ANALYZE_LIBRARY, Odi("pg"), s => { s.WriteInt((int)LibraryType.Undefined); s.WriteString(path); }));
+            }
+        }
+
         #region fixture
+
+        private static string[] ReadFieldNames(OZDataStream reply)
+        {
+            // Each field goes out as its class ID and a NAME/TYPE dictionary.
+            string[] names = new string[reply.ReadInt()];
+            for (int i = 0; i < names.Length; i++)
+            {
+                reply.ReadInt();
+                OZAttributeList field = new OZAttributeList();
+                OZDictionary.Read(field, reply);
+                names[i] = field["NAME"];
+            }
+            return names;
+        }
+
+        /// <summary>One named field collection of a multi-set reply (mark, NAME/MULTIINDEX, fields).</summary>
+        private static string[] ReadFieldCollection(OZDataStream reply, string name)
+        {
+            reply.ReadInt();
+            int properties = reply.ReadInt();
+            Dictionary<string, string> values = new Dictionary<string, string>();
+            for (int i = 0; i < properties; i++)
+            {
+                values[reply.ReadString()] = reply.ReadString();
+            }
+            Assert.Equal(name, values["NAME"]);
+            return ReadFieldNames(reply);
+        }
+
+        /// <summary>Reads one preview data module and the rows of one of its sets as "a:b".</summary>
+        private static string[] ReadRows(OZDataStream reply, string set, string first, string second)
+        {
+            oz.dm.mid.DataModule raw = DataModuleFactory.GetInstance(DataModuleType.Normal);
+            raw.Read(reply);
+            zwbZ module = DataModuleFrameFactory.GetInstance(DataModuleType.Normal);
+            new znbZ(raw, module).TranseBatch();
+            module.InitBatchReportStream(raw);
+            List<string> rows = new List<string>();
+            using (IDataReader reader = module.GetSetList(set)[0].GetDataReader())
+            {
+                while (reader.Read())
+                {
+                    rows.Add(reader[first] + ":" + reader[second]);
+                }
+            }
+            return rows.ToArray();
+        }
+
+        /// <summary>Delegate classes ANALYZE_LIBRARY finds in this assembly.</summary>
+        [oz.udd.RDBDelegate]
+        public sealed class QD7AttributedDelegate
+        {
+        }
+
+        public sealed class QD7Delegate : oz.udd.IRDBDelegate
+        {
+            public IDbConnection Connection { set { } }
+            public void Init(string param) { }
+            public void Close() { }
+            public string Insert(oz.framework.dac.OZDACItem dac, IDictionary parameters) { return null; }
+            public string Update(oz.framework.dac.OZDACItem dac, IDictionary parameters) { return null; }
+            public string Delete(oz.framework.dac.OZDACItem dac, IDictionary parameters) { return null; }
+            public string Commit() { return null; }
+            public void Rollback() { }
+        }
+
 
         private static string SchemaOf(string db)
         {
@@ -229,9 +409,17 @@ namespace tests
         {
             string vendor = db == "pg" ? "POSTGRESQL\" portNo=\"5432" : "MARIADB\" portNo=\"3306";
             return "<?xml version=\"1.0\" encoding=\"UTF-8\"?><OZDATAMODULE NAME=\"qd\">"
+                + "<OZPARAMETERSTORE NAME=\"paramstore\"><OZPARAMETERSET NAME=\"OZParam\"><PARAMFIELD NAME=\"cid\" TYPE=\"12\" VALUE=\"1\"/></OZPARAMETERSET></OZPARAMETERSTORE>"
                 + "<OZDBSTORE NAME=\"db\" VENDOR=\"" + vendor + "\" serverAddress=\"127.0.0.1\" dbName=\"oztest\" USERNAME=\"oz\" PASSWORD=\"" + password + "\">"
                 + "<OZQUERY NAME=\"customers\"><![CDATA[select id, name from qd7_customer order by id]]>"
                 + "<DATAFIELD NAME=\"id\" TYPE=\"4\"/><DATAFIELD NAME=\"name\" TYPE=\"12\"/></OZQUERY>"
+                + "<OZQUERY NAME=\"orders\"><![CDATA[select id, customer_id, amount from qd7_order order by id]]></OZQUERY>"
+                + "<OZRDBMULTISET NAME=\"both_customers\" MULTISETNAME=\"both\" MULTIINDEX=\"0\"><![CDATA[select id, name from qd7_customer order by id; select id, amount from qd7_order order by id]]>"
+                + "<DATAFIELD NAME=\"id\" TYPE=\"4\"/><DATAFIELD NAME=\"name\" TYPE=\"12\"/></OZRDBMULTISET>"
+                + "<OZRDBMULTISET NAME=\"both_orders\" MULTISETNAME=\"both\" MULTIINDEX=\"1\">"
+                + "<DATAFIELD NAME=\"id\" TYPE=\"4\"/><DATAFIELD NAME=\"amount\" TYPE=\"4\"/></OZRDBMULTISET>"
+                + "<OZTRANSACTIONSET NAME=\"pick\"><![CDATA[select id, name from qd7_customer where id = #OZParam.cid#]]>"
+                + "<DATAFIELD NAME=\"id\" TYPE=\"4\"/><DATAFIELD NAME=\"name\" TYPE=\"12\"/></OZTRANSACTIONSET>"
                 + "</OZDBSTORE></OZDATAMODULE>";
         }
 

@@ -187,29 +187,24 @@ internal class DataSetFilter
         }
     }
     /// <summary>
-    /// The reader is opened on the first call.
+    /// The rows are read once on the first call and kept, so Reset can walk them again for each
+    /// row of an outer table in a join.
     /// </summary>
     internal bool Next()
     {
-        if (this.dataReader == null)
+        if (this.rows == null)
         {
-            if (this.clientDataSet != null)
-            {
-                this.dataReader = this.clientDataSet.GetDataReader();
-            }
-            else if (this.select != null)
-            {
-                this.dataReader = this.select.GetResult(0);
-            }
+            load();
         }
 
-        while (this.dataReader.Read())
+        while (++this.position < this.rows.Count)
         {
-            // Stops at the first row that fails the upper bound; rows after it are never read or
-            // returned.
-            if (!execute(this.upperBound))
+            this.current = (object[])this.rows[this.position];
+
+            // The rows are not sorted, so rows outside the bounds are skipped, not ended on.
+            if (!execute(this.lowerBound) || !execute(this.upperBound))
             {
-                return false;
+                continue;
             }
 
             // Rows failing the extra checks are skipped.
@@ -219,7 +214,66 @@ internal class DataSetFilter
             }
         }
 
+        this.current = null;
         return false;
+    }
+
+    /// <summary>
+    /// Starts the rows again from the first.
+    /// </summary>
+    internal void Reset()
+    {
+        this.position = -1;
+        this.current = null;
+    }
+
+    /// <summary>
+    /// The row of an outer join with no match: every column reads as null.
+    /// </summary>
+    internal void SetNullRow()
+    {
+        this.current = null;
+    }
+
+    /// <summary>
+    /// Value of the named column in the current row; null when there is none.
+    /// </summary>
+    internal object GetValue(string column)
+    {
+        int index = Array.IndexOf(this.columnNames, column);
+        Assertion.IsTrue(index >= 0, "Column not found; ", column);
+        return this.current == null ? null : this.current[index];
+    }
+
+    private void load()
+    {
+        this.rows = new System.Collections.ArrayList();
+        System.Data.IDataReader reader;
+        if (this.clientDataSet != null)
+        {
+            // A referenced set may serve several merge sets: read it from its first row.
+            this.clientDataSet.Rewind();
+            reader = this.clientDataSet.GetDataReader();
+        }
+        else
+        {
+            reader = this.select.GetResult(0);
+        }
+        using (reader)
+        {
+            while (reader.Read())
+            {
+                object[] row = new object[this.columnNames.Length];
+                for (int i = 0; i < row.Length; i++)
+                {
+                    // The data set reader is read by name, a subquery's result by position.
+                    object value = this.clientDataSet != null ? reader[this.columnNames[i]] : reader.GetValue(i);
+                    row[i] = value is DBNull ? null : value;
+                }
+                this.rows.Add(row);
+            }
+        }
+        this.position = -1;
     }
 
     /// <summary>
@@ -258,7 +312,9 @@ internal class DataSetFilter
 	private bool outerJoin;
 	private string[] columnNames;
 	private oz.framework.db.DataType[] columnTypes;
-	private System.Data.IDataReader dataReader;
+	private System.Collections.ArrayList rows;
+	private int position = -1;
+	private object[] current;
 	private ClientDataSet clientDataSet;
 	private SelectStatement select;
 }

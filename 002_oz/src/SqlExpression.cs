@@ -480,7 +480,9 @@ internal class SqlExpression
         // A null result, or one whose type already matches, is returned as is.
         if (result == null || dataType == type) return result;
 
-        throw new NotImplementedException();
+        System.Type target = DataTypeConvert.ToType(type);
+        if (target == null || target == typeof(object) || target.IsInstanceOfType(result)) return result;
+        return Convert.ChangeType(result, target, System.Globalization.CultureInfo.InvariantCulture);
     }
     internal object GetValue()
     {
@@ -490,7 +492,8 @@ internal class SqlExpression
                 return this.value;
             case ExpressionType.Column:
                 {
-                    throw new NotImplementedException("Getting value is not being work well. ");
+                    // The value of the bound data set's current row.
+                    return this.dataSetFilter.GetValue(this.columnName);
                 }
             case ExpressionType.Function:
                 {
@@ -544,9 +547,62 @@ internal class SqlExpression
 		Assertion.IsTrue(expr1 != null, "General error. ");
 		Assertion.IsTrue(expr2 != null, "General error. ");
 
-		Assertion.IsTrue(ExpressionType.Equal == this.exprType, "Not supported expression; ", this.exprType);
+		Assertion.IsTrue(IsComparable(this.exprType), "Not supported expression; ", this.exprType);
 
-        throw new NotImplementedException();
+        object a = expr1.GetValue();
+        object b = expr2.GetValue();
+        if (a == null || b == null)
+        {
+            // IS NULL and IS NOT NULL come as = and <> against the NULL literal; any other
+            // comparison with null is false.
+            if (expr2.exprType != ExpressionType.Value || expr2.value != null) return false;
+            return this.exprType == ExpressionType.Equal ? a == null : (this.exprType == ExpressionType.NotEqual && a != null);
+        }
+
+        int c = Compare(a, b);
+        switch (this.exprType)
+        {
+            case ExpressionType.Equal: return c == 0;
+            case ExpressionType.NotEqual: return c != 0;
+            case ExpressionType.Bigger: return c > 0;
+            case ExpressionType.BiggerEqual: return c >= 0;
+            case ExpressionType.Smaller: return c < 0;
+            default: return c <= 0;
+        }
+    }
+
+    /// <summary>
+    /// Numbers compare as numbers (a numeric text against a number too), dates as dates, anything
+    /// else as invariant text.
+    /// </summary>
+    private static int Compare(object a, object b)
+    {
+        System.Globalization.CultureInfo inv = System.Globalization.CultureInfo.InvariantCulture;
+        if (a is DateTime || b is DateTime)
+        {
+            return Convert.ToDateTime(a, inv).CompareTo(Convert.ToDateTime(b, inv));
+        }
+        if (a is bool || b is bool)
+        {
+            return Convert.ToBoolean(a, inv).CompareTo(Convert.ToBoolean(b, inv));
+        }
+        if (IsNumber(a) || IsNumber(b))
+        {
+            double x, y;
+            if (double.TryParse(Convert.ToString(a, inv), System.Globalization.NumberStyles.Float, inv, out x)
+                && double.TryParse(Convert.ToString(b, inv), System.Globalization.NumberStyles.Float, inv, out y))
+            {
+                if (a is decimal && b is decimal) return ((decimal)a).CompareTo((decimal)b);
+                return x.CompareTo(y);
+            }
+        }
+        return string.CompareOrdinal(Convert.ToString(a, inv), Convert.ToString(b, inv));
+    }
+
+    private static bool IsNumber(object o)
+    {
+        return o is int || o is long || o is short || o is byte || o is double || o is float || o is decimal
+            || o is uint || o is ulong || o is ushort || o is sbyte;
     }
 
     private ExpressionType exprType;

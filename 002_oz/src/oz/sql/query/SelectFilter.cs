@@ -339,6 +339,9 @@ namespace oz.sql.query
 				parseToken();
 				QueryAssert.IsTrue(scanToken == ExpressionType.Close, "Only one join condition on table columns allowed. ");
 			}
+			// Like parseValueExpression, leave the following token (WHERE ...) for the caller.
+			tokens.GetString();
+			tokens.Restore();
 			return new Expression(ExpressionType.Equal, c1, c2);
 		}
 

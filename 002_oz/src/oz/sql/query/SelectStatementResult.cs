@@ -21,6 +21,8 @@ namespace oz.sql.query
 				return;
 			tryBindingDataSets();
 			preprocess();
+			if (Union != null)
+				Union.Prepare();
 		}
 
 		/// <summary>
@@ -40,8 +42,7 @@ namespace oz.sql.query
 
 		/// <summary>
 		/// Runs the statement and returns its rows (maxRows 0: all rows; LimitCount, when set,
-		/// also limits). UNION ALL appends the rows of the following statement. Only one data set
-		/// per statement is read; joins are not run by this engine.
+		/// also limits). UNION ALL appends the rows of the following statement.
 		/// </summary>
 		internal IDataReader GetResult(int maxRows)
 		{
@@ -64,19 +65,31 @@ namespace oz.sql.query
 
 		private void fill(DataTable table, int maxRows)
 		{
-			QueryAssert.IsTrue(DataSetFilters != null && DataSetFilters.Length == 1,
-				"Not supported expression; ", "JOIN");
-
 			int limit = maxRows;
 			if (LimitCount > 0 && (limit <= 0 || LimitCount < limit))
 				limit = LimitCount;
 
-			DataSetFilter filter = DataSetFilters[0];
 			int count = 0;
-			while ((limit <= 0 || count < limit) && filter.Next())
+			join(table, 0, limit, ref count);
+
+			if (Union != null && (limit <= 0 || count < limit))
+			{
+				Union.Prepare();
+				Union.fill(table, limit <= 0 ? 0 : limit - count);
+			}
+		}
+
+		/// <summary>
+		/// Nested loops over the filters, the first outermost: each filter is walked again for
+		/// every row of the filters before it, with the join conditions it took over. A LEFT JOIN
+		/// filter with no matching row gives one row of nulls. False once the limit is reached.
+		/// </summary>
+		private bool join(DataTable table, int level, int limit, ref int count)
+		{
+			if (level == DataSetFilters.Length)
 			{
 				if (Condition != null && !Condition.Execute())
-					continue;
+					return true;
 				object[] row = new object[table.Columns.Count];
 				for (int i = 0; i < row.Length; i++)
 				{
@@ -85,13 +98,24 @@ namespace oz.sql.query
 				}
 				table.Rows.Add(row);
 				count++;
+				return limit <= 0 || count < limit;
 			}
 
-			if (Union != null && (limit <= 0 || count < limit))
+			DataSetFilter filter = DataSetFilters[level];
+			filter.Reset();
+			bool found = false;
+			while (filter.Next())
 			{
-				Union.Prepare();
-				Union.fill(table, limit <= 0 ? 0 : limit - count);
+				found = true;
+				if (!join(table, level + 1, limit, ref count))
+					return false;
 			}
+			if (!found && filter.OutterJoin)
+			{
+				filter.SetNullRow();
+				return join(table, level + 1, limit, ref count);
+			}
+			return true;
 		}
 	}
 }

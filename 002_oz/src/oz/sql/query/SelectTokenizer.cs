@@ -50,6 +50,14 @@ namespace oz.sql.query
 			command = query == null ? String.Empty : query;
 			length = command.Length;
 			index = 0;
+			// The merge set's text is a whole SELECT; the parser starts at the select list.
+			nextToken();
+			if (String.Compare(token, "SELECT", true) != 0 || type != (int)TokenType.Name)
+			{
+				index = 0;
+			}
+			token = String.Empty;
+			type = NoType;
 		}
 
 		/// <summary>

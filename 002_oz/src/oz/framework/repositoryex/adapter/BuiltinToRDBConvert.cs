@@ -391,6 +391,11 @@ namespace oz.framework.repositoryex.adapter
             {
                 datastr = "CAST('@YYYY.@MM.@DD @hh:@mm:@ss' AS DATETIME)";
             }
+            else
+            {
+                // Other databases (PostgreSQL, MariaDB ...) take a standard timestamp literal.
+                datastr = "TIMESTAMP '@YYYY-@MM-@DD @hh:@mm:@ss'";
+            }
             // Only @-prefixed tokens are replaced, so YYYY, MM and hh24 in the Oracle format
             // argument stay as they are. @MM and @mm differ only in case. Fields are not
             // zero-padded: minute 5 is written as 5.
