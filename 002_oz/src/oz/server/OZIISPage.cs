@@ -17,7 +17,7 @@ namespace oz.server
 	/// multipart posts to the upload handler, other posts to the protocol handler, and GET of an
 	/// item to the repository.
 	/// </summary>
-	public class OZIISPage : System.Web.UI.Page
+	public class OZIISPage : System.Web.UI.Page, System.Web.SessionState.IRequiresSessionState
 	{
 		private const string PRODUCT_NAME = "OZ-SERVER-FRAMEWORK-.NET";
 

@@ -21,6 +21,8 @@ namespace oz.dm.meta
 				case "PARAMFIELD" : return new ParameterField();
 				case "DATAFIELD" : return new OZBasicDataField();
 				case "CALCULATEFIELD" : return new OZCalculatedFieldEx();
+				// A field whose value is taken from the HTTP session (SESSION_KEY); had no tag.
+				case "SESSIONFIELD" : return new OZSessionDataField();
 				case "OZINCLUDEFIELD" : return new OZIncludedField();
 				case "OZXMLEXFIELD" : return new OZXMLExField();
 				// OZQUERY and OZRDBSET build the same data set type.

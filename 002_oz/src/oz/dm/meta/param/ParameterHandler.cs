@@ -153,7 +153,9 @@ namespace oz.dm.meta.param
 			OZField field = set == null ? null : set.GetField(fieldName);
 			if (field != null)
 			{
-				return field.Value;
+				// A session field reads the HTTP session of the request, when there is one.
+				OZSessionDataField sessionField = field as OZSessionDataField;
+				return sessionField != null ? sessionField.GetString() : field.Value;
 			}
 
 			if (set == dm.ParameterSet || setName == OZParameterSet.DEFAULT_NAME)
