@@ -291,6 +291,71 @@ namespace tests
         }
 
         [Fact]
+        public void MergeSetSelectsAndJoinsOverTwoOtherSets()
+        {
+            string emp = TempFile("dm_merge_emp.csv", "id,name,dept\n1,ann,10\n2,bob,20\n3,cid,10\n4,dan,30\n");
+            string dept = TempFile("dm_merge_dept.csv", "dno,dname\n20,sales\n10,lab\n");
+            string odi = Odi("<OZFILESTORE NAME=\"files\"><OZCSVSET NAME=\"emp\" FIELDDELIMETER=\",\"><OZFILESTATEMENT FILENAME=\"" + emp + "\"/>"
+                + "<DATAFIELD NAME=\"id\" TYPE=\"4\"/><DATAFIELD NAME=\"name\" TYPE=\"12\"/><DATAFIELD NAME=\"dept\" TYPE=\"4\"/></OZCSVSET>"
+                + "<OZCSVSET NAME=\"dept\" FIELDDELIMETER=\",\"><OZFILESTATEMENT FILENAME=\"" + dept + "\"/>"
+                + "<DATAFIELD NAME=\"dno\" TYPE=\"4\"/><DATAFIELD NAME=\"dname\" TYPE=\"12\"/></OZCSVSET></OZFILESTORE>"
+                + "<OZMERGESTORE NAME=\"merge\" ORIGINALSETS=\"emp^|VALNOLIN|^dept\">"
+                + "<OZMERGESET NAME=\"joined\"><![CDATA[SELECT e.name, d.dname FROM emp e INNER JOIN dept d ON e.dept = d.dno WHERE e.id > 1]]>"
+                + "<DATAFIELD NAME=\"name\" TYPE=\"12\"/><DATAFIELD NAME=\"dname\" TYPE=\"12\"/></OZMERGESET>"
+                + "<OZMERGESET NAME=\"outer\"><![CDATA[SELECT e.name, d.dname FROM emp e LEFT OUTER JOIN dept d ON e.dept = d.dno WHERE e.id >= 3]]>"
+                + "<DATAFIELD NAME=\"name\" TYPE=\"12\"/><DATAFIELD NAME=\"dname\" TYPE=\"12\"/></OZMERGESET>"
+                + "<OZMERGESET NAME=\"both\"><![CDATA[SELECT name FROM emp WHERE dept = 10 UNION ALL SELECT dname FROM dept WHERE dname <> 'lab']]>"
+                + "<DATAFIELD NAME=\"name\" TYPE=\"12\"/></OZMERGESET></OZMERGESTORE>");
+            using (BareServer server = new BareServer())
+            {
+                Put("merge_sets.odi", odi);
+                zwbZ dm = Fetch(server, "merge_sets.odi");
+                Assert.Equal(new[] { "bob:sales", "cid:lab" }, Rows(dm, "joined", "name", "dname").ConvertAll(r => r[0] + ":" + r[1]).ToArray());
+                Assert.Equal(new[] { "cid:lab", "dan:" }, Rows(dm, "outer", "name", "dname").ConvertAll(r => r[0] + ":" + r[1]).ToArray());
+                Assert.Equal(new[] { "ann", "cid", "sales" }, Rows(dm, "both", "name").ConvertAll(r => r[0].ToString()).ToArray());
+
+                // What the in-memory SQL does not run comes back as the server's error.
+                Put("merge_grouped.odi", odi.Replace("WHERE dept = 10 UNION ALL", "GROUP BY name UNION ALL"));
+                Assert.Throws<OZAPIException>(() => Fetch(server, "merge_grouped.odi"));
+            }
+        }
+
+        /// <summary>A module whose XPath set is chosen by the session field OZParam.who (default ann).</summary>
+        private static string SessionOdi()
+        {
+            string xml = TempFile("dm_people.xml", "<?xml version=\"1.0\"?><people><p who=\"ann\" n=\"1\"/><p who=\"cid\" n=\"3\"/></people>");
+            return Odi("<OZPARAMETERSTORE NAME=\"paramStore\"><OZPARAMETERSET NAME=\"OZParam\">"
+                + "<SESSIONFIELD NAME=\"who\" TYPE=\"12\" SESSION_KEY=\"dm_who\" VALUE=\"ann\"/></OZPARAMETERSET></OZPARAMETERSTORE>"
+                + "<OZXMLEXSTORE NAME=\"x\" XMLURL=\"" + xml + "\"><OZXMLEXSET NAME=\"people\" BASEXPATH=\"/people/p[@who='#OZParam.who#']\">"
+                + "<OZXMLEXFIELD NAME=\"n\" TYPE=\"4\" XPATH=\"@n\"/></OZXMLEXSET></OZXMLEXSTORE>");
+        }
+
+        [Fact]
+        public void SessionFieldWithoutAnHttpSessionTakesItsDefault()
+        {
+            using (BareServer server = new BareServer())
+            {
+                Put("session_people.odi", SessionOdi());
+                Assert.Equal(new[] { "1" }, Rows(Fetch(server, "session_people.odi"), "people", "n").ConvertAll(r => r[0].ToString()).ToArray());
+            }
+        }
+
+        [Fact]
+        public void SessionFieldReadsTheSessionOfThePageRequest()
+        {
+            Put("session_people.odi", SessionOdi());
+            using (AspNetApp app = new AspNetApp(true))
+            {
+                // The application sets the session value when the session starts (tests.DmSessionApp).
+                string dir = (string)typeof(AspNetApp).GetField("m_dir", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(app);
+                File.WriteAllText(Path.Combine(dir, "Global.asax"), "<%@ Application Inherits=\"tests.DmSessionApp\" %>\n");
+                DataServerClient client = new DataServerClient(app.Url + "OZServer.aspx", BareServer.Admin, BareServer.AdminPassword, true, false);
+                zwbZ dm = client.GetDataModule("session_people.odi", Category, new oz.util.OZParameter[0], false, true, DataModuleType.Normal);
+                Assert.Equal(new[] { "3" }, Rows(dm, "people", "n").ConvertAll(r => r[0].ToString()).ToArray());
+            }
+        }
+
+        [Fact]
         public void CachedModuleIsServedUntilTheClientForcesARefresh()
         {
             Db.Pg("drop table if exists dm_cached; create table dm_cached(v int); insert into dm_cached values (1),(2);");
@@ -491,6 +556,15 @@ namespace tests
     /// Writes (or appends to) a settings file of the server home's config folder for the life
     /// of the object, then puts back what was there.
     /// </summary>
+    /// <summary>The ASP.NET application of the session field test: puts the session value in.</summary>
+    public class DmSessionApp : System.Web.HttpApplication
+    {
+        protected void Session_Start(object sender, EventArgs e)
+        {
+            Session["dm_who"] = "cid";
+        }
+    }
+
     internal sealed class DmSetting : IDisposable
     {
         private readonly string m_file;
