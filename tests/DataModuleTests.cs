@@ -473,6 +473,68 @@ namespace tests
             }
         }
 
+        [Fact]
+        public void ShadowSetBindsItsUnboundSourceAndRejectsItsOwnMasterAsSource()
+        {
+            string csv = TempFile("dm_ref.csv", "a\n1\n2\n");
+            string source = "<OZFILESTORE NAME=\"files\"><OZCSVSET NAME=\"src\" FIELDDELIMETER=\",\"><OZFILESTATEMENT FILENAME=\"" + csv + "\"/>"
+                + "<DATAFIELD NAME=\"a\" TYPE=\"4\"/></OZCSVSET></OZFILESTORE>";
+            using (new DmSetting("spmgr.properties", "client_message_secure_level=MIDDLE\n"))
+            using (BareServer server = new BareServer())
+            {
+                // The shadow group comes first, so its source set is still unbound when it is read.
+                Put("ref_first.odi", Odi("<OZSHADOWDATAGROUP NAME=\"shadows\" SUBJECTSET=\"src\"><OZSHADOWDATASET NAME=\"copy\" CONSUMESUBJECTSETROW=\"true\"><![CDATA[#src.a# > 0]]>"
+                    + "<DATAFIELD NAME=\"a\" TYPE=\"12\"/></OZSHADOWDATASET></OZSHADOWDATAGROUP>" + source));
+                zwbZ dm = Fetch(server, "ref_first.odi");
+                Assert.Equal(new[] { "1", "2" }, Rows(dm, "copy", "a").ConvertAll(r => r[0].ToString()).ToArray());
+                Assert.Equal(new[] { "1", "2" }, Rows(dm, "src", "a").ConvertAll(r => r[0].ToString()).ToArray());
+
+                // A shadow set detailed to its own source reaches the source while that is binding.
+                Put("ref_master.odi", Odi(source + "<OZSHADOWDATAGROUP NAME=\"shadows\" SUBJECTSET=\"src\"><OZSHADOWDATASET NAME=\"copy\" MASTERSET=\"src\"><![CDATA[#src.a# > 0]]>"
+                    + "<DATAFIELD NAME=\"a\" TYPE=\"12\"/></OZSHADOWDATASET></OZSHADOWDATAGROUP>"));
+                OZAPIException e = Assert.Throws<OZAPIException>(() => Fetch(server, "ref_master.odi"));
+                Assert.Contains("should not have any relationship", e.Message);
+            }
+        }
+
+        [Fact]
+        public void OracleStoreReachesTheOracleClientAndReturnsItsConnectionError()
+        {
+            // No Oracle server here: the store must get as far as the vendor's driver and come back as an error.
+            string odi = Odi("<OZDBSTORE NAME=\"ora\" VENDOR=\"ORACLE\" dsn=\"127.0.0.1:1/none\" USERNAME=\"oz\" PASSWORD=\"oz\">"
+                + "<OZQUERY NAME=\"dual\"><![CDATA[select 1 as x from dual]]><DATAFIELD NAME=\"x\" TYPE=\"4\"/></OZQUERY></OZDBSTORE>");
+            using (new DmSetting("spmgr.properties", "client_message_secure_level=MIDDLE\n"))
+            using (new DmSetting("assembly.properties", "oracleclient.name=System.Data.OracleClient\noracleclient.version=4.0.0.0\noracleclient.culture=neutral\noracleclient.publickey=b77a5c561934e089\n", true))
+            using (BareServer server = new BareServer())
+            {
+                Put("ora.odi", odi);
+                OZAPIException e = Assert.Throws<OZAPIException>(() => Fetch(server, "ora.odi"));
+                // Mono's System.Data.OracleClient needs the Oracle client library, which is not installed.
+                Assert.Contains("libclntsh", e.Message);
+                // The server goes on serving.
+                Put("after_ora.odi", Odi(Params("p", "12")));
+                Fetch(server, "after_ora.odi", "p", "x");
+            }
+        }
+
+        [Fact]
+        public void EmptyDataModuleGivesTheSetsAndFieldTypesWithoutRunningThem()
+        {
+            // The file does not exist: only the definition is read, no set is run.
+            string odi = Odi("<OZFILESTORE NAME=\"files\"><OZCSVSET NAME=\"items\" FIELDDELIMETER=\",\"><OZFILESTATEMENT FILENAME=\"/nonexistent/dm_none.csv\"/>"
+                + "<DATAFIELD NAME=\"id\" TYPE=\"4\"/><DATAFIELD NAME=\"name\" TYPE=\"12\"/></OZCSVSET></OZFILESTORE>");
+            using (BareServer server = new BareServer())
+            {
+                Put("empty_dm.odi", odi);
+                oz.framework.odm.OZDataSetInfo[] infos = Client(server).GetReportDataSetInfo(Category, "empty_dm.odi");
+                oz.framework.odm.OZDataSetInfo items = Array.Find(infos, i => i.GetDataSetName() == "items");
+                Assert.NotNull(items);
+                Assert.Equal("4", items.GetDataSetFields()["id"]);
+                Assert.Equal("12", items.GetDataSetFields()["name"]);
+                Assert.Throws<OZAPIException>(() => Client(server).GetReportDataSetInfo(Category, "no_such_dm.odi"));
+            }
+        }
+
         #region fixture
 
         /// <summary>Writes a data file for the run under the temp folder and returns its path.</summary>

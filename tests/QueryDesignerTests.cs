@@ -257,9 +257,9 @@ namespace tests
 
                 OZDataStream reply = Send(server, OZQDMessage.GET_PREVIEW_MULTIDATA, Odi(db), s => { s.WriteInt(0); s.WriteString("both"); s.WriteInt(2); });
                 Assert.Equal(2, reply.ReadInt());
-                // One module per member. The mid module reader takes the rest of the stream as
-                // its body, so only the first can be read back here.
+                // One module per member, each read to its own body size.
                 Assert.Equal(new string[] { "1:Ann", "2:Bob" }, ReadRows(reply, "both_customers", "id", "name"));
+                Assert.Equal(new string[] { "1:10", "2:20" }, ReadRows(reply, "both_orders", "id", "amount"));
             }
         }
 
@@ -325,6 +325,107 @@ namespace tests
                 IOUtil.Read(out classes, reply);
                 Assert.DoesNotContain(typeof(QD7Delegate).FullName, classes);
                 Assert.Throws<DesignerError>(() => Send(server, OZQDMessage.ANALYZE_LIBRARY, Odi("pg"), s => { s.WriteInt((int)LibraryType.Undefined); s.WriteString(path); }));
+            }
+        }
+
+        [Fact]
+        public void SapMetadataComesFromTheStandInConnector()
+        {
+            const string sep = "#%$oz*&amp;^";
+            string odi = "<?xml version=\"1.0\" encoding=\"UTF-8\"?><OZDATAMODULE NAME=\"qd\">"
+                + "<OZSAPSTORE NAME=\"sap\" HOSTNAME=\"127.0.0.1\" CLIENT=\"100\" USERNAME=\"u\" PASSWORD=\"p\">"
+                + "<OZSAPSET NAME=\"materials\" FUNCTIONNAME=\"Z_MATERIALS\" FTYPENAME=\"RFC\" INPUTPARAMETERNAME=\"PLANT" + sep + "LANG\" INPUTPARAMETERVALUE=\"12" + sep + "EN\" INPUTTABLENAME=\"ITEMS\" INPUTTABLEVALUE=\"A1\"/>"
+                + "<OZSAPSET NAME=\"plants\" FUNCTIONNAME=\"Z_PLANTS\" FTYPENAME=\"RFC\"/>"
+                + "</OZSAPSTORE></OZDATAMODULE>";
+            using (DmSetting.Assembly("OZSAPConnector", "OZSAPConnector.dll"))
+            using (BareServer server = new BareServer())
+            {
+                // The functions the store's sets call, filtered by the keyword.
+                OZAttributeList functions = new OZAttributeList();
+                OZDictionary.Read(functions, Send(server, OZQDMessage.GET_SAP_FUNCTIONS, odi, s => { s.WriteString("sap"); s.WriteString("mat"); }));
+                Assert.Equal("RFC", functions["Z_MATERIALS"]);
+                Assert.Null(functions["Z_PLANTS"]);
+
+                // Input parameters, the output fields and (EX) one collection per input table.
+                OZDataStream reply = Send(server, OZQDMessage.GET_SAP_PARAMS_EX, odi, s => { s.WriteString("sap"); s.WriteString("Z_MATERIALS"); });
+                OZAttributeList parameters = new OZAttributeList();
+                OZDictionary.Read(parameters, reply);
+                Assert.Equal("12", parameters["PLANT"]);
+                Assert.Equal("EN", parameters["LANG"]);
+                Assert.Equal(2, reply.ReadInt());
+                Assert.Equal(new string[] { "FUNCTION", "PARAMETER", "VALUE" }, ReadFieldCollection(reply, "Z_MATERIALS"));
+                Assert.Equal(new string[] { "FUNCTION", "PARAMETER", "VALUE" }, ReadFieldCollection(reply, "ITEMS"));
+                reply = Send(server, OZQDMessage.GET_SAP_PARAMS, odi, s => { s.WriteString("sap"); s.WriteString("Z_MATERIALS"); });
+                OZDictionary.Read(new OZAttributeList(), reply);
+                Assert.Equal(1, reply.ReadInt());
+
+                OZAttributeList table = new OZAttributeList();
+                OZDictionary.Read(table, Send(server, OZQDMessage.GET_SAP_TABLE_PARAMS, odi, s => { s.WriteString("sap"); s.WriteString("Z_MATERIALS"); s.WriteString("ITEMS"); }));
+                Assert.Equal("A1", table["ITEMS"]);
+
+                // A function no set calls is refused.
+                Assert.Throws<DesignerError>(() => Send(server, OZQDMessage.GET_SAP_PARAMS, odi, s => { s.WriteString("sap"); s.WriteString("Z_NONE"); }));
+            }
+        }
+
+        [Fact]
+        public void AnAdoDataSetOverSoapIsReadAndPreviewed()
+        {
+            DataSet ds = new DataSet("Result");
+            DataTable table = ds.Tables.Add("Fruit");
+            table.Columns.Add("id", typeof(int));
+            table.Columns.Add("name", typeof(string));
+            table.Rows.Add(1, "apple");
+            table.Rows.Add(2, "pear");
+            table.Rows.Add(3, "plum");
+            StringWriter sw = new StringWriter();
+            ds.WriteXml(sw, XmlWriteMode.WriteSchema);
+            string answer = "<?xml version=\"1.0\"?><soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Body><GetFruitResponse><GetFruitResult>"
+                + System.Text.RegularExpressions.Regex.Replace(sw.ToString(), "^<\\?xml[^>]*>", "") + "</GetFruitResult></GetFruitResponse></soap:Body></soap:Envelope>";
+            using (DmHttp http = new DmHttp(body => answer))
+            using (BareServer server = new BareServer())
+            {
+                string request = Convert.ToBase64String(Encoding.UTF8.GetBytes("<soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Body><GetFruit/></soap:Body></soap:Envelope>"));
+                string odi = "<?xml version=\"1.0\" encoding=\"UTF-8\"?><OZDATAMODULE NAME=\"qd\"><OZADODATASETSTORE NAME=\"ado\">"
+                    + "<OZADODATASET NAME=\"fruit\" ENDPOINT=\"" + http.Url + "fruit\" SOAPACTION=\"urn:GetFruit\" REQUEST=\"" + request + "\" MULTISETNAME=\"g\" MULTIINDEX=\"0\">"
+                    + "<DATAFIELD NAME=\"id\" TYPE=\"4\"/><DATAFIELD NAME=\"name\" TYPE=\"12\"/></OZADODATASET></OZADODATASETSTORE></OZDATAMODULE>";
+
+                // The fields come from the table the service returns.
+                OZDataStream meta = Send(server, OZQDMessage.GET_ADODATASET_META, odi, s => { s.WriteInt(0); s.WriteString("g"); });
+                Assert.Equal(1, meta.ReadInt());
+                Assert.Equal(new string[] { "id", "name" }, ReadFieldCollection(meta, "g_1"));
+
+                OZDataStream reply = Send(server, OZQDMessage.GET_ADODATASET, odi, s => { s.WriteInt(0); s.WriteString("g"); s.WriteInt(2); });
+                Assert.Equal(1, reply.ReadInt());
+                Assert.Equal(new string[] { "1:apple", "2:pear" }, ReadRows(reply, "fruit", "id", "name"));
+            }
+        }
+
+        [Theory]
+        [InlineData("pg")]
+        [InlineData("maria")]
+        public void AMultiSetGroupsFieldsAndRowsComeInOneReply(string db)
+        {
+            using (BareServer server = new BareServer())
+            {
+                OZDataStream reply = Send(server, OZQDMessage.GET_MULTIDATA_EX, Odi(db), s => { s.WriteInt(0); s.WriteString("both"); s.WriteInt(2); });
+                Assert.Equal(2, reply.ReadInt());
+                Assert.Equal(new string[] { "id", "name" }, ReadFieldCollection(reply, "both_customers"));
+                Assert.Equal(new string[] { "id", "amount" }, ReadFieldCollection(reply, "both_orders"));
+                // maxRow limits only the sets the server adds for extra results; the group's own
+                // members come whole, one module each, read one after the other.
+                Assert.Equal(2, reply.ReadInt());
+                Assert.Equal(new string[] { "1:Ann", "2:Bob", "3:Cid" }, ReadRows(reply, "both_customers", "id", "name"));
+                Assert.Equal(new string[] { "1:10", "2:20" }, ReadRows(reply, "both_orders", "id", "amount"));
+
+                // The output variant takes the same group (its naming flag touches procedure results only).
+                reply = Send(server, OZQDMessage.GET_MULTIDATA_OUTPUT, Odi(db), s => { s.WriteInt(0); s.WriteString("both"); s.WriteInt(2); s.WriteBoolean(true); });
+                Assert.Equal(2, reply.ReadInt());
+                Assert.Equal(new string[] { "id", "name" }, ReadFieldCollection(reply, "both_customers"));
+                Assert.Equal(new string[] { "id", "amount" }, ReadFieldCollection(reply, "both_orders"));
+                Assert.Equal(2, reply.ReadInt());
+                ReadRows(reply, "both_customers", "id", "name");
+                Assert.Equal(new string[] { "1:10", "2:20" }, ReadRows(reply, "both_orders", "id", "amount"));
             }
         }
 

@@ -48,8 +48,10 @@ internal class zwcZ : oz.dm.mid.DataModule
 	#region public method
 	public override void ReadBody(OZDataStream @in)
 	{
-		zskZ.Transfer(@in, this.m_rawData);
-		zskZ.Finalize(@in);
+		// Exactly the body size Write gave, so modules that follow on the stream can be read.
+		byte[] body = new byte[m_bodySize];
+		@in.ReadFully(body);
+		this.m_rawData.Write(body, 0, m_bodySize);
 	}
 
 	public override void WriteBody(OZDataStream @out)

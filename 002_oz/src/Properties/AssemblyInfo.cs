@@ -1,4 +1,5 @@
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("comjaltalindb")]
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("tests")]
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("OZSAPConnector")]
 [assembly: oz.version.MajorVersion("8")]
 [assembly: oz.version.MinorVersion("0")]

@@ -693,7 +693,7 @@ namespace oz.dm.meta
 					{
 						s.MaxRow = maxRow;
 					}
-					bindSet(s, module);
+					bindSet(s, module, true);
 				}
 				m_isBindingSuccess = true;
 			}
@@ -734,22 +734,23 @@ namespace oz.dm.meta
 				sets.Sort(new DepthComparer(this));
 
 				// A detail whose master is bound here is bound once per master row, inside the
-				// master's row loop; it is initialized first.
+				// master's row loop. Every set is initialized first, as a shadow or merge store may
+				// bind its source set before the source's own turn.
 				m_nestedDetails.Clear();
 				foreach (OZDataSet set in sets)
 				{
 					if (set.MasterSet != null && sets.Contains(set.MasterSet))
 					{
 						m_nestedDetails[set] = set;
-						FireScriptEvent(EventID.OnSetInitialize, set);
-						set.Init();
 					}
+					FireScriptEvent(EventID.OnSetInitialize, set);
+					set.Init();
 				}
 				foreach (OZDataSet set in sets)
 				{
 					if (!m_nestedDetails.Contains(set))
 					{
-						bindSet(set, module);
+						bindSet(set, module, false);
 					}
 				}
 				m_isBindingSuccess = true;
@@ -780,15 +781,18 @@ namespace oz.dm.meta
 			}
 		}
 
-		private void bindSet(OZDataSet set, oz.dm.mid.DataModule module)
+		private void bindSet(OZDataSet set, oz.dm.mid.DataModule module, bool init)
 		{
 			if (set.State == OZBindingState.BOUND && set.BoundSet != null && module.GetDataSetGroup(set.Name) != null)
 			{
 				return;
 			}
 
-			FireScriptEvent(EventID.OnSetInitialize, set);
-			set.Init();
+			if (init)
+			{
+				FireScriptEvent(EventID.OnSetInitialize, set);
+				set.Init();
+			}
 			if ((m_bindingUnit & BindingUnit.Application) != 0)
 			{
 				set.BindBatchApplication(module);

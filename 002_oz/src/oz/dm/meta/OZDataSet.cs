@@ -35,7 +35,7 @@ namespace oz.dm.meta
 
 		private string m_masterSetName;
 		private OZDataSetCollection m_detailSets = new OZDataSetCollection();
-		private OZBindingState m_state = OZBindingState.EMPTY;
+		private OZBindingState m_state = OZBindingState.UNBIND;
 		private int m_maxRow;
 		private int m_concurrentFetchSize;
 		private int m_concurrentFirstRow;
