@@ -498,6 +498,26 @@ namespace tests
         }
 
         [Fact]
+        public void ShadowSetsInAGroupSplitTheSourceRowsByTheirConditions()
+        {
+            // Each consuming shadow set takes source rows while its condition holds; the next set goes on from the first row refused.
+            string csv = TempFile("dm_split.csv", "a\n1\n2\n3\n");
+            using (BareServer server = new BareServer())
+            {
+                Put("split.odi", Odi("<OZFILESTORE NAME=\"files\"><OZCSVSET NAME=\"src\" FIELDDELIMETER=\",\"><OZFILESTATEMENT FILENAME=\"" + csv + "\"/>"
+                    + "<DATAFIELD NAME=\"a\" TYPE=\"4\"/></OZCSVSET></OZFILESTORE>"
+                    + "<OZSHADOWDATAGROUP NAME=\"shadows\" SUBJECTSET=\"src\"><OZSHADOWDATASET NAME=\"low\" CONSUMESUBJECTSETROW=\"true\"><![CDATA[#src.a# < 3]]>"
+                    + "<DATAFIELD NAME=\"a\" TYPE=\"12\"/></OZSHADOWDATASET><OZSHADOWDATASET NAME=\"high\" CONSUMESUBJECTSETROW=\"true\"><![CDATA[#src.a# > 1]]>"
+                    + "<DATAFIELD NAME=\"a\" TYPE=\"12\"/></OZSHADOWDATASET><OZSHADOWDATASET NAME=\"none\" CONSUMESUBJECTSETROW=\"true\"><![CDATA[#src.a# > 0]]>"
+                    + "<DATAFIELD NAME=\"a\" TYPE=\"12\"/></OZSHADOWDATASET></OZSHADOWDATAGROUP>"));
+                zwbZ dm = Fetch(server, "split.odi");
+                Assert.Equal(new[] { "1", "2" }, Rows(dm, "low", "a").ConvertAll(r => r[0].ToString()).ToArray());
+                Assert.Equal(new[] { "3" }, Rows(dm, "high", "a").ConvertAll(r => r[0].ToString()).ToArray());
+                Assert.Empty(Rows(dm, "none", "a"));
+            }
+        }
+
+        [Fact]
         public void OracleStoreReachesTheOracleClientAndReturnsItsConnectionError()
         {
             // No Oracle server here: the store must get as far as the vendor's driver and come back as an error.
