@@ -342,95 +342,39 @@ namespace oz.framework.cp.message.repositoryex
         #endregion
 
         #region -- Info arrays -----------------------------------------------
-        internal static void Write(OZDataStream @out, IItemInfo[] infos)
+        // An array goes as its length (-1 for null), then each element.
+        private static void writeArray<T>(OZDataStream @out, T[] infos, Action<OZDataStream, T> write)
         {
             @out.WriteInt(infos == null ? -1 : infos.Length);
-            for (int i = 0; infos != null && i < infos.Length; i++) Write(@out, infos[i]);
+            for (int i = 0; infos != null && i < infos.Length; i++) write(@out, infos[i]);
         }
 
-        internal static IItemInfo[] ReadItemInfos(OZDataStream @in)
+        private static T[] readArray<T>(OZDataStream @in, Func<OZDataStream, T> read)
         {
             int n = @in.ReadInt();
             if (n < 0) return null;
-            IItemInfo[] infos = new IItemInfo[n];
-            for (int i = 0; i < n; i++) infos[i] = ReadItemInfo(@in);
+            T[] infos = new T[n];
+            for (int i = 0; i < n; i++) infos[i] = read(@in);
             return infos;
         }
 
-        internal static void Write(OZDataStream @out, ICategoryInfo[] infos)
-        {
-            @out.WriteInt(infos == null ? -1 : infos.Length);
-            for (int i = 0; infos != null && i < infos.Length; i++) Write(@out, infos[i]);
-        }
+        internal static void Write(OZDataStream @out, IItemInfo[] infos) { writeArray(@out, infos, Write); }
+        internal static IItemInfo[] ReadItemInfos(OZDataStream @in) { return readArray(@in, ReadItemInfo); }
 
-        internal static ICategoryInfo[] ReadCategoryInfos(OZDataStream @in)
-        {
-            int n = @in.ReadInt();
-            if (n < 0) return null;
-            ICategoryInfo[] infos = new ICategoryInfo[n];
-            for (int i = 0; i < n; i++) infos[i] = ReadCategoryInfo(@in);
-            return infos;
-        }
+        internal static void Write(OZDataStream @out, ICategoryInfo[] infos) { writeArray(@out, infos, Write); }
+        internal static ICategoryInfo[] ReadCategoryInfos(OZDataStream @in) { return readArray(@in, ReadCategoryInfo); }
 
-        internal static void Write(OZDataStream @out, IGroupInfo[] infos)
-        {
-            @out.WriteInt(infos == null ? -1 : infos.Length);
-            for (int i = 0; infos != null && i < infos.Length; i++) Write(@out, infos[i]);
-        }
+        internal static void Write(OZDataStream @out, IGroupInfo[] infos) { writeArray(@out, infos, Write); }
+        internal static IGroupInfo[] ReadGroupInfos(OZDataStream @in) { return readArray(@in, ReadGroupInfo); }
 
-        internal static IGroupInfo[] ReadGroupInfos(OZDataStream @in)
-        {
-            int n = @in.ReadInt();
-            if (n < 0) return null;
-            IGroupInfo[] infos = new IGroupInfo[n];
-            for (int i = 0; i < n; i++) infos[i] = ReadGroupInfo(@in);
-            return infos;
-        }
+        internal static void Write(OZDataStream @out, IUserInfo[] infos) { writeArray(@out, infos, Write); }
+        internal static IUserInfo[] ReadUserInfos(OZDataStream @in) { return readArray(@in, ReadUserInfo); }
 
-        internal static void Write(OZDataStream @out, IUserInfo[] infos)
-        {
-            @out.WriteInt(infos == null ? -1 : infos.Length);
-            for (int i = 0; infos != null && i < infos.Length; i++) Write(@out, infos[i]);
-        }
+        internal static void Write(OZDataStream @out, IHistoryInfo[] infos) { writeArray(@out, infos, Write); }
+        internal static IHistoryInfo[] ReadHistoryInfos(OZDataStream @in) { return readArray(@in, ReadHistoryInfo); }
 
-        internal static IUserInfo[] ReadUserInfos(OZDataStream @in)
-        {
-            int n = @in.ReadInt();
-            if (n < 0) return null;
-            IUserInfo[] infos = new IUserInfo[n];
-            for (int i = 0; i < n; i++) infos[i] = ReadUserInfo(@in);
-            return infos;
-        }
-
-        internal static void Write(OZDataStream @out, IHistoryInfo[] infos)
-        {
-            @out.WriteInt(infos == null ? -1 : infos.Length);
-            for (int i = 0; infos != null && i < infos.Length; i++) Write(@out, infos[i]);
-        }
-
-        internal static IHistoryInfo[] ReadHistoryInfos(OZDataStream @in)
-        {
-            int n = @in.ReadInt();
-            if (n < 0) return null;
-            IHistoryInfo[] infos = new IHistoryInfo[n];
-            for (int i = 0; i < n; i++) infos[i] = ReadHistoryInfo(@in);
-            return infos;
-        }
-
-        internal static void Write(OZDataStream @out, ISearchResult[] results)
-        {
-            @out.WriteInt(results == null ? -1 : results.Length);
-            for (int i = 0; results != null && i < results.Length; i++) Write(@out, results[i]);
-        }
-
-        internal static ISearchResult[] ReadSearchResults(OZDataStream @in)
-        {
-            int n = @in.ReadInt();
-            if (n < 0) return null;
-            ISearchResult[] results = new ISearchResult[n];
-            for (int i = 0; i < n; i++) results[i] = ReadSearchResult(@in);
-            return results;
-        }
+        internal static void Write(OZDataStream @out, ISearchResult[] infos) { writeArray(@out, infos, Write); }
+        internal static ISearchResult[] ReadSearchResults(OZDataStream @in) { return readArray(@in, ReadSearchResult); }
         #endregion
     }
 }
