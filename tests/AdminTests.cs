@@ -566,10 +566,17 @@ namespace tests
                 + "alerts.SMTPServer=127.0.0.1\nalerts.SMTPServerPort=" + sink.Port + "\n"))
             using (new SettingsFile("log.properties", LogSettings(folder, "Mail.alias=alerts\nMail.FilterType=positive\nMail.FilterServiceCode="
                 + (int)OZFrameworkConst.GET_MEMORYINFO + "\n")))
+            using (SettingsFile assemblies = new SettingsFile("assembly.properties", null))
             {
+                File.AppendAllText(assemblies.Path, "\n30100.filepath=" + typeof(EchoExternal).Assembly.Location + "\n30100.isexternalmodule=true\n"
+                    + "30100.active=true\n30100.classname=" + typeof(EchoExternal).FullName + "\n");
                 using (BareServer server = new BareServer())
                 {
                     Assert.Contains("OZ Server started.", sink.WaitFor(1)[0]);
+
+                    // An external module's request and a protocol error pass the filter only when it names them.
+                    Assert.Equal("30100:cba", UslTests.Exchange(server.Port, 30100, "abc"));
+                    UslTests.Exchange(server.Port, 30200, "abc");
 
                     // A failed service whose code the positive filter names is mailed; others are not.
                     Monitor guest = new Monitor("127.0.0.1", server.Port, "guest", "guest", false, false);
@@ -579,7 +586,9 @@ namespace tests
                     Assert.Contains("Service Code   : " + (int)OZFrameworkConst.GET_MEMORYINFO, alert);
                     Assert.Contains("server.log", alert);
                 }
-                Assert.Equal(3, sink.WaitFor(3).Length);
+                string[] all = sink.WaitFor(3);
+                Assert.Equal(3, all.Length);
+                Assert.Contains("OZ Server stopped.", all[2]);
             }
         }
             private static FrameworkResponseProperties Send(AdminClient client, OZFrameworkConst code, Action<FrameworkRequestProperties> fill = null)

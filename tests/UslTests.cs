@@ -218,7 +218,7 @@ namespace tests
         }
 
         /// <summary>Sends the version int and one line; returns the reply read to the end.</summary>
-        private static string Exchange(int port, int version, string line)
+        internal static string Exchange(int port, int version, string line)
         {
             using (TcpClient client = new TcpClient())
             {

@@ -30,7 +30,6 @@ using zSeZ = oz.platform.external.ExternalModuleEnvironment;
 using zigZ = oz.platform.hm.Html5ManagerEnvironment;
 using z6eZ = OZMailManager;
 using z4fZ = oz.server.OZService;
-using zcfZ = OZServiceLogInfo;
 using zSjZ = ConfigurationFile;
 using zvfZ = oz.framework.version.ServerVersion;
 using zzkZ = oz.framework.version.ServerVersion;

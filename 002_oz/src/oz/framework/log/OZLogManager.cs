@@ -5,7 +5,6 @@ using System.Text;
 using System.Web;
 using oz.server;
 using oz.util;
-using zcfZ = OZServiceLogInfo;
 using zRjZ = PropertiesConfigurationFile;
 using zbbZ = CategoryLog;
 using z9eZ = ILogPacket;
