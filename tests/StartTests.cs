@@ -128,6 +128,35 @@ namespace tests
         }
 
         [Fact]
+        public void HostExampleStartsTheBareHttpServer()
+        {
+            // As README's Start section says: BareHost <port> 80 -DoBareHttpServer, then a file
+            // of the home's viewer folder fetched over HTTP; end of input stops the host.
+            Directory.CreateDirectory(Path.Combine(BareServer.Home, "viewer"));
+            File.WriteAllText(Path.Combine(BareServer.Home, "viewer", "host.html"), "<html>host</html>");
+            ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + Path.Combine(BareServer.Home, "BareHost.exe") + "\" " + BareServer.FreePort() + " 80 -DoBareHttpServer");
+            start.UseShellExecute = false;
+            start.RedirectStandardInput = true;
+            start.RedirectStandardOutput = true;
+            start.WorkingDirectory = BareServer.Home;
+            using (Process host = Process.Start(start))
+            {
+                string line;
+                while ((line = host.StandardOutput.ReadLine()) != null && !line.StartsWith("OZ bare server listening on "))
+                {
+                }
+                Assert.NotNull(line);
+                using (WebClient client = new WebClient())
+                {
+                    Assert.Equal("<html>host</html>", client.DownloadString("http://" + line.Substring("OZ bare server listening on ".Length) + "/host.html"));
+                }
+                host.StandardInput.Close();
+                host.StandardOutput.ReadToEnd();
+                Assert.True(host.WaitForExit(60000));
+            }
+        }
+
+        [Fact]
         public void StandaloneServerRefusesToStartWithoutALicence()
         {
             // The server home beside oz.exe holds no licence file. The daemon checks the licence

@@ -192,6 +192,10 @@ namespace tests
                 Assert.Equal("Cannot find /w8-none.html", missing.Text);
 
                 Assert.True(new Service(server.Url, "guest", "guest", false, false).Ping());
+                // A form post that names no viewer command nor export goes to the protocol handler whole.
+                Reply unrouted = Post(server.Url + "?getFoo", "application/x-www-form-urlencoded", "q={}");
+                Assert.Equal(HttpStatusCode.OK, unrouted.Status);
+                Assert.Contains("OZCPExceptionMessage", Encoding.BigEndianUnicode.GetString(unrouted.Body));
 
                 string boundary = "w8boundary";
                 string body = "--" + boundary + "\r\nContent-Disposition: form-data; name=\"x\"\r\n\r\nskip\r\n"

@@ -73,7 +73,8 @@ namespace oz.server
 			try
 			{
 				MultipartRequestHandler multipart = new MultipartRequestHandler();
-				if (OZHttpViewerRoutes.Handle(context))
+				Stream body = request.InputStream;
+				if (OZHttpViewerRoutes.Handle(context, ref body))
 				{
 					// HTML5/SVG viewer relay, server export and print.
 				}
@@ -84,7 +85,7 @@ namespace oz.server
 				else if (request.HttpMethod == "POST")
 				{
 					response.ContentType = "application/octet-stream";
-					new MessageHandler().FetchMessage(request.InputStream, response.OutputStream, request.RemoteEndPoint.Address.ToString(), null, null, false, null);
+					new MessageHandler().FetchMessage(body, response.OutputStream, request.RemoteEndPoint.Address.ToString(), null, null, false, null);
 				}
 				else
 				{

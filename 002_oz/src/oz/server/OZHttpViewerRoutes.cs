@@ -23,9 +23,10 @@ namespace oz.server
 	{
 		/// <summary>
 		/// True when the request was one of these routes and has been answered. A form post
-		/// without the export key has had its body read and is not answered here.
+		/// without the export key has had its body read; body is then a copy of it, for the next
+		/// handler.
 		/// </summary>
-		internal static bool Handle(HttpListenerContext context)
+		internal static bool Handle(HttpListenerContext context, ref Stream body)
 		{
 			HttpListenerRequest request = context.Request;
 			string query = request.Url.Query;
@@ -43,7 +44,7 @@ namespace oz.server
 				return true;
 			}
 
-			Dictionary<string, string> form = readForm(request);
+			Dictionary<string, string> form = readForm(request, ref body);
 			string command;
 			if (form == null || !form.TryGetValue(DataServiceConstants.ServerExport, out command))
 			{
@@ -84,7 +85,7 @@ namespace oz.server
 		/// Query parameters, and for a form post the body's parameters too (a body value wins).
 		/// Null when neither can carry the export key.
 		/// </summary>
-		private static Dictionary<string, string> readForm(HttpListenerRequest request)
+		private static Dictionary<string, string> readForm(HttpListenerRequest request, ref Stream body)
 		{
 			bool isForm = request.HttpMethod == "POST" && request.ContentType != null
 				&& request.ContentType.StartsWith("application/x-www-form-urlencoded", StringComparison.OrdinalIgnoreCase);
@@ -96,10 +97,11 @@ namespace oz.server
 			add(form, HttpUtility.ParseQueryString(request.Url.Query, Encoding.UTF8));
 			if (isForm)
 			{
-				using (StreamReader reader = new StreamReader(request.InputStream, Encoding.UTF8))
-				{
-					add(form, HttpUtility.ParseQueryString(reader.ReadToEnd(), Encoding.UTF8));
-				}
+				MemoryStream copy = new MemoryStream();
+				request.InputStream.CopyTo(copy);
+				add(form, HttpUtility.ParseQueryString(Encoding.UTF8.GetString(copy.ToArray()), Encoding.UTF8));
+				copy.Position = 0;
+				body = copy;
 			}
 			return form;
 		}
