@@ -396,8 +396,10 @@ namespace tests
         [Fact]
         public void ClearQuestQueryAndSqlSetsRunOnTheStandInServer()
         {
+            string database = Path.GetDirectoryName(TempFile("Defect.csv",
+                "id,Headline,State,Owner\nCQ1,Disk full,Open,eve\nCQ2,Bad font,Closed,dan\nCQ3,Lost page,Open,fay\nCQ4,Late mail,Resolved,eve\n"));
             string odi = Odi(Params("state", "12")
-                + "<OZCQSTORE NAME=\"cq\" SCHEMA=\"CQMS\" DATABASE=\"SAMPL\" USERNAME=\"admin\" PASSWORD=\"\">"
+                + "<OZCQSTORE NAME=\"cq\" SCHEMA=\"CQMS\" DATABASE=\"" + database + "\" USERNAME=\"admin\" PASSWORD=\"\">"
                 + "<OZCQSET NAME=\"open\" TYPE=\"Query\" SUBTYPE=\"Query\">Defect"
                 + "<CQFILTER NAME=\"1\" TYPE=\"CONDITION\"><CQFILTER NAME=\"State\" TYPE=\"FIELD\" OPERATOR=\"1\" VALUE=\"Open\"/></CQFILTER>"
                 + "<DATAFIELD NAME=\"id\" TYPE=\"12\"/><DATAFIELD NAME=\"Owner\" TYPE=\"12\"/></OZCQSET>"
@@ -408,8 +410,8 @@ namespace tests
             {
                 Put("cq_defects.odi", odi);
                 zwbZ dm = Fetch(server, "cq_defects.odi", "state", "Resolved");
-                Assert.Equal(new[] { "SAMPL00000001:ann", "SAMPL00000003:cid" }, Rows(dm, "open", "id", "Owner").ConvertAll(r => r[0] + ":" + r[1]).ToArray());
-                Assert.Equal(new[] { "SAMPL00000004:Wrong total" }, Rows(dm, "bysql", "id", "Headline").ConvertAll(r => r[0] + ":" + r[1]).ToArray());
+                Assert.Equal(new[] { "CQ1:eve", "CQ3:fay" }, Rows(dm, "open", "id", "Owner").ConvertAll(r => r[0] + ":" + r[1]).ToArray());
+                Assert.Equal(new[] { "CQ4:Late mail" }, Rows(dm, "bysql", "id", "Headline").ConvertAll(r => r[0] + ":" + r[1]).ToArray());
             }
         }
 

@@ -1,8 +1,11 @@
-// Stand-in for the ClearQuest COM server (ProgID "ClearQuest.Session"). One entity, "Defect"
-// (id, Headline, State, Owner), with four records; queries select fields and filter them with
-// equality and inequality, SQL text "select f1, f2 from Defect [where f = 'v']" does the same.
+// Stand-in for the ClearQuest COM server (ProgID "ClearQuest.Session"). The database name given to
+// UserLogon is a folder; each entity is a CSV file there, <entity>.csv, whose header row names the
+// fields and whose other rows are the records (plain commas, no quoting). Queries select fields and
+// filter them with equality and inequality, SQL text "select f1, f2 from E [where f = 'v']" does
+// the same; a workspace query or chart named N selects every field of entity N.
 using System;
 using System.Collections;
+using System.IO;
 using System.Runtime.InteropServices;
 using System.Text.RegularExpressions;
 using oz.dm.meta.cq;
@@ -13,16 +16,8 @@ namespace ClearQuestStandIn
 	[ComVisible(true)]
 	public class Session : IClearQuestSession
 	{
-		internal static readonly string[] Fields = { "id", "Headline", "State", "Owner" };
-		internal static readonly object[][] Records =
-		{
-			new object[] { "SAMPL00000001", "Crash on start", "Open", "ann" },
-			new object[] { "SAMPL00000002", "Typo in menu", "Closed", "bob" },
-			new object[] { "SAMPL00000003", "Slow report", "Open", "cid" },
-			new object[] { "SAMPL00000004", "Wrong total", "Resolved", "ann" },
-		};
-
 		private bool m_logged;
+		private string m_folder;
 
 		public void UserLogon(string login_name, string password, string database_name, int session_type, string database_set)
 		{
@@ -31,17 +26,18 @@ namespace ClearQuestStandIn
 				throw new COMException("No user name");
 			}
 			m_logged = true;
+			m_folder = database_name;
 		}
 
 		public IClearQuestResultSet BuildSQLQuery(string sql_string)
 		{
 			check();
 			Match m = Regex.Match(sql_string, @"^\s*select\s+(.+?)\s+from\s+(\w+)(\s+where\s+(\w+)\s*=\s*'([^']*)')?\s*$", RegexOptions.IgnoreCase);
-			if (!m.Success || !string.Equals(m.Groups[2].Value, "Defect", StringComparison.OrdinalIgnoreCase))
+			if (!m.Success)
 			{
 				throw new COMException("Unsupported SQL; " + sql_string);
 			}
-			QueryDef query = new QueryDef("Defect");
+			QueryDef query = new QueryDef(m_folder, m.Groups[2].Value);
 			foreach (string field in m.Groups[1].Value.Split(','))
 			{
 				query.BuildField(field.Trim());
@@ -56,7 +52,7 @@ namespace ClearQuestStandIn
 		public object GetWorkSpace()
 		{
 			check();
-			return new Workspace();
+			return new Workspace(m_folder);
 		}
 
 		public IClearQuestResultSet BuildResultSet(object query_def)
@@ -68,11 +64,7 @@ namespace ClearQuestStandIn
 		public IClearQuestQueryDef BuildQuery(string primary_entitydef_name)
 		{
 			check();
-			if (!string.Equals(primary_entitydef_name, "Defect", StringComparison.OrdinalIgnoreCase))
-			{
-				throw new COMException("Unknown entity; " + primary_entitydef_name);
-			}
-			return new QueryDef(primary_entitydef_name);
+			return new QueryDef(m_folder, primary_entitydef_name);
 		}
 
 		public bool SignOff()
@@ -88,31 +80,26 @@ namespace ClearQuestStandIn
 				throw new COMException("Not logged on");
 			}
 		}
-
-		internal static int FieldIndex(string name)
-		{
-			for (int i = 0; i < Fields.Length; i++)
-			{
-				if (string.Equals(Fields[i], name, StringComparison.OrdinalIgnoreCase))
-				{
-					return i;
-				}
-			}
-			throw new COMException("Unknown field; " + name);
-		}
 	}
 
 	public class Workspace : IClearQuestWorkspace
 	{
+		private readonly string m_folder;
+
+		internal Workspace(string folder)
+		{
+			m_folder = folder;
+		}
+
 		public IClearQuestQueryDef GetQueryDef(string name)
 		{
-			return new QueryDef("Defect");
+			return new QueryDef(m_folder, name);
 		}
 
 		public IClearQuestQueryDef GetChartDef(string name)
 		{
-			QueryDef query = new QueryDef("Defect");
-			foreach (string field in Session.Fields)
+			QueryDef query = new QueryDef(m_folder, name);
+			foreach (string field in query.Fields)
 			{
 				query.BuildField(field);
 			}
@@ -125,15 +112,43 @@ namespace ClearQuestStandIn
 		private readonly string m_entity;
 		internal readonly FieldDefs Columns = new FieldDefs();
 		internal readonly ArrayList Filters = new ArrayList();
+		internal readonly string[] Fields;
+		internal readonly ArrayList Records = new ArrayList();
 
-		internal QueryDef(string entity)
+		internal QueryDef(string folder, string entity)
 		{
+			string path = Path.Combine(folder, entity + ".csv");
+			if (!File.Exists(path))
+			{
+				throw new COMException("Unknown entity; " + entity);
+			}
+			string[] lines = File.ReadAllLines(path);
+			Fields = lines[0].Split(',');
+			for (int i = 1; i < lines.Length; i++)
+			{
+				if (lines[i].Length > 0)
+				{
+					Records.Add(lines[i].Split(','));
+				}
+			}
 			m_entity = entity;
+		}
+
+		internal int FieldIndex(string name)
+		{
+			for (int i = 0; i < Fields.Length; i++)
+			{
+				if (string.Equals(Fields[i], name, StringComparison.OrdinalIgnoreCase))
+				{
+					return i;
+				}
+			}
+			throw new COMException("Unknown field; " + name);
 		}
 
 		public void BuildField(string field_path)
 		{
-			Session.FieldIndex(field_path);
+			FieldIndex(field_path);
 			Columns.Add(new FieldDef(field_path));
 		}
 
@@ -236,7 +251,7 @@ namespace ClearQuestStandIn
 		public void BuildFilter(string FieldPath, int comp_op, object value)
 		{
 			string[] values = value is string[] ? (string[])value : new[] { Convert.ToString(value) };
-			m_query.Filters.Add(new object[] { Session.FieldIndex(FieldPath), comp_op, values });
+			m_query.Filters.Add(new object[] { m_query.FieldIndex(FieldPath), comp_op, values });
 		}
 	}
 
@@ -254,12 +269,12 @@ namespace ClearQuestStandIn
 		public void Execute()
 		{
 			m_rows.Clear();
-			foreach (object[] record in Session.Records)
+			foreach (string[] record in m_query.Records)
 			{
 				bool keep = true;
 				foreach (object[] filter in m_query.Filters)
 				{
-					bool equal = Array.IndexOf((string[])filter[2], (string)record[(int)filter[0]]) >= 0;
+					bool equal = Array.IndexOf((string[])filter[2], record[(int)filter[0]]) >= 0;
 					keep &= (int)filter[1] == 2 ? !equal : equal;
 				}
 				if (keep)
@@ -294,8 +309,8 @@ namespace ClearQuestStandIn
 
 		public object GetColumnValue(int ordinal_column_number)
 		{
-			object[] record = (object[])m_rows[m_row];
-			return record[Session.FieldIndex(GetColumnLabel(ordinal_column_number))];
+			string[] record = (string[])m_rows[m_row];
+			return record[m_query.FieldIndex(GetColumnLabel(ordinal_column_number))];
 		}
 
 		public int MaxRowsInMemory { get; set; }
