@@ -72,7 +72,11 @@ namespace tests
             BareServer server = new BareServer();
             Service service = new Service("127.0.0.1", server.Port, BareServer.Admin, BareServer.AdminPassword, false, false);
             Assert.True(service.Ping());
-            Assert.Equal(1, service.GetHandlerCount());
+            // The handler of the Ping's connection may still be ending: count again until it has.
+            int count = service.GetHandlerCount();
+            for (DateTime end = DateTime.Now.AddSeconds(10); count != 1 && DateTime.Now < end; count = service.GetHandlerCount())
+                System.Threading.Thread.Sleep(100);
+            Assert.Equal(1, count);
 
             try
             {
