@@ -104,6 +104,7 @@ namespace oz.dm.meta
 
 			VendorInfo vendorInfo = m_dbStore.VendorInfo;
 			Hashtable indexes = new Hashtable();
+			DataTable outputs = new DataTable();
 			int index = 0;
 			foreach (OZProcedureParameter p in m_parameters)
 			{
@@ -122,11 +123,12 @@ namespace oz.dm.meta
 					if (direction != ParameterDirection.Input)
 					{
 						param.Size = 4000;
+						outputs.Columns.Add(p.Name, DataTypeConvert.ToType(p.Type));
 					}
 					if (direction == ParameterDirection.Input || direction == ParameterDirection.InputOutput)
 					{
 						string value = DataStore.ReplaceParameters(p.Value);
-						param.Value = (p.IsNull || value == null) ? (object)DBNull.Value : value;
+						param.Value = (p.IsNull || value == null) ? (object)DBNull.Value : Convert.ChangeType(value, DataTypeConvert.ToType(p.Type), System.Globalization.CultureInfo.InvariantCulture);
 					}
 					m_command.Parameters.Add(param);
 				}
@@ -146,6 +148,7 @@ namespace oz.dm.meta
 			else
 			{
 				m_command.ExecuteNonQuery();
+				reader.InternalDataReader = outputs.CreateDataReader();
 			}
 			return reader;
 		}
@@ -158,6 +161,8 @@ namespace oz.dm.meta
 
 		internal override void ReleaseHostDataReader(ref IDataReader reader)
 		{
+			IDataReader results = CurrentDataReader is ProcedureDataReader ? ((ProcedureDataReader)CurrentDataReader).InternalDataReader : null;
+			OZData.Finalize(ref results, true);
 			OZData.Finalize(ref reader, true);
 			if (m_connection != null)
 			{
