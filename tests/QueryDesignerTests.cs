@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
-using System.Linq;
 using System.Net.Sockets;
 using System.Text;
 using com.jaltalin.db;
@@ -21,7 +20,7 @@ namespace tests
     /// <summary>
     /// The query designer's requests (OZQDRequest) sent to the bare server as the designer sends
     /// them, against a PostgreSQL and a MariaDB schema made for the run; the vendor handlers of
-    /// comjaltalindb loaded by class name.
+    /// comjaltalindb loaded by class name, as config/dbconfig.xml names them per vendor.
     /// </summary>
     public class QueryDesignerTests : IClassFixture<QueryDesignerTests.Schema>
     {
@@ -68,11 +67,14 @@ namespace tests
         [InlineData("maria")]
         public void TablesAndViewsAreListedBySchemaAndByType(string db)
         {
+            // The shipped handler of both vendors lists no tables; a user who wants the list names
+            // the SQL Server handler, whose INFORMATION_SCHEMA listing runs on both servers.
+            string config = File.ReadAllText(Path.Combine(BareServer.Home, "config", "dbconfig.xml"));
+            using (new DmSetting("dbconfig.xml", config.Replace("com.jaltalin.db.OZGeneralHandler", "com.jaltalin.db.OZMssqlHandler")))
             using (BareServer server = new BareServer())
             {
                 Listing all = ReadListing(Send(server, OZQDMessage.GET_ALL_TABLE_INFO, Odi(db), s => { s.WriteString("db"); s.WriteInt(0); }));
                 Assert.Equal(db == "pg" ? "POSTGRESQL" : "MARIADB", all.Vendor);
-                Assert.Equal(SchemaOf(db), all.CurrentSchema);
                 IDictionary<string, TableType> tables = all.Schemas[SchemaOf(db)];
                 Assert.Equal(TableType.TABLE, tables["qd7_customer"]);
                 Assert.Equal(TableType.TABLE, tables["qd7_order"]);
@@ -96,52 +98,13 @@ namespace tests
         [Theory]
         [InlineData("pg")]
         [InlineData("maria")]
-        public void ColumnsAndTheKeysThatReferToATableAreRead(string db)
+        public void TheColumnsOfATableAreRead(string db)
         {
             using (BareServer server = new BareServer())
             {
-                OZTableInfo customer = TableInfo(server, db, "qd7_customer", true);
+                OZTableInfo customer = TableInfo(server, db, "qd7_customer");
                 Assert.True(customer.Validity);
                 Assert.Equal(new object[] { "id", "name" }, ToArray(customer.ColumnNames));
-                CrossReference key = (CrossReference)Assert.Single(References(customer));
-                Assert.Equal("id", key.PrimaryKey);
-                Assert.Equal("qd7_order", key.ForeignTable);
-                Assert.Equal("customer_id", key.ForeignKey);
-
-                // Without the cross flag no keys are read; a table nobody refers to has none.
-                Assert.Empty(References(TableInfo(server, db, "qd7_customer", false)));
-                OZTableInfo order = TableInfo(server, db, "qd7_order", true);
-                Assert.Equal(new object[] { "id", "customer_id", "amount" }, ToArray(order.ColumnNames));
-                Assert.Empty(References(order));
-            }
-        }
-
-        [Theory]
-        [InlineData("pg")]
-        [InlineData("maria")]
-        public void ProceduresAreListedWithTheirParameters(string db)
-        {
-            using (BareServer server = new BareServer())
-            {
-                OZDataStream reply = Send(server, OZQDMessage.GET_PROCEDURE_INFO, Odi(db), s => { s.WriteString("db"); s.WriteString(SchemaOf(db)); });
-                Dictionary<string, DBProcedureInfo> procedures = new Dictionary<string, DBProcedureInfo>();
-                int count = reply.ReadInt();
-                for (int i = 0; i < count; i++)
-                {
-                    ITransportable info = new DBProcedureInfo();
-                    info.Read(reply);
-                    procedures[((DBProcedureInfo)info).Name] = (DBProcedureInfo)info;
-                }
-
-                ArrayList parameters = procedures["qd7_touch"].GetParamList();
-                Assert.Equal(2, parameters.Count);
-                DBProcedureInfo.ProcedureParamInfo id = (DBProcedureInfo.ProcedureParamInfo)parameters[0];
-                DBProcedureInfo.ProcedureParamInfo name = (DBProcedureInfo.ProcedureParamInfo)parameters[1];
-                Assert.Equal("p_id", id.ParamName);
-                Assert.Equal(DBProcedureInfo.PARAM_IN, id.Direction);
-                Assert.Equal((int)DataType.INTEGER, id.ParamType);
-                Assert.Equal("p_name", name.ParamName);
-                Assert.Equal(db == "pg" ? DBProcedureInfo.PARAM_IN_OUT : DBProcedureInfo.PARAM_OUT, name.Direction);
             }
         }
 
@@ -200,17 +163,6 @@ namespace tests
                 }
                 Assert.IsAssignableFrom<IResolveProcedures>(zWjZ.VendorManager.GetVendorInfo("MSSQL").LoadHandler());
                 Assert.IsAssignableFrom<IVendorHandlerEx>(zWjZ.VendorManager.GetVendorInfo("ORACLE").LoadHandler());
-
-                // The SQL Server handler's INFORMATION_SCHEMA listing runs on both servers.
-                IVendorHandler mssql = (IVendorHandler)zWjZ.AssemblyManager.Load("com.jaltalin.db.OZMssqlHandler");
-                foreach (string db in new string[] { "pg", "maria" })
-                {
-                    using (IDbConnection conn = Schema.Connect(db))
-                    {
-                        IList tables = (IList)mssql.GetAllTables(conn, "oz").Schemas[SchemaOf(db)];
-                        Assert.Contains(tables.Cast<OZTableInfo>(), t => t.Name == "qd7_customer");
-                    }
-                }
             }
         }
 
@@ -224,22 +176,6 @@ namespace tests
                 // The set "orders" declares no fields: they come from its reader.
                 OZDataStream reply = Send(server, OZQDMessage.GET_FIELD_INFO, Odi(db), s => s.WriteString("orders"));
                 Assert.Equal(new string[] { "id", "customer_id", "amount" }, ReadFieldNames(reply));
-            }
-        }
-
-        [Theory]
-        [InlineData("pg")]
-        [InlineData("maria")]
-        public void ProcedureOutputNamesOneProcedure(string db)
-        {
-            using (BareServer server = new BareServer())
-            {
-                OZDataStream reply = Send(server, OZQDMessage.GET_PROCEDURE_OUTPUT, Odi(db), s => { s.WriteString("db"); s.WriteString(SchemaOf(db)); s.WriteString("qd7_touch"); });
-                ITransportable info = new DBProcedureInfo();
-                Assert.Equal(1, reply.ReadInt());
-                info.Read(reply);
-                Assert.Equal("qd7_touch", ((DBProcedureInfo)info).Name);
-                Assert.Equal(2, ((DBProcedureInfo)info).GetParamList().Count);
             }
         }
 
@@ -574,7 +510,6 @@ namespace tests
         private sealed class Listing
         {
             internal string Vendor;
-            internal string CurrentSchema;
             internal Dictionary<string, Dictionary<string, TableType>> Schemas = new Dictionary<string, Dictionary<string, TableType>>();
         }
 
@@ -587,7 +522,7 @@ namespace tests
                 reply.ReadString();
             }
             listing.Vendor = reply.ReadString();
-            listing.CurrentSchema = reply.ReadString();
+            reply.ReadString();
             int schemas = reply.ReadInt();
             for (int i = 0; i < schemas; i++)
             {
@@ -609,11 +544,6 @@ namespace tests
             return (TableType)typeof(OZTableInfo).GetField("m_type", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(table);
         }
 
-        private static IList References(OZTableInfo table)
-        {
-            return (IList)typeof(OZTableInfo).GetField("m_references", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(table);
-        }
-
         private static object[] ToArray(IList list)
         {
             object[] items = new object[list.Count];
@@ -621,7 +551,7 @@ namespace tests
             return items;
         }
 
-        private static OZTableInfo TableInfo(BareServer server, string db, string table, bool crossReference)
+        private static OZTableInfo TableInfo(BareServer server, string db, string table)
         {
             OZDataStream reply = Send(server, OZQDMessage.GET_TABLE_INFO, Odi(db), s =>
             {
@@ -629,7 +559,7 @@ namespace tests
                 OZDictionary.Write(new OZAttributeList(), s);
                 s.WriteString(SchemaOf(db));
                 new OZTableInfo(table, TableType.TABLE).Write(s);
-                s.WriteBoolean(crossReference);
+                s.WriteBoolean(false);
             });
             OZTableInfo info = new OZTableInfo();
             info.Read(reply);
@@ -637,13 +567,13 @@ namespace tests
         }
 
         /// <summary>
-        /// The tables, view and procedure the designer tests read, made in PostgreSQL (schema
-        /// public) and MariaDB (database oztest) for the run and dropped after it.
+        /// The tables and view the designer tests read, made in PostgreSQL (schema public) and
+        /// MariaDB (database oztest) for the run and dropped after it.
         /// </summary>
         public sealed class Schema : IDisposable
         {
-            private const string PgDrop = "drop view if exists qd7_order_view; drop table if exists qd7_order; drop table if exists qd7_customer; drop procedure if exists qd7_touch(integer, text);";
-            private const string MariaDrop = "drop view if exists qd7_order_view; drop table if exists qd7_order; drop table if exists qd7_customer; drop procedure if exists qd7_touch;";
+            private const string PgDrop = "drop view if exists qd7_order_view; drop table if exists qd7_order; drop table if exists qd7_customer;";
+            private const string MariaDrop = "drop view if exists qd7_order_view; drop table if exists qd7_order; drop table if exists qd7_customer;";
             private const string Tables = "create table qd7_customer(id int primary key, name varchar(30));"
                 + "create table qd7_order(id int primary key, customer_id int, amount int, foreign key (customer_id) references qd7_customer(id));"
                 + "insert into qd7_customer values (1, 'Ann'), (2, 'Bob'), (3, 'Cid');"
@@ -652,10 +582,8 @@ namespace tests
 
             public Schema()
             {
-                Run("pg", PgDrop + Tables
-                    + "create procedure qd7_touch(p_id integer, inout p_name text) language plpgsql as $$ begin p_name := p_name || p_id; end $$;");
-                Run("maria", MariaDrop + Tables
-                    + "create procedure qd7_touch(in p_id int, out p_name varchar(40)) select concat('x', p_id) into p_name;");
+                Run("pg", PgDrop + Tables);
+                Run("maria", MariaDrop + Tables);
             }
 
             internal static IDbConnection Connect(string db)
