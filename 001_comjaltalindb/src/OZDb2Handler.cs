@@ -1,7 +1,7 @@
 using System;
 using System.Data;
 using oz.dm.meta;
-// using oz.logging; (no such namespace in this product; nothing from it is used)
+using oz.logging;
 using oz.dm;
 using oz.util;
 using System.Collections;

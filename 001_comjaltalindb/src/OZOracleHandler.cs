@@ -1,8 +1,8 @@
 using System;
 using System.Collections;
 using System.Data;
-// using com.jaltalin.oracle; (no such namespace in this product; nothing from it is used)
-// using com.jaltalin.util; (no such namespace in this product; nothing from it is used)
+using com.jaltalin.oracle;
+using com.jaltalin.util;
 using oz.util;
 
 namespace com.jaltalin.db

@@ -1,7 +1,7 @@
 using System.Data;
 using System.Data.OracleClient;
 
-// using oz.framework.cp.protocol.report; (no such namespace in this product; nothing from it is used)
+using oz.framework.cp.protocol.report;
 using oz.framework.db;
 using zzbZ = oz.dm.mid.ClientDataSet;
 

@@ -10,6 +10,8 @@ using oz.util;
 using oz.dm.meta;
 using oz.framework.db;
 using oz.framework.cp.io;
+using oz.util.error;
+using oz.xml;
 
 using ICSharpCode.SharpZipLib.Zip;
 using ICSharpCode.SharpZipLib.GZip;

@@ -5,8 +5,11 @@ using System.Collections;
 using System.Threading;
 
 using valnolin.framework;
+using valnolin.framework.log;
 using oz.framework.log;
+using valnolin.framework.mail;
 using oz.framework.mail;
+using valnolin.util;
 using oz.util;
 using System.Web.Mail;
 using MailAttachmentEx = OZNamedStream;

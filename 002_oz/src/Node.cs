@@ -1,9 +1,9 @@
 using oz.framework.db;
 using oz.util;
-// using oz.util.error; (no such namespace in this product; nothing from it is used)
+using oz.util.error;
 
 using System;
-// using oz.framework.io; (no such namespace in this product; nothing from it is used)
+using oz.framework.io;
 using oz.framework.cp.io;
 using zCZ = RowDataReader;
 

@@ -1,9 +1,13 @@
 using System;
 using System.Collections;
 
+using valnolin.framework.log;
 using oz.framework.log;
+using valnolin.script.js;
 using oz.script.js;
+using valnolin.script.js.builtin;
 using oz.script.js.builtin;
+using valnolin.util;
 using oz.util;
 using OZScriptEngine = oz.script.js.OZJScriptEngine;
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Security;
 using System.Text;
 using System.Text.RegularExpressions;
+using oz.framework.resource;
 
 /**
  * VALNOLIN ODI JScript 스크립트 코드에 대한 정적 텍스트 검사 유틸리티.

@@ -3,12 +3,18 @@ using System.Collections;
 using System.IO;
 using System.Text;
 
+using valnolin.dm;
 using oz.dm;
+using valnolin.dm.meta;
 using oz.dm.meta;
 using oz.framework.db;
+using valnolin.framework.log;
 using oz.framework.log;
+using valnolin.script.js;
 using oz.script.js;
+using valnolin.util;
 using oz.util;
+using valnolin.script.js.builtin;
 using oz.script.js.builtin;
 using System.Runtime.InteropServices;
 using OZScriptEngine = oz.script.js.OZJScriptEngine;

@@ -8,6 +8,7 @@ using oz.usl;
 using oz.framework.cp;
 using oz.framework.cp.io;
 using oz.framework.cp.message;
+using oz.framework.cp.message.docservice;
 using oz.framework.cp.message.repository;
 using oz.framework.api;
 using zWcZ = oz.server.AssemblyConfiguration;

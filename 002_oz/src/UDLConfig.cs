@@ -4,8 +4,11 @@ using System.ServiceProcess;
 using System.Runtime.CompilerServices;
 
 using oz.server;
+using oz.server.wrapper;
+using oz.types;
 using oz.util;
 using oz.framework.db;
+using oz.router;
 using System.Collections;
 using ServerConfigBase = PropertiesConfigurationFile;
 using ServerContext = zWjZ;

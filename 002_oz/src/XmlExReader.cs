@@ -3,9 +3,11 @@ using System.Xml.XPath;
 using System.Collections;
 using System.Data;
 
+using valnolin.util;
 using oz.util;
 using oz.framework.db;
-// using valnolin.framework.util; (no such namespace in this product; nothing from it is used)
+using valnolin.framework.util;
+using valnolin.framework.policy;
 using oz.framework.policy;
 
 internal class XmlExReader:  DataReader {

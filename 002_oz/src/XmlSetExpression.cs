@@ -1,5 +1,5 @@
 using System.Xml.Xsl;
-// using valnolin.framework.util; (no such namespace in this product; nothing from it is used)
+using valnolin.framework.util;
 
 /// <summary>
 /// Holds either a constant or a function call with one argument, as set by the constructor used.

@@ -3,9 +3,11 @@ using System.IO;
 using System.Collections;
 using System.Data;
 using System.Xml;
+using valnolin.util;
 using oz.util;
 using oz.framework.db;
-// using valnolin.framework.util; (no such namespace in this product; nothing from it is used)
+using valnolin.framework.util;
+using valnolin.framework.policy;
 using oz.framework.policy;
 
 using DataType = oz.framework.db.DataType;

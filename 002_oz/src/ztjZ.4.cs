@@ -1,4 +1,5 @@
 using Microsoft.JScript;
+using QAccess;
 using System.Data.OleDb;
 using System.Data.SqlClient;
 using System.Dynamic;

@@ -4,23 +4,23 @@ using System.Collections;
 using System.Xml.Serialization;
 using oz.framework.ds;
 using oz.framework.log;
-// using oz.framework.log.Appender; (no such namespace in this product; nothing from it is used)
+using oz.framework.log.Appender;
 using oz.framework.errorcode;
 using oz.framework.db;
-// using oz.framework.cp.interceptor.client; (no such namespace in this product; nothing from it is used)
-// using oz.framework.cp.session; (no such namespace in this product; nothing from it is used)
+using oz.framework.cp.interceptor.client;
+using oz.framework.cp.session;
 using oz.framework.cp.io;
-// using oz.framework.worker; (no such namespace in this product; nothing from it is used)
-// using oz.framework.cache; (no such namespace in this product; nothing from it is used)
+using oz.framework.worker;
+using oz.framework.cache;
 using oz.framework.sap;
-// using oz.framework.service.db; (no such namespace in this product; nothing from it is used)
-// using oz.framework.service.db.cache; (no such namespace in this product; nothing from it is used)
-// using oz.framework.xml; (no such namespace in this product; nothing from it is used)
+using oz.framework.service.db;
+using oz.framework.service.db.cache;
+using oz.framework.xml;
 using oz.util;
 using oz.server;
 using oz.dm.meta;
-// using oz.dm.runtime; (no such namespace in this product; nothing from it is used)
-// using oz.uds.da.dataobject.sapjco; (no such namespace in this product; nothing from it is used)
+using oz.dm.runtime;
+using oz.uds.da.dataobject.sapjco;
 using AbstractFileConfiguration = PropertiesConfigurationFile;
 using ConnectionPool = zHeZ;
 using ConnectionPoolStatus = valnolin.framework.db.ConnectionPoolStatus;

@@ -1,7 +1,7 @@
 using System;
 using System.Reflection;
-// using oz.framework.cp.udds.standard; (no such namespace in this product; nothing from it is used)
-// using oz.framework.cp.request; (no such namespace in this product; nothing from it is used)
+using oz.framework.cp.udds.standard;
+using oz.framework.cp.request;
 using oz.framework.log;
 using oz.framework.errorcode;
 using oz.util;

@@ -6,6 +6,7 @@ using System.IO;
 using oz.framework.errorcode;
 using oz.framework.ds;
 using oz.server;
+using oz.types;
 using oz.util;
 using ServerConfigBase = PropertiesConfigurationFile;
 using DataSourceProperties = oz.util.OZProperties;

@@ -3,9 +3,12 @@ using System.IO;
 using System.Data;
 using System.Collections;
 
+using oz.framework.cp.config;
+using oz.framework.cp.util;
 using oz.framework.util;
 using oz.framework.cp.io;
 using oz.framework.db;
+using oz.framework.cp.db;
 using HashProperties = oz.util.HashStringDictionary;
 
 /// <summary>

@@ -1,6 +1,6 @@
 using System;
-// using valnolin.framework.sandboxing; (no such namespace in this product; nothing from it is used)
-// using valnolin.framework.http; (no such namespace in this product; nothing from it is used)
+using valnolin.framework.sandboxing;
+using valnolin.framework.http;
 
 namespace valnolin.uds {
    /*

@@ -4,16 +4,16 @@ using System.IO;
 using oz.util;
 using oz.framework.api;
 using oz.framework.odm;
-// using oz.framework.constant; (no such namespace in this product; nothing from it is used)
-// using oz.framework.cp.util; (no such namespace in this product; nothing from it is used)
+using oz.framework.constant;
+using oz.framework.cp.util;
 using oz.framework.cp.message;
-// using oz.framework.cp.message.admin; (no such namespace in this product; nothing from it is used)
+using oz.framework.cp.message.admin;
 using oz.framework.cp.message.repository;
-// using oz.framework.datamodule; (no such namespace in this product; nothing from it is used)
+using oz.framework.datamodule;
 
-// using oz.client.display; (no such namespace in this product; nothing from it is used)
-// using oz.client.encryption; (no such namespace in this product; nothing from it is used)
-// using oz.client.builtin.reporter.util; (no such namespace in this product; nothing from it is used)
+using oz.client.display;
+using oz.client.encryption;
+using oz.client.builtin.reporter.util;
 
 using oz.framework.log;
 using zddZ = ServerConnector;

@@ -3,7 +3,7 @@ using System.Collections;
 using oz.framework.odm;
 using oz.util;
 using oz.framework.cp.io;
-// using oz.framework.constant; (no such namespace in this product; nothing from it is used)
+using oz.framework.constant;
 using oz.framework.repository;
 using zedZ = ReportExporter;
 

@@ -1,4 +1,4 @@
-// using oz.db; (no such namespace in this product; nothing from it is used)
+using oz.db;
 
 namespace oz.dm.meta 
 {

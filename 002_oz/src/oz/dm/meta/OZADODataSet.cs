@@ -13,7 +13,7 @@ using System.Web.Services.Protocols;
 
 using oz.dm.meta.param;
 using oz.framework.errorcode;
-// using oz.framework.io; (no such namespace in this product; nothing from it is used)
+using oz.framework.io;
 using oz.framework.policy;
 using oz.framework.ws.protocols;
 using oz.util;

@@ -1,7 +1,7 @@
 using System;
 
 using oz.framework.db;
-// using oz.framework.cpext; (no such namespace in this product; nothing from it is used)
+using oz.framework.cpext;
 using oz.framework.errorcode;
 using oz.framework.policy;
 using oz.script.js;

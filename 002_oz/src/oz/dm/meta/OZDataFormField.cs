@@ -7,7 +7,7 @@ using oz.dm;
 
 using oz.script.js;
 using System.Web;
-// using oz.dm.binding; (no such namespace in this product; nothing from it is used)
+using oz.dm.binding;
 using zLcZ = oz.dm.meta.OZClassID;
 
 namespace oz.dm.meta

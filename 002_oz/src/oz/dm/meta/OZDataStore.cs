@@ -4,12 +4,12 @@ using System.Data;
 using System.Data.Common;
 using Oracle.DataAccess.Client;
 using oz.dm.meta.param;
-// using oz.db.manager; (no such namespace in this product; nothing from it is used)
+using oz.db.manager;
 using oz.framework.db;
 using oz.framework.ds;
-// using oz.dm.connection; (no such namespace in this product; nothing from it is used)
-// using oz.dm.mp; (no such namespace in this product; nothing from it is used)
-// using oz.db; (no such namespace in this product; nothing from it is used)
+using oz.dm.connection;
+using oz.dm.mp;
+using oz.db;
 using oz.util;
 using oz.script.js;
 using FileDataStore = oz.dm.meta.OZFileStore;

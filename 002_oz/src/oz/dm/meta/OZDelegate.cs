@@ -7,7 +7,7 @@ using oz.framework.policy;
 using oz.framework.errorcode;
 using oz.framework.log;
 using oz.framework.dac;
-// using oz.framework.block; (no such namespace in this product; nothing from it is used)
+using oz.framework.block;
 using oz.server;
 using oz.udd;
 using OZReflection = oz.dms.ReflectionUtility;

@@ -2,10 +2,10 @@ using System;
 using System.Text;
 using System.Xml.XPath;
 
-// using oz.db; (no such namespace in this product; nothing from it is used)
+using oz.db;
 
 using oz.util;
-// using oz.util.xml; (no such namespace in this product; nothing from it is used)
+using oz.util.xml;
 
 using oz.dm;
 

@@ -4,7 +4,7 @@ using System.Xml.Xsl;
 using System.IO;
 using System.Collections;
 using oz.util;
-// using oz.io; (no such namespace in this product; nothing from it is used)
+using oz.io;
 using oz.framework.policy;
 using oz.framework.errorcode;
 using oz.framework.repositoryex;

@@ -22,7 +22,7 @@ using oz.script.js;
 using oz.uds.dr;
 using oz.udl;
 using System.Web;
-// using oz.dm.binding; (no such namespace in this product; nothing from it is used)
+using oz.dm.binding;
 using zngZ = UDLConfig;
 using zLcZ = oz.dm.meta.OZClassID;
 

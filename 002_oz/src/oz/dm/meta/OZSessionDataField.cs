@@ -3,12 +3,12 @@ using System.Data.OracleClient;
 using System.Text;
 using System.Xml.XPath;
 
-// using oz.db; (no such namespace in this product; nothing from it is used)
+using oz.db;
 
 using oz.util;
 
 using oz.dm;
-// using oz.dm.binding; (no such namespace in this product; nothing from it is used)
+using oz.dm.binding;
 using oz.framework.errorcode;
 using oz.framework.policy;
 using oz.framework.db;

@@ -2,6 +2,7 @@ using oz.framework.errorcode;
 using oz.framework.exception;
 using oz.framework.db;
 using oz.framework.config;
+using oz.framework.logger;
 using oz.util;
 
 namespace oz.framework.cp

@@ -1,6 +1,8 @@
 using System;
 using oz.framework.errorcode;
+using oz.framework.exception;
 using oz.framework.cp;
+using oz.framework.session;
 using oz.util;
 
 namespace oz.framework.cp

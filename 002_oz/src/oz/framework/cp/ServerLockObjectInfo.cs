@@ -2,6 +2,7 @@ using oz.framework.config;
 using oz.framework.db;
 using oz.framework.errorcode;
 using oz.framework.exception;
+using oz.framework.logger;
 using oz.framework.repository;
 using oz.util;
 

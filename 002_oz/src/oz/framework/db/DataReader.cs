@@ -2,7 +2,7 @@ using System;
 using System.Data;
 using System.Data.OracleClient;
 
-// using oz.framework.cp.protocol.report; (no such namespace in this product; nothing from it is used)
+using oz.framework.cp.protocol.report;
 
 namespace oz.framework.db
 {

@@ -3,6 +3,7 @@ using System.Collections;
 using System.IO;
 using System.Text;
 using System.Web;
+using oz.framework.service;
 using oz.server;
 using oz.util;
 using zcfZ = OZServiceLogInfo;

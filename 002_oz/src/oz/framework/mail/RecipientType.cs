@@ -1,13 +1,17 @@
 using System.Net.Mail;
 
 using oz.script.js;
+using oz.framework.timer;
 using oz.framework.log;
 using oz.framework.engine;
 using oz.framework.db;
+using oz.framework.threadpool;
 using oz.framework.exception;
+using oz.framework.resource;
 using oz.framework.var.index;
 using oz.framework.cp;
 using oz.framework.cp.io;
+using oz.framework.script;
 using oz.framework.var;
 using oz.framework.lang;
 using oz.framework.errorcode;

@@ -12,7 +12,7 @@ namespace oz.framework.net
     using oz.dm.mid;
     using oz.framework.db;
     using oz.framework.log;
-    // using oz.framework.service; (no such namespace in this product; nothing from it is used)
+    using oz.framework.service;
     using oz.script.js;
     using oz.udd;
     using oz.util;

@@ -4,9 +4,12 @@ using oz.framework.db;
 using oz.framework.log;
 using oz.util;
 
+using oz.framework.resource;
 using oz.framework.errorcode;
+using oz.util.enc;
 
 
+using oz.framework.account;
 
 namespace oz.framework.policy {
   public interface IUserSecurityParameter

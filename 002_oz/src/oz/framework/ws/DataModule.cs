@@ -3,7 +3,7 @@ using System.Xml ;
 using System.Xml.Schema ;
 
 using oz.framework.data ;
-// using oz.framework.dataprovider ; (no such namespace in this product; nothing from it is used)
+using oz.framework.dataprovider ;
 using WSMessage = oz.framework.ws.WSResponse;
 
 namespace oz.framework.ws

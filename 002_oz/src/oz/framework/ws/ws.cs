@@ -15,7 +15,7 @@ using oz.framework.errorcode;
 using oz.framework.ws;
 using oz.framework.ws.modules;
 using oz.framework.ws.protocols;
-// using oz.framework.soap.config; (no such namespace in this product; nothing from it is used)
+using oz.framework.soap.config;
 using System.Web.Services.Protocols;
 using oz.server;
 using oz.framework;

@@ -1,4 +1,5 @@
 using valnolin.framework.cp.message;
+using valnolin.util;
 using oz.util;
 using _OZFrameworkAPI = ServerConnector;
 using OZFrameworkConst = oz.framework.cp.message.OZFrameworkConst;

@@ -1,4 +1,5 @@
 using System;
+using valnolin.util;
 using oz.util;
 using valnolin.framework.db;
 using Auth = oz.framework.db.Auth;

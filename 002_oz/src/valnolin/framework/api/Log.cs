@@ -1,6 +1,8 @@
 using System.IO ;
+using valnolin.framework.cp.io ;
 using oz.framework.cp.io ;
 using valnolin.framework.cp.message ;
+using valnolin.util;
 using oz.util;
 using oz.framework.cp.message;
 using _OZFrameworkAPI = ServerConnector;

@@ -1,6 +1,9 @@
+using valnolin.util;
 using oz.util;
 using valnolin.framework.cp.message;
+using valnolin.framework.cp.io;
 using oz.framework.cp.io;
+using valnolin.framework.mail ;
 using oz.framework.mail ;
 using oz.framework.cp.message;
 using OZMailSender = MailSender;

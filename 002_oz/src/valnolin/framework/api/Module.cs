@@ -2,7 +2,9 @@ using System.Collections;
 using System.IO ;
 
 using valnolin.framework.cp.message;
+using valnolin.util;
 using oz.util;
+using valnolin.framework.odm ;
 using oz.framework.odm;
 using _OZFrameworkAPI = ServerConnector;
 using IReportInfo = oz.framework.api.IReportInfo;

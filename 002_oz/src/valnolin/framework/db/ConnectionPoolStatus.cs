@@ -1,6 +1,8 @@
 using System;
 
+using valnolin.util;
 using oz.util;
+using valnolin.framework.cp.io;
 using oz.framework.cp.io;
 using oz.framework.db;
 

@@ -3,6 +3,7 @@ using System.Web;
 using System.Runtime.InteropServices;
 using oz.framework.log;
 using oz.framework.repositoryex.adapter;
+using oz.framework.service;
 using oz.server;
 using oz.util;
 using z4fZ = oz.server.OZService;

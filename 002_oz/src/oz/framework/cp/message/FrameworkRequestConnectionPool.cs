@@ -1,6 +1,7 @@
 using System;
 
 using oz.framework.cp.io;
+using oz.framework.cm.topic;
 using oz.framework.db;
 using oz.util;
 

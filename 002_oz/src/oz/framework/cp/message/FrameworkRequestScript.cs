@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using oz.framework.cp.io;
 using oz.script;
+using oz.script.ast;
 using oz.util;
 using CPError = OZServiceExceptions;
 using OZCPResponse = OZMessage;

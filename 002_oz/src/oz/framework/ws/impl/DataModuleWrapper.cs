@@ -12,9 +12,9 @@ using oz.framework.cp.io;
 using oz.framework.cp.message;
 using oz.framework.db;
 using oz.framework.errorcode;
-// using oz.framework.logger; (no such namespace in this product; nothing from it is used)
+using oz.framework.logger;
 using oz.util;
-// using oz.util.io; (no such namespace in this product; nothing from it is used)
+using oz.util.io;
 using System.Xml;
 using oz.framework.ws;
 using WebServiceWrapper = zJgZ;

@@ -9,6 +9,7 @@ using oz.framework.repository;
 using oz.framework.repositoryex;
 using oz.framework.repositoryex.constant;
 using oz.framework.repositoryex.info;
+using oz.framework.uds;
 using oz.framework.validation;
 using oz.util;
 using oz.framework.repositoryex.adapter;

@@ -1,23 +1,29 @@
 using System;
 using System.Collections;
 
-// using valnolin.dm.data; (no such namespace in this product; nothing from it is used)
-// using valnolin.dm.file; (no such namespace in this product; nothing from it is used)
+using valnolin.dm.data;
+using valnolin.dm.file;
+using valnolin.dm.meta;
 using oz.dm.meta;
-// using valnolin.framework.actmgr; (no such namespace in this product; nothing from it is used)
+using valnolin.framework.actmgr;
 using oz.framework.db;
-// using valnolin.framework.env; (no such namespace in this product; nothing from it is used)
-// using valnolin.framework.util; (no such namespace in this product; nothing from it is used)
+using valnolin.framework.env;
+using valnolin.framework.util;
+using valnolin.framework.errorcode;
 using oz.framework.errorcode;
+using valnolin.framework.policy;
 using oz.framework.policy;
-// using valnolin.framework.exception; (no such namespace in this product; nothing from it is used)
+using valnolin.framework.exception;
+using valnolin.framework.log;
 using oz.framework.log;
+using valnolin.udl;
 using oz.udl;
+using valnolin.util;
 using oz.util;
 using System.Data;
 
 using System.Web;
-// using valnolin.framework.util.file; (no such namespace in this product; nothing from it is used)
+using valnolin.framework.util.file;
 using OZUDLManager = UDLConfig;
 using OZUDLFactory = zWjZ;
 

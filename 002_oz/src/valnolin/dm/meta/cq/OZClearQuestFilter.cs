@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using valnolin.util;
 using oz.util;
 using OZClearQuestFilterCollection = oz.dm.meta.cq.OZClearQuestFilterList;
 

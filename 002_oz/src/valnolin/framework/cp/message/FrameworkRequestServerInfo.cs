@@ -1,10 +1,17 @@
 using System;
 
+using valnolin.framework.cp.exception;
+using valnolin.framework.cp.io;
 using valnolin.framework.db;
 using oz.framework.cp.io;
 using oz.framework.cp.message;
+using valnolin.framework.monitor;
 using oz.framework.monitor;
+using valnolin.framework.log;
+using valnolin.framework.service;
+using valnolin.framework.util;
 using oz.framework.log;
+using valnolin.util;
 using oz.util;
 using OZRepositoryManager = zWjZ;
 using OZServerLicenseManager = LicenseHandler;

@@ -8,10 +8,10 @@ using oz.dm.meta;
 using oz.dm.mid;
 using oz.framework.cp.io;
 using oz.framework.db;
-// using oz.framework.repository.data; (no such namespace in this product; nothing from it is used)
+using oz.framework.repository.data;
 using com.jaltalin.db;
-// using com.jaltalin.deploy; (no such namespace in this product; nothing from it is used)
-// using com.jaltalin.ServerSide; (no such namespace in this product; nothing from it is used)
+using com.jaltalin.deploy;
+using com.jaltalin.ServerSide;
 using OZQDFetchProvider = oz.framework.net.DataFactory;
 using OZSerializer = IOUtil;
 using OZCPExceptions = OZServiceExceptions;

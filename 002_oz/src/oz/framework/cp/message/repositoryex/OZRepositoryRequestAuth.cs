@@ -1,5 +1,6 @@
 using oz.framework.cp.io;
 using oz.framework.repository;
+using oz.framework.repository.service;
 using Repository = zWjZ;
 using ServiceError = OZServiceExceptions;
 using oz.framework.repositoryex;
