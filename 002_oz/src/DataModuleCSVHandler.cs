@@ -207,39 +207,19 @@ internal class DataModuleCSVHandler : JSONDataServiceWrapper
     }
 
     /// <summary>
-    /// Reads one value of the row body in the layout of the set's protocol (see the JSON
-    /// wrapper's getUTF/getByteArray) and gives its text, null for a null value. Binary values
-    /// become base64 data URIs, dates "yyyy-MM-dd HH:mm:ss(.fff)".
+    /// Reads one value of the row body in the layout of the set's protocol and gives its text, null
+    /// for a null value. UTFSet values are read by the JSON wrapper's getUTF and taken out of their
+    /// JSON form; CLOB text stays plain there, as in typed sets. Binary values become base64 data
+    /// URIs, dates "yyyy-MM-dd HH:mm:ss(.fff)".
     /// </summary>
-    private static string readValue(ProtocolType type, OZDataStream input, DataType dataType)
+    private string readValue(ProtocolType type, OZDataStream input, DataType dataType)
     {
-        if (ProtocolType.UTFSet == type)
+        if (ProtocolType.UTFSet == type && DataType.CLOB != dataType)
         {
-            switch (dataType)
-            {
-                case DataType.BIT:
-                case DataType.TINYINT:
-                case DataType.BIGINT:
-                case DataType.NUMERIC:
-                case DataType.DECIMAL:
-                case DataType.INTEGER:
-                case DataType.SMALLINT:
-                case DataType.FLOAT:
-                case DataType.REAL:
-                case DataType.DOUBLE:
-                case DataType.DATE:
-                case DataType.TIME:
-                case DataType.TIMESTAMP:
-                    return input.ReadUTF();
-                case DataType.VARBINARY:
-                case DataType.BINARY:
-                case DataType.BLOB:
-                    byte[] utfBytes;
-                    IOUtil.Read(out utfBytes, input);
-                    return "data:;base64," + Convert.ToBase64String(utfBytes);
-                default:
-                    return input.ReadBoolean() ? null : input.ReadUTF();
-            }
+            string json = getUTF(input, dataType);
+            if ("null".Equals(json))
+                return null;
+            return json.StartsWith("\"") ? (string)new oz.util.json.JSONTokener(json).nextValue() : json;
         }
 
         switch (dataType)

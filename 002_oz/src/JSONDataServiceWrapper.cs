@@ -1008,7 +1008,7 @@ class JSONDataServiceWrapper : DataServiceWrapper
     /// Reading one field with the wrong layout shifts every later value in the row. In this layout
     /// numeric and date types carry no null flag and their text is written unquoted.
     /// </summary>
-    private String getUTF(OZDataStream input, DataType dataType)
+    protected String getUTF(OZDataStream input, DataType dataType)
     {
         bool isNull;
         switch (dataType)

@@ -17,25 +17,8 @@ internal class zOZ
         get { return m_data; }
     }
 
-    /// <summary>
-    /// Creates the row's node for each of indexCount indexes of table.
-    /// </summary>
-    internal void CreateNodes(zSZ table, int indexCount)
-    {
-        m_nodes = new IndexNode[indexCount];
-        for (int i = 0; i < indexCount; i++)
-        {
-            m_nodes[i] = IndexNode.GetNewNode(this, i, table);
-        }
-    }
-
     internal IndexNode GetNode(int index)
     {
         return (index < 0 || index >= m_nodes.Length) ? null : m_nodes[index];
-    }
-
-    internal void SetNode(int index, IndexNode node)
-    {
-        m_nodes[index] = node;
     }
 }

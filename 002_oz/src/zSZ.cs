@@ -52,9 +52,4 @@ internal class zSZ
             m_rows[row.Position] = row;
         }
     }
-
-    internal void RemoveRow(int position)
-    {
-        m_rows.Remove(position);
-    }
 }

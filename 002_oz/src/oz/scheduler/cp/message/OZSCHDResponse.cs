@@ -45,19 +45,6 @@ namespace oz.scheduler.cp.message
 		}
 
 		/// <summary>
-		/// An error reply in place of a response: status is the error code, then the message.
-		/// </summary>
-		internal static void WriteError(OZDataStream @out, int messageCode, OZErrorCode code, string message)
-		{
-			@out.WriteString(typeof(OZSCHDResponse).FullName);
-			@out.WriteInt(OZSCHDRequest.CurrentVersion);
-			@out.WriteInt(messageCode);
-			@out.WriteInt(code == 0 ? -1 : (int)code);
-			@out.WriteString(message);
-			@out.Flush();
-		}
-
-		/// <summary>
 		/// Reads one reply. The class named on the wire must derive from OZSCHDResponse. An error
 		/// reply throws OZSCHDCPException.
 		/// </summary>

@@ -253,23 +253,6 @@ namespace oz.framework.repositoryex.adapter.rdb
 				errMsgs[i] = e.Message;
 		}
 
-		/// <summary>
-		/// Executer IDs whose grants count for a user: the user, his group and the groups above it.
-		/// </summary>
-		internal IList ExecutersOf(ICommand cmd, string userName)
-		{
-			ArrayList ids = new ArrayList();
-			int userID = UserIdOf(cmd, userName);
-			ids.Add(userID);
-			int groupID = userID == GuestID ? 0 : Int(Scalar(cmd, "SELECT p_id FROM oz_user WHERE id = {0}", userID));
-			if (groupID >= 0)
-			{
-				foreach (object[] row in Rows(cmd, "SELECT p2.id FROM oz_group p1, oz_group p2 WHERE p1.id = {0} AND p1.lft BETWEEN p2.lft AND p2.rgt", groupID))
-					ids.Add(Int(row[0]));
-			}
-			return ids;
-		}
-
 		#endregion
 
 		#region Info rows
