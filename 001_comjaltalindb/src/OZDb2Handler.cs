@@ -118,9 +118,11 @@ public class OZDb2Handler : IVendorHandlerEx, IVendorHandler, IResolveProcedures
 		    String decoding, bool crossReference, String schema, 
 		    OZTableInfo tableInfo)
     {
-        // The name is appended unquoted and unqualified, so it resolves against the connection's
-        // current schema. Fetching one row is enough to read the column layout.
-        Utility.ExtractTableSchema(conn, "SELECT * FROM " + tableInfo.Name 
+        // The name is appended unquoted and, when a schema is given, qualified with it; otherwise
+        // it resolves against the connection's current schema. Fetching one row is enough to read
+        // the column layout.
+        Utility.ExtractTableSchema(conn, "SELECT * FROM "
+            + (schema != null && schema.Length > 0 ? schema + "." : "") + tableInfo.Name 
             + " FETCH FIRST ROW ONLY", tableInfo);
 
 	    // crossReference is not supported in this driver.
@@ -198,7 +200,7 @@ public class OZDb2Handler : IVendorHandlerEx, IVendorHandler, IResolveProcedures
                 }
                 
                 procedureInfo = (DBProcedureInfo)procedureMap[procedureName];
-                String columnName = rs.GetString(3);
+                String columnName = rs.IsDBNull(3) ? null : rs.GetString(3);
                 // A null name (for example a return value) is stored as "EMPTY" so the parameter
                 // still has a key.
                 if (columnName == null) {
@@ -337,7 +339,7 @@ public class OZDb2Handler : IVendorHandlerEx, IVendorHandler, IResolveProcedures
 				}
                 
 				procedureInfo = (DBProcedureInfo)procedureMap[procedureName];
-				String columnName = rs.GetString(3);
+				String columnName = rs.IsDBNull(3) ? null : rs.GetString(3);
 				if (columnName == null) {
 					columnName = "EMPTY";
 				}
@@ -384,8 +386,10 @@ public class OZDb2Handler : IVendorHandlerEx, IVendorHandler, IResolveProcedures
 			}
 			info.ProcedureInfos = procedureMap;
 			
-			// Runs while the first reader is still open, on a second command of the same
-			// connection, so the driver must allow that.
+			// The first reader is closed before this runs on a second command of the same
+			// connection, since the connection may not hold two open readers.
+			rs.Close();
+			rs = null;
 			GetReturnValue(conn, parameters, procedureMap);
 		}
 		finally
@@ -409,9 +413,10 @@ public class OZDb2Handler : IVendorHandlerEx, IVendorHandler, IResolveProcedures
 
 			IEnumerator keyEnum = procedureMap.Keys.GetEnumerator();
 			// Only the first procedure in the map is probed; when the name pattern matched several
-			// procedures, the rest get no result-set check. An empty map leaves Current undefined
-			// here.
-			keyEnum.MoveNext();
+			// procedures, the rest get no result-set check. An empty map returns without probing.
+			if (!keyEnum.MoveNext()) {
+				return;
+			}
 			string procedureName = (string)keyEnum.Current;
 
 			String catalog = conn.Database, schema = string.Empty;
@@ -600,7 +605,7 @@ public class OZDb2Handler : IVendorHandlerEx, IVendorHandler, IResolveProcedures
                 if (procedureMap[procedureName] != null) {
 
                     procedureInfo = (DBProcedureInfo)procedureMap[procedureName];
-                    String columnName = rs.GetString(3);
+                    String columnName = rs.IsDBNull(3) ? null : rs.GetString(3);
                     if (columnName == null) {
                         columnName = "EMPTY";
                     }
