@@ -106,7 +106,7 @@ namespace com.jaltalin.db
 					StringBuilder sql = new StringBuilder();
 					sql.Append("SELECT obj.object_id as [ObjectId],");
 					sql.Append(" obj.name as [Name],");
-					sql.Append(" user_name(obj.schema_id) as [Schema],");
+					sql.Append(" schema_name(obj.schema_id) as [Schema],");
 					sql.Append(" obj.create_date as [CreateDate],");
 					sql.Append(" obj.base_object_name as [BaseObjectName]");
 					sql.Append(" FROM sys.synonyms obj");
@@ -123,7 +123,7 @@ namespace com.jaltalin.db
 					reader = cmd.ExecuteReader();
 					while (reader.Read())
 					{
-						// The synonym's schema comes from user_name(schema_id), column 2 of the
+						// The synonym's schema comes from schema_name(schema_id), column 2 of the
 						// query.
 						schema = reader.GetString(2);
 						string name = reader.GetString(1);						
@@ -163,9 +163,12 @@ namespace com.jaltalin.db
 
 		public void GetTableInfo(IDbConnection conn, string encoding, string decoding, bool crossReference, string schema, OZTableInfo tableInfo)
 		{
-			// Only the column layout is needed, so "top 1" keeps the query small; the table name
-			// goes into the SQL unquoted.
-			Utility.ExtractTableSchema(conn, "SELECT top 1 * FROM " + tableInfo.Name, tableInfo);
+			// Only the column layout is needed, so "top 1" keeps the query small; the schema and
+			// table names go into the SQL bracket-quoted.
+			string qualifiedName = "[" + tableInfo.Name.Replace("]", "]]") + "]";
+			if ((schema != null) && (schema.Length > 0))
+				qualifiedName = "[" + schema.Replace("]", "]]") + "]." + qualifiedName;
+			Utility.ExtractTableSchema(conn, "SELECT top 1 * FROM " + qualifiedName, tableInfo);
 		}
 
 		#endregion
