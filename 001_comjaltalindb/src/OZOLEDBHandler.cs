@@ -24,9 +24,8 @@ namespace com.jaltalin.db
 
 			DBMetaInfo metaInfo = new DBMetaInfo();
 			
-			// The restriction asks for TABLE only, so views are never returned even when
-			// tableTypes includes them.
-			DataTable tables = con.GetOleDbSchemaTable(OleDbSchemaGuid.Tables, new object[]{null,null,null,"TABLE"});
+			// No type restriction is given; rows are filtered against tableTypes below.
+			DataTable tables = con.GetOleDbSchemaTable(OleDbSchemaGuid.Tables, new object[]{null,null,null,null});
 
 			string schema = string.Empty;
 			foreach (DataRow row in tables.Rows)
@@ -34,7 +33,13 @@ namespace com.jaltalin.db
 				schema = row["TABLE_SCHEMA"] as string;
 				string name = row["TABLE_NAME"] as string;
 				string type = row["TABLE_TYPE"] as string;
-				// Throws if the provider's TABLE_TYPE text has no matching TableType name.
+				// OLE DB names types with a space ("SYSTEM TABLE"); rows whose TABLE_TYPE text has no
+				// matching TableType name are skipped.
+				if (type == null)
+					continue;
+				type = type.Replace(' ', '_');
+				if (!IsTableType(type))
+					continue;
 				TableType tableType = (TableType)Enum.Parse(typeof(TableType), type, true);
 
 				if (Utility.Contains(tableTypes, tableType))
@@ -70,6 +75,14 @@ namespace com.jaltalin.db
 		public string MakeBitAndStatement(string arg1, string arg2)
 		{
 			throw new NotSupportedException();
+		}
+
+		private static bool IsTableType(string type)
+		{
+			foreach (string n in Enum.GetNames(typeof(TableType)))
+				if (string.Compare(n, type, true) == 0)
+					return true;
+			return false;
 		}
 
 		public void GetTableInfo(IDbConnection conn, string encoding, string decoding, bool crossReference, string schema, OZTableInfo tableInfo)
