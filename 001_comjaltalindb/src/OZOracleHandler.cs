@@ -138,7 +138,9 @@ namespace com.jaltalin.db
         public void GetTableInfo(IDbConnection conn, string encoding, string decoding, bool crossReference, string schema, OZTableInfo tableInfo)
         {
             // The rownum = 1 limit means only the column shape is read, not the table's data.
-            Utility.ExtractTableSchema(conn, "SELECT * FROM " + quoteIdentifier(tableInfo.Name) + " WHERE rownum = 1", tableInfo);
+            // Public synonyms are listed under owner PUBLIC, which cannot qualify a name.
+            bool qualify = !OZString.IsNullOrEmpty(schema) && string.Compare(schema, "PUBLIC", true) != 0;
+            Utility.ExtractTableSchema(conn, "SELECT * FROM " + (qualify ? quoteIdentifier(schema) + "." : "") + quoteIdentifier(tableInfo.Name) + " WHERE rownum = 1", tableInfo);
         }
 
 		private static string quoteIdentifier(string name)
@@ -337,7 +339,7 @@ namespace com.jaltalin.db
                             case 4:
                                 ColumnType = DBProcedureInfo.PARAM_OUT;
                                 break;
-                            case 3:
+                            case 2:
                                 ColumnType = DBProcedureInfo.PARAM_IN_OUT;
                                 break;
                             case 5:
@@ -543,7 +545,7 @@ namespace com.jaltalin.db
                             case 4:
                                 ColumnType = DBProcedureInfo.PARAM_OUT;
                                 break;
-                            case 3:
+                            case 2:
                                 ColumnType = DBProcedureInfo.PARAM_IN_OUT;
                                 break;
                             case 5:
@@ -666,13 +668,13 @@ namespace com.jaltalin.db
 
 					procedureInfo = getOZProcedureInfo(list, name); 
 
-					// Entries are only started on a row whose column_type is 3 or 5, for an object
+					// Entries are only started on a row whose column_type is 2 or 5, for an object
 					// outside any package, whose upper-cased name starts with one of the damoType
 					// prefixes. Earlier rows for that name are not kept, and rows for names that
 					// never qualify are dropped.
 					if ( procedureInfo == null )
 					{
-						if (columnType == 3 || columnType == 5 )
+						if (columnType == 2 || columnType == 5 )
 						{
 							String procName1 = reader.GetString(2).ToUpper();
 							if ( pkg == null || "".Equals(pkg.ToString()))
@@ -757,7 +759,7 @@ namespace com.jaltalin.db
 								case 4:
 									ColumnType = DBProcedureInfo.PARAM_OUT;
 									break;
-								case 3:
+								case 2:
 									ColumnType = DBProcedureInfo.PARAM_IN_OUT;
 									break;
 								case 5:
