@@ -97,7 +97,7 @@ namespace com.jaltalin.db
 
 		public void GetTableInfo(IDbConnection conn, string encoding, string decoding, bool crossReference, string schema, OZTableInfo tableInfo)
 		{
-			Utility.ExtractTableSchema(conn, "SELECT top 1 * FROM " + tableInfo.Name, tableInfo);
+			Utility.ExtractTableSchema(conn, "SELECT top 1 * FROM " + ((schema != null && schema.Length > 0) ? schema + "." : string.Empty) + tableInfo.Name, tableInfo);
 		}
 
 		#endregion
