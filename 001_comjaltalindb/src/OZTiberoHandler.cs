@@ -164,7 +164,9 @@ namespace com.jaltalin.db
 
 			// rownum = 1 limits the query to at most one row, so only the result shape is read for
 			// the column metadata. The name is put in unquoted.
-			Utility.ExtractTableSchema(conn, "SELECT * FROM "+tableInfo.Name + " WHERE rownum = 1", tableInfo);
+			// Public synonyms are listed under owner PUBLIC, which cannot qualify a name.
+			String tableName = (OZString.IsNullOrEmpty(schema) || string.Compare(schema, "PUBLIC", true) == 0) ? tableInfo.Name : schema + "." + tableInfo.Name;
+			Utility.ExtractTableSchema(conn, "SELECT * FROM "+tableName + " WHERE rownum = 1", tableInfo);
 			
 		}
         #endregion IVendorHandlerEx implementation
@@ -342,6 +344,7 @@ namespace com.jaltalin.db
 						case 4: 
 							columnTp = (int)ParameterDirection.Output;
 							break;
+						case 2:
 						case 3: 
 							columnTp = (int)ParameterDirection.InputOutput;
 							break;
@@ -515,6 +518,7 @@ namespace com.jaltalin.db
 							case 4: 
 								columnTp = (int)ParameterDirection.Output;
 								break;
+							case 2:
 							case 3: 
 								columnTp = (int)ParameterDirection.InputOutput;
 								break;
@@ -652,11 +656,11 @@ namespace com.jaltalin.db
 					}
 					
 					typeName = reader.GetString(6);
-					// An entry is created only from a row with code 3 or 5. Rows of an object that
+					// An entry is created only from a row with code 2 or 5. Rows of an object that
 					// come before such a row are dropped, because the check at 664 fails for them.
 					if(newInof[procedureName] == null)
 					{
-						if(columnType == 3 || columnType == 5)
+						if(columnType == 2 || columnType == 5)
 						{
 							// Column 2 is used without the package prefix, so the match is against
 							// the bare object name.
@@ -711,6 +715,7 @@ namespace com.jaltalin.db
 								case 4: 
 									columnTp = (int)ParameterDirection.Output;
 									break;
+								case 2:
 								case 3: 
 									columnTp = (int)ParameterDirection.InputOutput;
 									break;
