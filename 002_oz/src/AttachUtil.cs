@@ -160,10 +160,10 @@ internal sealed class AttachUtil
 						StreamUtil.Write(inputStreams, outputStream, lengthsToSkip[i]);
 					else if((needObjStreams != null && needObjStreams[i]) || (areCompressed != null && areCompressed[i]))
 					{
-						// For flagged streams the method picks the encoding: None sends the bytes
-						// as they are, and GZip compresses them.
-						if(method == CompressMethod.None) StreamUtil.Write(inputStreams, outputStream);
-						else if(CompressMethod.GZip == method) StreamUtil.WriteGZip(inputStreams, outputStream);
+						// For flagged streams the method picks the encoding: GZip compresses them,
+						// and any other method sends the bytes as they are.
+						if(CompressMethod.GZip == method) StreamUtil.WriteGZip(inputStreams, outputStream);
+						else StreamUtil.Write(inputStreams, outputStream);
 					}
 					else
 						StreamUtil.WriteGZip(inputStreams, outputStream);
