@@ -85,6 +85,8 @@ class DataActionWrapper : zJgZ {
                                         paramStack.Add(new zugZ());
                                     } else if (paramStack[paramStack.Count -1] is ArrayList) {
                                         ((ArrayList)paramStack[paramStack.Count -1]).Add(new zugZ());
+                                    } else {
+                                        paramStack.Add(new zugZ());
                                     }
                                     break;
                                 case "NAME" :
