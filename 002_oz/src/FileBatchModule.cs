@@ -26,6 +26,7 @@ class FileBatchModule : zwbZ
 		// Any exception from the delete is ignored, so Dispose never throws.
 		try
 		{
+			m_tempFile.Close();
 			File.Delete(m_tempFile.Name);
 		}
 		catch (Exception)
