@@ -147,6 +147,7 @@ internal class FileDataModule : DataModule {
     public override void Write(OZDataStream @out) {
         WriteAddress(@out);
         WriteHeader(@out);
+        m_rawData.Flush();
         @out.WriteInt((int)new FileInfo(m_fileName).Length);
         @out.Flush();
         WriteRecords(@out);
