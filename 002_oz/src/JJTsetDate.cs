@@ -36,7 +36,7 @@ class JJTsetDate: SimpleNode {
 
     switch (field) {
       case 7:  throw new ScriptException(xANQ, x1dQ, 2, xyOQ.xpQ + ": setDate: to set day_of_week is not allowed '" + arg1 + "'");
-      case 1:  year   = value - 1900; break;
+      case 1:  year   = value;        break;
       case 5:  day    = value;        break;
       case 2:  month  = value;        break;
       case 11: hour   = value;        break;
