@@ -25,6 +25,10 @@ class JJTstrdouble: SimpleNode {
     }
 
     Int32 E = Int32.Parse(str.Substring(index+1));
+    if (index == (str[0] == '-' ? 2 : 1)) {
+      str = str.Insert(index, ".0");
+      index += 2;
+    }
     String result = "";
     if (E > 0) {
       // These are the mantissa digits with the point dropped; a leading minus shifts every
@@ -65,6 +69,11 @@ class JJTstrdouble: SimpleNode {
       }
     } else {
       // For a negative exponent, E = -5 puts four zeros after "0." before the digits.
+      if (str[0] == '-') {
+	result += "-";
+	str = str.Substring(1);
+	index--;
+      }
       result += "0.";
       for (Int32 i=E+1; i<0; i++) {
 	result += "0";
