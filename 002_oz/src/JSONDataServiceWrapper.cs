@@ -183,6 +183,10 @@ class JSONDataServiceWrapper : DataServiceWrapper
                                         ArrayList sVec = (ArrayList)vec[vec.Count - 1];
                                         sVec.Add(new NameValuePair());
                                     }
+                                    else
+                                    {
+                                        vec.Add(new NameValuePair());
+                                    }
                                 }
                                 break;
                             case "NAME":
@@ -728,6 +732,7 @@ class JSONDataServiceWrapper : DataServiceWrapper
             ArrayList vec = new ArrayList();
             for (int i = 0; i < details.Length; i++)
             {
+                found = true;
                 for (int j = 0; j < dataFields.Length; j++)
                 {
                     if (OZString.EqualsIgnoreCase(dataFields[j].Name, details[i]))
@@ -1094,16 +1099,16 @@ class JSONDataServiceWrapper : DataServiceWrapper
             case DataType.REAL:
                 isNull = input.ReadBoolean();
 
-                retVal = isNull ? (object)"null" : input.ReadFloat();
+                retVal = isNull ? "null" : input.ReadFloat().ToString(System.Globalization.CultureInfo.InvariantCulture);
                 break;
             case DataType.FLOAT:
             case DataType.DOUBLE:
                 isNull = input.ReadBoolean();
 
-                retVal = isNull ? (object)"null" : input.ReadDouble();
+                retVal = isNull ? "null" : input.ReadDouble().ToString(System.Globalization.CultureInfo.InvariantCulture);
                 break;
             case DataType.BIT:
-                retVal = input.ReadBoolean();
+                retVal = input.ReadBoolean() ? "true" : "false";
                 break;
             case DataType.LONGVARBINARY:
             case DataType.VARBINARY:
