@@ -130,7 +130,7 @@ internal class MultipartRequestHandler {
             log.Debug("multipart original data size = " + baseMS.Length + ", Base64 encode data size = " + data.Length);
 
             response.ContentType = "text/plain";
-            response.AppendHeader("Content-Length", String.Empty + data.Length);
+            response.ContentLength64 = data.Length;
             Stream outputStream = new BufferedStream(response.OutputStream);
             outputStream.Write(data, 0, data.Length);
             outputStream.Flush();
