@@ -137,7 +137,7 @@ internal abstract class IndexNode
                 return new zIZ(row);
 
             case 2:
-                return new CachedNode((zhZ)row);
+                return new CachedNode((zhZ)row, id);
 
             case 1:
             default:
@@ -158,7 +158,7 @@ internal abstract class IndexNode
                 return new zIZ(row);
 
             case 2:
-                return new CachedNode((zhZ)row);
+                return new CachedNode((zhZ)row, id);
 
             case 1:
             default:
@@ -205,6 +205,13 @@ internal class CachedNode : zIZ
             return;
         }
         rowPosition = ((zhZ) row).Position;
+    }
+
+    /// <summary>
+    /// Constructor declaration with index id
+    /// </summary>
+    internal CachedNode(zhZ row, int id) : this(row) {
+        indexId = id;
     }
 
     internal override void Delete() {
