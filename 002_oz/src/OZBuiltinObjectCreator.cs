@@ -33,6 +33,8 @@ class OZBuiltinObjectCreator
         try
         {
             Type cls = Type.GetType(className);
+            if (cls == null || !typeof(IBuiltinObject).IsAssignableFrom(cls))
+                throw new OZScriptException("Not a builtin object type; " + className);
             return Activator.CreateInstance(cls);
         }
         catch (Exception e)
