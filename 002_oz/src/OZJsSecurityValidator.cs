@@ -104,7 +104,7 @@ public static class OZJsSecurityValidator
         // ── eval/Function 기반 우회 차단 ──
         rules.Add(new BlockRule(@"eval\s*\(", "Blocked dynamic code execution via eval()"));
         rules.Add(new BlockRule(@"Microsoft\.JScript\.Eval", "Blocked nested JScript eval execution"));
-        rules.Add(new BlockRule(@"Function\s*\(", "Blocked dynamic function creation via Function constructor"));
+        rules.Add(new BlockRule(@"(?-i)Function\s*\(", "Blocked dynamic function creation via Function constructor"));
         rules.Add(new BlockRule(@"VsaEngine", "Blocked direct VsaEngine access from script"));
 
         // ── 파워셸/외부 프로세스 호출 차단 ──
@@ -192,10 +192,9 @@ public static class OZJsSecurityValidator
      */
     private static String RemoveComments(String text)
     {
-        // 블록 주석 /* ... */ 제거 (멀티라인 매칭)
-        text = Regex.Replace(text, @"/\*[\s\S]*?\*/", " ");
-        // 한 줄 주석 // ... 제거
-        text = Regex.Replace(text, @"//[^\n]*", " ");
+        // 블록 주석 /* ... */ 및 한 줄 주석 // ... 제거 (문자열 리터럴 내부는 유지)
+        text = Regex.Replace(text, @"(""(?:\\.|[^""\\\n])*""|'(?:\\.|[^'\\\n])*')|/\*[\s\S]*?\*/|//[^\n]*",
+            m => m.Groups[1].Success ? m.Value : " ");
         return text;
     }
 
