@@ -148,7 +148,7 @@ internal class OZRepositoryUserImpl : OZRepositoryUser, oz.util.ITransportable {
 		sbUserInfo.Append("ID : " + m_id + Environment.NewLine);
 		sbUserInfo.Append("Description : " + m_description + Environment.NewLine);
 		sbUserInfo.Append("Is logged in : " + m_loggedIn);
-		sbUserInfo.Append("Group : " + m_groups[0]);
+		sbUserInfo.Append("Group : " + (m_groups.Count > 0 ? m_groups[0] : null));
 		
 		return sbUserInfo.ToString();
 	}
