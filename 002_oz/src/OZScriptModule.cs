@@ -266,7 +266,7 @@ internal class OZScriptModule : OZComponent
                         targetObject = new oz.script.js.wrapper.OZDBDataSet((OZRDBMultiDataSet)targetObject);
                     }
                 }
-                else
+                else if (targetObject is OZRDBMultiDataSet)
                 {                
                     ExecuteScriptEvent(id, evt.GroupName, ((OZRDBMultiDataSet)targetObject).Group.HostDataSet);
                     // change target object
