@@ -30,12 +30,12 @@ namespace OZServer.JScript
                 Microsoft.JScript.BooleanObject arr = (Microsoft.JScript.BooleanObject)obj;
                 // The length is the number of instance fields that reflection reports on the
                 // object.
-                int n = arr.GetFields(BindingFlags.Instance).Length;
+                int n = arr.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Length;
                 ret = new bool[n];
                 for (int i = 0; i < n; i++)
                     ret[i] = Convert.ToBoolean(arr[i]);
             }
-            else if (System.Runtime.InteropServices.Marshal.IsComObject(obj))
+            else if (obj != null && System.Runtime.InteropServices.Marshal.IsComObject(obj))
             {
                 // COM arrays are late bound: the length comes from the "length" property, and each
                 // element from a property named by its index.
@@ -78,7 +78,7 @@ namespace OZServer.JScript
                 for (int i = 0; i < n; i++)
                     ret[i] = Convert.ChangeType(arr[i], t);
             }
-            else if (System.Runtime.InteropServices.Marshal.IsComObject(obj))
+            else if (obj != null && System.Runtime.InteropServices.Marshal.IsComObject(obj))
             {
                 int n = (int)obj.GetType().InvokeMember("length", BindingFlags.GetProperty, null, obj, OBJ_NULL);
                 ret = (Object[])Array.CreateInstance(t, n);
@@ -116,7 +116,7 @@ namespace OZServer.JScript
                 Microsoft.JScript.ScriptObject arr = (Microsoft.JScript.ScriptObject)obj;
                 arr[position] = value;
             }
-            else if (System.Runtime.InteropServices.Marshal.IsComObject(obj))
+            else if (obj != null && System.Runtime.InteropServices.Marshal.IsComObject(obj))
             {
                 // For COM objects the position is ignored and the value is appended with push.
                 obj.GetType().InvokeMember("push", BindingFlags.InvokeMethod, null, obj, new Object[] { value });
@@ -129,7 +129,7 @@ namespace OZServer.JScript
             {
                 return ((Microsoft.JScript.ScriptObject)obj)[position];
             }
-            else if (System.Runtime.InteropServices.Marshal.IsComObject(obj))
+            else if (obj != null && System.Runtime.InteropServices.Marshal.IsComObject(obj))
             {
                 return obj.GetType().InvokeMember(position.ToString(), BindingFlags.GetProperty, null, obj, OBJ_NULL);
             }
