@@ -198,7 +198,8 @@ internal sealed class OZServiceLogInfo : z9eZ
 						"]"
 					}));
 				}
-				this._dbConns = writer.ToString().Substring(1);
+				string text = writer.ToString();
+				this._dbConns = (text.Length > 0) ? text.Substring(1) : string.Empty;
 			}
 		}
 	}
