@@ -335,7 +335,7 @@ internal abstract class OZWSHandlerBase : ozwsConst
 				}
 
 				// Substring(1) drops the comma written before the first entry.
-				dbConns = buff.ToString().Substring(1);
+				dbConns = buff.ToString().Length > 0 ? buff.ToString().Substring(1) : String.Empty;
 			}
 		}
 	}
