@@ -51,10 +51,10 @@ internal class PropertyChain : PropertyInfo
       if ((invokeAttr & BindingFlags.GetProperty) != 0)
       {
         if (null != m_Property)
-          return m_Property.GetValue(m_Target, invokeAttr, binder, null, culture);
+          retVal = m_Property.GetValue(m_Target, invokeAttr, binder, null, culture);
 
         if (null != m_Field)
-          return m_Field.GetValue(m_Target);
+          retVal = m_Field.GetValue(m_Target);
       }
       else
       {
