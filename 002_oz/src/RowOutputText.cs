@@ -126,6 +126,7 @@ class RowOutputText : RowOutputBase
           size += 4;
           break;
         case DataType.FLOAT:
+        case DataType.REAL:
         case DataType.DOUBLE:
           size += 8;
           break;
