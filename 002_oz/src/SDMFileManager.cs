@@ -300,7 +300,11 @@ internal class SDMFileManager
 					ParameterField[] resolvedParams = parameterSet.Fields;
 
 					int fieldCount = resolvedParams.Length;
-					if (fieldCount == parameters.Count)
+					if (fieldCount != parameters.Count)
+					{
+						return false;
+					}
+					else
 					{
 						for ( int j = 0 ; j < fieldCount ; ++j )
 						{
