@@ -121,7 +121,7 @@ internal class SVGViewerHandler
         {
             ret = nameValue["q"];
         }
-        if (!OZString.IsNullOrEmpty(ret))
+        else if (!OZString.IsNullOrEmpty(ret))
         {
             ret = HttpUtility.UrlDecode(ret, Encoding.UTF8);
         }
