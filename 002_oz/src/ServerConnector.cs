@@ -371,9 +371,10 @@ internal class ServerConnector
 					li.xEsQ = response.Environment.SessionID;
 					li.xGsQ = response.Environment.CPYourVersion;
 				
-					// Throws after the cached entry has already taken this value.
+					// The cached entry is dropped before the throw, so the next call logs in again.
 					if (-1905 == li.xEsQ)
 					{
+					   d.Remove("LOGIN:" + response.Environment.UserName + m_ip + m_port + m_url);
 					   throw new OZAPIException("Session is invalid; " + response.Environment.UserName);
 					}
 				}
@@ -485,6 +486,7 @@ internal class ServerConnector
             }
             catch (Exception e)
             {
+                d2.Remove("USL:" + m_ip + m_port + m_url);
                 throw new oz.framework.api.OZAPIException("Failed to load usl class; " + e.Message);
             }
 
@@ -574,7 +576,11 @@ internal class ServerConnector
 			get { return m_url; }
 			// Part of every table key, so a new URL no longer matches the cached USL and login
 			// entries.
-			set { m_url = value; }
+			set
+			{
+				m_url = value;
+				if (m_useHttp) m_uri = new Uri(m_url);
+			}
 		}
 
 		/// <summary>
