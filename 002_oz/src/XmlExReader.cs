@@ -91,7 +91,7 @@ internal class XmlExReader:  DataReader {
 	  }
 	}
 	public override bool IsDBNull(int i) {
-	  return false;
+	  return this[i] is DBNull;
 	}
 	/// <summary>
 	/// A null buffer decodes the first matching node as base64 and returns its length; a later call
@@ -111,6 +111,7 @@ internal class XmlExReader:  DataReader {
 	  else {
 		if (binaryData!=null) {
 		  Array.Copy (binaryData, fieldOffset, buffer, bufferOffset, length);
+		  return length;
 		}
 		return 0;
 	  }
