@@ -163,7 +163,9 @@ internal class XmlSetReader : DataReader {
 	  }
 	  currentRecord.Clear();
 
-	  while (reader.Read()) {
+	  bool positioned = false;
+	  while (positioned || reader.Read()) {
+		positioned = false;
 		if (XmlNodeType.Element == reader.NodeType) {
 		  // 레코드의 끝이면 loop을 벗어난다.
 		  if (recordNodeName == reader.LocalName) {
@@ -183,7 +185,8 @@ internal class XmlSetReader : DataReader {
 			if (type == BinaryField) {
 			  string columnName = reader.LocalName;
 			  // ReadInnerXml keeps CDATA markers, which the prefix check below relies on.
-			  string fileName = reader.IsEmptyElement? null : reader.ReadInnerXml();
+			  positioned = !reader.IsEmptyElement;
+			  string fileName = positioned? reader.ReadInnerXml() : null;
 			  if (OZString.IsNullOrEmpty(fileName)) {
 				currentRecord[columnName] = fileName;
 			  }
@@ -195,9 +198,9 @@ internal class XmlSetReader : DataReader {
 					string msg = (this.rowIndex +1 ) +" row of the data is not a binary type";
 					throw SecureLevelFactory.GetOZBindException(msg);
 				}
-				// Drops 9 leading and 3 trailing characters, sized for the CDATA wrapper:
+				// A CDATA wrapper is dropped as 9 leading and 3 trailing characters:
 				// "<![CDATA[abc]]>" (15 chars) gives Substring(9, 3) = "abc".
-				currentRecord[columnName] = fileName.Substring (9, fileName.Length-12);
+				currentRecord[columnName] = fileName.StartsWith("<![CDATA[") ? fileName.Substring (9, fileName.Length-12) : fileName;
 			  }
 			}
 			else {
@@ -278,6 +281,7 @@ internal class XmlSetReader : DataReader {
 		else {
 		  if (binaryData!=null) {
 			Array.Copy (binaryData, fieldOffset, buffer, bufferOffset, length);
+			return length;
 		  }
 		  return 0;
 		}
