@@ -241,8 +241,8 @@ using zejZ = StatementNode;
           xUPQ.CloseNodeScope(jjtn053, true);
           jjtc053 = false;
       // Action 
-      jjtn053.xNOQ = JJConsume46.xuVQ.Substring(1,JJConsume46.xuVQ.Length-1);
-      jjtn053.xMOQ = JJConsume47.xuVQ.Substring(1,JJConsume47.xuVQ.Length-1);
+      jjtn053.xNOQ = JJConsume46.xuVQ.Substring(1,JJConsume46.xuVQ.Length-1-1);
+      jjtn053.xMOQ = JJConsume47.xuVQ.Substring(1,JJConsume47.xuVQ.Length-1-1);
       jjtn053.xANQ = JJConsume45.xoVQ;
       jjtn053.x1dQ = JJConsume45.xpVQ;
       jjtn053.xBQ = JJConsume45.xBQ;
@@ -696,7 +696,7 @@ using zejZ = StatementNode;
         if (!xQPQ) {
             throw new zqjZ("setprop() can be called only in REPORT_SCRIPT.", tok_act);
         }
-        jjtn054.xghQ = tok_name.xuVQ.Substring(1,tok_name.xuVQ.Length-2-1);
+        jjtn054.xghQ = tok_name.xuVQ.Substring(1,tok_name.xuVQ.Length-1-1);
         jjtn054.xANQ = tok_act.xoVQ;
         jjtn054.x1dQ = tok_act.xpVQ;
         jjtn054.xBQ = tok_act.xBQ;
