@@ -71,6 +71,7 @@ namespace oz.client.api
                                 }
                             case "OZFXITEM":
                                 if (!includeFxData && xmlReader.Name == "OZFXITEM") {
+                                    info = new ODIInfo();
                                     break;
                                 }
                                 info = new ODIInfo();
@@ -304,6 +305,7 @@ namespace oz.client.api
                                 break;
                             case "OZFXITEM":
                                 if (!includeFxData && xmlReader.Name == "OZFXITEM") {
+                                    info = new ODIInfo();
                                     break;
                                 }
                                 info = new ODIInfo();
