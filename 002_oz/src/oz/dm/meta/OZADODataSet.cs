@@ -211,6 +211,7 @@ namespace oz.dm.meta
             string query = string.Empty;
 
             CredentialCache cc = null;
+            WebResponse webResponse = null;
 
 
             // Basic credentials are attached only when an ID is configured. They are registered
@@ -262,7 +263,8 @@ namespace oz.dm.meta
 
                 // A non-success HTTP status, including a SOAP fault, throws WebException and is
                 // handled below.
-                Stream resStream = webRequest.GetResponse().GetResponseStream();
+                webResponse = webRequest.GetResponse();
+                Stream resStream = webResponse.GetResponseStream();
 
                 // The answer is always decoded as UTF-8, whatever charset the server declares.
                 TextReader sr = new StreamReader(resStream, Encoding.UTF8, false);
@@ -400,6 +402,11 @@ namespace oz.dm.meta
 
                 throw SecureLevelFactory.GetOZBindException(
                     OZErrorCode.MDUL_DM_GENERAL_HTTP_URL_READ, Name, msg, ex);
+            }
+            finally
+            {
+                if (webResponse != null)
+                    webResponse.Close();
             }
         }
 
