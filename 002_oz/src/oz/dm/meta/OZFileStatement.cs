@@ -53,8 +53,8 @@ namespace oz.dm.meta
                 return this.getDesignTimeFile();
 
             // Parameters are substituted first, then the result is made an absolute path.
-            String sLocatoin = getValueDynamically(m_fileName);
-            sLocatoin = OZString.GetAbsolutePathConvert(sLocatoin);
+            String sName = getValueDynamically(m_fileName);
+            String sLocatoin = OZString.GetAbsolutePathConvert(sName);
 
             startQuery(sLocatoin);
 
@@ -62,11 +62,11 @@ namespace oz.dm.meta
             {
                 if ((ServerContext.AdapterManager.Adapter.Type != RepositoryType.None) &&
                     (ServerContext.AdapterManager.Adapter.Type != RepositoryType.NoneBackupHistory) &&
-                    (m_fileName.StartsWith("ozp://")))
+                    (sName.StartsWith("ozp://")))
                 {
                     OZErrorCode[] errorReason = new OZErrorCode[1];
                     object session = ((OZRDBRepositoryAdapter)ServerContext.AdapterManager.Adapter.Repository).GetSession(this.DataModule.UserID);
-                    string itemName = m_fileName.Substring(6);
+                    string itemName = sName.Substring(6);
                     if (!(itemName.StartsWith("/")))
                         itemName = "/"+itemName;
                     // Asks for a single item and returns the first stream.
