@@ -296,10 +296,15 @@ namespace oz.dm.meta
                             	_dataFields[iField].Value = dtSet.FillData(cursor, 
                                                                     _dataFields[iField].FieldName, _dataFields[iField].FieldType);
 							}
-							else
+							else if (iField < resultSetColumns.Length)
 							{
 								_dataFields[iField].Value = dtSet.FillData(cursor, 
 																	resultSetColumns[iField], _dataFields[iField].FieldType);
+							}
+							else
+							{
+								_dataFields[iField].Value = dtSet.FillData((object)null, 
+																	_dataFields[iField].FieldName, _dataFields[iField].FieldType);
 							}
                         }
                         
