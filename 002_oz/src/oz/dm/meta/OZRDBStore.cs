@@ -358,21 +358,20 @@ namespace oz.dm.meta
             }
 
             ConnectionPoolInfo cpInfo = null;
-            // Pool settings are read only when both charsets are set and equal. When
-            // m_encodeCharSet is null, cpInfo stays null, and the connection counting and
-            // fetch-row or timeout overrides below are skipped.
-            if (m_encodeCharSet != null && m_encodeCharSet.Equals(m_decodeCharSet))
+            // Pool settings are always read. Pool charsets are considered only when the store's
+            // charsets are unset or equal.
+            if (!m_useAlias)
             {
-                if (!m_useAlias)
-                {
-                    cpInfo = m_module.ConnectionManager.GetConnectionPoolInfo(
-                        ReplaceParameters(m_key), m_useAlias);
-                }
-                else
-                {
-                    cpInfo = m_module.ConnectionManager.GetConnectionPoolInfo(
-                        ReplaceParameters(m_alias), m_useAlias);
-                }
+                cpInfo = m_module.ConnectionManager.GetConnectionPoolInfo(
+                    ReplaceParameters(m_key), m_useAlias);
+            }
+            else
+            {
+                cpInfo = m_module.ConnectionManager.GetConnectionPoolInfo(
+                    ReplaceParameters(m_alias), m_useAlias);
+            }
+            if (cpInfo != null && (m_encodeCharSet == null || m_encodeCharSet.Equals(m_decodeCharSet)))
+            {
                 string cpEncode = cpInfo.Encode;
                 string cpDecode = cpInfo.Decode;
                 // Pool charsets replace the store's only when the pool defines an encode charset.
@@ -615,8 +614,8 @@ namespace oz.dm.meta
                     log.Error("Failed to execute post query");
                 }
                 try {
-                    // The free call is chosen by whether m_alias is set, not by m_useAlias.
-                    if (!OZString.IsNullOrEmpty(m_alias)) {
+                    // The free call is chosen by m_useAlias, matching how the connection was obtained.
+                    if (m_useAlias) {
                         m_module.ConnectionManager.FreeConnectionByAlias(m_key, connection);
                     } else {
                         m_module.ConnectionManager.FreeConnection(m_key, connection);
