@@ -295,6 +295,9 @@ namespace oz.dm.meta
             }
             finally
             {
+                if (httpResponse != null)
+                    httpResponse.Close();
+
                 if( log.IsDebugEnabled )
                 {
                     log.Debug(this.DataModule.ODIFileName + ", " + this.Name + this.ExecuteTime, "SOAP EndPoint Connected to " + this.m_wsdlUrl);
