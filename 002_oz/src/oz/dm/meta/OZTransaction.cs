@@ -85,7 +85,10 @@ namespace oz.dm.meta
 
             string json = "var json="+m_inputData;
             // The single static engine is shared by every transaction.
-            result = (JSObject)Eval.JScriptEvaluate(json, Engine);
+            lock (EngineLock)
+            {
+                result = (JSObject)Eval.JScriptEvaluate(json, Engine);
+            }
 
             return result;
 
@@ -300,6 +303,7 @@ namespace oz.dm.meta
         /// A single engine is created once and shared by all instances for evaluating input data.
         /// </summary>
         private static  VsaEngine Engine = VsaEngine.CreateEngine();
+        private static readonly object EngineLock = new object();
         protected OZDataModule m_module = null;
         #endregion
     }
