@@ -96,9 +96,10 @@ namespace oz.dm.meta
 			XPathNavigator	basePattern = null;
 			
 			m_parser.Setup(DataModule, m_basePath);
-			// Parameters are substituted into the base path and written back. Later calls
-			// therefore see the already substituted path.
-			m_realPath = m_basePath = m_parser.GetParsedString();
+			// Parameters are substituted into a copy of the base path. The base path itself keeps
+			// its placeholders for later calls.
+			string parsedPath = m_parser.GetParsedString();
+			m_realPath = parsedPath;
 
 			if (m_masterSet is OZXMLExDataSet)
 			{
@@ -115,8 +116,11 @@ namespace oz.dm.meta
                 // An absolute detail path is made relative by cutting off the master's base path.
                 // Master "/a/b" and detail "/a/b/c" give "./c".
                 if (m_realPath[0] == '/')
-                    m_realPath = "."+m_basePath.Substring(
-										((OZXMLExDataSet)m_masterSet).BasePath.Length);
+                {
+                    m_parser.Setup(DataModule, ((OZXMLExDataSet)m_masterSet).BasePath);
+                    m_realPath = "."+parsedPath.Substring(
+										m_parser.GetParsedString().Length);
+                }
 			}
 			else if (m_masterSet!=null)
 			{
