@@ -191,11 +191,11 @@ namespace oz.dm.meta
 
             string msg;
             string xpath;
+            string xmlURLSource = this.m_xmlURL;
 
             try
             {
-                // Overwrites the field in place, so a later call starts from the already
-                // substituted URL.
+                // The field holds the substituted URL for this load; it is put back afterwards.
                 m_xmlURL = ReplaceParameters(this.m_xmlURL);
                 m_xmlURL = OZString.GetAbsolutePathConvert(m_xmlURL);
                 m_sampleXMLURL = OZString.GetAbsolutePathConvert(this.m_sampleXMLURL);
@@ -236,10 +236,12 @@ namespace oz.dm.meta
             }
             finally
             {
-                if (_udlMngr.IsUDLLoggerActivated)
+                if (_udlMngr.IsUDLLoggerActivated && _urlAccessState != null)
                 {
                     endQuery(m_xmlURL);
                 }
+                StreamUtil.Finalize(stream);
+                m_xmlURL = xmlURLSource;
             }
         }
 
@@ -545,19 +547,20 @@ namespace oz.dm.meta
                     webRequest.ContentLength = queryLength;
                     if (0 < queryLength)
                     {
+                        byte[] queryBuffer = null;
+                        // When the original string is not well formed, the body takes the
+                        // caller's text from '?' onward instead of the Uri's escaped Query.
+                        if (uri.IsWellFormedOriginalString())
+                        {
+                            queryBuffer = Encoding.UTF8.GetBytes(uri.Query);
+                        }
+                        else
+                        {
+                            queryBuffer = Encoding.UTF8.GetBytes(uri.OriginalString.Substring(uri.OriginalString.IndexOf("?")));
+                        }
+                        webRequest.ContentLength = queryBuffer.Length;
                         using (Stream writer = webRequest.GetRequestStream())
                         {
-                            byte[] queryBuffer = null;
-                            // When the original string is not well formed, the body takes the
-                            // caller's text from '?' onward instead of the Uri's escaped Query.
-                            if (uri.IsWellFormedOriginalString())
-                            {
-                                queryBuffer = Encoding.UTF8.GetBytes(uri.Query);
-                            }
-                            else
-                            {
-                                queryBuffer = Encoding.UTF8.GetBytes(uri.OriginalString.Substring(uri.OriginalString.IndexOf("?")));
-                            }
                             writer.Write(queryBuffer, 0, queryBuffer.Length);
                         }
                     }
@@ -605,7 +608,7 @@ namespace oz.dm.meta
             // Pruning keeps at most XMLStoreLogMaxCount files whose names start with the base
             // name. Names sort by the timestamp that follows the base name, so the first ones are
             // deleted. For example, 12 files with a maximum of 10 lose the first 2.
-            if (OZLogManager.XMLStoreLogMaxCount > 0)
+            if (OZLogManager.XMLStoreLogMaxCount > 0 && !OZString.IsNullOrEmpty(m_logFileName))
             {
                 string[] dirFiles = Directory.GetFiles(OZLogManager.XMLStoreLogLocation, m_logFileName + "*");
                 int delFileCount = dirFiles.Length - OZLogManager.XMLStoreLogMaxCount;
@@ -633,16 +636,15 @@ namespace oz.dm.meta
         }
 
         /// <summary>
-        /// The handler is built once from the first source. Later calls ignore the argument and
-        /// return the parse of that first source.
+        /// The handler is built once and parses the given source on every call.
         /// </summary>
         private string getValueDynamically(string source)
         {
             if (m_parser == null)
             {
                 m_parser = new ParameterHandler(Name);
-                m_parser.Setup(this.DataModule, source);
             }
+            m_parser.Setup(this.DataModule, source);
             return m_parser.GetParsedString();
         }
 
