@@ -362,6 +362,7 @@ namespace oz.dm.mid
 
 				byte[] buffer = null;
 				bool pooled = false;
+				bool prefixWritten = false;
 				try
 				{
 					try
@@ -383,6 +384,7 @@ namespace oz.dm.mid
 
 						// The length prefix precedes the value bytes.
 						out_Renamed.WriteInt(totalLength);
+						prefixWritten = true;
 
 						int position = 0;
 						int count = 0;
@@ -398,12 +400,14 @@ namespace oz.dm.mid
 					}
 					catch (IOException)
 					{
-						// Output IO errors propagate. Any other failure falls back to reading the
-						// whole value by name.
+						// Output IO errors propagate. Any other failure before the length prefix is
+						// written falls back to reading the whole value by name.
 						throw;
 					}
 					catch (Exception)
 					{
+						if (prefixWritten)
+							throw;
 						streamed = false;
 					}
 				}
