@@ -197,6 +197,7 @@ namespace oz.dms
 			if ( args.Name.StartsWith("OZServer.NET.XmlSerializers") )
 				return null;
             
+			lock ( assemblyCache.SyncRoot ) {
 			// already checked
 			if ( assemblyCache.Contains(args.Name) ) 
 				return assemblyCache[args.Name] as Assembly;
@@ -233,6 +234,7 @@ namespace oz.dms
 			}
 
 			return assemblyCache[args.Name] as Assembly;
+			}
 		}
 	}
 }
