@@ -72,14 +72,14 @@ namespace oz.file
         }
 
         /// <summary>
-        /// Writes to the constructor's fileLocation with an empty password, so HasPassword ends up
-        /// false.
+        /// Writes to the constructor's fileLocation with the password given through Password, so
+        /// HasPassword ends up false when none was set.
         /// </summary>
         public Boolean Save()
         {
             using (var temp = OZFile.CreateFile(fileLocation))
             {
-                return Save(temp, String.Empty);
+                return Save(temp, filePassword);
             }
         }
 
