@@ -34,12 +34,11 @@ namespace oz.framework.cp
         private static System.Collections.IDictionary userStrToInt = new System.Collections.Hashtable();
         internal static int RegisterUserID(object session, string userID)
         {
-            // Administrators are registered under the fixed OZUserID.Administrator value instead
-            // of a hash, so clients can recognize them by ID.
+            // Administrators start from the fixed OZUserID.Administrator value instead of a hash,
+            // so clients can recognize them by ID.
             if (zWjZ.Repository2.User.IsAdministrator(session, userID))
             {
-                registerID(userStrToInt, userIntToStr, userID, (int)oz.framework.cp.io.OZUserID.Administrator);
-                return (int)oz.framework.cp.io.OZUserID.Administrator;
+                return registerID(userStrToInt, userIntToStr, userID, (int)oz.framework.cp.io.OZUserID.Administrator);
             }
 
             // Other users start from the string hash. registerID moves the ID on a collision, so
