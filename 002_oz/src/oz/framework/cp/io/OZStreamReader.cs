@@ -71,10 +71,11 @@ namespace oz.framework.cp.io
 		
 			while (position < m_buffer.Length || fill(ref start)) 
 			{
-				// A mismatch resets matching to the delimiter's first character without retesting
-				// the current character against it.
+				// A mismatch restarts matching one character after where the partial match began,
+				// so the mismatching character is retested as a delimiter start.
 				if(this.m_buffer[position++] != this.m_lineDelim[index++]) 
 				{
+					position -= index - 1;
 					index = 0;
 				}
 				if (index >= this.length) 
