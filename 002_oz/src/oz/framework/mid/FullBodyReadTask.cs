@@ -29,7 +29,7 @@ namespace oz.framework.mid
 		
 		/// <summary>
 		/// Reads the records and then exactly BodySize bytes in chunks no larger than the pooled
-		/// buffer. A negative read or any exception marks the client module failed without calling
+		/// buffer. A zero or negative read or any exception marks the client module failed without calling
 		/// close. The buffer is always returned to the pool.
 		/// </summary>
 		internal override void Run()
@@ -56,7 +56,7 @@ namespace oz.framework.mid
 						n = dataStream.Read(buffer, 0, (bodySize - total));
 					}
 
-					if(n < 0)
+					if(n <= 0)
 					{
 						clientDataModule.ThreadFailure();
 						return;
