@@ -158,6 +158,7 @@ namespace oz.framework.mid
 		/// Start to read rawdata storage to transfer the data. Before returning this method, we count up the internal counter by 1
 		/// </summary>
 		/// <param name="stream"></param>
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
 		public void StartRead(Stream stream)
 		{
 			// Streams that are not files, such as memory hits, are ignored. A file must already
@@ -180,6 +181,7 @@ namespace oz.framework.mid
 		/// Finish to read rawdata storage to transfer the data.
 		/// </summary>
 		/// <param name="stream"></param>
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
 		public void FinishRead(Stream stream)
 		{
 			// The path is normalised the same way as in GetCacheData so both find the same
