@@ -340,7 +340,7 @@ namespace oz.framework.repositoryex.adapter
                 switch (type)
                 {
                     case DataType.INTEGER:
-                        strSQL = strSQL + reader.GetValue(i);
+                        strSQL = strSQL + (reader.IsDBNull(i) ? "NULL" : reader.GetValue(i).ToString());
                         break;
                     case DataType.CHAR:
                     case DataType.LONGVARCHAR:
@@ -350,7 +350,7 @@ namespace oz.framework.repositoryex.adapter
                     case DataType.DATE:
                     case DataType.TIME:
                     case DataType.TIMESTAMP:
-                        strSQL = strSQL + CurrentDateTime((DateTime)reader.GetValue(i));
+                        strSQL = strSQL + (reader.IsDBNull(i) ? "NULL" : CurrentDateTime((DateTime)reader.GetValue(i)));
                         break;
                     default:
                         strSQL = strSQL + "'" + EscapeValue(reader.GetValue(i)) + "'";
