@@ -1594,7 +1594,7 @@ namespace oz.framework.svgviewer
                         String s = context.Request.Headers["Accept-Encoding"];
                         var a3 = false;
                         if (s != null && s.IndexOf("gzip") > -1) {
-                            context.Response.AppendHeader("Content-Encoding", "inline");
+                            context.Response.AppendHeader("Content-Encoding", "gzip");
                             a3 = true;
                         }
                         if (a3) {
