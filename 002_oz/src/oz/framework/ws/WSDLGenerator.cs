@@ -50,7 +50,10 @@ namespace oz.framework.ws
 			}
 			// Two callers missing at the same time may both build; for the same url the text is
 			// identical, so the later write changes nothing.
-			wsdlCache[url] = wsdl ;
+			lock ( wsdlCache.SyncRoot )
+			{
+				wsdlCache[url] = wsdl ;
+			}
 			return wsdl ;
 		}
 
