@@ -139,6 +139,8 @@ namespace oz.framework.ws.impl {
 							// list.
 							if(tmp[tmp.Count - 1] is ArrayList) {
 								((ArrayList) tmp[tmp.Count - 1]).Add(new RequestParam());
+							} else {
+								tmp.Add(new RequestParam());
 							}
 
 							break;
@@ -256,6 +258,7 @@ namespace oz.framework.ws.impl {
 								}
 							}
 
+							tmp = null;
 							break;
 						}
 						case "INVALIDSET": {
