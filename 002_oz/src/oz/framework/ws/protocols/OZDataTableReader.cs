@@ -100,6 +100,7 @@ namespace oz.framework.ws.protocols {
 				// Copies exactly length bytes from fieldOffset. The range must lie inside the
 				// value, or Array.Copy throws.
 				Array.Copy(bBuf, fieldOffset, buffer, (long) bufferoffset, (long) length);
+				return length;
 			}
 			return 0;
 		}
