@@ -223,7 +223,7 @@ namespace oz.platform.hm
 
         /// <summary>
         /// Returns true when the manager has no info for the alias but some property key starts
-        /// with it. If the lookup throws, it returns true when such a key exists, and false
+        /// with it and a dot. If the lookup throws, it returns true when such a key exists, and false
         /// otherwise.
         /// </summary>
         internal bool isExitProperties(string _aliasName)
@@ -237,7 +237,7 @@ namespace oz.platform.hm
                 {
                     foreach (string key in OZCollection.ToStringArray(Properties.Keys))
                     {
-                        if (key.StartsWith(_aliasName))
+                        if (key.StartsWith(_aliasName + "."))
                         {
                             return true;
                         }
@@ -248,7 +248,7 @@ namespace oz.platform.hm
             {
                 foreach (string key in OZCollection.ToStringArray(Properties.Keys))
                 {
-                    if (key.StartsWith(_aliasName))
+                    if (key.StartsWith(_aliasName + "."))
                     {
                         return true;
                     }
@@ -288,7 +288,7 @@ namespace oz.platform.hm
             // The keys are copied to an array first so entries can be removed during the loop.
             foreach (string key in OZCollection.ToStringArray(Properties.Keys))
             {
-                if (key.StartsWith(aliasName))
+                if (key.StartsWith(aliasName + "."))
                 {
                     Properties.Remove(key);
                 }
@@ -311,7 +311,7 @@ namespace oz.platform.hm
 
             foreach (string key in OZCollection.ToStringArray(Properties.Keys))
             {
-                if (key.StartsWith(aliasName))
+                if (key.StartsWith(aliasName + "."))
                 {
                     Properties.Remove(key);
                 }
@@ -373,25 +373,30 @@ namespace oz.platform.hm
             //Search, Save동작을 수행 시점이 가깝기에 발생할 수 있는 Case
             // Save 하기 전에 등록되지 않은 Tomcat에 대한 연결 설정이 남아있도록 조정
             string[] _allPropKey = OZCollection.ToStringArray(Properties.Keys);
-            // Applies only when Properties has more than one key. It takes the alias of the first
-            // key. If the manager has no info for that alias, its stored settings are written as
-            // well, so they survive a save.
+            // Applies only when Properties has more than one key. It takes the alias of each
+            // key. If the manager has no info for an alias, its stored settings are written once
+            // as well, so they survive a save.
             if (_allPropKey != null && _allPropKey.Length > 1)
             {
-                string _lastPropKey = _allPropKey[0].Split('.')[0];
-
-                if (s_schedulerManager.GetSchedulerInfo(_lastPropKey, true) == null)
+                Hashtable _written = new Hashtable();
+                foreach (string _propKey in _allPropKey)
                 {
-                    string _ip = Properties[_lastPropKey + "." + "html5manager_ip"];
-                    string _port = Properties[_lastPropKey + "." + "html5manager_port"];
-                    string _servURL = Properties[_lastPropKey + "." + "serverURL"];
-                    string _active = Properties[_lastPropKey + "." + "active"];
+                    string _lastPropKey = _propKey.Split('.')[0];
 
-                    _w.WriteLine(_lastPropKey + "." + "html5manager_ip" + "=" + _ip);
-                    _w.WriteLine(_lastPropKey + "." + "html5manager_port" + "=" + _port);
-                    _w.WriteLine(_lastPropKey + "." + "serverURL" + "=" + _servURL);
-                    _w.WriteLine(_lastPropKey + "." + "active" + "=" + _active);
-                    _w.WriteLine();
+                    if (!_written.ContainsKey(_lastPropKey) && s_schedulerManager.GetSchedulerInfo(_lastPropKey, true) == null)
+                    {
+                        _written[_lastPropKey] = true;
+                        string _ip = Properties[_lastPropKey + "." + "html5manager_ip"];
+                        string _port = Properties[_lastPropKey + "." + "html5manager_port"];
+                        string _servURL = Properties[_lastPropKey + "." + "serverURL"];
+                        string _active = Properties[_lastPropKey + "." + "active"];
+
+                        _w.WriteLine(_lastPropKey + "." + "html5manager_ip" + "=" + _ip);
+                        _w.WriteLine(_lastPropKey + "." + "html5manager_port" + "=" + _port);
+                        _w.WriteLine(_lastPropKey + "." + "serverURL" + "=" + _servURL);
+                        _w.WriteLine(_lastPropKey + "." + "active" + "=" + _active);
+                        _w.WriteLine();
+                    }
                 }
             }
             _w.WriteLine("###    End.");
