@@ -267,7 +267,7 @@ namespace oz.scheduler.cp.message
 					    out_Renamed.WriteString(TokenID);
 					try
 					{
-						ozout = new System.IO.FileStream(_exportFileName, System.IO.FileMode.Create, System.IO.FileAccess.ReadWrite, System.IO.FileShare.ReadWrite);
+						ozout = new System.IO.FileStream(_exportFileName, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite);
 						out_Renamed.WriteLong(ozout.Length);
 						StreamUtil.Write(m_ozin, out_Renamed);
 					}
@@ -300,7 +300,7 @@ namespace oz.scheduler.cp.message
 					    out_Renamed.WriteString(TokenID);
 					try
 					{
-						ozout = new System.IO.FileStream(_exportFileName, System.IO.FileMode.Create, System.IO.FileAccess.ReadWrite, System.IO.FileShare.ReadWrite);
+						ozout = new System.IO.FileStream(_exportFileName, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite);
 						out_Renamed.WriteLong(ozout.Length);
 						StreamUtil.Write(m_ozin, out_Renamed);
 					}
@@ -333,7 +333,7 @@ namespace oz.scheduler.cp.message
 					    out_Renamed.WriteString(TokenID);
 					try
 					{
-						ozout = new System.IO.FileStream(_exportFileName, System.IO.FileMode.Create, System.IO.FileAccess.ReadWrite, System.IO.FileShare.ReadWrite);
+						ozout = new System.IO.FileStream(_exportFileName, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite);
 						log.Debug(_exportFileName);
 						out_Renamed.WriteLong(ozout.Length); 
 						StreamUtil.Write(m_ozin, out_Renamed);
@@ -367,7 +367,7 @@ namespace oz.scheduler.cp.message
 					    out_Renamed.WriteString(TokenID);
 					try
 					{
-						ozout = new System.IO.FileStream(_exportFileName, System.IO.FileMode.Create, System.IO.FileAccess.ReadWrite, System.IO.FileShare.ReadWrite);
+						ozout = new System.IO.FileStream(_exportFileName, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite);
 						log.Debug(_exportFileName);
 						out_Renamed.WriteLong(ozout.Length);
 						StreamUtil.Write(m_ozin, out_Renamed);
@@ -393,7 +393,7 @@ namespace oz.scheduler.cp.message
 					    out_Renamed.WriteString(TokenID);
 					try
 					{
-						ozout = new System.IO.FileStream(_exportFileName, System.IO.FileMode.Create, System.IO.FileAccess.ReadWrite, System.IO.FileShare.ReadWrite);
+						ozout = new System.IO.FileStream(_exportFileName, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite);
 						log.Debug(_exportFileName);
 						out_Renamed.WriteLong(ozout.Length); 
 						StreamUtil.Write(m_ozin, out_Renamed);
@@ -427,7 +427,7 @@ namespace oz.scheduler.cp.message
 					    out_Renamed.WriteString(TokenID);
 					try
 					{
-						ozout = new System.IO.FileStream(_exportFileName, System.IO.FileMode.Create, System.IO.FileAccess.ReadWrite, System.IO.FileShare.ReadWrite);
+						ozout = new System.IO.FileStream(_exportFileName, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite);
 						log.Debug(_exportFileName);
 						out_Renamed.WriteLong(ozout.Length);
 						StreamUtil.Write(m_ozin, out_Renamed);
