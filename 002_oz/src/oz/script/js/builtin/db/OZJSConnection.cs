@@ -75,6 +75,11 @@ namespace oz.script.js.builtin.db
 				{
 					m_ozcon.Transaction = autoCommit ? null : m_ozcon.Connection.BeginTransaction();
 				}
+				else if(autoCommit)
+				{
+					m_ozcon.Transaction.Commit();
+					m_ozcon.Transaction = null;
+				}
 			}
 			else
 			{
@@ -127,6 +132,9 @@ namespace oz.script.js.builtin.db
 			if(m_ozcon != null && m_ozcon.Connection != null) 
 			{
 				IDbCommand cmd = OZData.CreateCommand(m_ozcon.Connection, m_querytimeout);
+				// Without auto-commit, the first statement after a Commit or Rollback starts the next transaction.
+				if ( !m_autoCommit && m_ozcon.Transaction == null )
+					m_ozcon.Transaction = m_ozcon.Connection.BeginTransaction();
 				if ( m_ozcon.Transaction != null ) 
 				{
 					cmd.Connection = m_ozcon.Connection;
@@ -179,6 +187,9 @@ namespace oz.script.js.builtin.db
 			if(m_ozcon != null && m_ozcon.Connection != null) 
 			{
 				IDbCommand cmd = OZData.CreateCommand(m_ozcon.Connection, m_querytimeout);
+				// Without auto-commit, the first statement after a Commit or Rollback starts the next transaction.
+				if ( !m_autoCommit && m_ozcon.Transaction == null )
+					m_ozcon.Transaction = m_ozcon.Connection.BeginTransaction();
 				if ( m_ozcon.Transaction != null ) 
 				{
 					cmd.Connection = m_ozcon.Connection;
