@@ -70,11 +70,11 @@ namespace oz.script.js.builtin.repository
 				bool result = true;
 				if (ip.ToLower().StartsWith("http"))
 				{
-					result = LoginToServer(ip, (string)port, user, (bool)password);
+					result = LoginToServer(ip, (string)port, user, !zchZ.IsNull(password) && (bool)password);
 				}
 				else
 				{
-					_repository = new zQgZ(ip, (int)port, user, (string)password, (bool)useUSL);
+					_repository = new zQgZ(ip, (int)port, user, (string)password, !zchZ.IsNull(useUSL) && (bool)useUSL);
 					_repository.Login();
 				}
 				
@@ -457,7 +457,7 @@ namespace oz.script.js.builtin.repository
 			{
 				string[] filePaths;
 				OZBinary[] binaries;
-				if (!checkLength(itemDatas, itemIDs, keepCheckout)) return false;
+				if (!(zchZ.IsNull(keepCheckout) ? checkLength(itemDatas, itemIDs) : checkLength(itemDatas, itemIDs, keepCheckout))) return false;
 				
 				extract(itemDatas, out filePaths, out binaries);
 				return upload(
