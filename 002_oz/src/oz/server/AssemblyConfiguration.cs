@@ -270,7 +270,7 @@ namespace oz.server
         /// Static, so the cache is shared by every instance and by both lookup paths. A missing key
         /// reads as null, which the lookups treat as "not cached".
         /// </summary>
-        private static IDictionary classCache = new Hashtable();
+        private static IDictionary classCache = Hashtable.Synchronized(new Hashtable());
         /// <summary>
         /// parameters are passed to the constructor, and the class name match is case-sensitive. A
         /// cached assembly that returns null is cleared before all loaded assemblies are scanned.
