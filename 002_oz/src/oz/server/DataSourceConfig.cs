@@ -75,7 +75,7 @@ namespace oz.server
 
             foreach (StringDictionaryEntry entry in attrs)
             {
-                sb.Append("[").Append(entry.Key).Append("=").Append(entry.Value).Append("]");
+                sb.Append("[").Append(entry.Key).Append("]");
             }
             this.log.Info(sb.ToString());
         }
