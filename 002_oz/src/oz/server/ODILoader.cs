@@ -76,8 +76,10 @@ namespace oz.server
 			Stack									stack = new Stack();
 			OZDataModule							dm    = null;
 
-			while(reader.Read())
+			bool									skipped = false;
+			while(skipped || reader.Read())
 			{
+				skipped = false;
 				// Element.
 				if(XmlNodeType.Element == reader.NodeType)
 				{
@@ -100,6 +102,7 @@ namespace oz.server
 							// Designer, mapping and transaction-set sections are skipped with all
 							// their children.
 							reader.Skip();
+							skipped = true;
 							continue;
 						}
 						throw new OZCPException(OZErrorCode.COMMON_PROTOCOL_UNKNOWN_SERVICE, 
