@@ -243,11 +243,26 @@ namespace oz.server
                 {
                     if (m_restart)
                     {
-                        end();
+                        try
+                        {
+                            end();
 
-                        initializeResources();
+                            initializeResources();
 
-                        OZServerContext.Service = this;
+                            OZServerContext.Service = this;
+                        }
+                        catch (Exception ex)
+                        {
+                            m_readyToService = false;
+                            m_errorMessage = ex.Message;
+                            // Stop may already have cleared the listener.
+                            TcpListener listener = m_listener;
+                            if (listener != null)
+                            {
+                                listener.Stop();
+                            }
+                            return;
+                        }
 
                         m_restart = false;
                     }
@@ -387,15 +402,15 @@ namespace oz.server
         }
 
         /// <summary>
-        /// These are shared by all export threads. PreviewRun reads them on its own thread after
-        /// starting, so a later call overwrites what an earlier, still-starting export will read.
+        /// _OZDPATH is shared. The others are per thread: each export thread sets its own copies
+        /// before PreviewRun reads them, so a later call does not change an earlier export.
         /// </summary>
         private static string _OZDPATH;
-        private static string _param;
-        private static string _paramSep;
-        private static string _previewType;
-        private static string _tempPath;
-        private static bool _isIE;
+        [ThreadStatic] private static string _param;
+        [ThreadStatic] private static string _paramSep;
+        [ThreadStatic] private static string _previewType;
+        [ThreadStatic] private static string _tempPath;
+        [ThreadStatic] private static bool _isIE;
 
         public static void setExportBindingPreview(string param, string paramSep, string previewType, string tempPath, bool isIE)
         {
@@ -415,7 +430,15 @@ namespace oz.server
             // throws for the second one.
             string threadID = OZSystem.CurrentTimeInMillis + "";
 
-            Thread t = new Thread(new ThreadStart(PreviewRun));
+            Thread t = new Thread(new ThreadStart(delegate()
+            {
+                _param = param;
+                _paramSep = paramSep;
+                _previewType = previewType;
+                _tempPath = tempPath;
+                _isIE = isIE;
+                PreviewRun();
+            }));
             t.Name = threadID;
             t.Start();
 
