@@ -47,8 +47,6 @@ namespace oz.uds.dr
 			m_data = data;
 			m_rowIndex = -1;
 			m_dataAmount = (data == null) ? 0 : data.Count;
-			if (m_dataAmount == 0)
-				return;
 
 			m_fieldIndexes = new Hashtable(fieldNames.Count);
 			// Filled from the last index down, so with duplicate field names the lowest index
@@ -127,7 +125,11 @@ namespace oz.uds.dr
 				if (buffer == null)
 					return bytes.Length;
 
-				Array.Copy(bytes, fieldOffset, buffer, (long)bufferoffset, (long)length);
+				if (fieldOffset >= bytes.Length)
+					return 0;
+				long count = Math.Min((long)length, bytes.Length - fieldOffset);
+				Array.Copy(bytes, fieldOffset, buffer, (long)bufferoffset, count);
+				return count;
 			}
 
 			return 0;
