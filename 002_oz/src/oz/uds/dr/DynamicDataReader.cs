@@ -31,7 +31,7 @@ namespace oz.uds.dr
 		{
 			m_reader=reader;
 			m_schemaTable=reader.GetSchemaTable();
-			// With zero columns, Read throws DivideByZeroException.
+			// With zero columns, Read returns false.
 			m_columnCount=m_schemaTable.Rows.Count;
 		}
 
@@ -51,7 +51,7 @@ namespace oz.uds.dr
 		{
 			// The source advances only when m_index is a multiple of the column count, at the
 			// start of each source row.
-			if  (m_index % m_columnCount == 0 && m_reader.Read()==false)
+			if  (m_columnCount == 0 || (m_index % m_columnCount == 0 && m_reader.Read()==false))
 				return false;
 			m_index++;
 			return true;
