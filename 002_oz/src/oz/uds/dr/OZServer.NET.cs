@@ -268,7 +268,7 @@ class ProcedureDataReader : oz.framework.db.DataReader
 		{
 			if (oz.util.OZString.IsNullOrEmpty(this.m_targetName))
 			{
-				if (this.m_returnOrder != null && this.m_targetName == (string)this.m_returnOrder.Peek())
+				if (this.m_returnOrder != null && this.m_returnOrder.Count > 0 && name == (string)this.m_returnOrder.Peek())
 				{
 					this.m_returnOrder.Dequeue();
 					return this.m_returnedValue;
@@ -1170,8 +1170,8 @@ namespace oz.script.js
 				}
 				// Overloads are tried in chain order, and the first with the same argument count
 				// whose arguments fit is invoked. An argument fits when it is null or when its
-				// runtime type is the parameter type or a base of it, because IsAssignableFrom is
-				// called on the argument's type.
+				// runtime type can be assigned to the parameter type, because IsAssignableFrom is
+				// called on the parameter's type.
 				while (true)
 				{
 					ParameterInfo[] methodParameters = jSWrapperMethodInfo.GetParameters();
@@ -1181,7 +1181,7 @@ namespace oz.script.js
 						for (int i = 0; i < parameters.Length; i++)
 						{
 							object parameter = parameters[i];
-							if (parameter != null && !parameter.GetType().IsAssignableFrom(methodParameters[i].ParameterType))
+							if (parameter != null && !methodParameters[i].ParameterType.IsAssignableFrom(parameter.GetType()))
 							{
 								matched = false;
 								break;
