@@ -19,11 +19,11 @@ namespace oz.util.json.java.lang
 		private float value;
 
 		/// <summary>
-		/// Convert uses the current culture, as in Double.
+		/// Convert uses the invariant culture.
 		/// </summary>
 		public static string toString(float f)
 		{
-			return System.Convert.ToString(f);
+			return System.Convert.ToString(f, System.Globalization.CultureInfo.InvariantCulture);
 		}
 
 		/// <summary>
@@ -31,12 +31,12 @@ namespace oz.util.json.java.lang
 		/// </summary>
 		public static Float valueOf(string s)
 		{
-			return new Float(System.Convert.ToDouble(s));
+			return new Float(System.Convert.ToDouble(s, System.Globalization.CultureInfo.InvariantCulture));
 		}
 
 		public static float parseFloat(string s)
 		{
-			return (float)System.Convert.ToDouble(s);
+			return (float)System.Convert.ToDouble(s, System.Globalization.CultureInfo.InvariantCulture);
 		}
 
 		public static bool isNaN(float v)
@@ -75,7 +75,7 @@ namespace oz.util.json.java.lang
 
 		public override string toString()
 		{
-			return System.Convert.ToString(value);
+			return System.Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
 		}
 
 		public override byte byteValue()
