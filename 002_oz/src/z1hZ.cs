@@ -349,6 +349,7 @@ internal class z1hZ : zjhZ
 											this.xyOQ.x4PQ.Push(this.xyOQ.xKPQ[indexFromField6]);
 											return;
 										}
+										throw new zsjZ(this.xANQ, x1dQ, 3, "unknown argument name: '" + this.xpQ + "'");
 									}
 								}
 							}
