@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Data;
+using System.Globalization;
 using System.Text;
 
 using oz.util;
@@ -133,6 +134,7 @@ internal class zEfZ {
             }
         } catch ( Exception e ) {
             logger.Error ( "Failed to commit; ", e );
+            throw new zyfZ ( "Failed to commit; " + e.Message );
         } finally {
             cmd = null;
         }
@@ -519,11 +521,11 @@ internal class zEfZ {
                 isNewWhole = true;
             } else {
                 isNewWhole = false;
-                if ( double.Parse ( oldVersion.Substring ( 0, 3 ) ) < 5.1 ) {
+                if ( double.Parse ( oldVersion.Substring ( 0, 3 ), CultureInfo.InvariantCulture ) < 5.1 ) {
                     isNewChkOutCmt = true;
                 }
                 // v5.2에 추가된 필드
-		if ( double.Parse ( oldVersion.Substring ( 0, 3 ) ) < 5.2 ) {
+		if ( double.Parse ( oldVersion.Substring ( 0, 3 ), CultureInfo.InvariantCulture ) < 5.2 ) {
 		    hasAssignedAdministrator = true;
 		}
             }
@@ -939,7 +941,7 @@ internal class zEfZ {
         
         string query = 
            "INSERT INTO " + tableSchema[0] + " ( " + field.ToString () + ")" + 
-           "   SELECT " + field.ToString () + " FROM " + tableSchema[0] + " WHERE org = 1 " + where;
+           "   SELECT " + nvpair.ToString () + " FROM " + tableSchema[0] + " WHERE org = 1 " + where;
         return this.Update ( cmd, query );
     }
 
@@ -1214,7 +1216,7 @@ internal class zEfZ {
         if ( val == null ) {
             throw new zyfZ ( "Can't find record whose id is " + parentID );
         }
-        int newParentRight = (int)val;
+        int newParentRight = Convert.ToInt32 ( val );
         
         query = "UPDATE " + table + "   SET lft = lft + " + (right - left + 1) + " WHERE lft > " + (newParentRight) + 
                 "   AND rgt >= " + (newParentRight);
