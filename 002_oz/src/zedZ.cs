@@ -713,12 +713,20 @@ internal class ReportExporter
 		if(OZString.StartsWith(location, Uri.UriSchemeHttp, true))
 		{
 			// HTTPでの取得
-			zskZ.Transfer(WebRequest.Create(location).GetResponse().GetResponseStream(), @out);
+			using(WebResponse response = WebRequest.Create(location).GetResponse())
+			using(Stream input = response.GetResponseStream())
+			{
+				zskZ.Transfer(input, @out);
+			}
 		}
 		else if(OZString.StartsWith(location, Uri.UriSchemeHttps, true))
 		{
 			// HTTPSでの取得
-			zskZ.Transfer(WebRequest.Create(location).GetResponse().GetResponseStream(), @out);
+			using(WebResponse response = WebRequest.Create(location).GetResponse())
+			using(Stream input = response.GetResponseStream())
+			{
+				zskZ.Transfer(input, @out);
+			}
 		}
 		else if(OZString.StartsWith(location, "ozp://", true))
 		{
