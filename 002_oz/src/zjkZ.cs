@@ -63,9 +63,9 @@ public class zjkZ
             nr.lpRemoteName = networkPath;
             nr.lpProvider = null;
 
-            WNetUseConnection(IntPtr.Zero, ref nr, networkPassword, networkUser, connectFlags, sb, ref capacity, out resultFlags);
+            int result = WNetUseConnection(IntPtr.Zero, ref nr, networkPassword, networkUser, connectFlags, sb, ref capacity, out resultFlags);
 
-            isok = true;
+            isok = result == 0;
         }
         return isok;
     }
