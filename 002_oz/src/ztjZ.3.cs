@@ -117,7 +117,7 @@ internal partial class ztjZ {
      if (!xQPQ) {
       throw new zqjZ("setuserattr() can be called only in Shape components(Labels, Bands...).", t);
      }
-     node.xghQ = literal.xuVQ.Substring(1, literal.xuVQ.Length-2-1);
+     node.xghQ = literal.xuVQ.Substring(1, literal.xuVQ.Length-2);
       node.xANQ = t.xoVQ;
       node.x1dQ = t.xpVQ;
       node.xBQ = t.xBQ;
@@ -158,7 +158,7 @@ internal partial class ztjZ {
      if (!xQPQ) {
       throw new zqjZ("setusercompattr() can be called only in Shape components(Labels, Bands...).", t);
      }
-     node.xghQ = literal.xuVQ.Substring(1, literal.xuVQ.Length-2-1);
+     node.xghQ = literal.xuVQ.Substring(1, literal.xuVQ.Length-2);
       node.xANQ = t.xoVQ;
       node.x1dQ = t.xpVQ;
       node.xBQ = t.xBQ;
