@@ -392,7 +392,7 @@ internal abstract class zwbZ : IDisposable
         int bodySize = calculateApplicationRecords(@out);
         @out.WriteInt(bodySize);
 
-        if (INFINITE == this.bodySize)
+        if (INFINITE != this.bodySize)
         {
             if (this.bodySize != bodySize)
             {
