@@ -95,7 +95,7 @@ namespace com.jaltalin.db
 		public void GetTableInfo(IDbConnection conn, string encoding, string decoding, bool crossReference, string schema, OZTableInfo tableInfo)
 		{
 			// "first 1" is the Informix way to limit the read to one row.
-			Utility.ExtractTableSchema(conn, "SELECT first 1 * FROM " + tableInfo.Name, tableInfo);
+			Utility.ExtractTableSchema(conn, "SELECT first 1 * FROM " + ((schema != null && schema.Trim().Length > 0) ? "'" + schema.Trim() + "'." : string.Empty) + tableInfo.Name, tableInfo);
 		}
 
 		#endregion
