@@ -138,16 +138,19 @@ internal sealed class zNgZ : zJgZ
                             case "OZPARAMS":
                                 ParamList = new ArrayList();
                                 break;
-                            // Under OZPARAMS only the first PARAM creates an entry, and later ones
-                            // reuse it. The closing PARAM copies the current name and value out
-                            // before the next PARAM overwrites them. Inside MASTERPARAMETER each
-                            // PARAM appends a new entry to that group.
+                            // Under OZPARAMS each PARAM creates an entry; the closing PARAM copies
+                            // the names and values out. Inside MASTERPARAMETER each PARAM appends
+                            // a new entry to that group.
                             case "PARAM":
                                 if (ParamList.Count != 0)
                                 {
                                     if (ParamList[ParamList.Count - 1] is ArrayList)
                                     {
                                         ((ArrayList)ParamList[ParamList.Count - 1]).Add(new zugZ());
+                                    }
+                                    else
+                                    {
+                                        ParamList.Add(new zugZ());
                                     }
                                 }
                                 else
@@ -628,6 +631,7 @@ internal sealed class zNgZ : zJgZ
             ArrayList sets = new ArrayList();
             for (int i = 0; i < deSets.Length; i++)
             {
+                isExposeAllField = true;
                 for (int j = 0; j < dataF.Length; j++)
                 {
                     if (OZString.EqualsIgnoreCase(dataF[j].Name, deSets[i]))
