@@ -2268,8 +2268,8 @@ namespace oz.framework.svgviewer
 
         /// <summary>
         /// Reads the whole body as UTF-8, which consumes the request input stream. If the body
-        /// parses as a form with a non-empty q, q is used, and the result is then URL-decoded with
-        /// UTF-8. A body of "q=%7B%7D" gives "{}".
+        /// parses as a form with a non-empty q, the decoded q is used; otherwise the body is
+        /// URL-decoded with UTF-8. A body of "q=%7B%7D" gives "{}".
         /// </summary>
         private String GetBody(HttpContext context, String command)
         {
@@ -2285,7 +2285,7 @@ namespace oz.framework.svgviewer
             if (!OZString.IsNullOrEmpty(nameValueCollection["q"])) {
                 text = nameValueCollection["q"];
             }
-            if (!OZString.IsNullOrEmpty(text)) {
+            else if (!OZString.IsNullOrEmpty(text)) {
                 text = HttpUtility.UrlDecode(text, Encoding.UTF8);
             }
             SVGViewrService.Log.Debug(command + " post : " + text);
@@ -2450,7 +2450,8 @@ namespace oz.framework.svgviewer
                     foreach (String key in dbConns.Keys) {
                         stringWriter.Write("," + key + "[" + (int)dbConns[key] + "]");
                     }
-                    this.dbConns = stringWriter.ToString().Substring(1);
+                    String text = stringWriter.ToString();
+                    this.dbConns = (text.Length > 0) ? text.Substring(1) : String.Empty;
                 }
             }
         }
