@@ -31,6 +31,7 @@ namespace oz.script.js.builtin.db
 		
 		//在函数调用的过程中重复的创建VsaEngine需要紧张大量的时间，所以缓存下对象
 		static VsaEngine Engine = VsaEngine.CreateEngine();
+		static readonly object EngineLock = new object();
 
 		#endregion
 
@@ -448,7 +449,10 @@ namespace oz.script.js.builtin.db
 			// Keys pass through EscapeValue because this text is run as script, and an unescaped
 			// quote or line break would end the string literal. The cast throws if the evaluated
 			// result is not an object.
-			return (JSObject)Eval.JScriptEvaluate(builder.ToString(), Engine);
+			lock (EngineLock)
+			{
+				return (JSObject)Eval.JScriptEvaluate(builder.ToString(), Engine);
+			}
 		}
 
 		
