@@ -16,22 +16,21 @@ namespace oz.util.json.java.lang
 		private double value;
 
 		/// <summary>
-		/// Convert uses the current culture, so under a comma-decimal culture 1.5 is written and
-		/// read as "1,5".
+		/// Convert uses the invariant culture.
 		/// </summary>
 		public static string toString(double d)
 		{
-			return System.Convert.ToString(d);
+			return System.Convert.ToString(d, System.Globalization.CultureInfo.InvariantCulture);
 		}
 
 		public static Double valueOf(string s)
 		{
-			return new Double(System.Convert.ToDouble(s));
+			return new Double(System.Convert.ToDouble(s, System.Globalization.CultureInfo.InvariantCulture));
 		}
 
 		public static double parseDouble(string s)
 		{
-			return System.Convert.ToDouble(s);
+			return System.Convert.ToDouble(s, System.Globalization.CultureInfo.InvariantCulture);
 		}
 
 		public static bool isNaN(double v)
@@ -65,7 +64,7 @@ namespace oz.util.json.java.lang
 
 		public override string toString()
 		{
-			return System.Convert.ToString(value);
+			return System.Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
 		}
 
 		public override byte byteValue()
