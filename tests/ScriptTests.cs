@@ -227,16 +227,18 @@ namespace tests
                 + Calc("sum", "int i; int t; i = 0; t = 0; while (i < #emp.empno# + 2) { i = i + 1; t = t + i; } setFieldData(t * 10 % 7);")
                 + Calc("year", "setFieldData(getDate(#emp.hired#, \"year\") + dateInterval(parseDate(\"2000-01-01\", \"yyyy-MM-dd\"), #emp.hired#));")
                 + Calc("seen", "global int n; ::n = ::n + 1; setglobal(\"who\", strupper(#emp.ename#)); setFieldData(getglobal(\"who\") + (string)::n);")
+                + Calc("moved", "setFieldData((string)getDate(setDate(#emp.hired#, \"year\", 2010), \"year\") + \" \" + strdouble(0.00001 * #emp.empno#, 1));")
                 + "</OZQUERY></OZDBSTORE>");
             Run(server =>
             {
                 DataModuleTests.Put("sc_calc.odi", odi);
-                List<object[]> rows = DataModuleTests.Rows(DataModuleTests.Fetch(server, "sc_calc.odi", "bonus", "10"), "emp", "label", "grade", "sum", "year", "seen");
+                List<object[]> rows = DataModuleTests.Rows(DataModuleTests.Fetch(server, "sc_calc.odi", "bonus", "10"), "emp", "label", "grade", "sum", "year", "seen", "moved");
                 Assert.Equal(2, rows.Count);
                 // String functions and DataSet.Field reads; if/else; while and arithmetic;
-                // date functions; a declared global kept from row to row and setglobal/getglobal.
-                Assert.Equal("KING-4|high|4|2400|KING1", string.Join("|", rows[0]));
-                Assert.Equal("CLARK-5|low|2|2795|CLARK2", string.Join("|", rows[1]));
+                // date functions; a declared global kept from row to row and setglobal/getglobal;
+                // setDate takes a full year, and strdouble writes small numbers without an exponent.
+                Assert.Equal("KING-4|high|4|2400|KING1|2010 0.00001", string.Join("|", rows[0]));
+                Assert.Equal("CLARK-5|low|2|2795|CLARK2|2010 0.00002", string.Join("|", rows[1]));
             });
         }
 
