@@ -255,7 +255,7 @@ namespace tests
         public void SoapRequestDataModuleReturnsTheRowsOfTheDataModule()
         {
             string request = "<requestDataModule xmlns=\"http://ws.jaltalin.com\"><OZDATA xmlns=\"\"><ODINAME>emp.odi</ODINAME><CATEGORY>/w8</CATEGORY>"
-                + "<OZPARAMS><PARAM><NAME>deptno</NAME><VALUE>10</VALUE></PARAM></OZPARAMS></OZDATA></requestDataModule>";
+                + "<OZPARAMS><PARAM><NAME>deptno</NAME><VALUE>10</VALUE></PARAM><PARAM><NAME>other</NAME><VALUE>0</VALUE></PARAM></OZPARAMS></OZDATA></requestDataModule>";
             XmlDocument reply = Soap(request, "requestDataModule").Xml();
             List<string> rows = new List<string>();
             foreach (XmlNode record in reply.SelectNodes("//*[local-name()='OZDATASET'][*[local-name()='NAME']='emp']//*[local-name()='RECORD']"))
