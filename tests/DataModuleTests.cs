@@ -157,6 +157,13 @@ namespace tests
                 Assert.Equal(12.0, Convert.ToDouble(rows[1][2]));
                 // The null mark reads as null, which the client shows as an empty text.
                 Assert.Equal("", rows[2][1]);
+
+                // A line delimiter of two characters, the first of which also ends a value.
+                Put("csv_lines.odi", Odi("<OZFILESTORE NAME=\"files\"><OZCSVSET NAME=\"items\" FIELDDELIMETER=\",\" LINEDELIMITER=\"|;\">"
+                    + "<OZFILESTATEMENT FILENAME=\"" + TempFile("dm_lines.csv", "id,name|;1,a||;2,b|;") + "\"/>"
+                    + "<DATAFIELD NAME=\"id\" TYPE=\"4\"/><DATAFIELD NAME=\"name\" TYPE=\"12\"/></OZCSVSET></OZFILESTORE>"));
+                rows = Rows(Fetch(server, "csv_lines.odi"), "items", "id", "name");
+                Assert.Equal("1:a|,2:b", string.Join(",", rows.ConvertAll(r => r[0] + ":" + r[1])));
             }
         }
 
