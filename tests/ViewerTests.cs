@@ -73,6 +73,9 @@ namespace tests
                 Assert.Contains("stock page 2 of 2", Text(Call(server.Url + "?getPage" + at, Form("q", "{\"pagenum\":2}"))));
 
                 Assert.Contains("<p>stock page 1 of 2</p>", Text(Call(server.Url + "?getMHTPage" + at, Form("q", "{\"pagenum\":1}"))));
+                Reply packedMht = Call(server.Url + "?getMHTPage" + at, Form("q", "{\"pagenum\":1}"), "gzip");
+                Assert.Equal("gzip", packedMht.Headers["Content-Encoding"]);
+                Assert.Contains("<p>stock page 1 of 2</p>", Encoding.UTF8.GetString(Gunzip(packedMht.Body)));
 
                 Reply pdf = Call(server.Url + "?getPDFPage" + at, Form("q", "{\"pagenum\":2}"));
                 Assert.Equal("application/pdf", pdf.ContentType);
