@@ -138,7 +138,11 @@ namespace tests
                 + "var names = [], ids = [];\n"
                 + "if (!repo.Login('admin', 'admin-secret') || !repo.GetCategoryListInCategory('/', names, ids)) throw repo.GetLastDetailErrorMessage();\n"
                 + "var info = json.GetJSONToString(json.GetJSON('set', { name: This.GetName(), count: names.length }, 'categories', { list: names.join(',') }));\n"
-                + "var st = This.DataStore.GetConnection().PrepareStatement('select empno, ename, @info as info from sc_js where sal > @min order by empno');\n"
+                + "var con = This.DataStore.GetConnection();\n"
+                + "con.SetAutoCommit(false);\n"
+                + "con.CreateStatement().ExecuteUpdate('insert into sc_js values (5, \\'ADAMS\\', 1100)');\n"
+                + "con.SetAutoCommit(true);\n"
+                + "var st = con.PrepareStatement('select empno, ename, @info as info from sc_js where sal > @min order by empno');\n"
                 + "st.SetParameter('info', info);\n"
                 + "st.SetParameter('min', 3000, DataFieldTypeConst.INTEGER);\n"
                 + "return st.ExecuteQuery();");
@@ -153,6 +157,8 @@ namespace tests
                 Assert.Equal(info, rows[1][2]);
                 Assert.Matches("^\\{\"set\":\\{\"name\":\"emp\",\"count\":\"[1-9][0-9]*\"\\},\"categories\":\\{\"list\":\"[^\"]*\"\\}\\}$", info);
                 Assert.Contains(DataModuleTests.Category, info);
+                // Turning auto-commit back on commits what the script wrote without it.
+                Assert.Equal(1L, Convert.ToInt64(Db.PgScalar("select count(*) from sc_js where empno = 5")));
             });
         }
 
