@@ -732,8 +732,9 @@ namespace tests
                     rx.CreateUser("ann", "ann-pw", "reader");
                 }
                 // The script builtin "OZRepository": over the socket, or inside the server process.
+                // A script that leaves the optional USL flag out hands in Missing.
                 oz.script.js.builtin.repository.OZRepositoryAPI script = new oz.script.js.builtin.repository.OZRepositoryAPI();
-                Assert.True(remote ? script.LoginToServer("127.0.0.1", server.Port, BareServer.Admin, server.Password, false) : script.Login(BareServer.Admin, server.Password));
+                Assert.True(remote ? script.LoginToServer("127.0.0.1", server.Port, BareServer.Admin, server.Password, System.Reflection.Missing.Value) : script.Login(BareServer.Admin, server.Password));
                 try
                 {
                     Assert.True(script.IsFileExist("/sales/monthly.ozr"));
