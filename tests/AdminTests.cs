@@ -664,13 +664,18 @@ namespace tests
                 Assert.Empty(Send(client, OZFrameworkConst.GET_EXTERNAL_MODULE_LIST).Dictionary);
                 Assert.Contains("Npgsql.name=Npgsql", File.ReadAllText(assemblies.Path));
 
-                // SVG viewer (HTML5 manager) aliases.
+                // SVG viewer (HTML5 manager) aliases; one name starts with the other.
                 Send(client, OZFrameworkConst.ADD_SVGVIEWER_ALIAS, r => { r.AliasName = "viewer"; r.Properties = Attributes("html5manager_ip", "127.0.0.1", "html5manager_port", "9521", "active", "false"); });
+                Send(client, OZFrameworkConst.ADD_SVGVIEWER_ALIAS, r => { r.AliasName = "viewer2"; r.Properties = Attributes("html5manager_ip", "127.0.0.1", "html5manager_port", "9522", "active", "false"); });
                 Send(client, OZFrameworkConst.MODIFY_SVGVIEWER_ALIAS, r => { r.AliasName = "viewer"; r.ModifiedAliasName = "viewer"; r.Properties = Attributes("html5manager_ip", "127.0.0.1", "html5manager_port", "9600", "active", "false"); });
                 IStringDictionary viewer = (IStringDictionary)Send(client, OZFrameworkConst.GET_SVGVIEWER_ALIAS_LIST).Dictionary["viewer"];
                 Assert.Equal("9600", viewer["html5manager_port"]);
                 Assert.Contains("9600", File.ReadAllText(viewers.Path));
                 Send(client, OZFrameworkConst.REMOVE_SVGVIEWER_ALIAS, r => r.AliasName = "viewer");
+                IDictionary left = Send(client, OZFrameworkConst.GET_SVGVIEWER_ALIAS_LIST).Dictionary;
+                Assert.Equal(new[] { "viewer2" }, left.Keys.Cast<string>().ToArray());
+                Assert.Equal("9522", ((IStringDictionary)left["viewer2"])["html5manager_port"]);
+                Send(client, OZFrameworkConst.REMOVE_SVGVIEWER_ALIAS, r => r.AliasName = "viewer2");
                 Assert.Empty(Send(client, OZFrameworkConst.GET_SVGVIEWER_ALIAS_LIST).Dictionary);
             }
         }
