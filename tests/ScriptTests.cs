@@ -138,7 +138,11 @@ namespace tests
                 + "var names = [], ids = [];\n"
                 + "if (!repo.Login('admin', 'admin-secret') || !repo.GetCategoryListInCategory('/', names, ids)) throw repo.GetLastDetailErrorMessage();\n"
                 + "var info = json.GetJSONToString(json.GetJSON('set', { name: This.GetName(), count: names.length }, 'categories', { list: names.join(',') }));\n"
-                + "var st = This.DataStore.GetConnection().PrepareStatement('select empno, ename, @info as info from sc_js where sal > @min order by empno');\n"
+                + "var con = This.DataStore.GetConnection();\n"
+                + "con.SetAutoCommit(false);\n"
+                + "con.CreateStatement().ExecuteUpdate('insert into sc_js values (5, \\'ADAMS\\', 1100)');\n"
+                + "con.SetAutoCommit(true);\n"
+                + "var st = con.PrepareStatement('select empno, ename, @info as info from sc_js where sal > @min order by empno');\n"
                 + "st.SetParameter('info', info);\n"
                 + "st.SetParameter('min', 3000, DataFieldTypeConst.INTEGER);\n"
                 + "return st.ExecuteQuery();");
@@ -153,6 +157,8 @@ namespace tests
                 Assert.Equal(info, rows[1][2]);
                 Assert.Matches("^\\{\"set\":\\{\"name\":\"emp\",\"count\":\"[1-9][0-9]*\"\\},\"categories\":\\{\"list\":\"[^\"]*\"\\}\\}$", info);
                 Assert.Contains(DataModuleTests.Category, info);
+                // Turning auto-commit back on commits what the script wrote without it.
+                Assert.Equal(1L, Convert.ToInt64(Db.PgScalar("select count(*) from sc_js where empno = 5")));
             });
         }
 
@@ -227,16 +233,18 @@ namespace tests
                 + Calc("sum", "int i; int t; i = 0; t = 0; while (i < #emp.empno# + 2) { i = i + 1; t = t + i; } setFieldData(t * 10 % 7);")
                 + Calc("year", "setFieldData(getDate(#emp.hired#, \"year\") + dateInterval(parseDate(\"2000-01-01\", \"yyyy-MM-dd\"), #emp.hired#));")
                 + Calc("seen", "global int n; ::n = ::n + 1; setglobal(\"who\", strupper(#emp.ename#)); setFieldData(getglobal(\"who\") + (string)::n);")
+                + Calc("moved", "setFieldData((string)getDate(setDate(#emp.hired#, \"year\", 2010), \"year\") + \" \" + strdouble(0.00001 * #emp.empno#, 1));")
                 + "</OZQUERY></OZDBSTORE>");
             Run(server =>
             {
                 DataModuleTests.Put("sc_calc.odi", odi);
-                List<object[]> rows = DataModuleTests.Rows(DataModuleTests.Fetch(server, "sc_calc.odi", "bonus", "10"), "emp", "label", "grade", "sum", "year", "seen");
+                List<object[]> rows = DataModuleTests.Rows(DataModuleTests.Fetch(server, "sc_calc.odi", "bonus", "10"), "emp", "label", "grade", "sum", "year", "seen", "moved");
                 Assert.Equal(2, rows.Count);
                 // String functions and DataSet.Field reads; if/else; while and arithmetic;
-                // date functions; a declared global kept from row to row and setglobal/getglobal.
-                Assert.Equal("KING-4|high|4|2400|KING1", string.Join("|", rows[0]));
-                Assert.Equal("CLARK-5|low|2|2795|CLARK2", string.Join("|", rows[1]));
+                // date functions; a declared global kept from row to row and setglobal/getglobal;
+                // setDate takes a full year, and strdouble writes small numbers without an exponent.
+                Assert.Equal("KING-4|high|4|2400|KING1|2010 0.00001", string.Join("|", rows[0]));
+                Assert.Equal("CLARK-5|low|2|2795|CLARK2|2010 0.00002", string.Join("|", rows[1]));
             });
         }
 
