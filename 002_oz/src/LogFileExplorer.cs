@@ -6,7 +6,7 @@ using oz.framework.log;
 using zWeZ = OZFileTimeComparer;
 using zLjZ = LogManagerException;
 using zskZ = IOUtil;
-using zWdZ = ICSharpCode.SharpZipLib.GZip.GZipOutputStream;
+using ICSharpCode.SharpZipLib.GZip;
 
 /// <summary>
 /// Serves the monitor log and its rolled-over siblings, which sit in the same directory and start
@@ -142,7 +142,7 @@ public class LogFileExplorer
 			MemoryStream output = new MemoryStream();
 			try
 			{
-				zWdZ compressor = new zWdZ(output);
+				GZipOutputStream compressor = new GZipOutputStream(output);
 				zskZ.Transfer(input, compressor);
 				compressor.Finish();
 			}

@@ -22,7 +22,7 @@ using z1bZ = oz.server.ODILoader;
 using zskZ = IOUtil;
 using OZRepositoryException = RepositoryException;
 using zSfZ = IOZServerSessionFactory;
-using zWdZ = ICSharpCode.SharpZipLib.GZip.GZipOutputStream;
+using ICSharpCode.SharpZipLib.GZip;
 
 internal  class zKfZ:zRjZ
 {
@@ -905,7 +905,7 @@ internal  class zKfZ:zRjZ
                   Byte[] Data = tempOS.ToArray();
 
                   MemoryStream zout = new MemoryStream();
-                  zWdZ imi = new zWdZ(zout);
+                  GZipOutputStream imi = new GZipOutputStream(zout);
                   imi.Write(Data, 0, Data.Length);
                   imi.Finish();
                   imi.Close();
