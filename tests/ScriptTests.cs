@@ -8,7 +8,7 @@ using Xunit;
 namespace tests
 {
     /// <summary>
-    /// Scripting: the OZ script of data modules and report components (parser ztjZ) and the
+    /// Scripting: the OZ script of data modules and report components (parser ScriptParser) and the
     /// server-side JavaScript of data modules (on the Jint stand-in for JScript), run by the bare
     /// server and asked for by the repo's own client classes.
     /// </summary>

@@ -1,4 +1,4 @@
-using Parser = ztjZ;
+using Parser = ScriptParser;
 
 class ASTArgument: SimpleNode {
   public ASTArgument(int id) : base(id) { }

@@ -1,4 +1,4 @@
-using Parser = ztjZ;
+using Parser = ScriptParser;
 
 class ASTArguments: SimpleNode {
   public ASTArguments(int id) : base(id) { }

@@ -1,5 +1,5 @@
 using System;
-using UtilParser = ztjZ;
+using UtilParser = ScriptParser;
 
 /// <summary>
 /// Evaluates '+' on two operands taken from the parser stack.

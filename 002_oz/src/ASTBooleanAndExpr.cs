@@ -1,5 +1,5 @@
 using System;
-using UtilParser = ztjZ;
+using UtilParser = ScriptParser;
 
 
 internal class ASTBooleanAndExpr : SimpleNode

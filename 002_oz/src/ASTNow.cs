@@ -1,4 +1,4 @@
-using Parser = ztjZ;
+using Parser = ScriptParser;
 using JJTNow = OZNull;
 
 class ASTNow: SimpleNode {

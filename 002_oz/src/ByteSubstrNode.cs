@@ -11,7 +11,7 @@ class ByteSubstrNode : zjhZ
     public ByteSubstrNode(int id) : base(id)
     {
     }
-    public ByteSubstrNode(ztjZ p, int id) : base(p, id)
+    public ByteSubstrNode(ScriptParser p, int id) : base(p, id)
     {
     }
     public override void Interpret()

@@ -8,7 +8,7 @@ class DeclarationNode : zjhZ
     public DeclarationNode(int id) : base(id)
     {
     }
-    public DeclarationNode(ztjZ p, int id) : base(p, id)
+    public DeclarationNode(ScriptParser p, int id) : base(p, id)
     {
     }
     /// <summary>

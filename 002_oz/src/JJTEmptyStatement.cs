@@ -1,4 +1,4 @@
-using Parser = ztjZ;
+using Parser = ScriptParser;
 
 class JJTEmptyStatement: SimpleNode {
   public JJTEmptyStatement(int id) : base(id) { }

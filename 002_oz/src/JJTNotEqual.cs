@@ -1,5 +1,5 @@
 using System;
-using Parser = ztjZ;
+using Parser = ScriptParser;
 using ScriptException = Error;
 using JJTNow = OZNull;
 

@@ -1,4 +1,4 @@
-using Parser = ztjZ;
+using Parser = ScriptParser;
 
 class JJTRelation: SimpleNode {
   public JJTRelation(int id) : base(id) { }

@@ -1,4 +1,4 @@
-using Parser = ztjZ;
+using Parser = ScriptParser;
 
 class JJTStatement: SimpleNode {
   public JJTStatement(int id) : base(id) { }

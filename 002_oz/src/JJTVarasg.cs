@@ -1,5 +1,5 @@
 using System;
-using Parser = ztjZ;
+using Parser = ScriptParser;
 using VarObject = z1hZ;
 
 class JJTVarasg: SimpleNode {

@@ -1,4 +1,4 @@
-using Parser = ztjZ;
+using Parser = ScriptParser;
 
 class JJTalert: SimpleNode {
   public JJTalert(int id) : base(id) { }

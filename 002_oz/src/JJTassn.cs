@@ -1,5 +1,5 @@
 using System;
-using Parser = ztjZ;
+using Parser = ScriptParser;
 
 class JJTassn: SimpleNode {
   public String id = null;

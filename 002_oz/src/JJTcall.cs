@@ -1,4 +1,4 @@
-using Parser = ztjZ;
+using Parser = ScriptParser;
 
 class JJTcall: SimpleNode {
   public JJTcall(int id) : base(id) { }

@@ -1,4 +1,4 @@
-using Parser = ztjZ;
+using Parser = ScriptParser;
 
 class JJTconst: SimpleNode {
   public JJTconst(int id) : base(id) { }

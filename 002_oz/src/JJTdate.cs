@@ -1,4 +1,4 @@
-using Parser = ztjZ;
+using Parser = ScriptParser;
 
 class JJTdate: SimpleNode {
   public JJTdate(int id) : base(id) { }

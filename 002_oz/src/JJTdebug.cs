@@ -1,4 +1,4 @@
-using Parser = ztjZ;
+using Parser = ScriptParser;
 
 class JJTdebug: SimpleNode {
   public JJTdebug(int id) : base(id) { }

@@ -1,4 +1,4 @@
-using Parser = ztjZ;
+using Parser = ScriptParser;
 
 class JJTdst: SimpleNode {
   public JJTdst(int id) : base(id) { }

@@ -1,5 +1,5 @@
 using System;
-using Parser = ztjZ;
+using Parser = ScriptParser;
 
 class JJTfunction: SimpleNode {
   public String name = null;

@@ -1,4 +1,4 @@
-using Parser = ztjZ;
+using Parser = ScriptParser;
 
 class JJTisControlled: SimpleNode {
   public JJTisControlled(int id) : base(id) { }

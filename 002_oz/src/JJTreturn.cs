@@ -1,5 +1,5 @@
 using System;
-using Parser = ztjZ;
+using Parser = ScriptParser;
 
 class JJTreturn: SimpleNode {
   public JJTreturn(int id) : base(id) {}

@@ -1,5 +1,5 @@
 using System;
-using Parser = ztjZ;
+using Parser = ScriptParser;
 using ScriptException = Error;
 
 class JJTsetGlobal: SimpleNode {
@@ -15,7 +15,7 @@ class JJTsetGlobal: SimpleNode {
 
     // The first argument names the key, prefixed with globalPrefix, and the second is the stored
     // value.
-    if (result1 is String && result0 is String) ztjZ.xAPQ[xyOQ.xYPQ + (String)result1] = result0;
+    if (result1 is String && result0 is String) ScriptParser.xAPQ[xyOQ.xYPQ + (String)result1] = result0;
     else throw new ScriptException(xANQ, x1dQ, 2, xyOQ.xpQ + " : setglobal :  arguments must be string :  ", result1, " ", result0);
   }
 }

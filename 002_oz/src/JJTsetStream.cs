@@ -1,4 +1,4 @@
-using Parser = ztjZ;
+using Parser = ScriptParser;
 
 class JJTsetStream: SimpleNode {
   public JJTsetStream(int id) : base(id) { }

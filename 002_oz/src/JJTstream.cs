@@ -1,4 +1,4 @@
-using Parser = ztjZ;
+using Parser = ScriptParser;
 
 class JJTstream: SimpleNode {
   public JJTstream(int id) : base(id) { }

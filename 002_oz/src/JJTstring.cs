@@ -1,4 +1,4 @@
-using Parser = ztjZ;
+using Parser = ScriptParser;
 
 class JJTstring: SimpleNode {
   public JJTstring(int id) : base(id) { }

@@ -1,4 +1,4 @@
-using Parser = ztjZ;
+using Parser = ScriptParser;
 
 class JJTsysexec: SimpleNode {
   public JJTsysexec(int id) : base(id) { }

@@ -4,7 +4,7 @@ using System.Collections;
 
 using oz.dm.meta;
 using oz.framework.db;
-using OZParser = ztjZ;
+using OZParser = ScriptParser;
 using OZNode = SimpleNode;
 using OZIdentifierNode = z1hZ;
 using OZInterpretException = Error;

@@ -7,7 +7,7 @@ class PrintlnNode : zjhZ
     public PrintlnNode(int id) : base(id)
     {
     }
-    public PrintlnNode(ztjZ p, int id) : base(p, id)
+    public PrintlnNode(ScriptParser p, int id) : base(p, id)
     {
     }
     public override void Interpret()

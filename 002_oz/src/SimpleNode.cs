@@ -1,5 +1,5 @@
 using System;
-using UtilParser = ztjZ;
+using UtilParser = ScriptParser;
 
 internal abstract class SimpleNode : Node
 {

@@ -6,7 +6,7 @@ class StatementNode : zjhZ
     public StatementNode(int id) : base(id)
     {
     }
-    public StatementNode(ztjZ p, int id) : base(p, id)
+    public StatementNode(ScriptParser p, int id) : base(p, id)
     {
     }
     public override void Interpret()

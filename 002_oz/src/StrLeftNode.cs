@@ -7,7 +7,7 @@ class StrLeftNode : zjhZ
     public StrLeftNode(int id) : base(id)
     {
     }
-    public StrLeftNode(ztjZ p, int id) : base(p, id)
+    public StrLeftNode(ScriptParser p, int id) : base(p, id)
     {
     }
     public override void Interpret()

@@ -6,7 +6,7 @@ class StrLowerNode : zjhZ
     public StrLowerNode(int id) : base(id)
     {
     }
-    public StrLowerNode(ztjZ p, int id) : base(p, id)
+    public StrLowerNode(ScriptParser p, int id) : base(p, id)
     {
     }
     public override void Interpret()

@@ -12,7 +12,7 @@ class StrReplaceNode : zjhZ
     public StrReplaceNode(int id) : base(id)
     {
     }
-    public StrReplaceNode(ztjZ p, int id) : base(p, id)
+    public StrReplaceNode(ScriptParser p, int id) : base(p, id)
     {
     }
     public override void Interpret()

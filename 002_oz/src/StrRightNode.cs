@@ -7,7 +7,7 @@ class StrRightNode : zjhZ
     public StrRightNode(int id) : base(id)
     {
     }
-    public StrRightNode(ztjZ p, int id) : base(p, id)
+    public StrRightNode(ScriptParser p, int id) : base(p, id)
     {
     }
     public override void Interpret()

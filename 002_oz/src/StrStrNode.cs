@@ -6,7 +6,7 @@ class StrStrNode : zjhZ
     public StrStrNode(int id) : base(id)
     {
     }
-    public StrStrNode(ztjZ p, int id) : base(p, id)
+    public StrStrNode(ScriptParser p, int id) : base(p, id)
     {
     }
     public override void Interpret()

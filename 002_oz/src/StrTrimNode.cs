@@ -6,7 +6,7 @@ class StrTrimNode : zjhZ
     public StrTrimNode(int id) : base(id)
     {
     }
-    public StrTrimNode(ztjZ p, int id) : base(p, id)
+    public StrTrimNode(ScriptParser p, int id) : base(p, id)
     {
     }
     public override void Interpret()

@@ -6,7 +6,7 @@ class StrUpperNode : zjhZ
     public StrUpperNode(int id) : base(id)
     {
     }
-    public StrUpperNode(ztjZ p, int id) : base(p, id)
+    public StrUpperNode(ScriptParser p, int id) : base(p, id)
     {
     }
     public override void Interpret()

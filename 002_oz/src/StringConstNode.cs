@@ -28,7 +28,7 @@ class StringConstNode : zjhZ
     public StringConstNode(int id) : base(id)
     {
     }
-    public StringConstNode(ztjZ p, int id) : base(p, id)
+    public StringConstNode(ScriptParser p, int id) : base(p, id)
     {
     }
     public override void Interpret()

@@ -7,7 +7,7 @@ class SubstrNode : zjhZ
     public SubstrNode(int id) : base(id)
     {
     }
-    public SubstrNode(ztjZ p, int id) : base(p, id)
+    public SubstrNode(ScriptParser p, int id) : base(p, id)
     {
     }
     public override void Interpret()

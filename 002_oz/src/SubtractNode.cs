@@ -9,7 +9,7 @@ class SubtractNode : zjhZ
     public SubtractNode(int id) : base(id)
     {
     }
-    public SubtractNode(ztjZ p, int id) : base(p, id)
+    public SubtractNode(ScriptParser p, int id) : base(p, id)
     {
     }
     public override void Interpret()

@@ -6,7 +6,7 @@ class TrueNode : zjhZ
     public TrueNode(int id) : base(id)
     {
     }
-    public TrueNode(ztjZ p, int id) : base(p, id)
+    public TrueNode(ScriptParser p, int id) : base(p, id)
     {
     }
     public override void Interpret()

@@ -6,7 +6,7 @@ class WhileNode : zjhZ
     public WhileNode(int id) : base(id)
     {
     }
-    public WhileNode(ztjZ p, int id) : base(p, id)
+    public WhileNode(ScriptParser p, int id) : base(p, id)
     {
     }
     public override void Interpret()

@@ -239,7 +239,7 @@ internal class z1hZ : zjhZ
 	{
 		this.xIOQ = false;
 	}
-	public z1hZ(ztjZ _parser, int _id) : base(_parser, _id)
+	public z1hZ(ScriptParser _parser, int _id) : base(_parser, _id)
 	{
 	}
 	/// <summary>

@@ -12,7 +12,7 @@ internal class z8iZ : zjhZ
 	{
 	}
 
-	public z8iZ(ztjZ _parser, int _id) : base(_parser, _id)
+	public z8iZ(ScriptParser _parser, int _id) : base(_parser, _id)
 	{
 	}
 

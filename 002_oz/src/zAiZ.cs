@@ -11,7 +11,7 @@ internal class zAiZ : zjhZ
 	{
 	}
 
-	public zAiZ(ztjZ _parser, int _id) : base(_parser, _id)
+	public zAiZ(ScriptParser _parser, int _id) : base(_parser, _id)
 	{
 	}
 

@@ -11,7 +11,7 @@ internal class zBiZ : zjhZ
 	{
 	}
 
-	public zBiZ(ztjZ _parser, int _id) : base(_parser, _id)
+	public zBiZ(ScriptParser _parser, int _id) : base(_parser, _id)
 	{
 	}
 

@@ -14,7 +14,7 @@ internal class zCiZ : zjhZ
 	{
 	}
 
-	public zCiZ(ztjZ _parser, int _id) : base(_parser, _id)
+	public zCiZ(ScriptParser _parser, int _id) : base(_parser, _id)
 	{
 	}
 

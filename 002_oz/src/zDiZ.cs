@@ -11,7 +11,7 @@ internal class zDiZ : zjhZ
 	{
 	}
 
-	public zDiZ(ztjZ _parser, int _id) : base(_parser, _id)
+	public zDiZ(ScriptParser _parser, int _id) : base(_parser, _id)
 	{
 	}
 

@@ -1,5 +1,5 @@
 /// <summary>
-/// Token of the OZ-script parser ztjZ, made by the token manager zvjZ. xsVQ is the kind (see
+/// Token of the OZ-script parser ScriptParser, made by the token manager zvjZ. xsVQ is the kind (see
 /// zujZ), xuVQ the text, xoVQ/xpVQ the start line and column, xBQ the end column, and xXcQ the
 /// next token once the parser has read ahead.
 /// </summary>

@@ -10,7 +10,7 @@ internal class zFiZ : zjhZ
 	{
 	}
 
-	public zFiZ(ztjZ _parser, int _id) : base(_parser, _id)
+	public zFiZ(ScriptParser _parser, int _id) : base(_parser, _id)
 	{
 	}
 

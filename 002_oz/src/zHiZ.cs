@@ -11,7 +11,7 @@ internal class zHiZ : zjhZ
 	{
 	}
 
-	public zHiZ(ztjZ _parser, int _id) : base(_parser, _id)
+	public zHiZ(ScriptParser _parser, int _id) : base(_parser, _id)
 	{
 	}
 

@@ -11,7 +11,7 @@ internal class zIiZ : zjhZ
 	{
 	}
 
-	public zIiZ(ztjZ _parser, int _id) : base(_parser, _id)
+	public zIiZ(ScriptParser _parser, int _id) : base(_parser, _id)
 	{
 	}
 

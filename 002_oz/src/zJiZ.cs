@@ -11,7 +11,7 @@ internal class zJiZ : zjhZ
 	{
 	}
 
-	public zJiZ(ztjZ _parser, int _id) : base(_parser, _id)
+	public zJiZ(ScriptParser _parser, int _id) : base(_parser, _id)
 	{
 	}
 

@@ -11,7 +11,7 @@ internal class zKiZ : zjhZ
 	{
 	}
 
-	public zKiZ(ztjZ _parser, int _id) : base(_parser, _id)
+	public zKiZ(ScriptParser _parser, int _id) : base(_parser, _id)
 	{
 	}
 

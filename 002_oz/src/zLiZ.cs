@@ -11,7 +11,7 @@ internal class zLiZ : zjhZ
 	{
 	}
 
-	public zLiZ(ztjZ _parser, int _id) : base(_parser, _id)
+	public zLiZ(ScriptParser _parser, int _id) : base(_parser, _id)
 	{
 	}
 

@@ -11,7 +11,7 @@ internal class zMiZ : zjhZ
 	{
 	}
 
-	public zMiZ(ztjZ _parser, int _id) : base(_parser, _id)
+	public zMiZ(ScriptParser _parser, int _id) : base(_parser, _id)
 	{
 	}
 

@@ -11,7 +11,7 @@ internal class zNiZ : zjhZ
 	{
 	}
 
-	public zNiZ(ztjZ _parser, int _id) : base(_parser, _id)
+	public zNiZ(ScriptParser _parser, int _id) : base(_parser, _id)
 	{
 	}
 

@@ -11,7 +11,7 @@ internal class zOiZ : zjhZ
 	{
 	}
 
-	public zOiZ(ztjZ _parser, int _id) : base(_parser, _id)
+	public zOiZ(ScriptParser _parser, int _id) : base(_parser, _id)
 	{
 	}
 

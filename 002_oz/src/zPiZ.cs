@@ -11,7 +11,7 @@ internal class zPiZ : zjhZ
 	{
 	}
 
-	public zPiZ(ztjZ _parser, int _id) : base(_parser, _id)
+	public zPiZ(ScriptParser _parser, int _id) : base(_parser, _id)
 	{
 	}
 

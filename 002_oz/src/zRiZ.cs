@@ -11,7 +11,7 @@ internal class zRiZ : zjhZ
 	{
 	}
 
-	public zRiZ(ztjZ _parser, int _id) : base(_parser, _id)
+	public zRiZ(ScriptParser _parser, int _id) : base(_parser, _id)
 	{
 	}
 

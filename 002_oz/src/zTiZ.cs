@@ -13,7 +13,7 @@ internal class zTiZ : zjhZ
 	{
 	}
 
-	public zTiZ(ztjZ _parser, int _id) : base(_parser, _id)
+	public zTiZ(ScriptParser _parser, int _id) : base(_parser, _id)
 	{
 	}
 

@@ -13,7 +13,7 @@ internal class zViZ : zjhZ
 	{
 	}
 
-	public zViZ(ztjZ _parser, int _id) : base(_parser, _id)
+	public zViZ(ScriptParser _parser, int _id) : base(_parser, _id)
 	{
 	}
 

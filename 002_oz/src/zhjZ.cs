@@ -14,7 +14,7 @@ internal class zhjZ : zjhZ
 	{
 	}
 
-	public zhjZ(ztjZ _parser, int _id) : base(_parser, _id)
+	public zhjZ(ScriptParser _parser, int _id) : base(_parser, _id)
 	{
 	}
 

@@ -11,7 +11,7 @@ internal class zqiZ : zjhZ
 	{
 	}
 
-	public zqiZ(ztjZ _parser, int _id) : base(_parser, _id)
+	public zqiZ(ScriptParser _parser, int _id) : base(_parser, _id)
 	{
 	}
 

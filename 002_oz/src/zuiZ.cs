@@ -10,7 +10,7 @@ internal class zuiZ : zjhZ
 	{
 	}
 
-	public zuiZ(ztjZ _parser, int _id) : base(_parser, _id)
+	public zuiZ(ScriptParser _parser, int _id) : base(_parser, _id)
 	{
 	}
 

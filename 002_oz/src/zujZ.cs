@@ -1,7 +1,7 @@
 using System.Collections;
 
 /// <summary>
-/// Token kinds of the OZ-script parser ztjZ. xASQ is the image of each kind, used in parse error
+/// Token kinds of the OZ-script parser ScriptParser. xASQ is the image of each kind, used in parse error
 /// messages. Keywords are matched without regard to case.
 /// </summary>
 internal static class zujZ

@@ -3,7 +3,7 @@ using System.Text;
 using oz.script;
 
 /// <summary>
-/// Token manager (lexer) of the OZ-script parser ztjZ. Kinds are those of zujZ. White space and
+/// Token manager (lexer) of the OZ-script parser ScriptParser. Kinds are those of zujZ. White space and
 /// // or /* */ comments are skipped. Literals: integers (decimal or 0x hex), doubles (with '.' or
 /// an exponent), "strings" with backslash escapes kept as written (StringConstNode decodes them),
 /// and #dataset.field# references.

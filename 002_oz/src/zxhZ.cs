@@ -10,7 +10,7 @@ internal class zxhZ : zjhZ
 	{
 	}
 
-	public zxhZ(ztjZ _parser, int _id) : base(_parser, _id)
+	public zxhZ(ScriptParser _parser, int _id) : base(_parser, _id)
 	{
 	}
 

@@ -11,7 +11,7 @@ internal class zxiZ : zjhZ
 	{
 	}
 
-	public zxiZ(ztjZ _parser, int _id) : base(_parser, _id)
+	public zxiZ(ScriptParser _parser, int _id) : base(_parser, _id)
 	{
 	}
 

@@ -11,7 +11,7 @@ internal class zziZ : zjhZ
 	{
 	}
 
-	public zziZ(ztjZ _parser, int _id) : base(_parser, _id)
+	public zziZ(ScriptParser _parser, int _id) : base(_parser, _id)
 	{
 	}
 

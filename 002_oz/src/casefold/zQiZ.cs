@@ -11,7 +11,7 @@ internal class zQiZ : zjhZ
 	{
 	}
 
-	public zQiZ(ztjZ _parser, int _id) : base(_parser, _id)
+	public zQiZ(ScriptParser _parser, int _id) : base(_parser, _id)
 	{
 	}
 

@@ -13,7 +13,7 @@ internal class zUiZ : zjhZ
 	{
 	}
 
-	public zUiZ(ztjZ _parser, int _id) : base(_parser, _id)
+	public zUiZ(ScriptParser _parser, int _id) : base(_parser, _id)
 	{
 	}
 

@@ -14,7 +14,7 @@ namespace code_model
         {
         }
 
-        public GreaterOrEqualNode(ztjZ _parser, int _id)
+        public GreaterOrEqualNode(ScriptParser _parser, int _id)
             : base(_parser, _id)
         {
         }
@@ -90,7 +90,7 @@ namespace code_model
         {
         }
 
-        public NameNodeA(ztjZ _parser, int _id)
+        public NameNodeA(ScriptParser _parser, int _id)
             : base(_parser, _id)
         {
         }
@@ -112,7 +112,7 @@ namespace code_model
         {
         }
 
-        public NamePairNode(ztjZ _parser, int _id)
+        public NamePairNode(ScriptParser _parser, int _id)
             : base(_parser, _id)
         {
         }
@@ -132,7 +132,7 @@ namespace code_model
         {
         }
 
-        public ReservedNodeA(ztjZ _parser, int _id)
+        public ReservedNodeA(ScriptParser _parser, int _id)
             : base(_parser, _id)
         {
         }
@@ -151,7 +151,7 @@ namespace code_model
         {
         }
 
-        public NameNodeB(ztjZ _parser, int _id)
+        public NameNodeB(ScriptParser _parser, int _id)
             : base(_parser, _id)
         {
         }
@@ -181,7 +181,7 @@ namespace code_model
         {
         }
 
-        public DatePartNode(ztjZ _parser, int _id)
+        public DatePartNode(ScriptParser _parser, int _id)
             : base(_parser, _id)
         {
         }
@@ -261,7 +261,7 @@ namespace code_model
         {
         }
 
-        public GetGlobalNode(ztjZ _parser, int _id)
+        public GetGlobalNode(ScriptParser _parser, int _id)
             : base(_parser, _id)
         {
         }
@@ -275,7 +275,7 @@ namespace code_model
             {
                 // The lookup key is xyOQ.xYPQ followed directly by the tag text, with no
                 // separator.
-                xyOQ.x4PQ.Push(ztjZ.xAPQ[xyOQ.xYPQ + (String)tag]);
+                xyOQ.x4PQ.Push(ScriptParser.xAPQ[xyOQ.xYPQ + (String)tag]);
 
                 if (tag == null)
                 {
@@ -297,7 +297,7 @@ namespace code_model
         {
         }
 
-        public ReservedNodeB(ztjZ _parser, int _id)
+        public ReservedNodeB(ScriptParser _parser, int _id)
             : base(_parser, _id)
         {
         }
@@ -316,7 +316,7 @@ namespace code_model
         {
         }
 
-        public NameNodeC(ztjZ _parser, int _id)
+        public NameNodeC(ScriptParser _parser, int _id)
             : base(_parser, _id)
         {
         }
@@ -333,7 +333,7 @@ namespace code_model
         {
         }
 
-        public ReservedNodeC(ztjZ _parser, int _id)
+        public ReservedNodeC(ScriptParser _parser, int _id)
             : base(_parser, _id)
         {
         }
@@ -352,7 +352,7 @@ namespace code_model
         {
         }
 
-        public TripleNameNodeA(ztjZ _parser, int _id)
+        public TripleNameNodeA(ScriptParser _parser, int _id)
             : base(_parser, _id)
         {
         }
@@ -374,7 +374,7 @@ namespace code_model
         {
         }
 
-        public TripleNameNodeB(ztjZ _parser, int _id)
+        public TripleNameNodeB(ScriptParser _parser, int _id)
             : base(_parser, _id)
         {
         }
@@ -393,7 +393,7 @@ namespace code_model
         {
         }
 
-        public TripleNameNodeC(ztjZ _parser, int _id)
+        public TripleNameNodeC(ScriptParser _parser, int _id)
             : base(_parser, _id)
         {
         }
@@ -412,7 +412,7 @@ namespace code_model
         {
         }
 
-        public TripleNameNodeD(ztjZ _parser, int _id)
+        public TripleNameNodeD(ScriptParser _parser, int _id)
             : base(_parser, _id)
         {
         }
@@ -429,7 +429,7 @@ namespace code_model
         {
         }
 
-        public ReservedNodeD(ztjZ _parser, int _id)
+        public ReservedNodeD(ScriptParser _parser, int _id)
             : base(_parser, _id)
         {
         }
@@ -448,7 +448,7 @@ namespace code_model
         {
         }
 
-        public TripleNameNodeE(ztjZ _parser, int _id)
+        public TripleNameNodeE(ScriptParser _parser, int _id)
             : base(_parser, _id)
         {
         }
@@ -469,7 +469,7 @@ namespace code_model
         {
         }
 
-        public GreaterThanNode(ztjZ _parser, int _id)
+        public GreaterThanNode(ScriptParser _parser, int _id)
             : base(_parser, _id)
         {
         }
@@ -546,7 +546,7 @@ namespace code_model
         }
 
 
-        public IfNode(ztjZ _parser, int _id)
+        public IfNode(ScriptParser _parser, int _id)
             : base(_parser, _id)
         {
         }
@@ -605,7 +605,7 @@ namespace code_model
         {
         }
 
-        public IntegerNode(ztjZ _parser, int _id)
+        public IntegerNode(ScriptParser _parser, int _id)
             : base(_parser, _id)
         {
         }
@@ -625,7 +625,7 @@ namespace code_model
         {
         }
 
-        public ReservedNodeE(ztjZ _parser, int _id)
+        public ReservedNodeE(ScriptParser _parser, int _id)
             : base(_parser, _id)
         {
         }
@@ -645,7 +645,7 @@ namespace code_model
         {
         }
 
-        public LessOrEqualNode(ztjZ _parser, int _id)
+        public LessOrEqualNode(ScriptParser _parser, int _id)
             : base(_parser, _id)
         {
         }
@@ -727,7 +727,7 @@ namespace code_model
         }
 
 
-        public LessThanNode(ztjZ _parser, int _id)
+        public LessThanNode(ScriptParser _parser, int _id)
             : base(_parser, _id)
         {
         }
@@ -802,7 +802,7 @@ namespace code_model
         {
         }
 
-        public AbsNode(ztjZ _parser, int _id)
+        public AbsNode(ScriptParser _parser, int _id)
             : base(_parser, _id)
         {
         }
@@ -838,7 +838,7 @@ namespace code_model
         }
 
 
-        public AcosNode(ztjZ _parser, int _id)
+        public AcosNode(ScriptParser _parser, int _id)
             : base(_parser, _id)
         {
         }
@@ -876,7 +876,7 @@ namespace code_model
         }
 
 
-        public AsinNode(ztjZ _parser, int _id)
+        public AsinNode(ScriptParser _parser, int _id)
             : base(_parser, _id)
         {
         }
@@ -912,7 +912,7 @@ namespace code_model
         }
 
 
-        public AtanNode(ztjZ _parser, int _id)
+        public AtanNode(ScriptParser _parser, int _id)
             : base(_parser, _id)
         {
         }
@@ -950,7 +950,7 @@ namespace code_model
         }
 
 
-        public Atan2Node(ztjZ _parser, int _id)
+        public Atan2Node(ScriptParser _parser, int _id)
             : base(_parser, _id)
         {
         }
@@ -1007,7 +1007,7 @@ namespace code_model
         {
         }
 
-        public CeilNode(ztjZ _parser, int _id)
+        public CeilNode(ScriptParser _parser, int _id)
             : base(_parser, _id)
         {
         }
@@ -1038,7 +1038,7 @@ namespace code_model
         }
 
 
-        public CosNode(ztjZ _parser, int _id)
+        public CosNode(ScriptParser _parser, int _id)
             : base(_parser, _id)
         {
         }
@@ -1069,7 +1069,7 @@ namespace code_model
         {
         }
 
-        public ExpNode(ztjZ _parser, int _id)
+        public ExpNode(ScriptParser _parser, int _id)
             : base(_parser, _id)
         {
         }
@@ -1099,7 +1099,7 @@ namespace code_model
         {
         }
 
-        public FloorNode(ztjZ _parser, int _id)
+        public FloorNode(ScriptParser _parser, int _id)
             : base(_parser, _id)
         {
         }
@@ -1130,7 +1130,7 @@ namespace code_model
         }
 
 
-        public LogNode(ztjZ _parser, int _id)
+        public LogNode(ScriptParser _parser, int _id)
             : base(_parser, _id)
         {
         }
@@ -1165,7 +1165,7 @@ namespace code_model
         }
 
 
-        public MaxNode(ztjZ _parser, int _id)
+        public MaxNode(ScriptParser _parser, int _id)
             : base(_parser, _id)
         {
         }
@@ -1251,7 +1251,7 @@ namespace code_model
         {
         }
 
-        public MinNode(ztjZ _parser, int _id)
+        public MinNode(ScriptParser _parser, int _id)
             : base(_parser, _id)
         {
         }
@@ -1331,7 +1331,7 @@ namespace code_model
         {
         }
 
-        public PowNode(ztjZ _parser, int _id)
+        public PowNode(ScriptParser _parser, int _id)
             : base(_parser, _id)
         {
         }
@@ -1390,7 +1390,7 @@ namespace code_model
         }
 
 
-        public RandomNode(ztjZ _parser, int _id)
+        public RandomNode(ScriptParser _parser, int _id)
             : base(_parser, _id)
         {
         }
@@ -1431,7 +1431,7 @@ namespace code_model
         }
 
 
-        public SinNode(ztjZ _parser, int _id)
+        public SinNode(ScriptParser _parser, int _id)
             : base(_parser, _id)
         {
         }
@@ -1463,7 +1463,7 @@ namespace code_model
         }
 
 
-        public SqrtNode(ztjZ _parser, int _id)
+        public SqrtNode(ScriptParser _parser, int _id)
             : base(_parser, _id)
         {
         }
@@ -1498,7 +1498,7 @@ namespace code_model
         {
         }
 
-        public TanNode(ztjZ _parser, int _id)
+        public TanNode(ScriptParser _parser, int _id)
             : base(_parser, _id)
         {
         }
@@ -1531,7 +1531,7 @@ namespace code_model
         {
         }
 
-        public NegateNode(ztjZ _parser, int _id)
+        public NegateNode(ScriptParser _parser, int _id)
             : base(_parser, _id)
         {
         }

@@ -8,7 +8,7 @@ namespace oz.script
 {
 	/// <summary>
 	/// Checks one script (a report component's script or a calculated field) with the OZ-script
-	/// parser ztjZ before it is stored: a syntax error is thrown as ScriptParseException at the
+	/// parser ScriptParser before it is stored: a syntax error is thrown as ScriptParseException at the
 	/// token where it was found, a lexical one as ScriptLexicalException. Components checked with
 	/// one m_loadedScriptComponents table share their global variables, so a global declared again
 	/// by another component is an error.
@@ -50,7 +50,7 @@ namespace oz.script
 		internal void Check()
 		{
 			// The '!' that marks a calculated-field script is not part of the language.
-			ztjZ parser = new ztjZ(new StringReader(m_code.StartsWith("!") ? " " + m_code.Substring(1) : m_code));
+			ScriptParser parser = new ScriptParser(new StringReader(m_code.StartsWith("!") ? " " + m_code.Substring(1) : m_code));
 			parser.xpQ = m_componentName;
 			parser.xWPQ = m_dataModule as OZDataModule;
 			parser.xIPQ = m_dataSet as ClientDataSet;

@@ -6,7 +6,7 @@ namespace oz.dm.meta.script
 {
 	/// <summary>
 	/// Runs one OZ-script text of a data module (calculated field, scripted query or condition,
-	/// shadow data set condition) with the parser ztjZ: Compile parses the text into a tree once,
+	/// shadow data set condition) with the parser ScriptParser: Compile parses the text into a tree once,
 	/// Interpret runs the tree, and the results are read with GetResult (the value given to
 	/// setFieldData), Evaluate (the text given to setQueryString) and GetVariable.
 	/// </summary>
@@ -16,7 +16,7 @@ namespace oz.dm.meta.script
 		private readonly ClientDataSet m_dataSet;
 		private readonly string m_name;
 		private readonly string m_code;
-		private ztjZ m_parser;
+		private ScriptParser m_parser;
 		private Node m_root;
 
 		/// <param name="_dataModule">data module whose data sets the script reads</param>
@@ -32,7 +32,7 @@ namespace oz.dm.meta.script
 		}
 
 		/// <summary>The parser, which also holds the run-time state (stack, symbols).</summary>
-		public ztjZ ScriptRuntime
+		public ScriptParser ScriptRuntime
 		{
 			get { return m_parser; }
 		}
@@ -48,7 +48,7 @@ namespace oz.dm.meta.script
 			{
 				code = code.Substring(1);
 			}
-			ztjZ parser = new ztjZ(new StringReader(code));
+			ScriptParser parser = new ScriptParser(new StringReader(code));
 			parser.xpQ = m_name;
 			parser.xWPQ = m_dataModule;
 			parser.xIPQ = m_dataSet;

@@ -10,7 +10,7 @@ using System.ServiceProcess;
 using System.Web;
 using System.Web.Services;
 
-internal partial class ztjZ
+internal partial class ScriptParser
 {
     /// <summary>
     /// Token 21 followed by Xyuq.

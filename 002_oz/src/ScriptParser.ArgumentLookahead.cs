@@ -6,7 +6,7 @@ using System.Security.Cryptography.X509Certificates;
 
 
 
-internal partial class ztjZ {
+internal partial class ScriptParser {
 
   /// <summary>
   /// In every check below, true means the upcoming tokens do not fit the rule and false means they

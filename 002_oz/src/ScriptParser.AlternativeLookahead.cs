@@ -8,7 +8,7 @@ using System.Web;
 using System.Data.OracleClient;
 
 
-internal partial class ztjZ
+internal partial class ScriptParser
 {
 	/// <summary>
 	/// Tries sixty alternatives in order, each from the same start token. A true result from an
@@ -1652,7 +1652,7 @@ internal partial class ztjZ
 			{
 				xcQQ = 0;
 				for (int i = 0; i < x8PQ.Length; i++)
-					for (ztjZ.JJCalls c = x8PQ[i]; c != null; c = c.m_next)
+					for (ScriptParser.JJCalls c = x8PQ[i]; c != null; c = c.m_next)
 						if (c.m_gen < xdQQ)
 							c.m_first = null;
 			}
@@ -1697,7 +1697,7 @@ internal partial class ztjZ
 		// reads the first record before testing for null.
 		for ( int i = 0;  i < 12;  i ++ )
 		{
-			ztjZ.JJCalls p = x8PQ[ i ];
+			ScriptParser.JJCalls p = x8PQ[ i ];
 			do
 			{
 				// Only records with m_gen above xdQQ are replayed; the others describe an earlier
@@ -1763,7 +1763,7 @@ internal partial class ztjZ
 	private void JJSave ( int _index, int _xla )
 	{
 		// x8PQ[_index] must already hold a record, because it is read before any null test.
-		ztjZ.JJCalls p = x8PQ[ _index ];
+		ScriptParser.JJCalls p = x8PQ[ _index ];
 		// Walks to the first record that is no longer live (m_gen not above xdQQ) and reuses it.
 		// Live records are skipped so their replay data survives.
 		while ( p.m_gen > xdQQ )
@@ -1772,7 +1772,7 @@ internal partial class ztjZ
 			// removed, so a list grows to the most records that were live at once.
 			if ( p.m_next == null )
 			{
-				p = p.m_next = new ztjZ.JJCalls ( );
+				p = p.m_next = new ScriptParser.JJCalls ( );
 				break;
 			}
 

@@ -32,7 +32,7 @@ using zriZ = JJTMultiply;
 using zwiZ = JJTParseDate;
 using zyiZ = JJTVarasg;
 
-internal partial class ztjZ
+internal partial class ScriptParser
 {
     /// <summary>
     /// One z1hZ node of kind 26 is built for either a plain name (token 131) or a dataset field
@@ -1736,7 +1736,7 @@ internal partial class ztjZ
         // previous input carries over.
         for (int i = 0; i < this.x8PQ.Length; i++)
         {
-            this.x8PQ[i] = new ztjZ.JJCalls();
+            this.x8PQ[i] = new ScriptParser.JJCalls();
         }
     }
 
@@ -1759,7 +1759,7 @@ internal partial class ztjZ
 
         for (int i = 0; i < this.x8PQ.Length; i++)
         {
-            this.x8PQ[i] = new ztjZ.JJCalls();
+            this.x8PQ[i] = new ScriptParser.JJCalls();
         }
     }
 
@@ -1782,7 +1782,7 @@ internal partial class ztjZ
 
         for (int i = 0; i < this.x8PQ.Length; i++)
         {
-            this.x8PQ[i] = new ztjZ.JJCalls();
+            this.x8PQ[i] = new ScriptParser.JJCalls();
         }
     }
 }

@@ -20,7 +20,7 @@ using zyhZ = OZDateAddNode;
 /// generated code's conventions: xjQQ/XOwq peek, xgQQ[n] choice-point stamps, and the node
 /// scope protocol of ParserTreeState.
 /// </summary>
-internal partial class ztjZ
+internal partial class ScriptParser
 {
 	/// <summary>
 	/// CompilationUnit: ( VarDeclaration ";" )* ( Statement )* EOF, as one node of kind 0.

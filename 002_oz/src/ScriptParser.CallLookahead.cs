@@ -1,4 +1,4 @@
-internal partial class ztjZ
+internal partial class ScriptParser
   {
     /// <summary>
     /// Every routine below follows one rule: it returns true as soon as a step fails to match, and

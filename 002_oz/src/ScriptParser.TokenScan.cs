@@ -1,4 +1,4 @@
-internal partial class ztjZ
+internal partial class ScriptParser
 {
 	/// <summary>
 	/// Advances to the next token, pulling a new one from x7PQ only when the chain has run out.
@@ -47,7 +47,7 @@ internal partial class ztjZ
 		internal int m_arg;
 		internal zDjZ m_first;
 		internal int m_gen;
-		internal ztjZ.JJCalls m_next;
+		internal ScriptParser.JJCalls m_next;
 		public JJCalls()
 		{
 		}

@@ -26,7 +26,7 @@ using zqhZ = OZBitXorNode;
 using zsiZ = JJTNotEqual;
 using zzhZ = OZDateIntervalNode;
 
-internal partial class ztjZ {
+internal partial class ScriptParser {
 	/// <summary>
 	/// Maps a date-part tag to the code stored on the node. The comparison is case-sensitive, and
 	/// an unknown tag throws with the function name and argument position in the message,

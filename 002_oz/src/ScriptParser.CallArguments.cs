@@ -14,7 +14,7 @@ using ztiZ = JJTNot;
 using zuhZ = OZIntCastNode;
 using zvhZ = OZStringCastNode;
 
-internal partial class ztjZ {
+internal partial class ScriptParser {
 
   /// <summary>
   /// Parses token 75 with exactly three comma-separated expressions in parentheses. Fewer or more

@@ -5,10 +5,10 @@ using zljZ = Node;
 using zzbZ = oz.dm.mid.ClientDataSet;
 
 /// <summary>
-/// State of the OZ-script parser ztjZ (the part the generated files use but do not declare): the
+/// State of the OZ-script parser ScriptParser (the part the generated files use but do not declare): the
 /// JavaCC token plumbing, the tree state, and the run-time state the nodes read through xyOQ.
 /// </summary>
-internal partial class ztjZ
+internal partial class ScriptParser
 {
 	// Tree and token plumbing.
 	internal ParserTreeState xUPQ = new ParserTreeState();
@@ -26,7 +26,7 @@ internal partial class ztjZ
 	private bool xkQQ;		// rescanning
 	private bool xVPQ;		// looking ahead
 	private readonly int[] xgQQ = new int[46];
-	private readonly ztjZ.JJCalls[] x8PQ = new ztjZ.JJCalls[12];
+	private readonly ScriptParser.JJCalls[] x8PQ = new ScriptParser.JJCalls[12];
 	private readonly ArrayList xaQQ = new ArrayList();
 	private int[] xbQQ;
 	private readonly int[] xiQQ = new int[100];
@@ -66,18 +66,18 @@ internal partial class ztjZ
 	internal string queryString;	// set by setQueryString()
 	internal object returnValue;	// set by setFieldData(), the result of a calculated field
 
-	public ztjZ(TextReader _reader)
+	public ScriptParser(TextReader _reader)
 	{
 		xmQQ = new SimpleCharStream(_reader, 1, 1);
 		x7PQ = new zvjZ(xmQQ);
 		Init();
 	}
 
-	public ztjZ(Stream _stream) : this(new StreamReader(_stream))
+	public ScriptParser(Stream _stream) : this(new StreamReader(_stream))
 	{
 	}
 
-	public ztjZ(zvjZ _tokenManager)
+	public ScriptParser(zvjZ _tokenManager)
 	{
 		x7PQ = _tokenManager;
 		Init();
@@ -94,7 +94,7 @@ internal partial class ztjZ
 		}
 		for (int i = 0; i < x8PQ.Length; i++)
 		{
-			x8PQ[i] = new ztjZ.JJCalls();
+			x8PQ[i] = new ScriptParser.JJCalls();
 		}
 	}
 

@@ -23,7 +23,7 @@ using zajZ = StrTrimNode;
 using zbjZ = StrUpperNode;
 using zejZ = StatementNode;
 
-    internal partial class ztjZ
+    internal partial class ScriptParser
     {
     /// <summary>
     /// Reads XJrq, then any run of tokens 118 to 121, each followed by another XJrq. The loop stops
