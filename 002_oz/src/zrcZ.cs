@@ -1,5 +1,5 @@
 /// <summary>
-/// One piece of a string parsed by zpcZ: constant text, or a reference "#name.argument#" kept as
+/// One piece of a string parsed by ParameterParser: constant text, or a reference "#name.argument#" kept as
 /// its name and argument.
 /// </summary>
 internal sealed class zrcZ

@@ -40,9 +40,9 @@ namespace oz.dm.meta.param
 			m_source = text == null ? string.Empty : text;
 			try
 			{
-				m_tokens = new zpcZ().parse(m_source);
+				m_tokens = new ParameterParser().parse(m_source);
 			}
-			catch (zqcZ e)
+			catch (ParameterParseException e)
 			{
 				// Text that is not a valid reference list (a lone '#', for example) is used as is.
 				if (log.IsDebugEnabled)

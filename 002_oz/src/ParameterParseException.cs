@@ -5,7 +5,7 @@ using System;
 /// </summary>
 /// 파서전용 에러를 정의 한다
 /// 
-internal class zqcZ : ApplicationException 
+internal class ParameterParseException : ApplicationException 
 {
 	/// <summary>
 	/// When thrown by the parser, the character offset where the failing token starts.
@@ -36,20 +36,20 @@ internal class zqcZ : ApplicationException
 	/// <summary>
 	/// constructor
 	/// </summary>
-	public zqcZ(string msg) : base(msg) 
+	public ParameterParseException(string msg) : base(msg) 
 	{
 	}
 	/// <summary>
 	/// constructor
 	/// </summary>
-	public zqcZ(string msg, int column) : this(msg) 
+	public ParameterParseException(string msg, int column) : this(msg) 
 	{
 		this.column = column;
 	}
 	/// <summary>
 	/// constructor
 	/// </summary>
-	public zqcZ(string msg, int column, string old, string curr) : this(msg, column) 
+	public ParameterParseException(string msg, int column, string old, string curr) : this(msg, column) 
 	{
 		this.oldToken = old;
 		this.currToken = curr;

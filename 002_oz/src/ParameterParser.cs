@@ -5,7 +5,7 @@ using zwkZ = OZStringTokenizer;
 /// <summary>
 /// 문자열을 해석하는 Parser
 /// </summary>
-internal sealed class zpcZ
+internal sealed class ParameterParser
 {
 	/// <summary>
 	/// static 문자열이 시작됨
@@ -40,7 +40,7 @@ internal sealed class zpcZ
 	/// Both delimiters must be one character each and must differ, because tokens are classified by
 	/// comparing them whole with delim.
 	/// </summary>
-	public zpcZ(string delim, string funcDelim)
+	public ParameterParser(string delim, string funcDelim)
 	{
 		if (delim == null) 
 		{
@@ -73,7 +73,7 @@ internal sealed class zpcZ
 	/// <summary>
 	/// 생성자 초기값 <code>#</code>, <code>.</code>
 	/// </summary>
-	public zpcZ() : this("#", ".") 
+	public ParameterParser() : this("#", ".") 
 	{
 	}
 
@@ -82,12 +82,12 @@ internal sealed class zpcZ
 	/// </summary>
 	/// <param name="src">대상 문자열, cannot be null</param>
 	/// <returns>파싱된 결과</returns>
-	/// <exception cref="zqcZ">src가 null이거나 파싱을 하는 도중 에러가 발생하는 경우</exception>
+	/// <exception cref="ParameterParseException">src가 null이거나 파싱을 하는 도중 에러가 발생하는 경우</exception>
 	public zrcZ[] parse(string src)
 	{
 		if (src == null) 
 		{
-			throw new zqcZ("[VALNOLIN Internal Error] Source string is null");
+			throw new ParameterParseException("[VALNOLIN Internal Error] Source string is null");
 		}
 		// getTokenKind gives CONTAINER only when the tokenizer hands the delimiter back as a token
 		// of its own.
@@ -122,7 +122,7 @@ internal sealed class zpcZ
 				case zscZ.FAIL :	// FAILED ERROR STATE
 					// column still holds the start offset of the failing token; for tokens a, #, #
 					// it is 2.
-					throw new zqcZ(parserAutomata.Errormessage, column, this.oldToken, this.currToken);
+					throw new ParameterParseException(parserAutomata.Errormessage, column, this.oldToken, this.currToken);
 			}
 			
 			// Update Line
@@ -137,9 +137,9 @@ internal sealed class zpcZ
 		this.setToken("EOF");
 		
 		if (parserAutomata.CurrentState.Equals(-1))
-			throw new zqcZ(parserAutomata.Errormessage, column, this.oldToken, this.currToken);
+			throw new ParameterParseException(parserAutomata.Errormessage, column, this.oldToken, this.currToken);
 		else if (!parserAutomata.CurrentState.Equals(zscZ.SUCCESS))
-			throw new zqcZ("Illegal expression", column, oldToken, currToken);
+			throw new ParameterParseException("Illegal expression", column, oldToken, currToken);
 					
 		zrcZ[] retValue = new zrcZ[collector.Count];
 		collector.CopyTo(retValue);
@@ -172,7 +172,7 @@ internal sealed class zpcZ
 		} 
 		else 
 		{
-			throw new zqcZ("Function, " + function + ", must have '" + this.functionDelim + "'", column, this.oldToken, this.currToken);
+			throw new ParameterParseException("Function, " + function + ", must have '" + this.functionDelim + "'", column, this.oldToken, this.currToken);
 		}
 	}
 
@@ -186,7 +186,7 @@ internal sealed class zpcZ
 		} 
 		else 
 		{
-			throw new zqcZ("Function, " + function + ", must have '" + this.functionDelim + "'", column, this.oldToken, this.currToken);
+			throw new ParameterParseException("Function, " + function + ", must have '" + this.functionDelim + "'", column, this.oldToken, this.currToken);
 		}
 	}
 	#endregion
