@@ -13,8 +13,8 @@ namespace tests
     /// </summary>
     public class LibraryTests
     {
-        private const string Schema = "oz_i11_convert";
-        private const string Pool = "oztest_i11";
+        private const string Schema = "oz_convert";
+        private const string Pool = "oztest_convert";
 
         private static void Execute(string sql)
         {

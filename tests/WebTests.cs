@@ -30,12 +30,12 @@ namespace tests
         /// The page in an ASP.NET application whose server context was started in bare mode, so
         /// the page finds it started and skips the licence check. Its repository is a local one
         /// in a folder of its own, open to HTTP GET, holding what the client API put in: a report
-        /// /w8/report.ozr and the data modules /w8/emp.odi and /w8/dac.odi over PostgreSQL tables
+        /// /web/report.ozr and the data modules /web/emp.odi and /web/dac.odi over PostgreSQL tables
         /// made for the run.
         /// </summary>
         public sealed class PageBehindTheCheck : IDisposable
         {
-            internal const string Report = "<ozr>report w8</ozr>";
+            internal const string Report = "<ozr>report web</ozr>";
             private AspNetApp m_app;
             private string m_root;
 
@@ -53,11 +53,11 @@ namespace tests
 
             private void start()
             {
-                Pg("drop table if exists w8_emp; create table w8_emp(empno int, ename varchar(20), deptno int);"
-                    + "insert into w8_emp values (1,'KING',10),(2,'CLARK',10),(3,'SMITH',20);");
+                Pg("drop table if exists web_emp; create table web_emp(empno int, ename varchar(20), deptno int);"
+                    + "insert into web_emp values (1,'KING',10),(2,'CLARK',10),(3,'SMITH',20);");
                 // An administrator in bin/user.cif for the client below.
                 new BareServer().Dispose();
-                m_root = Path.Combine(Path.GetTempPath(), "w8-repo-" + Guid.NewGuid().ToString("N"));
+                m_root = Path.Combine(Path.GetTempPath(), "web-repo-" + Guid.NewGuid().ToString("N"));
                 Directory.CreateDirectory(m_root);
                 string config = Path.Combine(BareServer.Home, "config");
                 Directory.CreateDirectory(config);
@@ -73,30 +73,30 @@ namespace tests
                 }
                 using (RepositoryEx repository = new RepositoryEx("127.0.0.1", m_app.BarePort, BareServer.Admin, BareServer.AdminPassword, false))
                 {
-                    repository.CreateCategories(new[] { "w8" }, new[] { "/" }, "w8");
-                    repository.CreateItems(new[] { "report.ozr", "emp.odi", "dac.odi" }, new[] { "w8 report", "w8 data module", "w8 data actions" }, new[] { "/w8", "/w8", "/w8" }, new[] { false, false, false },
-                        new Stream[] { new MemoryStream(Encoding.UTF8.GetBytes(Report)), new MemoryStream(Encoding.UTF8.GetBytes(Odi)), new MemoryStream(Encoding.UTF8.GetBytes(DacOdi)) }, "w8");
+                    repository.CreateCategories(new[] { "web" }, new[] { "/" }, "web");
+                    repository.CreateItems(new[] { "report.ozr", "emp.odi", "dac.odi" }, new[] { "web report", "web data module", "web data actions" }, new[] { "/web", "/web", "/web" }, new[] { false, false, false },
+                        new Stream[] { new MemoryStream(Encoding.UTF8.GetBytes(Report)), new MemoryStream(Encoding.UTF8.GetBytes(Odi)), new MemoryStream(Encoding.UTF8.GetBytes(DacOdi)) }, "web");
                 }
             }
 
             /// <summary>
-            /// The data module /w8/emp.odi: the employees of one department (parameter deptno,
-            /// default 20) from the PostgreSQL table w8_emp, in data set "emp".
+            /// The data module /web/emp.odi: the employees of one department (parameter deptno,
+            /// default 20) from the PostgreSQL table web_emp, in data set "emp".
             /// </summary>
             internal const string Odi = "<?xml version=\"1.0\" encoding=\"UTF-8\"?><OZDATAMODULE NAME=\"dm\">"
                 + "<OZPARAMETERSTORE NAME=\"paramStore\"><OZPARAMETERSET NAME=\"OZParam\"><PARAMFIELD NAME=\"deptno\" TYPE=\"4\" VALUE=\"20\"/></OZPARAMETERSET></OZPARAMETERSTORE>"
                 + "<OZDBSTORE NAME=\"pg\" VENDOR=\"POSTGRESQL\" USEALIAS=\"true\" POOLALIAS=\"oztest_pg\">"
-                + "<OZQUERY NAME=\"emp\"><![CDATA[select empno, ename from w8_emp where deptno = #OZParam.deptno# order by empno]]>"
+                + "<OZQUERY NAME=\"emp\"><![CDATA[select empno, ename from web_emp where deptno = #OZParam.deptno# order by empno]]>"
                 + "<DATAFIELD NAME=\"empno\" TYPE=\"4\"/><DATAFIELD NAME=\"ename\" TYPE=\"12\"/></OZQUERY></OZDBSTORE></OZDATAMODULE>";
 
             /// <summary>
-            /// The data module /w8/dac.odi: data set "rows" over the PostgreSQL table w8_dac, with
+            /// The data module /web/dac.odi: data set "rows" over the PostgreSQL table web_dac, with
             /// insert, update and delete commands.
             /// </summary>
             internal const string DacOdi = "<?xml version=\"1.0\" encoding=\"UTF-8\"?><OZDATAMODULE NAME=\"dac\">"
                 + "<OZDBSTORE NAME=\"pg\" VENDOR=\"POSTGRESQL\" USEALIAS=\"true\" POOLALIAS=\"oztest_pg\">"
-                + "<OZQUERY NAME=\"rows\" INSERT_ROW_QUERY=\"INSERT INTO w8_dac (id, name) VALUES (?, ?)\" UPDATE_ROW_QUERY=\"UPDATE w8_dac SET name = ? WHERE id = ?\" DELETE_ROW_QUERY=\"DELETE FROM w8_dac WHERE id = ?\">"
-                + "<![CDATA[select id, name from w8_dac order by id]]><DATAFIELD NAME=\"id\" TYPE=\"4\"/><DATAFIELD NAME=\"name\" TYPE=\"12\"/></OZQUERY></OZDBSTORE></OZDATAMODULE>";
+                + "<OZQUERY NAME=\"rows\" INSERT_ROW_QUERY=\"INSERT INTO web_dac (id, name) VALUES (?, ?)\" UPDATE_ROW_QUERY=\"UPDATE web_dac SET name = ? WHERE id = ?\" DELETE_ROW_QUERY=\"DELETE FROM web_dac WHERE id = ?\">"
+                + "<![CDATA[select id, name from web_dac order by id]]><DATAFIELD NAME=\"id\" TYPE=\"4\"/><DATAFIELD NAME=\"name\" TYPE=\"12\"/></OZQUERY></OZDBSTORE></OZDATAMODULE>";
 
             internal static string Query(string sql)
             {
@@ -133,7 +133,7 @@ namespace tests
                 if (m_app != null)
                 {
                     m_app.Dispose();
-                    Pg("drop table if exists w8_emp; drop table if exists w8_dac");
+                    Pg("drop table if exists web_emp; drop table if exists web_dac");
                     foreach (string dir in new[] { m_root, m_root + "_tmp" })
                     {
                         try
@@ -178,18 +178,18 @@ namespace tests
         {
             string viewer = Path.Combine(BareServer.Home, "viewer");
             Directory.CreateDirectory(viewer);
-            File.WriteAllText(Path.Combine(viewer, "w8-index.html"), "<html>viewer</html>");
+            File.WriteAllText(Path.Combine(viewer, "web-index.html"), "<html>viewer</html>");
             int port;
             using (BareHttpServer server = new BareHttpServer())
             {
                 port = server.Port;
-                Reply file = Get(server.Url + "w8-index.html");
+                Reply file = Get(server.Url + "web-index.html");
                 Assert.Equal(HttpStatusCode.OK, file.Status);
                 Assert.Equal("text/html", file.Headers["Content-Type"]);
                 Assert.Equal("<html>viewer</html>", file.Text);
-                Reply missing = Get(server.Url + "w8-none.html");
+                Reply missing = Get(server.Url + "web-none.html");
                 Assert.Equal(HttpStatusCode.NotFound, missing.Status);
-                Assert.Equal("Cannot find /w8-none.html", missing.Text);
+                Assert.Equal("Cannot find /web-none.html", missing.Text);
 
                 Assert.True(new Service(server.Url, "guest", "guest", false, false).Ping());
                 // A form post that names no viewer command nor export goes to the protocol handler whole.
@@ -197,7 +197,7 @@ namespace tests
                 Assert.Equal(HttpStatusCode.OK, unrouted.Status);
                 Assert.Contains("OZCPExceptionMessage", Encoding.BigEndianUnicode.GetString(unrouted.Body));
 
-                string boundary = "w8boundary";
+                string boundary = "webboundary";
                 string body = "--" + boundary + "\r\nContent-Disposition: form-data; name=\"x\"\r\n\r\nskip\r\n"
                     + "--" + boundary + "\r\nContent-Disposition: form-data; name=\"file\"; filename=\"a.bin\"\r\nContent-Type: application/octet-stream\r\n\r\nhello upload\r\n"
                     + "--" + boundary + "--\r\n";
@@ -235,7 +235,7 @@ namespace tests
         [Fact]
         public void PageGivesARepositoryItemByGetAndNotModifiedOnItsETag()
         {
-            string url = m_page.App.Url + "OZServer.aspx?category_id=%2Fw8&item_name=report.ozr";
+            string url = m_page.App.Url + "OZServer.aspx?category_id=%2Fweb&item_name=report.ozr";
             Reply reply = Get(url);
             Assert.Equal(HttpStatusCode.OK, reply.Status);
             string etag = reply.Headers["ETag"];
@@ -248,13 +248,13 @@ namespace tests
 
             Assert.Equal(HttpStatusCode.NotModified, Get(url, "If-None-Match", etag).Status);
             Assert.Equal(HttpStatusCode.OK, Get(url + "&force_refresh=true", "If-None-Match", etag).Status);
-            Assert.Equal(HttpStatusCode.BadRequest, Get(m_page.App.Url + "OZServer.aspx?category_id=%2Fw8&item_name=none.ozr").Status);
+            Assert.Equal(HttpStatusCode.BadRequest, Get(m_page.App.Url + "OZServer.aspx?category_id=%2Fweb&item_name=none.ozr").Status);
         }
 
         [Fact]
         public void SoapRequestDataModuleReturnsTheRowsOfTheDataModule()
         {
-            string request = "<requestDataModule xmlns=\"http://ws.jaltalin.com\"><OZDATA xmlns=\"\"><ODINAME>emp.odi</ODINAME><CATEGORY>/w8</CATEGORY>"
+            string request = "<requestDataModule xmlns=\"http://ws.jaltalin.com\"><OZDATA xmlns=\"\"><ODINAME>emp.odi</ODINAME><CATEGORY>/web</CATEGORY>"
                 + "<OZPARAMS><PARAM><NAME>deptno</NAME><VALUE>10</VALUE></PARAM><PARAM><NAME>other</NAME><VALUE>0</VALUE></PARAM></OZPARAMS></OZDATA></requestDataModule>";
             XmlDocument reply = Soap(request, "requestDataModule").Xml();
             List<string> rows = new List<string>();
@@ -273,7 +273,7 @@ namespace tests
         [Fact]
         public void DataServiceReturnsTheRowsInXmlJsonAndCsv()
         {
-            string url = m_page.App.Url + "OZServer.aspx?ozds.enable=true&ozds.odifullpath=%2Fw8%2Femp.odi&deptno=10&ozds.format=";
+            string url = m_page.App.Url + "OZServer.aspx?ozds.enable=true&ozds.odifullpath=%2Fweb%2Femp.odi&deptno=10&ozds.format=";
             List<string> rows = new List<string>();
             foreach (XmlNode record in Get(url + "xml").Xml().SelectNodes("/OZDATASERVICE/DATASETS/DATASET[@NAME='emp']/RECORD"))
             {
@@ -299,7 +299,7 @@ namespace tests
         [Fact]
         public void SoapRequestDacInsertsUpdatesAndDeletesRows()
         {
-            PageBehindTheCheck.Pg("drop table if exists w8_dac; create table w8_dac(id int primary key, name varchar(20)); insert into w8_dac values (1,'one'),(2,'two');");
+            PageBehindTheCheck.Pg("drop table if exists web_dac; create table web_dac(id int primary key, name varchar(20)); insert into web_dac values (1,'one'),(2,'two');");
             XmlDocument reply = Soap(DacRequest("requestDAC", DacAction("Insert", "<SOURCE>" + Field("S", "id", "INTEGER", "3") + Field("S", "name", "VARCHAR", "three") + "</SOURCE>")
                 + DacAction("RowUpdate", "<SOURCE>" + Field("S", "name", "VARCHAR", "uno") + "</SOURCE><DESTINATION>" + Field("D", "id", "INTEGER", "1") + "</DESTINATION>")
                 + DacAction("Delete", "<DESTINATION>" + Field("D", "id", "INTEGER", "2") + "</DESTINATION>")), "requestDAC").Xml();
@@ -309,13 +309,13 @@ namespace tests
                 messages.Add(message.InnerText);
             }
             Assert.Equal(new[] { "1", "1", "1" }, messages.ToArray());
-            Assert.Equal("1:uno,3:three", PageBehindTheCheck.Query("select id, name from w8_dac order by id"));
+            Assert.Equal("1:uno,3:three", PageBehindTheCheck.Query("select id, name from web_dac order by id"));
         }
 
         [Fact]
         public void SoapRequestDac2InsertsAndReturnsTheDataModuleAfterwards()
         {
-            PageBehindTheCheck.Pg("drop table if exists w8_dac; create table w8_dac(id int primary key, name varchar(20)); insert into w8_dac values (1,'one');");
+            PageBehindTheCheck.Pg("drop table if exists web_dac; create table web_dac(id int primary key, name varchar(20)); insert into web_dac values (1,'one');");
             XmlDocument reply = Soap(DacRequest("requestDAC2", DacAction("Insert", "<SOURCE>" + Field("S", "id", "INTEGER", "2") + Field("S", "name", "VARCHAR", "two") + "</SOURCE>")), "requestDAC2").Xml();
             List<string> rows = new List<string>();
             foreach (XmlNode record in reply.SelectNodes("//*[local-name()='OZDATASET'][*[local-name()='NAME']='rows']//*[local-name()='RECORD']"))
@@ -332,7 +332,7 @@ namespace tests
 
         private static string DacRequest(string action, string actions)
         {
-            return "<" + action + " xmlns=\"http://ws.jaltalin.com\"><OZDATA xmlns=\"\"><ODINAME>dac.odi</ODINAME><CATEGORY>/w8</CATEGORY>"
+            return "<" + action + " xmlns=\"http://ws.jaltalin.com\"><OZDATA xmlns=\"\"><ODINAME>dac.odi</ODINAME><CATEGORY>/web</CATEGORY>"
                 + "<OZPARAMS><PARAM><NAME>unused</NAME><VALUE>0</VALUE></PARAM></OZPARAMS><OZDATAACTIONS>" + actions + "</OZDATAACTIONS></OZDATA></" + action + ">";
         }
 
@@ -367,7 +367,7 @@ namespace tests
             string url = m_page.App.Url + "OZServer.aspx";
             Assert.True(new Service(url, "guest", "guest", false, false).Ping());
 
-            string boundary = "w8page";
+            string boundary = "webpage";
             string body = "--" + boundary + "\r\nContent-Disposition: form-data; name=\"file\"; filename=\"a.bin\"\r\nContent-Type: application/octet-stream\r\n\r\npage upload\r\n--" + boundary + "--\r\n";
             Assert.Equal(Convert.ToBase64String(Encoding.ASCII.GetBytes("page upload")), Post(url, "multipart/form-data; boundary=" + boundary, body).Text);
         }
@@ -489,7 +489,7 @@ namespace tests
 
         internal AspNetApp(bool startBareServer)
         {
-            m_dir = Path.Combine(Path.GetTempPath(), "w8-aspnet-" + Guid.NewGuid().ToString("N"));
+            m_dir = Path.Combine(Path.GetTempPath(), "web-aspnet-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(m_dir);
             // The application's bin folder is the server's folder.
             run("ln", "-s \"" + BareServer.Home + "\" \"" + Path.Combine(m_dir, "bin") + "\"");
