@@ -132,7 +132,7 @@ namespace oz.framework.cp.message
         REMOVE_SVGVIEWER_ALIAS = 0x779,
         /// <summary>
         /// Codes of the valnolin Module facade (FrameworkRequestModule) and of its ODM queries
-        /// (FrameworkRequestODM); the first commit has no values for them, so these are new.
+        /// (FrameworkRequestODM), which the client and server halves here both read and write.
         /// </summary>
         ADD_PARAMETER = 0x7d0,
         ADD_APP_PARAMETER = 0x7d1,
