@@ -25,7 +25,7 @@ internal class zEfZ {
     private com.jaltalin.db.IVendorHandler  vendorHandler;
     private string          dateExpression;
     private zKeZ   connectionManager;
-    private zHeZ      connectionPool;
+    private SimpleConnectionManager      connectionPool;
 
     public zEfZ ( string dbAlias ) {
         alias = dbAlias;

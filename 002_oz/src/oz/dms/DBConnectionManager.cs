@@ -22,7 +22,7 @@ using oz.dm.meta;
 using oz.dm.runtime;
 using oz.uds.da.dataobject.sapjco;
 using AbstractFileConfiguration = PropertiesConfigurationFile;
-using ConnectionPool = zHeZ;
+using ConnectionPool = SimpleConnectionManager;
 using ConnectionPoolStatus = valnolin.framework.db.ConnectionPoolStatus;
 using ExceptionBuilder = zikZ;
 

@@ -4,7 +4,6 @@ using oz.framework.db;
 using oz.framework.log;
 using oz.dm.meta;
 using OZEditServer = zWjZ;
-using SimpleConnectionManager = zHeZ;
 using ServerConfig = oz.server.PathFinder;
 
 namespace oz.server

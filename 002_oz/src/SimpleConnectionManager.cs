@@ -14,7 +14,7 @@ using ConnectionPoolStatus = valnolin.framework.db.ConnectionPoolStatus;
 /// Pool for one alias. Idle connections sit in connections and checkedOutCount counts those handed
 /// out; both change under the lock on this instance.
 /// </summary>
-internal sealed class zHeZ
+internal sealed class SimpleConnectionManager
 {
 	private readonly string alias = string.Empty;
 
@@ -35,9 +35,9 @@ internal sealed class zHeZ
 	/// <summary>
 	/// Builds a new pool on every call.
 	/// </summary>
-	public static zHeZ GetInstance(ConnectionPoolInfo info)
+	public static SimpleConnectionManager GetInstance(ConnectionPoolInfo info)
 	{
-		return new zHeZ(info);
+		return new SimpleConnectionManager(info);
 	}
 
 	public ConnectionPoolInfo CpInfo
@@ -50,7 +50,7 @@ internal sealed class zHeZ
 		get { return creationTime; }
 	}
 	
-	public zHeZ(ConnectionPoolInfo info)
+	public SimpleConnectionManager(ConnectionPoolInfo info)
 	{
 		this.log = OZLogManager.GetLogger("ConnectionPool-" + info.Alias);
 		this.vendor = zWjZ.VendorManager.GetVendorInfo(info.Vendor);
