@@ -89,10 +89,10 @@ internal class zEfZ {
         }
     }
 
-    public zJeZ Xmoq () {
+    public OZSqlCmd Xmoq () {
         try{
             OZConnection con = connectionPool.GetConnection ();
-            zJeZ cmd = new zJeZ ( OZData.CreateCommand ( con.Connection, connectionPool.CpInfo.QueryTimeout ), con );
+            OZSqlCmd cmd = new OZSqlCmd ( OZData.CreateCommand ( con.Connection, connectionPool.CpInfo.QueryTimeout ), con );
             cmd.Transaction = con.Connection.BeginTransaction ();
             cmd.Command.Transaction = cmd.Transaction;
             return cmd;
@@ -103,11 +103,11 @@ internal class zEfZ {
         }
     }
 
-    public void Rollback ( zJeZ cmd ) {
+    public void Rollback ( OZSqlCmd cmd ) {
         this.Rollback ( ref cmd );
     }
 
-    public void Rollback ( ref zJeZ cmd ) {
+    public void Rollback ( ref OZSqlCmd cmd ) {
         try {
             if ( cmd != null && cmd.Transaction != null ) {
                 cmd.Transaction.Rollback ();
@@ -121,11 +121,11 @@ internal class zEfZ {
         }
     }
 
-    public void Commit ( zJeZ cmd ) {
+    public void Commit ( OZSqlCmd cmd ) {
         this.Commit ( ref cmd );
     }
 
-    public void Commit ( ref zJeZ cmd ) {
+    public void Commit ( ref OZSqlCmd cmd ) {
         try {
             if ( cmd != null && cmd.Transaction != null ) {
                 cmd.Transaction.Commit ();
@@ -139,10 +139,10 @@ internal class zEfZ {
             cmd = null;
         }
     }
-    public void Release ( zJeZ cmd ) {
+    public void Release ( OZSqlCmd cmd ) {
         this.Release ( ref cmd );
     }
-    public void Release ( ref zJeZ cmd ) {
+    public void Release ( ref OZSqlCmd cmd ) {
         try {
             if ( cmd != null && cmd.Transaction != null ) {
                 cmd.Transaction.Commit ();
@@ -165,7 +165,7 @@ internal class zEfZ {
     }
 
     public int Update ( string query ) {
-        zJeZ cmd = Xmoq ();
+        OZSqlCmd cmd = Xmoq ();
         try {
             int retval = this.Update ( cmd, query );
 
@@ -176,7 +176,7 @@ internal class zEfZ {
         }
     }
 
-    public int Update ( zJeZ cmd, string query ) {
+    public int Update ( OZSqlCmd cmd, string query ) {
         cmd.Command.CommandText = query;
 
         if ( logger.IsDebugEnabled ) logger.Debug ( query );
@@ -190,7 +190,7 @@ internal class zEfZ {
         }
     }
 
-    public int DeleteRows ( zJeZ cmd, params string[] tableNwhere ) {
+    public int DeleteRows ( OZSqlCmd cmd, params string[] tableNwhere ) {
         if ( OZCollection.IsNullOrEmpty ( tableNwhere ) || tableNwhere.Length % 2 != 0 ) return 0;
 
         int rowCount = tableNwhere.Length / 2;
@@ -201,7 +201,7 @@ internal class zEfZ {
         return ret;
     }
 
-    public int UpdateRows ( zJeZ cmd, params string[] tableNsetNwhere ) {
+    public int UpdateRows ( OZSqlCmd cmd, params string[] tableNsetNwhere ) {
         if ( OZCollection.IsNullOrEmpty ( tableNsetNwhere ) || tableNsetNwhere.Length % 3 != 0 ) return 0;
 
         int rowCount = tableNsetNwhere.Length / 3;
@@ -222,7 +222,7 @@ internal class zEfZ {
         }
     }
 
-    public IDataReader Execute ( zJeZ cmd, string query ) {
+    public IDataReader Execute ( OZSqlCmd cmd, string query ) {
         bool isLocal = false;
         if ( cmd == null ) {
             isLocal = true;
@@ -250,7 +250,7 @@ internal class zEfZ {
         }
     }
 
-    public Object ExecuteScalar ( zJeZ cmd, string query ) {
+    public Object ExecuteScalar ( OZSqlCmd cmd, string query ) {
         cmd.Command.CommandText = query;
 
         if ( logger.IsDebugEnabled ) logger.Debug ( query );
@@ -264,7 +264,7 @@ internal class zEfZ {
         }
     }
 
-    public ArrayList GetFirstColumn ( zJeZ cmd, string query ) {
+    public ArrayList GetFirstColumn ( OZSqlCmd cmd, string query ) {
         IDataReader reader = this.Execute ( cmd, query );
         ArrayList datalist = new ArrayList ();
         try {
@@ -380,7 +380,7 @@ internal class zEfZ {
 
     #region DataBase Management Layer
 
-    public void CreateTable ( zJeZ cmd, string[] tableSchema ) {
+    public void CreateTable ( OZSqlCmd cmd, string[] tableSchema ) {
         StringBuilder sql = new StringBuilder ( 512 );
         sql.Append ( "CREATE TABLE " + tableSchema[0] );
         sql.Append ( " (" );
@@ -447,7 +447,7 @@ internal class zEfZ {
         }
     }
 
-    private bool isNewTable ( zJeZ cmd, string[] tableSchema, bool preventTableCreation ) {
+    private bool isNewTable ( OZSqlCmd cmd, string[] tableSchema, bool preventTableCreation ) {
         IDataReader reader = null;
         bool savepoint = trySql ( cmd, "SAVEPOINT oz_probe" );
         try {
@@ -491,7 +491,7 @@ internal class zEfZ {
 
     // A failed probe aborts the whole transaction on some databases (PostgreSQL); rolling back
     // to a savepoint keeps the work done before it. Where the syntax is unknown it is skipped.
-    private bool trySql ( zJeZ cmd, string sql ) {
+    private bool trySql ( OZSqlCmd cmd, string sql ) {
         try {
             cmd.Command.CommandText = sql;
             cmd.Command.ExecuteNonQuery ();
@@ -501,11 +501,11 @@ internal class zEfZ {
         }
     }
 
-    private bool isNewTable ( zJeZ cmd, string[] tableSchema ) {
+    private bool isNewTable ( OZSqlCmd cmd, string[] tableSchema ) {
         return this.isNewTable ( cmd, tableSchema, false );
     }
 
-    public void InitTables ( zJeZ cmd, IStringDictionary props ) {
+    public void InitTables ( OZSqlCmd cmd, IStringDictionary props ) {
         bool isNewWhole = false;
         bool isNewChkOutCmt = false;
         bool hasAssignedAdministrator = false;
@@ -645,7 +645,7 @@ internal class zEfZ {
     
     // #. oz_user
     //    ID, GROUP_ID, NAME, FULL_PATH, DESCRIPTION, CREATE_TIME, ENABLED, PASSWD, ENABLE_LOGIN, UPDATE_TIME, SESSION_ID
-    public void CreateUser ( zJeZ cmd, int userID, int groupID, string name, string fullPath, string description, string password, bool enableLogin, int admin_id ) {
+    public void CreateUser ( OZSqlCmd cmd, int userID, int groupID, string name, string fullPath, string description, string password, bool enableLogin, int admin_id ) {
         if ( password.IndexOf ( "encripted_" ) >= 0 ) {
             password = password.Substring ( password.IndexOf ( "encripted_" ) + 10 );
             password = OZString.FromBase64String ( password );
@@ -685,7 +685,7 @@ internal class zEfZ {
 
     }
     
-    public Authority[] GetPermission ( zJeZ cmd, string table, IList executerIDs, int objectID ) {
+    public Authority[] GetPermission ( OZSqlCmd cmd, string table, IList executerIDs, int objectID ) {
 
         IDataReader reader = null;
         Authority[] permission = new Authority[5];
@@ -711,7 +711,7 @@ internal class zEfZ {
         }
     }
     
-    public Authority[] GetPermission ( zJeZ cmd, string table, IList executerIDs ) {
+    public Authority[] GetPermission ( OZSqlCmd cmd, string table, IList executerIDs ) {
         
         IDataReader reader = null;
         Authority[] permission = new Authority[5];
@@ -737,7 +737,7 @@ internal class zEfZ {
         }
     }
     
-    public IList GetAvailableObjects ( zJeZ cmd, string table, Authority[] permission, IList executerIDs ) {
+    public IList GetAvailableObjects ( OZSqlCmd cmd, string table, Authority[] permission, IList executerIDs ) {
         if ( OZCollection.IsNullOrEmpty ( executerIDs ) ) return new ArrayList ();
 
         string findIDQuery ;
@@ -747,7 +747,7 @@ internal class zEfZ {
         return this.GetFirstColumn ( cmd, findIDQuery );
     }
 
-    public void GetAvailableObjects ( zJeZ cmd, string table, Authority[] permission, IList executerIDs, string extraTable, string extraJoin, string extraCondition, out IList objectIDs, out IDictionary permissions ) {
+    public void GetAvailableObjects ( OZSqlCmd cmd, string table, Authority[] permission, IList executerIDs, string extraTable, string extraJoin, string extraCondition, out IList objectIDs, out IDictionary permissions ) {
         IDataReader reader = null;
         objectIDs = new ArrayList ();
         permissions = new Hashtable ();
@@ -780,7 +780,7 @@ internal class zEfZ {
         }
     }
 
-    public void GetAvailableExecuters ( zJeZ cmd, string table, Authority[] permission, int objectID, out ArrayList executerIDs, out Hashtable permissions ) {
+    public void GetAvailableExecuters ( OZSqlCmd cmd, string table, Authority[] permission, int objectID, out ArrayList executerIDs, out Hashtable permissions ) {
         IDataReader reader = null;
 
         executerIDs = new ArrayList ();
@@ -811,7 +811,7 @@ internal class zEfZ {
         }
     }
     
-    public Authority[] GetMaxPermission ( zJeZ cmd, string table, Authority[] permission, IList objectIDs, IList executerIDs ) {
+    public Authority[] GetMaxPermission ( OZSqlCmd cmd, string table, Authority[] permission, IList objectIDs, IList executerIDs ) {
         Authority[] maxPermission;
 
         Authority[] mp = new Authority[5];
@@ -838,7 +838,7 @@ internal class zEfZ {
         }
     }
     
-    public int GetPermissionCount ( zJeZ cmd, string table, Authority[] permission, IList objectIDs, IList executerIDs ) {
+    public int GetPermissionCount ( OZSqlCmd cmd, string table, Authority[] permission, IList objectIDs, IList executerIDs ) {
         if ( OZCollection.IsNullOrEmpty ( objectIDs ) || OZCollection.IsNullOrEmpty ( executerIDs ) ) return 0;
 
         string countQuery;
@@ -851,7 +851,7 @@ internal class zEfZ {
         return Convert.ToInt32 ( this.ExecuteScalar ( cmd, countQuery ) );
     }
     // #.get parentID
-    public int GetParentID ( zJeZ cmd, string table, string parentPath, string newPath, out OZErrorCode result ) {
+    public int GetParentID ( OZSqlCmd cmd, string table, string parentPath, string newPath, out OZErrorCode result ) {
         string query;
 
 
@@ -886,7 +886,7 @@ internal class zEfZ {
     
     
     // #.get parentPath
-    public string GetParentPath ( zJeZ cmd, string table, int parentID, string newName ) {
+    public string GetParentPath ( OZSqlCmd cmd, string table, int parentID, string newName ) {
         
         string query;
         
@@ -918,7 +918,7 @@ internal class zEfZ {
     }
     
     
-    public int Copy ( zJeZ cmd, string[] tableSchema, string[] newFields, string where ) {
+    public int Copy ( OZSqlCmd cmd, string[] tableSchema, string[] newFields, string where ) {
         StringBuilder nvpair = new StringBuilder ( 256 );
         StringBuilder field  = new StringBuilder ( 256 );
         string fieldName;
@@ -945,7 +945,7 @@ internal class zEfZ {
         return this.Update ( cmd, query );
     }
 
-    public int AddObjectAdministrator ( zJeZ cmd, string[] tableSchema, int userID, int objectID ) {
+    public int AddObjectAdministrator ( OZSqlCmd cmd, string[] tableSchema, int userID, int objectID ) {
         String query;
         
         query = "SELECT org, u_id, name FROM " + tableSchema[0] + " WHERE id = " + objectID;
@@ -998,7 +998,7 @@ internal class zEfZ {
 
 
     public int AddObjectAdministrator ( string[] tableSchema, int userID, int objectID ) {
-        zJeZ cmd = null;
+        OZSqlCmd cmd = null;
         try {
             cmd = this.Xmoq ();
             int count = this.AddObjectAdministrator ( cmd, tableSchema, userID, objectID );
@@ -1019,7 +1019,7 @@ internal class zEfZ {
         if ( userID == 0 ) {
             throw new zyfZ ( "Removing admin account is not allowed. " );
         }
-        zJeZ cmd = Xmoq ();
+        OZSqlCmd cmd = Xmoq ();
         string query;
         try {
             // 소유권한 지우기
@@ -1045,7 +1045,7 @@ internal class zEfZ {
         return zzfZ.GetCandidateIDs ( fullPath );
     }
 
-    public int GetUniqueID ( zJeZ cmd, string table, int[] IDs ) {
+    public int GetUniqueID ( OZSqlCmd cmd, string table, int[] IDs ) {
         ArrayList availIDs = new ArrayList ( IDs );
         string query;
         
@@ -1070,7 +1070,7 @@ internal class zEfZ {
         return (int)availIDs[0];
     }
 
-    public IList GetParents ( zJeZ cmd, string table, IList nodes ) {
+    public IList GetParents ( OZSqlCmd cmd, string table, IList nodes ) {
         if ( OZCollection.IsNullOrEmpty ( nodes ) ) return new ArrayList ();
         return this.GetFirstColumn ( cmd, "SELECT DISTINCT P2.* FROM " + table + " P1, " + table + " P2 " + 
            " WHERE (P1.id IN (" + this.MakeParameter ( nodes ) + 
@@ -1078,7 +1078,7 @@ internal class zEfZ {
     }
     
     // caller는 reader.Close()를 해줘야 합니다.
-    public IDataReader GetParents ( zJeZ cmd, string table, IList nodes, string extraFields, string extraTable, string extraJoin ) {
+    public IDataReader GetParents ( OZSqlCmd cmd, string table, IList nodes, string extraFields, string extraTable, string extraJoin ) {
         if ( OZCollection.IsNullOrEmpty ( nodes ) ) return new DummyReader ();
         return this.Execute ( cmd, "SELECT DISTINCT P2.* " + 
            extraFields + " FROM " + table + " P1, " + table + " P2 " + 
@@ -1086,31 +1086,31 @@ internal class zEfZ {
            "))    AND P1.lft BETWEEN P2.lft AND P2.rgt " + extraJoin + " ORDER BY P2.lft, P2.update_time " );
     }
 
-    public IList GetParents ( zJeZ cmd, string table, params int[] nodeIDs ) {
+    public IList GetParents ( OZSqlCmd cmd, string table, params int[] nodeIDs ) {
         return this.GetParents ( cmd, table, new ArrayList ( nodeIDs ) );
     }
     
-    public IDataReader GetParents ( zJeZ cmd, string table, string extraFields, string extraTable, string extraJoin, params int[] nodeIDs ) {
+    public IDataReader GetParents ( OZSqlCmd cmd, string table, string extraFields, string extraTable, string extraJoin, params int[] nodeIDs ) {
         return this.GetParents ( cmd, table, new ArrayList ( nodeIDs ), extraFields, extraTable, extraJoin );
     }
     
     
-    public ArrayList GetChildren ( zJeZ cmd, string table, params int[] nodeIDs ) {
+    public ArrayList GetChildren ( OZSqlCmd cmd, string table, params int[] nodeIDs ) {
         return this.GetChildren ( cmd, table, new ArrayList ( nodeIDs ) );
     }
     
-    public IDataReader GetChildren ( zJeZ cmd, string table, string extraFields, string extraTable, string extraJoin, params int[] nodeIDs ) {
+    public IDataReader GetChildren ( OZSqlCmd cmd, string table, string extraFields, string extraTable, string extraJoin, params int[] nodeIDs ) {
         return this.GetChildren ( cmd, table, new ArrayList ( nodeIDs ), extraFields, extraTable, extraJoin );
     }
     
-    public ArrayList GetChildren ( zJeZ cmd, string table, IList nodes ) {
+    public ArrayList GetChildren ( OZSqlCmd cmd, string table, IList nodes ) {
         if ( OZCollection.IsNullOrEmpty ( nodes ) ) return new ArrayList ();
         return this.GetFirstColumn ( cmd, "SELECT distinct P1.*  FROM " + table + "  P1, " + table + "  P2 " + 
            " WHERE P1.lft BETWEEN P2.lft AND P2.rgt" + 
            "    AND P2.id IN (" + this.MakeParameter ( nodes ) + ") ORDER BY P1.lft " );
     }
     
-    public IDataReader GetChildren ( zJeZ cmd, string table, IList nodes, string extraFields, string extraTable, string extraJoin ) {
+    public IDataReader GetChildren ( OZSqlCmd cmd, string table, IList nodes, string extraFields, string extraTable, string extraJoin ) {
         if ( OZCollection.IsNullOrEmpty ( nodes ) ) return new DummyReader ();
         return this.Execute ( cmd, "SELECT distinct P1.* " + extraFields + 
            "  FROM " + table + "  P1, " + table + "  P2 " + extraTable + 
@@ -1119,20 +1119,20 @@ internal class zEfZ {
            extraJoin + " ORDER BY P1.lft " );
     }
     
-    public IList GetSiblingNames ( zJeZ cmd, string table, int parentID ) {
+    public IList GetSiblingNames ( OZSqlCmd cmd, string table, int parentID ) {
         return this.GetFirstColumn ( cmd, "SELECT name FROM " + table + " WHERE p_id = " + parentID );
     }
     
     // Obsolete method: does nothing.
-    public int UpdateItemPath(zJeZ cmd, OZRepositoryCategory[] categories){return 0;}
+    public int UpdateItemPath(OZSqlCmd cmd, OZRepositoryCategory[] categories){return 0;}
     
-    public int UpdateFullPath ( zJeZ cmd, string table, int objectID ) {
+    public int UpdateFullPath ( OZSqlCmd cmd, string table, int objectID ) {
         int left, right;
         this.Get ( cmd, table, objectID, out left, out right );
         return this.UpdateFullPath ( cmd, table, objectID, left, right );
     }
     
-    public int UpdateFullPath ( zJeZ cmd, string table, int objectID, int left, int right ) {
+    public int UpdateFullPath ( OZSqlCmd cmd, string table, int objectID, int left, int right ) {
         int count = 0;
         string query;
 
@@ -1140,7 +1140,7 @@ internal class zEfZ {
 
         string[] newFields = new String[] { "(SELECT p.full_path FROM " + table + " p WHERE p.id = " + table + ".p_id AND p.org = 1)", "'/'", "name" };
 
-        zJeZ _cmd = cmd;
+        OZSqlCmd _cmd = cmd;
         Object objId = this.ExecuteScalar ( _cmd, "SELECT p_id FROM " + table + " WHERE id = " + objectID );
         if ( objId == null )
             objId = "0";
@@ -1163,7 +1163,7 @@ internal class zEfZ {
     }
 
 
-    public int UpdateFullPath ( zJeZ cmd, string table, string parentTable, ArrayList objectIDs ) {
+    public int UpdateFullPath ( OZSqlCmd cmd, string table, string parentTable, ArrayList objectIDs ) {
         string[] newFields = new String[] { "(SELECT p.full_path FROM " + parentTable + " p WHERE p.id = " + table + ".p_id AND p.org = 1)", "'/'", "name" };
 
         if ( OZCollection.IsNullOrEmpty ( objectIDs ) ) return 0;
@@ -1174,7 +1174,7 @@ internal class zEfZ {
         return this.Update ( cmd, query );
     }
 
-    public void Get ( zJeZ cmd, string table, int objectID, out int left, out int right ) {
+    public void Get ( OZSqlCmd cmd, string table, int objectID, out int left, out int right ) {
         string query;
         
         query = "SELECT lft, rgt FROM " + table + " WHERE id = " + objectID;
@@ -1193,7 +1193,7 @@ internal class zEfZ {
     }
     
     
-    public int UpdateParentID ( zJeZ cmd, string table, int objectID, int parentID ) {
+    public int UpdateParentID ( OZSqlCmd cmd, string table, int objectID, int parentID ) {
         int left, right;
         this.Get ( cmd, table, objectID, out left, out right );
         
@@ -1239,7 +1239,7 @@ internal class zEfZ {
     }
     
     
-    public int CreateNode ( zJeZ cmd, string table, int parentID, string name, string description ) {
+    public int CreateNode ( OZSqlCmd cmd, string table, int parentID, string name, string description ) {
         String query;
         int    parentLeft, parentRight;
         string parentFullPath;
@@ -1282,7 +1282,7 @@ internal class zEfZ {
     }
     
     
-    public int DeleteNode ( zJeZ cmd, string table, int id ) {
+    public int DeleteNode ( OZSqlCmd cmd, string table, int id ) {
         int count;
         
         String query;
@@ -1316,29 +1316,29 @@ internal class zEfZ {
     }
 
 
-    internal int GetGroupID ( zJeZ cmd, string groupID ) {
+    internal int GetGroupID ( OZSqlCmd cmd, string groupID ) {
         return this.getScalarValue ( cmd, "select id from oz_group where full_path=" + OZString.ToQueryString ( groupID ), groupID );
     }
 
-    internal string GetGroupName ( zJeZ cmd, string groupID ) {
+    internal string GetGroupName ( OZSqlCmd cmd, string groupID ) {
         object retval = this.ExecuteScalar ( cmd, "select name from oz_group where full_path=" + OZString.ToQueryString ( groupID ) );
         if ( ! ( retval is string ) )
             throw new zyfZ ( "Cannot find specified object. " + groupID );
         return retval as string;
     }
 
-    internal int GetParentGroupID ( zJeZ cmd, string groupID ) {
+    internal int GetParentGroupID ( OZSqlCmd cmd, string groupID ) {
         return this.getScalarValue ( cmd, "select p_id from oz_group where full_path=" + OZString.ToQueryString ( groupID ), groupID );
     }
 
-    internal int GetUserGroupID ( zJeZ cmd, string userID ) {
+    internal int GetUserGroupID ( OZSqlCmd cmd, string userID ) {
         if ( isAccessGuest ( userID ) ) {
             return 0;
         }
         return this.getScalarValue ( cmd, "select p_id from oz_user where name=" + OZString.ToQueryString ( userID ), userID );
     }
 
-    internal int GetUserID ( zJeZ cmd, string userID ) {
+    internal int GetUserID ( OZSqlCmd cmd, string userID ) {
         if ( isAccessGuest ( userID ) ) {
             return 0x100001;
         }
@@ -1349,7 +1349,7 @@ internal class zEfZ {
     /// <summary>
     /// OZString.GetCategoryName ( userID )이 이미 가져온 상태.
     /// </summary>
-    internal int[] GetAdminID ( zJeZ cmd, string userID ) {
+    internal int[] GetAdminID ( OZSqlCmd cmd, string userID ) {
         int[] idList = new int[3];
         if ( isAccessGuest ( userID ) ) {
             idList[0] = 0x100001;
@@ -1376,46 +1376,46 @@ internal class zEfZ {
         return idList;
     }
 
-    internal string GetUserID ( zJeZ cmd, int userID ) {
+    internal string GetUserID ( OZSqlCmd cmd, int userID ) {
         if ( isAccessGuest ( userID ) ) {
             return "guest";
         }
         return getScalarValue ( cmd, "select name from oz_user where id=" + userID, userID );
     }
 
-    internal int GetCategoryID ( zJeZ cmd, string categoryID ) {
+    internal int GetCategoryID ( OZSqlCmd cmd, string categoryID ) {
         return getScalarValue ( cmd, "select id from oz_category where full_path=" + OZString.ToQueryString ( categoryID ), categoryID );
     }
 
-    internal string GetCategoryID ( zJeZ cmd, int categoryID ) {
+    internal string GetCategoryID ( OZSqlCmd cmd, int categoryID ) {
         return getScalarValue ( cmd, "select full_path from oz_category where id=" + categoryID, categoryID );
     }
 
-    internal int GetItemID ( zJeZ cmd, string itemID ) {
+    internal int GetItemID ( OZSqlCmd cmd, string itemID ) {
         return getScalarValue ( cmd, "select id from oz_item where name=" + OZString.ToQueryString ( OZString.GetCategoryName ( itemID ) ) + " and p_id=" + this.GetCategoryID ( cmd, OZString.GetParentCategory ( itemID ) ), itemID );
     }
 
-    internal bool HasCategory ( zJeZ cmd, string categoryID ) {
+    internal bool HasCategory ( OZSqlCmd cmd, string categoryID ) {
         return ( null != ExecuteScalar ( cmd, "select id from oz_category where full_path=" + OZString.ToQueryString ( categoryID ) ) );
     }
 
-    internal string GetExcuteScalarValue ( zJeZ cmd, string query ) {
+    internal string GetExcuteScalarValue ( OZSqlCmd cmd, string query ) {
         object retval = ExecuteScalar ( cmd, query );
         if ( ! ( retval is string ) )
             return "";
         return retval as string;
     }
 
-    internal int GetOZRCount ( zJeZ cmd ) {
+    internal int GetOZRCount ( OZSqlCmd cmd ) {
         return this.getScalarValue ( cmd, "select count(*) from oz_item where name like '%.ozr'" );
     }
 
-    internal string GetFullPath ( zJeZ cmd, int id, string table ) {
+    internal string GetFullPath ( OZSqlCmd cmd, int id, string table ) {
         string query = "select full_path, name from " + table + " where id = " + id;
         return this.GetExcuteScalarValue ( cmd, query );
     }
 
-    internal void updateObjectAuthority ( zJeZ cmd, string userID, string categoryID, Authority permission, string table ) {
+    internal void updateObjectAuthority ( OZSqlCmd cmd, string userID, string categoryID, Authority permission, string table ) {
         int[] adminInfo = this.GetAdminID ( cmd, userID );
         int userIDC = adminInfo[0];
         int adminID = adminInfo[1];
@@ -1444,7 +1444,7 @@ internal class zEfZ {
         }
     }
 
-    private int getScalarValue ( zJeZ cmd, string query, string objectID ) {
+    private int getScalarValue ( OZSqlCmd cmd, string query, string objectID ) {
         int ret = int.MinValue;
 
         Object val = this.ExecuteScalar ( cmd, query );
@@ -1453,7 +1453,7 @@ internal class zEfZ {
         return Convert.ToInt32 ( val );
     }
 
-    private int getScalarValue ( zJeZ cmd, string query ) {
+    private int getScalarValue ( OZSqlCmd cmd, string query ) {
         int ret = int.MinValue;
 
         Object val = this.ExecuteScalar ( cmd, query );
@@ -1462,7 +1462,7 @@ internal class zEfZ {
         return Convert.ToInt32 ( val );
     }
 
-    private string getScalarValue ( zJeZ cmd, string query, int objectID ) {
+    private string getScalarValue ( OZSqlCmd cmd, string query, int objectID ) {
         object retval = this.ExecuteScalar ( cmd, query );
         if ( ! ( retval is string ) )
             throw new zyfZ ( "Cannot find specified object. " + objectID );
@@ -1489,7 +1489,7 @@ internal class zEfZ {
         }
     }
 
-    internal int GetScalarValue ( zJeZ cmd, string query ) {
+    internal int GetScalarValue ( OZSqlCmd cmd, string query ) {
         return this.getScalarValue ( cmd, query, "" );
     }
 

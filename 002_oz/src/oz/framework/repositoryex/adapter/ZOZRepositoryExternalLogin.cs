@@ -13,7 +13,6 @@ using oz.external.login;
 using oz.framework.repositoryex.adapter.rdb;
 using oz.framework.repositoryex.adapter;
 using OZSql = zEfZ;
-using OZSqlCmd = zJeZ;
 using OZRepositoryException = RepositoryException;
 
 namespace oz.framework.repositoryex.adapter

@@ -2,7 +2,6 @@ using System;
 
 using oz.framework.repositoryex.adapter;
 using oz.framework.repositoryex.adapter.rdb;
-using OZSqlCmd = zJeZ;
 
 namespace oz.framework.repositoryex.adapter
 {

@@ -15,7 +15,6 @@ using oz.util;
 using ZOZAssemblyLoader = zWjZ;
 using OZRepository = zWjZ;
 using OZSql = zEfZ;
-using OZSqlCmd = zJeZ;
 using OZRepositoryException = RepositoryException;
 namespace oz.framework.repositoryex.adapter.hybrid
 {

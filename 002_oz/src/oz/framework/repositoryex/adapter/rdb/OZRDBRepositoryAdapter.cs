@@ -11,7 +11,7 @@ using oz.server;
 using oz.util;
 using AssemblyManager = zWjZ;
 using OZRDB = zEfZ;
-using ICommand = zJeZ;
+using ICommand = OZSqlCmd;
 using TransactionHelper = oz.framework.repositoryex.adapter.ZUserSession;
 using OZRDBPermissionChecker = oz.framework.repositoryex.adapter.ZOZPermissionCheckor;
 using OZExternalLogin = oz.framework.repositoryex.adapter.ZOZRepositoryExternalLogin;

@@ -7,7 +7,7 @@ using oz.framework.repository;
 using oz.framework.repositoryex.auth;
 using oz.framework.repositoryex.info;
 using OZRDB = zEfZ;
-using ICommand = zJeZ;
+using ICommand = OZSqlCmd;
 using OZRepositoryException = RepositoryException;
 
 namespace oz.framework.repositoryex.adapter.rdb

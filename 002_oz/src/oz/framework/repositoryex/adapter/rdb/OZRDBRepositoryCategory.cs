@@ -7,7 +7,7 @@ using oz.framework.errorcode;
 using oz.framework.repository;
 using oz.framework.repositoryex.adapter.impl;
 using oz.framework.repositoryex.info;
-using ICommand = zJeZ;
+using ICommand = OZSqlCmd;
 using OZRepositoryException = RepositoryException;
 
 namespace oz.framework.repositoryex.adapter.rdb

@@ -10,7 +10,7 @@ using oz.framework.repository;
 using oz.framework.repositoryex.adapter.impl;
 using oz.framework.repositoryex.info;
 using OZRDB = zEfZ;
-using ICommand = zJeZ;
+using ICommand = OZSqlCmd;
 using OZRDBPermissionChecker = oz.framework.repositoryex.adapter.ZOZPermissionCheckor;
 using OZRepositoryException = RepositoryException;
 

@@ -7,13 +7,13 @@ using oz.framework.db;
 /// Repository DB command: one ADO.NET command, its transaction and the pooled connection it runs
 /// on (created by zEfZ.Xmoq, given back to the pool by zEfZ.Commit/Rollback/Release).
 /// </summary>
-internal class zJeZ
+internal class OZSqlCmd
 {
 	private IDbCommand command;
 	private IDbTransaction transaction;
 	private OZConnection ozConn;
 
-	internal zJeZ(IDbCommand command, OZConnection ozConn)
+	internal OZSqlCmd(IDbCommand command, OZConnection ozConn)
 	{
 		this.command = command;
 		this.ozConn = ozConn;
