@@ -5,7 +5,7 @@ using oz.framework.db;
 
 /// <summary>
 /// Repository DB command: one ADO.NET command, its transaction and the pooled connection it runs
-/// on (created by zEfZ.Xmoq, given back to the pool by zEfZ.Commit/Rollback/Release).
+/// on (created by OZRDB.Xmoq, given back to the pool by OZRDB.Commit/Rollback/Release).
 /// </summary>
 internal class OZSqlCmd
 {

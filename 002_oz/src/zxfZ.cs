@@ -13,7 +13,7 @@ internal static class zxfZ
 	}
 
 	/// <summary>
-	/// The Authority held by a set of masks (as read by zEfZ.GetPermission).
+	/// The Authority held by a set of masks (as read by OZRDB.GetPermission).
 	/// </summary>
 	internal static Authority ToAuthority(Authority[] masks)
 	{

@@ -5,7 +5,7 @@ using System.Text;
 /// <summary>
 /// Candidate int IDs for a repository row, derived from its full path: a stable hash of the path
 /// and the numbers after it. The fixed IDs (root 0, dummy -1, admin 0x100000, guest 0x100001)
-/// are never offered; zEfZ.GetUniqueID takes the first candidate not yet used.
+/// are never offered; OZRDB.GetUniqueID takes the first candidate not yet used.
 /// </summary>
 internal static class zzfZ
 {

@@ -9,7 +9,7 @@ using oz.framework.repositoryex.auth;
 using oz.framework.repositoryex.info;
 
 using oz.util;
-using OZSql = zEfZ;
+using OZSql = OZRDB;
 using OZRepositoryException = RepositoryException;
 using Target = TargetType;
 

@@ -12,7 +12,7 @@ using oz.external.login;
 
 using oz.framework.repositoryex.adapter.rdb;
 using oz.framework.repositoryex.adapter;
-using OZSql = zEfZ;
+using OZSql = OZRDB;
 using OZRepositoryException = RepositoryException;
 
 namespace oz.framework.repositoryex.adapter

@@ -14,7 +14,7 @@ using oz.server;
 using oz.util;
 using ZOZAssemblyLoader = zWjZ;
 using OZRepository = zWjZ;
-using OZSql = zEfZ;
+using OZSql = OZRDB;
 using OZRepositoryException = RepositoryException;
 namespace oz.framework.repositoryex.adapter.hybrid
 {

@@ -10,7 +10,6 @@ using oz.framework.repositoryex.info;
 using oz.server;
 using oz.util;
 using AssemblyManager = zWjZ;
-using OZRDB = zEfZ;
 using ICommand = OZSqlCmd;
 using TransactionHelper = oz.framework.repositoryex.adapter.ZUserSession;
 using OZRDBPermissionChecker = oz.framework.repositoryex.adapter.ZOZPermissionCheckor;

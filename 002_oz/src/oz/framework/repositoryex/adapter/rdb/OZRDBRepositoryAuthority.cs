@@ -6,7 +6,6 @@ using oz.framework.errorcode;
 using oz.framework.repository;
 using oz.framework.repositoryex.auth;
 using oz.framework.repositoryex.info;
-using OZRDB = zEfZ;
 using ICommand = OZSqlCmd;
 using OZRepositoryException = RepositoryException;
 

@@ -6,7 +6,6 @@ using oz.framework.errorcode;
 using oz.framework.repository;
 using oz.framework.repositoryex.adapter.impl;
 using oz.framework.repositoryex.info;
-using OZRDB = zEfZ;
 using ICommand = OZSqlCmd;
 using OZRepositoryException = RepositoryException;
 
@@ -14,7 +13,7 @@ namespace oz.framework.repositoryex.adapter.rdb
 {
 	/// <summary>
 	/// Groups in oz_group (nested set, root "/" with id 0). Group administrators are the u_id of
-	/// the original row and of its org = 0 copies (zEfZ.AddObjectAdministrator).
+	/// the original row and of its org = 0 copies (OZRDB.AddObjectAdministrator).
 	/// </summary>
 	public class OZRDBRepositoryGroup : OZRDBRepositoryObject, RepositoryGroup
 	{

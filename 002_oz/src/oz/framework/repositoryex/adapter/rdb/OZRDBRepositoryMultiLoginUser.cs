@@ -3,7 +3,7 @@ using System;
 using oz.framework.errorcode;
 using oz.util;
 using oz.framework.repository;
-using AccessManager = zEfZ;
+using AccessManager = OZRDB;
 using OZRDBPermissionChecker = oz.framework.repositoryex.adapter.ZOZPermissionCheckor;
 using OZRepositoryException = RepositoryException;
 

@@ -9,7 +9,6 @@ using oz.framework.errorcode;
 using oz.framework.repository;
 using oz.framework.repositoryex.adapter.impl;
 using oz.framework.repositoryex.info;
-using OZRDB = zEfZ;
 using ICommand = OZSqlCmd;
 using OZRDBPermissionChecker = oz.framework.repositoryex.adapter.ZOZPermissionCheckor;
 using OZRepositoryException = RepositoryException;
@@ -17,7 +16,7 @@ using OZRepositoryException = RepositoryException;
 namespace oz.framework.repositoryex.adapter.rdb
 {
 	/// <summary>
-	/// Shared part of the RDB repository objects: the DB access (zEfZ), the owning adapter (which
+	/// Shared part of the RDB repository objects: the DB access (OZRDB), the owning adapter (which
 	/// turns a session into its user name and command), the permission checker, the hybrid file
 	/// settings, and parameterized SQL: "{0}", "{1}"... in a query become parameter markers of the
 	/// connection's provider (":pN" for Oracle, "?" for OLE DB / ODBC, "@pN" otherwise).

@@ -7,7 +7,6 @@ using oz.framework.log;
 using oz.framework.repository;
 using oz.framework.repositoryex.adapter.impl;
 using oz.framework.repositoryex.info;
-using OZRDB = zEfZ;
 using ICommand = OZSqlCmd;
 using OZRepositoryException = RepositoryException;
 

@@ -16,7 +16,7 @@ using zDfZ = oz.framework.repositoryex.adapter.RDBSchemaDefinition;
 using zKeZ = oz.dms.DBConnectionManager;
 using zyfZ = RepositoryException;
 
-internal class zEfZ {
+internal class OZRDB {
 
     private static readonly OZLog logger = OZLogManager.GetLogger ( "RDB" );
 
@@ -27,7 +27,7 @@ internal class zEfZ {
     private zKeZ   connectionManager;
     private SimpleConnectionManager      connectionPool;
 
-    public zEfZ ( string dbAlias ) {
+    public OZRDB ( string dbAlias ) {
         alias = dbAlias;
 
         connectionManager = zWjZ.ConnectionManager;
