@@ -17,7 +17,7 @@ internal partial class ScriptParser
 	/// </summary>
 	private bool XIvq ( )
 	{
-		zDjZ saved = xlQQ;
+		ScriptToken saved = xlQQ;
 		// xlQQ is reset before every next try. Without the reset, an alternative would start after
 		// tokens that a failed one had already scanned.
 		if ( XWvq ( ) )
@@ -571,7 +571,7 @@ internal partial class ScriptParser
 	/// </summary>
 	private bool XJvq ( )
 	{
-		zDjZ saved = xlQQ;
+		ScriptToken saved = xlQQ;
 		if ( LookaheadChoice10 ( ) )
 		{
 			xlQQ = saved;
@@ -657,7 +657,7 @@ internal partial class ScriptParser
 	/// </summary>
 	private bool XOvq ( )
 	{
-		zDjZ saved = xlQQ;
+		ScriptToken saved = xlQQ;
 		if ( LookaheadChoice12 ( ) )
 		{
 			xlQQ = saved;
@@ -1631,9 +1631,9 @@ internal partial class ScriptParser
 	/// has already read it; otherwise it is pulled from x7PQ and linked in. Each token is therefore
 	/// read from the source once, and lookahead and consumption walk the same chain.
 	/// </summary>
-	private zDjZ JJConsumeToken(int _kind)
+	private ScriptToken JJConsumeToken(int _kind)
 	{
-		zDjZ oldToken;
+		ScriptToken oldToken;
 		if ((oldToken = x1cQ).xXcQ != null)
 			x1cQ = x1cQ.xXcQ;
 		else

@@ -48,7 +48,7 @@ internal partial class ScriptParser {
   }
 
   private bool XIuq() {
-    zDjZ savedPosition;
+    ScriptToken savedPosition;
     savedPosition = null;
     if (JJScanToken(14)) return true;
     // This stop test follows each step in every method here. When xfQQ is zero and xlQQ has
@@ -72,7 +72,7 @@ internal partial class ScriptParser {
   }
 
   private bool XKuq() {
-    zDjZ savedPosition;
+    ScriptToken savedPosition;
     savedPosition = null;
     if (JJScanToken(14)) return true;
     if (xfQQ == 0 && xlQQ == xhQQ) return false;
@@ -188,7 +188,7 @@ internal partial class ScriptParser {
   /// tightly than an earlier one.
   /// </summary>
   private bool XWuq() {
-    zDjZ savedPosition;
+    ScriptToken savedPosition;
     if (X1uq()) return true;
     if (xfQQ == 0 && xlQQ == xhQQ) return false;
     // After one X1uq, X2uq (token 110, then another X1uq) repeats zero or more times. A failed
@@ -226,7 +226,7 @@ internal partial class ScriptParser {
   }
 
   private bool X1uq() {
-    zDjZ savedPosition;
+    ScriptToken savedPosition;
     if (X3uq()) return true;
     if (xfQQ == 0 && xlQQ == xhQQ) return false;
     while (true) {
@@ -247,7 +247,7 @@ internal partial class ScriptParser {
   }
 
   private bool X3uq() {
-    zDjZ savedPosition;
+    ScriptToken savedPosition;
     if (X5uq()) return true;
     if (xfQQ == 0 && xlQQ == xhQQ) return false;
     while (true) {
@@ -268,7 +268,7 @@ internal partial class ScriptParser {
   }
 
   private bool X5uq() {
-    zDjZ savedPosition;
+    ScriptToken savedPosition;
     if (X8uq()) return true;
     if (xfQQ == 0 && xlQQ == xhQQ) return false;
     while (true) {
@@ -294,7 +294,7 @@ internal partial class ScriptParser {
   }
 
   private bool X8uq() {
-    zDjZ savedPosition;
+    ScriptToken savedPosition;
     if (Xavq()) return true;
     if (xfQQ == 0 && xlQQ == xhQQ) return false;
     while (true) {
@@ -315,7 +315,7 @@ internal partial class ScriptParser {
   }
 
   private bool Xavq() {
-    zDjZ savedPosition;
+    ScriptToken savedPosition;
     if (Xcvq()) return true;
     if (xfQQ == 0 && xlQQ == xhQQ) return false;
     while (true) {
@@ -329,7 +329,7 @@ internal partial class ScriptParser {
   }
 
   private bool Xbvq() {
-    zDjZ savedPosition;
+    ScriptToken savedPosition;
     // The two alternatives are tried in order from the same saved position: Xevq (token 116), then
     // Xfvq (token 117). The first one that returns false decides the match.
     savedPosition = xlQQ; if (Xevq()) {
@@ -341,7 +341,7 @@ internal partial class ScriptParser {
   }
 
   private bool Xcvq() {
-    zDjZ savedPosition;
+    ScriptToken savedPosition;
     if (Xgvq()) return true;
     if (xfQQ == 0 && xlQQ == xhQQ) return false;
     while (true) {
@@ -355,7 +355,7 @@ internal partial class ScriptParser {
   }
 
   private bool Xdvq() {
-    zDjZ savedPosition;
+    ScriptToken savedPosition;
     // There are four alternatives, tokens 118 to 121, each followed by an Xcvq operand. xlQQ is
     // reset to the same start before every try, so a partial match of one alternative never shifts
     // the next.
@@ -388,7 +388,7 @@ internal partial class ScriptParser {
   }
 
   private bool Xgvq() {
-    zDjZ savedPosition;
+    ScriptToken savedPosition;
     if (Xnvq()) return true;
     if (xfQQ == 0 && xlQQ == xhQQ) return false;
     while (true) {
@@ -407,7 +407,7 @@ internal partial class ScriptParser {
   }
 
   private bool Xivq() {
-    zDjZ savedPosition;
+    ScriptToken savedPosition;
     // This accepts token 104 or 105, each followed by an Xgvq operand. Token 105 is also accepted
     // in prefix position by Xuvq. Here it counts only after an operand.
     savedPosition = xlQQ; if (Xpvq()) {
@@ -447,7 +447,7 @@ internal partial class ScriptParser {
   }
 
   private bool Xnvq() {
-    zDjZ savedPosition;
+    ScriptToken savedPosition;
     // The order is fixed. The prefix forms Xrvq, Xtvq and Xuvq come first, then XPsq, XQsq, XRsq,
     // XHsq and Xvvq. Each prefix form recurses into Xnvq, so prefixes can stack, as in 115 115
     // followed by an operand. Reordering the alternatives changes which one wins when more than
@@ -479,7 +479,7 @@ internal partial class ScriptParser {
   }
 
   private bool Xovq() {
-    zDjZ savedPosition;
+    ScriptToken savedPosition;
     // This accepts token 106, 107 or 108 followed by an Xnvq operand, tried in that order from the
     // same saved position.
     savedPosition = xlQQ; if (Xwvq()) {
@@ -598,7 +598,7 @@ internal partial class ScriptParser {
   }
 
   private bool XFvq() {
-    zDjZ savedPosition;
+    ScriptToken savedPosition;
     // There are five alternatives, XPvq through XTvq, each tried from the same saved xlQQ. The
     // first that returns false ends the search.
     savedPosition = xlQQ; if (XPvq()) {
@@ -619,7 +619,7 @@ internal partial class ScriptParser {
   }
 
   private bool XGvq() {
-    zDjZ savedPosition;
+    ScriptToken savedPosition;
     // There are two alternatives, XUvq and then XVvq, tried from the same saved position.
     savedPosition = xlQQ; if (XUvq()) {
       xlQQ = savedPosition;

@@ -25,7 +25,7 @@ internal partial class ScriptParser {
           bool nodeOpen = true;
           xUPQ.OpenNodeScope(node);
     try {
-      zDjZ t = JJConsumeToken(75);
+      ScriptToken t = JJConsumeToken(75);
       JJConsumeToken(15);
       X1rq();
       JJConsumeToken(14);
@@ -66,7 +66,7 @@ internal partial class ScriptParser {
           bool nodeOpen = true;
           xUPQ.OpenNodeScope(node);
     try {
-      zDjZ t = JJConsumeToken(76);
+      ScriptToken t = JJConsumeToken(76);
       JJConsumeToken(15);
       X1rq();
       JJConsumeToken(14);
@@ -98,12 +98,12 @@ internal partial class ScriptParser {
   /// Parses token 143 with a kind-134 literal followed by one expression. It is allowed only while
   /// xQPQ is set.
   /// </summary>
-  public  void XExq() /*throws Exception*/ {zDjZ literal;
+  public  void XExq() /*throws Exception*/ {ScriptToken literal;
           zUiZ node = new zUiZ(this, 114);
           bool nodeOpen = true;
           xUPQ.OpenNodeScope(node);
     try {
-      zDjZ t = JJConsumeToken(143);
+      ScriptToken t = JJConsumeToken(143);
       JJConsumeToken(15);
      literal = JJConsumeToken(134);
       JJConsumeToken(14);
@@ -139,12 +139,12 @@ internal partial class ScriptParser {
   /// Parses token 144 with an expression, a kind-134 literal and another expression. It has the
   /// same xQPQ restriction.
   /// </summary>
-  public  void XFxq() /*throws Exception*/ {zDjZ literal;
+  public  void XFxq() /*throws Exception*/ {ScriptToken literal;
           zViZ node = new zViZ(this, 115);
           bool nodeOpen = true;
           xUPQ.OpenNodeScope(node);
     try {
-      zDjZ t = JJConsumeToken(144);
+      ScriptToken t = JJConsumeToken(144);
       JJConsumeToken(15);
       X1rq();
       JJConsumeToken(14);
@@ -184,7 +184,7 @@ internal partial class ScriptParser {
           bool nodeOpen = true;
           xUPQ.OpenNodeScope(node);
     try {
-      zDjZ t = JJConsumeToken(145);
+      ScriptToken t = JJConsumeToken(145);
       JJConsumeToken(15);
       X1rq();
       JJConsumeToken(14);
@@ -223,7 +223,7 @@ internal partial class ScriptParser {
           bool nodeOpen = true;
           xUPQ.OpenNodeScope(node);
     try {
-      zDjZ t = JJConsumeToken(146);
+      ScriptToken t = JJConsumeToken(146);
       JJConsumeToken(15);
       X1rq();
       JJConsumeToken(14);
@@ -260,7 +260,7 @@ internal partial class ScriptParser {
           bool nodeOpen = true;
           xUPQ.OpenNodeScope(node);
     try {
-      zDjZ t = JJConsumeToken(147);
+      ScriptToken t = JJConsumeToken(147);
       JJConsumeToken(15);
       X1rq();
       JJConsumeToken(14);
@@ -297,7 +297,7 @@ internal partial class ScriptParser {
           bool nodeOpen = true;
           xUPQ.OpenNodeScope(node);
     try {
-      zDjZ t = JJConsumeToken(148);
+      ScriptToken t = JJConsumeToken(148);
       JJConsumeToken(15);
       X1rq();
       JJConsumeToken(16);
@@ -333,7 +333,7 @@ internal partial class ScriptParser {
           bool nodeOpen = true;
           xUPQ.OpenNodeScope(node);
     try {
-      zDjZ t = JJConsumeToken(149);
+      ScriptToken t = JJConsumeToken(149);
       JJConsumeToken(15);
       JJConsumeToken(134);
       JJConsumeToken(14);
@@ -370,7 +370,7 @@ internal partial class ScriptParser {
           bool nodeOpen = true;
           xUPQ.OpenNodeScope(node);
     try {
-      zDjZ t = JJConsumeToken(150);
+      ScriptToken t = JJConsumeToken(150);
       JJConsumeToken(15);
       X1rq();
       JJConsumeToken(14);
@@ -407,7 +407,7 @@ internal partial class ScriptParser {
           bool nodeOpen = true;
           xUPQ.OpenNodeScope(node);
     try {
-      zDjZ t = JJConsumeToken(141);
+      ScriptToken t = JJConsumeToken(141);
       JJConsumeToken(15);
       X1rq();
       JJConsumeToken(14);
@@ -445,7 +445,7 @@ internal partial class ScriptParser {
           bool nodeOpen = true;
           xUPQ.OpenNodeScope(node);
     try {
-      zDjZ t = JJConsumeToken(142);
+      ScriptToken t = JJConsumeToken(142);
       JJConsumeToken(15);
       X1rq();
       JJConsumeToken(14);
@@ -569,12 +569,12 @@ internal partial class ScriptParser {
   /// Parses token 28 with an optional single literal argument. Empty parentheses are accepted, and
   /// then xKhQ is left unset and no dataset check runs.
   /// </summary>
-  public  void X1xq() /*throws Exception*/ {zDjZ literal = null;
+  public  void X1xq() /*throws Exception*/ {ScriptToken literal = null;
           zhjZ node = new zhjZ(this, 56);
           bool nodeOpen = true;
           xUPQ.OpenNodeScope(node);
     try {
-      zDjZ t = JJConsumeToken(28);
+      ScriptToken t = JJConsumeToken(28);
       JJConsumeToken(15);
       
       switch ((xjQQ == -1) ? XOwq() : xjQQ) {
@@ -620,7 +620,7 @@ internal partial class ScriptParser {
   /// Parses prefix operators and casts. Each operator parses its operand first by recursion, so "-
   /// - x" yields two nested nodes with the inner one as the outer one's only child.
   /// </summary>
-  public  void X2xq() /*throws Exception*/ {zDjZ t;
+  public  void X2xq() /*throws Exception*/ {ScriptToken t;
     switch ((xjQQ == -1) ? XOwq() : xjQQ) {
     case 111:
       t = JJConsumeToken(111);
@@ -796,7 +796,7 @@ bool stringOpen = true;
   /// Parses a variable declaration: one type token, optionally preceded by token 122 for the global
   /// forms, then one or more comma-separated names of kind 131.
   /// </summary>
-  public  void X3xq() /*throws Exception*/ {zDjZ t;int type;
+  public  void X3xq() /*throws Exception*/ {ScriptToken t;int type;
     switch ((xjQQ == -1) ? XOwq() : xjQQ) {
     case 124:
       JJConsumeToken(124);
@@ -1013,7 +1013,7 @@ bool stringOpen = true;
           bool nodeOpen = true;
           xUPQ.OpenNodeScope(node);
     try {
-      zDjZ t = JJConsumeToken(23);
+      ScriptToken t = JJConsumeToken(23);
       JJConsumeToken(15);
       X1rq();
       JJConsumeToken(16);
@@ -1047,7 +1047,7 @@ bool stringOpen = true;
           bool nodeOpen = true;
           xUPQ.OpenNodeScope(node);
     try {
-      zDjZ t = JJConsumeToken(25);
+      ScriptToken t = JJConsumeToken(25);
       JJConsumeToken(15);
       X1rq();
       while (true) {

@@ -1302,7 +1302,7 @@ internal partial class ScriptParser
       // The scan position is saved once, so every alternative starts from the same token. Without
       // the restore before each try, a failed alternative would leave xlQQ wherever it stopped,
       // and the next one would begin partway in.
-      zDjZ savedToken = this.xlQQ;
+      ScriptToken savedToken = this.xlQQ;
       // An alternative that returns false has matched, and every such path below ends in false.
       // The method only returns true when all five alternatives fail.
       if (this.XJuq())
@@ -1459,7 +1459,7 @@ internal partial class ScriptParser
       {
         return false;
       }
-      zDjZ savedToken;
+      ScriptToken savedToken;
       while (true)
       {
         // The position is saved before each repetition, so a failed attempt can be undone.
@@ -1519,7 +1519,7 @@ internal partial class ScriptParser
       {
         return false;
       }
-      zDjZ savedToken;
+      ScriptToken savedToken;
       while (true)
       {
         savedToken = this.xlQQ;
@@ -1774,7 +1774,7 @@ internal partial class ScriptParser
       {
         return false;
       }
-      zDjZ savedToken;
+      ScriptToken savedToken;
       while (true)
       {
         // The position is saved before each repetition, so the failed one can be rolled back.
@@ -1965,7 +1965,7 @@ internal partial class ScriptParser
     {
       // Each alternative is tried from this saved position. Without the restore between tries, a
       // partly matched alternative would shift the starting point of the next one.
-      zDjZ savedToken = this.xlQQ;
+      ScriptToken savedToken = this.xlQQ;
       // An alternative returning false has matched, and each such path below returns false.
       if (this.Xzvq())
       {

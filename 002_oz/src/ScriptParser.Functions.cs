@@ -51,7 +51,7 @@ using zejZ = StatementNode;
                 {
                 case 118:
                     {
-                    zDjZ JJConsume27 = JJConsumeToken(118);
+                    ScriptToken JJConsume27 = JJConsumeToken(118);
                     XJrq();
 
                     // Each keyword gets its own node class and kind, 10 to 13 for tokens 118 to
@@ -78,7 +78,7 @@ using zejZ = StatementNode;
                     break;
                 case 119:
                     {
-                    zDjZ JJConsume28 = JJConsumeToken(119);
+                    ScriptToken JJConsume28 = JJConsumeToken(119);
                     XJrq();
 
                     zZhZ jjtn029 = new zZhZ(this, 11);
@@ -102,7 +102,7 @@ using zejZ = StatementNode;
                     break;
                 case 120:
                     {
-                    zDjZ JJConsume29 = JJConsumeToken(120);
+                    ScriptToken JJConsume29 = JJConsumeToken(120);
                     XJrq();
 
                     z5hZ jjtn030 = new z5hZ(this, 12);
@@ -126,7 +126,7 @@ using zejZ = StatementNode;
                     break;
                 case 121:
                     {
-                    zDjZ JJConsume30 = JJConsumeToken(121);
+                    ScriptToken JJConsume30 = JJConsumeToken(121);
                     XJrq();
 
                     zIhZ jjtn031 = new zIhZ(this, 13);
@@ -176,7 +176,7 @@ using zejZ = StatementNode;
         bool jjtc051 = true;
         xUPQ.OpenNodeScope(jjtn051);
         try {
-            zDjZ tok_act = JJConsumeToken(51);
+            ScriptToken tok_act = JJConsumeToken(51);
             JJConsumeToken(15);
             // The kind-134 token is consumed, but its text is not stored on the node here, unlike
             // in setprop and QuotedPairCallArea.
@@ -226,9 +226,9 @@ using zejZ = StatementNode;
       zCiZ jjtn053 = new zCiZ(this, 45);
       bool jjtc053 = true;
       xUPQ.OpenNodeScope(jjtn053);
-      zDjZ JJConsume45;
-      zDjZ JJConsume46 = null;
-      zDjZ JJConsume47 = null;
+      ScriptToken JJConsume45;
+      ScriptToken JJConsume46 = null;
+      ScriptToken JJConsume47 = null;
       try {
           JJConsume45 = JJConsumeToken(53);
           JJConsumeToken(15);
@@ -271,7 +271,7 @@ using zejZ = StatementNode;
         bool jjtc052 = true;
         xUPQ.OpenNodeScope(jjtn052);
         try {
-        zDjZ tok_act = JJConsumeToken(52);
+        ScriptToken tok_act = JJConsumeToken(52);
         JJConsumeToken(15);
         X1rq();
         JJConsumeToken(14);
@@ -312,8 +312,8 @@ using zejZ = StatementNode;
         zEiZ jjtn058 = new zEiZ(this, 58);
         bool jjtc058 = true;
         xUPQ.OpenNodeScope(jjtn058);
-        zDjZ JJConsume48;
-        zDjZ JJConsume53 = null;
+        ScriptToken JJConsume48;
+        ScriptToken JJConsume53 = null;
         try {
             JJConsume48 = JJConsumeToken(31);
             JJConsumeToken(15);
@@ -355,7 +355,7 @@ using zejZ = StatementNode;
         bool jjtc061 = true;
         xUPQ.OpenNodeScope(jjtn061);
         try {
-        zDjZ tok_act = JJConsumeToken(61);
+        ScriptToken tok_act = JJConsumeToken(61);
         JJConsumeToken(15);
         X1rq();
         JJConsumeToken(16);
@@ -395,7 +395,7 @@ using zejZ = StatementNode;
         bool jjtc062 = true;
         xUPQ.OpenNodeScope(jjtn062);
         try {
-        zDjZ tok_act = JJConsumeToken(55);
+        ScriptToken tok_act = JJConsumeToken(55);
         JJConsumeToken(15);
         X1rq();
         JJConsumeToken(14);
@@ -431,7 +431,7 @@ using zejZ = StatementNode;
         bool jjtc057 = true;
         xUPQ.OpenNodeScope(jjtn057);
         try {
-        zDjZ tok_act = JJConsumeToken(60);
+        ScriptToken tok_act = JJConsumeToken(60);
         JJConsumeToken(15);
         X1rq();
         JJConsumeToken(14);
@@ -467,7 +467,7 @@ using zejZ = StatementNode;
         bool jjtc056 = true;
         xUPQ.OpenNodeScope(jjtn056);
         try {
-        zDjZ tok_act = JJConsumeToken(59);
+        ScriptToken tok_act = JJConsumeToken(59);
         JJConsumeToken(15);
         X1rq();
         JJConsumeToken(14);
@@ -506,7 +506,7 @@ using zejZ = StatementNode;
         bool jjtc055 = true;
         xUPQ.OpenNodeScope(jjtn055);
         try {
-        zDjZ tok_act = JJConsumeToken(56);
+        ScriptToken tok_act = JJConsumeToken(56);
         JJConsumeToken(15);
         X1rq();
         JJConsumeToken(14);
@@ -544,7 +544,7 @@ using zejZ = StatementNode;
         bool jjtc059 = true;
         xUPQ.OpenNodeScope(jjtn059);
         try {
-            zDjZ tok_act = JJConsumeToken(58);
+            ScriptToken tok_act = JJConsumeToken(58);
             JJConsumeToken(15);
             X1rq();
             JJConsumeToken(14);
@@ -580,7 +580,7 @@ using zejZ = StatementNode;
         bool jjtc060 = true;
         xUPQ.OpenNodeScope(jjtn060);
         try {
-            zDjZ tok_act = JJConsumeToken(57);
+            ScriptToken tok_act = JJConsumeToken(57);
             JJConsumeToken(15);
             X1rq();
             JJConsumeToken(14);
@@ -620,7 +620,7 @@ using zejZ = StatementNode;
         bool jjtc049 = true;
         xUPQ.OpenNodeScope(jjtn049);
         try {
-        zDjZ tok_act = JJConsumeToken(50);
+        ScriptToken tok_act = JJConsumeToken(50);
         JJConsumeToken(15);
         JJConsumeToken(16);
         xUPQ.CloseNodeScope(jjtn049, true);
@@ -644,7 +644,7 @@ using zejZ = StatementNode;
         bool jjtc063 = true;
         xUPQ.OpenNodeScope(jjtn063);
         try {
-        zDjZ tok_act = JJConsumeToken(62);
+        ScriptToken tok_act = JJConsumeToken(62);
         JJConsumeToken(15);
         X1rq();
         JJConsumeToken(16);
@@ -684,9 +684,9 @@ using zejZ = StatementNode;
         bool jjtc054 = true;
         xUPQ.OpenNodeScope(jjtn054);
         try {
-        zDjZ tok_act = JJConsumeToken(64);
+        ScriptToken tok_act = JJConsumeToken(64);
         JJConsumeToken(15);
-        zDjZ tok_name = JJConsumeToken(134);
+        ScriptToken tok_name = JJConsumeToken(134);
         JJConsumeToken(14);
         X1rq();
         JJConsumeToken(16);
@@ -920,7 +920,7 @@ using zejZ = StatementNode;
         bool jjtc081 = true;
         xUPQ.OpenNodeScope(jjtn081);
         try {
-            zDjZ tok_act = JJConsumeToken(67);
+            ScriptToken tok_act = JJConsumeToken(67);
             JJConsumeToken(15);
             X1rq();
             JJConsumeToken(14);
@@ -954,7 +954,7 @@ using zejZ = StatementNode;
       bool jjtc082 = true;
       xUPQ.OpenNodeScope(jjtn082);
       try {
-      zDjZ tok_act = JJConsumeToken(68);
+      ScriptToken tok_act = JJConsumeToken(68);
       JJConsumeToken(15);
       X1rq();
       JJConsumeToken(14);
@@ -987,7 +987,7 @@ using zejZ = StatementNode;
       bool jjtc083 = true;
       xUPQ.OpenNodeScope(jjtn083);
       try {
-      zDjZ tok_act = JJConsumeToken(69);
+      ScriptToken tok_act = JJConsumeToken(69);
       JJConsumeToken(15);
       X1rq();
       JJConsumeToken(14);
@@ -1019,7 +1019,7 @@ using zejZ = StatementNode;
         bool jjtc096 = true;
         xUPQ.OpenNodeScope(jjtn096);
         try {
-            zDjZ tok_act = JJConsumeToken(83);
+            ScriptToken tok_act = JJConsumeToken(83);
             JJConsumeToken(15);
             X1rq();
             JJConsumeToken(14);
@@ -1051,7 +1051,7 @@ using zejZ = StatementNode;
         bool jjtc097 = true;
         xUPQ.OpenNodeScope(jjtn097);
         try {
-            zDjZ tok_act = JJConsumeToken(70);
+            ScriptToken tok_act = JJConsumeToken(70);
             JJConsumeToken(15);
             X1rq();
             JJConsumeToken(14);
@@ -1082,7 +1082,7 @@ using zejZ = StatementNode;
       bool jjtc093 = true;
       xUPQ.OpenNodeScope(jjtn093);
       try {
-      zDjZ tok_act = JJConsumeToken(80);
+      ScriptToken tok_act = JJConsumeToken(80);
       JJConsumeToken(15);
       X1rq();
       JJConsumeToken(14);
@@ -1116,7 +1116,7 @@ using zejZ = StatementNode;
       bool jjtc094 = true;
       xUPQ.OpenNodeScope(jjtn094);
       try {
-      zDjZ tok_act = JJConsumeToken(72);
+      ScriptToken tok_act = JJConsumeToken(72);
       JJConsumeToken(15);
       X1rq();
       JJConsumeToken(16);
@@ -1145,7 +1145,7 @@ using zejZ = StatementNode;
       bool jjtc095 = true;
       xUPQ.OpenNodeScope(jjtn095);
       try {
-      zDjZ tok_act = JJConsumeToken(73);
+      ScriptToken tok_act = JJConsumeToken(73);
       JJConsumeToken(15);
       X1rq();
       JJConsumeToken(16);
@@ -1174,7 +1174,7 @@ using zejZ = StatementNode;
       bool jjtc091 = true;
       xUPQ.OpenNodeScope(jjtn091);
       try {
-      zDjZ tok_act = JJConsumeToken(78);
+      ScriptToken tok_act = JJConsumeToken(78);
       JJConsumeToken(15);
       X1rq();
       JJConsumeToken(16);
@@ -1206,7 +1206,7 @@ using zejZ = StatementNode;
       bool jjtc090 = true;
       xUPQ.OpenNodeScope(jjtn090);
       try {
-      zDjZ tok_act = JJConsumeToken(77);
+      ScriptToken tok_act = JJConsumeToken(77);
       JJConsumeToken(15);
       X1rq();
       JJConsumeToken(14);
@@ -1239,7 +1239,7 @@ using zejZ = StatementNode;
       bool jjtc092 = true;
       xUPQ.OpenNodeScope(jjtn092);
       try {
-      zDjZ tok_act = JJConsumeToken(81);
+      ScriptToken tok_act = JJConsumeToken(81);
       JJConsumeToken(15);
       X1rq();
       JJConsumeToken(14);
@@ -1270,7 +1270,7 @@ using zejZ = StatementNode;
       bool jjtc095 = true;
       xUPQ.OpenNodeScope(jjtn095);
       try {
-      zDjZ tok_act = JJConsumeToken(82);
+      ScriptToken tok_act = JJConsumeToken(82);
       JJConsumeToken(15);
       X1rq();
       JJConsumeToken(14);
@@ -1301,7 +1301,7 @@ using zejZ = StatementNode;
       bool jjtc084 = true;
       xUPQ.OpenNodeScope(jjtn084);
       try {
-      zDjZ tok_act = JJConsumeToken(71);
+      ScriptToken tok_act = JJConsumeToken(71);
       JJConsumeToken(15);
       X1rq();
       JJConsumeToken(14);
@@ -1332,7 +1332,7 @@ using zejZ = StatementNode;
       bool jjtc087 = true;
       xUPQ.OpenNodeScope(jjtn087);
       try {
-      zDjZ tok_act = JJConsumeToken(74);
+      ScriptToken tok_act = JJConsumeToken(74);
       JJConsumeToken(15);
       X1rq();
       JJConsumeToken(16);
@@ -1361,7 +1361,7 @@ using zejZ = StatementNode;
       bool jjtc088 = true;
       xUPQ.OpenNodeScope(jjtn088);
       try {
-      zDjZ tok_act = JJConsumeToken(79);
+      ScriptToken tok_act = JJConsumeToken(79);
       JJConsumeToken(15);
       X1rq();
       JJConsumeToken(16);

@@ -94,7 +94,7 @@ internal partial class ScriptParser
 			try
 			{
 				PrimaryExpression();
-				zDjZ op = JJConsumeToken(103);
+				ScriptToken op = JJConsumeToken(103);
 				X1rq();
 				xUPQ.CloseNodeScope((zljZ)node, 2);
 				nodeOpen = false;
@@ -139,7 +139,7 @@ internal partial class ScriptParser
 				xgQQ[5] = xdQQ;
 				return;
 			}
-			zDjZ op = JJConsumeToken(110);
+			ScriptToken op = JJConsumeToken(110);
 			XQrq();
 			zviZ node = new zviZ(this, 3);
 			bool nodeOpen = true;
@@ -176,7 +176,7 @@ internal partial class ScriptParser
 				xgQQ[6] = xdQQ;
 				return;
 			}
-			zDjZ op = JJConsumeToken(109);
+			ScriptToken op = JJConsumeToken(109);
 			OrExpression();
 			zlhZ node = new zlhZ(this, 4);
 			bool nodeOpen = true;
@@ -213,7 +213,7 @@ internal partial class ScriptParser
 				xgQQ[9] = xdQQ;
 				return;
 			}
-			zDjZ op = JJConsumeToken(112);
+			ScriptToken op = JJConsumeToken(112);
 			XYrq();
 			znhZ node = new znhZ(this, 7);
 			bool nodeOpen = true;
@@ -255,7 +255,7 @@ internal partial class ScriptParser
 			{
 				case 104:
 				{
-					zDjZ op = JJConsumeToken(104);
+					ScriptToken op = JJConsumeToken(104);
 					MultiplicativeExpression();
 					zkhZ node = new zkhZ(this, 14);
 					bool nodeOpen = true;
@@ -279,7 +279,7 @@ internal partial class ScriptParser
 				}
 				case 105:
 				{
-					zDjZ op = JJConsumeToken(105);
+					ScriptToken op = JJConsumeToken(105);
 					MultiplicativeExpression();
 					zgjZ node = new zgjZ(this, 15);
 					bool nodeOpen = true;
@@ -321,7 +321,7 @@ internal partial class ScriptParser
 		{
 			try
 			{
-				zDjZ open = JJConsumeToken(19);
+				ScriptToken open = JJConsumeToken(19);
 				while (true)
 				{
 					int kind = xjQQ == -1 ? XOwq() : xjQQ;
@@ -368,7 +368,7 @@ internal partial class ScriptParser
 	/// </summary>
 	public void XNrq()
 	{
-		zDjZ token;
+		ScriptToken token;
 		switch (xjQQ == -1 ? XOwq() : xjQQ)
 		{
 			case 101:
@@ -434,7 +434,7 @@ internal partial class ScriptParser
 		xUPQ.OpenNodeScope(node);
 		try
 		{
-			zDjZ token = JJConsumeToken(128);
+			ScriptToken token = JJConsumeToken(128);
 			xUPQ.CloseNodeScope((zljZ)node, true);
 			nodeOpen = false;
 			node.xANQ = token.xoVQ;
@@ -461,7 +461,7 @@ internal partial class ScriptParser
 		xUPQ.OpenNodeScope(node);
 		try
 		{
-			zDjZ keyword = JJConsumeToken(29);
+			ScriptToken keyword = JJConsumeToken(29);
 			JJConsumeToken(15);
 			JJConsumeToken(16);
 			xUPQ.CloseNodeScope((zljZ)node, true);
@@ -496,7 +496,7 @@ internal partial class ScriptParser
 		{
 			try
 			{
-				zDjZ keyword = JJConsumeToken(37);
+				ScriptToken keyword = JJConsumeToken(37);
 				JJConsumeToken(15);
 				X1rq();
 				JJConsumeToken(14);

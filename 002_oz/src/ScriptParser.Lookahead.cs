@@ -301,7 +301,7 @@ internal partial class ScriptParser
     {
         // XEuq may move xlQQ before it returns true, so the start is kept for the second
         // alternative.
-        zDjZ savedPosition = xlQQ;
+        ScriptToken savedPosition = xlQQ;
         if (XEuq())
         {
             xlQQ = savedPosition;
@@ -364,7 +364,7 @@ internal partial class ScriptParser
         if (JJScanToken(15)) return true;
         if (xfQQ == 0 && ReferenceEquals(xlQQ, xhQQ)) return false;
         // Saved before the optional part, so a partial scan by XGuq can be undone.
-        zDjZ savedPosition = xlQQ;
+        ScriptToken savedPosition = xlQQ;
         // Optional part. When XGuq returns true, xlQQ goes back to before it, and token 16 is
         // checked as if the part were absent. When it returns false, the stop test still runs
         // before token 16.
@@ -386,7 +386,7 @@ internal partial class ScriptParser
         if (xfQQ == 0 && ReferenceEquals(xlQQ, xhQQ)) return false;
         if (JJScanToken(15)) return true;
         if (xfQQ == 0 && ReferenceEquals(xlQQ, xhQQ)) return false;
-        zDjZ savedPosition = xlQQ;
+        ScriptToken savedPosition = xlQQ;
         // Same optional pattern as in LookaheadFunction28, here with XHuq.
         if (XHuq())
         {
@@ -452,7 +452,7 @@ internal partial class ScriptParser
         if (xfQQ == 0 && ReferenceEquals(xlQQ, xhQQ)) return false;
         if (XJvq()) return true;
         if (xfQQ == 0 && ReferenceEquals(xlQQ, xhQQ)) return false;
-        zDjZ savedPosition = xlQQ;
+        ScriptToken savedPosition = xlQQ;
         // Optional XIuq after the first XJvq. If it returns true, the position is restored and the
         // check moves on to token 16.
         if (XIuq())
@@ -475,7 +475,7 @@ internal partial class ScriptParser
         if (xfQQ == 0 && ReferenceEquals(xlQQ, xhQQ)) return false;
         if (XJvq()) return true;
         if (xfQQ == 0 && ReferenceEquals(xlQQ, xhQQ)) return false;
-        zDjZ savedPosition = xlQQ;
+        ScriptToken savedPosition = xlQQ;
         // Optional XKuq after the first XJvq. It follows the same restore rule as in
         // LookaheadFunction32.
         if (XKuq())
@@ -582,7 +582,7 @@ internal partial class ScriptParser
         if (xfQQ == 0 && ReferenceEquals(xlQQ, xhQQ)) return false;
         if (JJScanToken(134)) return true;
         if (xfQQ == 0 && ReferenceEquals(xlQQ, xhQQ)) return false;
-        zDjZ savedPosition = xlQQ;
+        ScriptToken savedPosition = xlQQ;
         // Optional XLuq after token 134. If it returns true, it is undone and token 16 must follow
         // token 134 directly.
         if (XLuq())
@@ -605,7 +605,7 @@ internal partial class ScriptParser
         if (xfQQ == 0 && ReferenceEquals(xlQQ, xhQQ)) return false;
         if (JJScanToken(134)) return true;
         if (xfQQ == 0 && ReferenceEquals(xlQQ, xhQQ)) return false;
-        zDjZ savedPosition = xlQQ;
+        ScriptToken savedPosition = xlQQ;
         // Optional XMuq after token 134. It follows the same restore rule as in
         // LookaheadFunction38.
         if (XMuq())
@@ -628,7 +628,7 @@ internal partial class ScriptParser
         if (xfQQ == 0 && ReferenceEquals(xlQQ, xhQQ)) return false;
         if (JJScanToken(134)) return true;
         if (xfQQ == 0 && ReferenceEquals(xlQQ, xhQQ)) return false;
-        zDjZ savedPosition = xlQQ;
+        ScriptToken savedPosition = xlQQ;
         // Optional XNuq after token 134. It follows the same restore rule as in
         // LookaheadFunction38.
         if (XNuq())
@@ -651,7 +651,7 @@ internal partial class ScriptParser
         if (xfQQ == 0 && ReferenceEquals(xlQQ, xhQQ)) return false;
         if (JJScanToken(134)) return true;
         if (xfQQ == 0 && ReferenceEquals(xlQQ, xhQQ)) return false;
-        zDjZ savedPosition = xlQQ;
+        ScriptToken savedPosition = xlQQ;
         // Optional XOuq after token 134. It follows the same restore rule as in
         // LookaheadFunction38.
         if (XOuq())
@@ -681,7 +681,7 @@ internal partial class ScriptParser
         if (xfQQ == 0 && ReferenceEquals(xlQQ, xhQQ)) return false;
         if (XJvq()) return true;
         if (xfQQ == 0 && ReferenceEquals(xlQQ, xhQQ)) return false;
-        zDjZ savedPosition = xlQQ;
+        ScriptToken savedPosition = xlQQ;
         // Optional XPuq after the required token 134, token 14 and XJvq steps. If it returns true,
         // it is undone before token 16.
         if (XPuq())
@@ -710,7 +710,7 @@ internal partial class ScriptParser
         // that returned false. Besides that break, the loop ends only through the stop test.
         while (true)
         {
-            zDjZ savedPosition = xlQQ;
+            ScriptToken savedPosition = xlQQ;
             if (XQuq())
             {
                 xlQQ = savedPosition;
@@ -730,7 +730,7 @@ internal partial class ScriptParser
         if (xfQQ == 0 && ReferenceEquals(xlQQ, xhQQ)) return false;
         if (JJScanToken(134)) return true;
         if (xfQQ == 0 && ReferenceEquals(xlQQ, xhQQ)) return false;
-        zDjZ savedPosition = xlQQ;
+        ScriptToken savedPosition = xlQQ;
         // Optional XRuq after token 134. It follows the same restore rule as in
         // LookaheadFunction38.
         if (XRuq())
@@ -843,7 +843,7 @@ internal partial class ScriptParser
         {
             // Same repetition as in LookaheadFunction43, with XSuq after token 134. Token 16 is
             // checked from the position before the pass that returned true.
-            zDjZ savedPosition = xlQQ;
+            ScriptToken savedPosition = xlQQ;
             if (XSuq())
             {
                 xlQQ = savedPosition;

@@ -14,10 +14,10 @@ internal partial class ScriptParser
 	internal ParserTreeState xUPQ = new ParserTreeState();
 	internal SimpleCharStream xmQQ;
 	internal zvjZ x7PQ;
-	internal zDjZ x1cQ;		// current token
-	private zDjZ xTPQ;		// next token (peek)
-	private zDjZ xlQQ;		// scan position
-	private zDjZ xhQQ;		// last scanned position
+	internal ScriptToken x1cQ;		// current token
+	private ScriptToken xTPQ;		// next token (peek)
+	private ScriptToken xlQQ;		// scan position
+	private ScriptToken xhQQ;		// last scanned position
 	private int xjQQ = -1;		// kind of the next token, -1 when not fetched
 	private int xdQQ;		// count of consumed tokens
 	private int xcQQ;
@@ -85,7 +85,7 @@ internal partial class ScriptParser
 
 	private void Init()
 	{
-		x1cQ = new zDjZ();
+		x1cQ = new ScriptToken();
 		xjQQ = -1;
 		xdQQ = 0;
 		for (int i = 0; i < 46; i++)

@@ -46,7 +46,7 @@ internal partial class ScriptParser
         try
         {
             int kind;
-            zDjZ token;
+            ScriptToken token;
             string[] parts;
             kind = this.xjQQ == -1 ? this.XOwq() : this.xjQQ;
             switch (kind)
@@ -157,7 +157,7 @@ internal partial class ScriptParser
         {
             try
             {
-                zDjZ token = this.JJConsumeToken(22);
+                ScriptToken token = this.JJConsumeToken(22);
                 this.JJConsumeToken(15);
                 this.X1rq();
                 this.JJConsumeToken(16);
@@ -230,7 +230,7 @@ internal partial class ScriptParser
                 break;
             }
 
-            zDjZ token = this.JJConsumeToken(113);
+            ScriptToken token = this.JJConsumeToken(113);
             this.XZrq();
             // The operator node is opened only after the right operand is parsed. Closing it with
             // 2 makes it adopt the two most recent nodes: the left result and the right operand.
@@ -273,7 +273,7 @@ internal partial class ScriptParser
         {
             try
             {
-                zDjZ token;
+                ScriptToken token;
                 token = this.JJConsumeToken(63);
                 this.JJConsumeToken(15);
                 this.X1rq();
@@ -337,7 +337,7 @@ internal partial class ScriptParser
     public void Literal()
     {
         int kind = this.xjQQ == -1 ? this.XOwq() : this.xjQQ;
-        zDjZ token;
+        ScriptToken token;
         switch (kind)
         {
             case 132:
@@ -491,7 +491,7 @@ internal partial class ScriptParser
         {
             try
             {
-                zDjZ token = this.JJConsumeToken(85);
+                ScriptToken token = this.JJConsumeToken(85);
                 this.JJConsumeToken(15);
                 this.X1rq();
                 this.JJConsumeToken(16);
@@ -537,7 +537,7 @@ internal partial class ScriptParser
         {
             try
             {
-                zDjZ token = this.JJConsumeToken(86);
+                ScriptToken token = this.JJConsumeToken(86);
                 this.JJConsumeToken(15);
                 this.X1rq();
                 this.JJConsumeToken(16);
@@ -583,7 +583,7 @@ internal partial class ScriptParser
         {
             try
             {
-                zDjZ token = this.JJConsumeToken(87);
+                ScriptToken token = this.JJConsumeToken(87);
                 this.JJConsumeToken(15);
                 this.X1rq();
                 this.JJConsumeToken(16);
@@ -633,7 +633,7 @@ internal partial class ScriptParser
         {
             try
             {
-                zDjZ token = this.JJConsumeToken(88);
+                ScriptToken token = this.JJConsumeToken(88);
                 this.JJConsumeToken(15);
                 this.X1rq();
                 this.JJConsumeToken(14);
@@ -681,7 +681,7 @@ internal partial class ScriptParser
         {
             try
             {
-                zDjZ token = this.JJConsumeToken(89);
+                ScriptToken token = this.JJConsumeToken(89);
                 this.JJConsumeToken(15);
                 this.X1rq();
                 this.JJConsumeToken(16);
@@ -727,7 +727,7 @@ internal partial class ScriptParser
         {
             try
             {
-                zDjZ token = this.JJConsumeToken(90);
+                ScriptToken token = this.JJConsumeToken(90);
                 this.JJConsumeToken(15);
                 this.X1rq();
                 this.JJConsumeToken(16);
@@ -773,7 +773,7 @@ internal partial class ScriptParser
         {
             try
             {
-                zDjZ token = this.JJConsumeToken(91);
+                ScriptToken token = this.JJConsumeToken(91);
                 this.JJConsumeToken(15);
                 this.X1rq();
                 this.JJConsumeToken(16);
@@ -819,7 +819,7 @@ internal partial class ScriptParser
         {
             try
             {
-                zDjZ token = this.JJConsumeToken(84);
+                ScriptToken token = this.JJConsumeToken(84);
                 this.JJConsumeToken(15);
                 this.X1rq();
                 this.JJConsumeToken(16);
@@ -865,7 +865,7 @@ internal partial class ScriptParser
         {
             try
             {
-                zDjZ token = this.JJConsumeToken(92);
+                ScriptToken token = this.JJConsumeToken(92);
                 this.JJConsumeToken(15);
                 this.X1rq();
                 this.JJConsumeToken(16);
@@ -911,7 +911,7 @@ internal partial class ScriptParser
         {
             try
             {
-                zDjZ token = this.JJConsumeToken(93);
+                ScriptToken token = this.JJConsumeToken(93);
                 this.JJConsumeToken(15);
                 this.X1rq();
                 this.JJConsumeToken(16);
@@ -961,7 +961,7 @@ internal partial class ScriptParser
         {
             try
             {
-                zDjZ token = this.JJConsumeToken(94);
+                ScriptToken token = this.JJConsumeToken(94);
                 this.JJConsumeToken(15);
                 this.X1rq();
                 while (true)
@@ -1023,7 +1023,7 @@ internal partial class ScriptParser
         {
             try
             {
-                zDjZ token = this.JJConsumeToken(95);
+                ScriptToken token = this.JJConsumeToken(95);
                 this.JJConsumeToken(15);
                 this.X1rq();
                 while (true)
@@ -1085,7 +1085,7 @@ internal partial class ScriptParser
         {
             try
             {
-                zDjZ token = this.JJConsumeToken(96);
+                ScriptToken token = this.JJConsumeToken(96);
                 this.JJConsumeToken(15);
                 this.X1rq();
                 this.JJConsumeToken(14);
@@ -1133,7 +1133,7 @@ internal partial class ScriptParser
         {
             try
             {
-                zDjZ token = this.JJConsumeToken(97);
+                ScriptToken token = this.JJConsumeToken(97);
                 this.JJConsumeToken(15);
                 this.X1rq();
                 this.JJConsumeToken(16);
@@ -1179,7 +1179,7 @@ internal partial class ScriptParser
         {
             try
             {
-                zDjZ token = this.JJConsumeToken(98);
+                ScriptToken token = this.JJConsumeToken(98);
                 this.JJConsumeToken(15);
                 this.X1rq();
                 this.JJConsumeToken(16);
@@ -1225,7 +1225,7 @@ internal partial class ScriptParser
         {
             try
             {
-                zDjZ token = this.JJConsumeToken(99);
+                ScriptToken token = this.JJConsumeToken(99);
                 this.JJConsumeToken(15);
                 this.X1rq();
                 this.JJConsumeToken(16);
@@ -1271,7 +1271,7 @@ internal partial class ScriptParser
         {
             try
             {
-                zDjZ token = this.JJConsumeToken(100);
+                ScriptToken token = this.JJConsumeToken(100);
                 this.JJConsumeToken(15);
                 this.X1rq();
                 this.JJConsumeToken(16);
@@ -1320,7 +1320,7 @@ internal partial class ScriptParser
         {
             try
             {
-                zDjZ token = this.JJConsumeToken(26);
+                ScriptToken token = this.JJConsumeToken(26);
                 this.JJConsumeToken(15);
                 this.X1rq();
                 this.JJConsumeToken(14);
@@ -1369,7 +1369,7 @@ internal partial class ScriptParser
         this.X2xq();
         while (true)
         {
-            zDjZ op;
+            ScriptToken op;
             zriZ firstNode;
             bool firstNodeOpen;
             zChZ secondNode;
@@ -1489,8 +1489,8 @@ internal partial class ScriptParser
         zwiZ node = new zwiZ(this, 60);
         bool nodeOpen = true;
         this.xUPQ.OpenNodeScope(node);
-        zDjZ token;
-        zDjZ firstArgument = null, secondArgument = null;
+        ScriptToken token;
+        ScriptToken firstArgument = null, secondArgument = null;
         try
         {
             try
@@ -1687,7 +1687,7 @@ internal partial class ScriptParser
         // the finally block closes the node if it is still open.
         try
         {
-            zDjZ token = this.JJConsumeToken(24);
+            ScriptToken token = this.JJConsumeToken(24);
             this.JJConsumeToken(15);
             // The token variable is reused for the name, so xpQ and the position fields come from
             // the token-131 name inside the parentheses, not from token 24. Unlike in NameOrField,
@@ -1718,7 +1718,7 @@ internal partial class ScriptParser
     {
         this.xmQQ.ReInit(_stream, 1, 1);
         this.x7PQ.ReInit(this.xmQQ);
-        this.x1cQ = new zDjZ();
+        this.x1cQ = new ScriptToken();
         // Setting xjQQ to -1 makes the next kind lookup call XOwq() instead of reusing a kind left
         // from the previous input.
         this.xjQQ = -1;
@@ -1747,7 +1747,7 @@ internal partial class ScriptParser
     public virtual void ReInit(zvjZ _tokenManager)
     {
         this.x7PQ = _tokenManager;
-        this.x1cQ = new zDjZ();
+        this.x1cQ = new ScriptToken();
         this.xjQQ = -1;
         this.xUPQ.Reset();
         this.xdQQ = 0;
@@ -1770,7 +1770,7 @@ internal partial class ScriptParser
     {
         this.xmQQ.ReInit(_reader, 1, 1);
         this.x7PQ.ReInit(this.xmQQ);
-        this.x1cQ = new zDjZ();
+        this.x1cQ = new ScriptToken();
         this.xjQQ = -1;
         this.xUPQ.Reset();
         this.xdQQ = 0;

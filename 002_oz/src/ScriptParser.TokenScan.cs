@@ -23,7 +23,7 @@ internal partial class ScriptParser
 			xlQQ = xlQQ.xXcQ;
 		}
 		int i;
-		zDjZ token;
+		ScriptToken token;
 		if (xkQQ)
 		{
 			i = 0;
@@ -45,7 +45,7 @@ internal partial class ScriptParser
 	internal class JJCalls
 	{
 		internal int m_arg;
-		internal zDjZ m_first;
+		internal ScriptToken m_first;
 		internal int m_gen;
 		internal ScriptParser.JJCalls m_next;
 		public JJCalls()

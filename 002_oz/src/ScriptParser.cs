@@ -32,7 +32,7 @@ internal partial class ScriptParser {
 	/// an unknown tag throws with the function name and argument position in the message,
 	/// positioned at the tag token.
 	/// </summary>
-	public virtual int DateAttr(string _name, string _order, zDjZ _token) {
+	public virtual int DateAttr(string _name, string _order, ScriptToken _token) {
 		if (_token.xuVQ.Equals("dayofweek")) {
 			return 7;
 		}
@@ -73,7 +73,7 @@ internal partial class ScriptParser {
 		// close it again. After closing, Xwrq runs instead.
 		try {
 			try {
-				zDjZ keyword = JJConsumeToken(35);
+				ScriptToken keyword = JJConsumeToken(35);
 				JJConsumeToken(15);
 				X1rq();
 				JJConsumeToken(14);
@@ -110,8 +110,8 @@ internal partial class ScriptParser {
 		zAhZ node = new zAhZ(this, 65);
 		bool scopeOpen = true;
 		xUPQ.OpenNodeScope(node);
-		zDjZ keyword;
-		zDjZ tag = null;
+		ScriptToken keyword;
+		ScriptToken tag = null;
 		try {
 			try {
 				keyword = JJConsumeToken(36);
@@ -168,7 +168,7 @@ internal partial class ScriptParser {
 			try {
 				JJConsumeToken(65);
 				JJConsumeToken(15);
-				zDjZ field = JJConsumeToken(134);
+				ScriptToken field = JJConsumeToken(134);
 				string[] names;
 				// xjQQ caches the kind of the next token; -1 means it has not been fetched yet, so
 				// XOwq is called to peek.
@@ -248,7 +248,7 @@ internal partial class ScriptParser {
 			// operators nests to the left.
 			switch (xjQQ == -1 ? XOwq() : xjQQ) {
 				case 116: {
-					zDjZ op = JJConsumeToken(116);
+					ScriptToken op = JJConsumeToken(116);
 					KeywordList();
 					zEhZ node = new zEhZ(this, 8);
 					bool scopeOpen = true;
@@ -268,7 +268,7 @@ internal partial class ScriptParser {
 					break;
 				}
 				case 117: {
-					zDjZ op = JJConsumeToken(117);
+					ScriptToken op = JJConsumeToken(117);
 					KeywordList();
 					zsiZ node = new zsiZ(this, 9);
 					bool scopeOpen = true;
@@ -305,7 +305,7 @@ internal partial class ScriptParser {
 			}
 			// The loop makes the operator left-associative: each new right operand is combined
 			// with the whole expression parsed so far.
-			zDjZ op = JJConsumeToken(114);
+			ScriptToken op = JJConsumeToken(114);
 			XKrq();
 			zqhZ node = new zqhZ(this, 6);
 			bool scopeOpen = true;
@@ -420,9 +420,9 @@ internal partial class ScriptParser {
 		zGhZ node = new zGhZ(this, 61);
 		bool scopeOpen = true;
 		xUPQ.OpenNodeScope(node);
-		zDjZ keyword;
-		zDjZ firstFormat = null;
-		zDjZ secondFormat = null;
+		ScriptToken keyword;
+		ScriptToken firstFormat = null;
+		ScriptToken secondFormat = null;
 		try {
 			try {
 				keyword = JJConsumeToken(33);
@@ -481,8 +481,8 @@ internal partial class ScriptParser {
 		zHhZ node = new zHhZ(this, 62);
 		bool scopeOpen = true;
 		xUPQ.OpenNodeScope(node);
-		zDjZ keyword;
-		zDjZ format = null;
+		ScriptToken keyword;
+		ScriptToken format = null;
 		try {
 			try {
 				keyword = JJConsumeToken(34);
@@ -587,9 +587,9 @@ internal partial class ScriptParser {
 		try {
 			// There is no catch here, so on failure the finally block closes the scope normally
 			// instead of abandoning it.
-			zDjZ keyword = JJConsumeToken(44);
+			ScriptToken keyword = JJConsumeToken(44);
 			JJConsumeToken(15);
-			zDjZ name = JJConsumeToken(134);
+			ScriptToken name = JJConsumeToken(134);
 			JJConsumeToken(16);
 			xUPQ.CloseNodeScope((zljZ)node, true);
 			scopeOpen = false;
@@ -609,9 +609,9 @@ internal partial class ScriptParser {
 		zKhZ node = new zKhZ(this, 76);
 		bool scopeOpen = true;
 		xUPQ.OpenNodeScope(node);
-		zDjZ keyword;
-		zDjZ first = null;
-		zDjZ second = null;
+		ScriptToken keyword;
+		ScriptToken first = null;
+		ScriptToken second = null;
 		try {
 			keyword = JJConsumeToken(46);
 			JJConsumeToken(15);
@@ -640,7 +640,7 @@ internal partial class ScriptParser {
 		xUPQ.OpenNodeScope(node);
 		try {
 			try {
-				zDjZ keyword = JJConsumeToken(47);
+				ScriptToken keyword = JJConsumeToken(47);
 				JJConsumeToken(15);
 				X1rq();
 				JJConsumeToken(16);
@@ -674,11 +674,11 @@ internal partial class ScriptParser {
 		xUPQ.OpenNodeScope(node);
 		try {
 			try {
-				zDjZ keyword = JJConsumeToken(45);
+				ScriptToken keyword = JJConsumeToken(45);
 				JJConsumeToken(15);
 				X1rq();
 				JJConsumeToken(14);
-				zDjZ name = JJConsumeToken(134);
+				ScriptToken name = JJConsumeToken(134);
 				JJConsumeToken(16);
 				xUPQ.CloseNodeScope((zljZ)node, true);
 				scopeOpen = false;
@@ -709,8 +709,8 @@ internal partial class ScriptParser {
 		zNhZ node = new zNhZ(this, 59);
 		bool scopeOpen = true;
 		xUPQ.OpenNodeScope(node);
-		zDjZ keyword;
-		zDjZ tag = null;
+		ScriptToken keyword;
+		ScriptToken tag = null;
 		try {
 			try {
 				keyword = JJConsumeToken(30);
@@ -753,7 +753,7 @@ internal partial class ScriptParser {
 		xUPQ.OpenNodeScope(node);
 		try {
 			try {
-				zDjZ keyword = JJConsumeToken(54);
+				ScriptToken keyword = JJConsumeToken(54);
 				JJConsumeToken(15);
 				X1rq();
 				JJConsumeToken(16);
@@ -786,7 +786,7 @@ internal partial class ScriptParser {
 	/// Resetting xjQQ forces a fresh peek, and incrementing xdQQ makes every earlier choice-point
 	/// stamp stale.
 	/// </summary>
-	public zDjZ X9rq() {
+	public ScriptToken X9rq() {
 		if (x1cQ.xXcQ != null) {
 			x1cQ = x1cQ.xXcQ;
 		}
@@ -804,7 +804,7 @@ internal partial class ScriptParser {
 		xUPQ.OpenNodeScope(node);
 		try {
 			try {
-				zDjZ keyword = JJConsumeToken(48);
+				ScriptToken keyword = JJConsumeToken(48);
 				JJConsumeToken(15);
 				X1rq();
 				JJConsumeToken(16);
@@ -838,9 +838,9 @@ internal partial class ScriptParser {
 		xUPQ.OpenNodeScope(node);
 		try {
 			try {
-				zDjZ keyword = JJConsumeToken(49);
+				ScriptToken keyword = JJConsumeToken(49);
 				JJConsumeToken(15);
-				zDjZ name = JJConsumeToken(134);
+				ScriptToken name = JJConsumeToken(134);
 				// The name literal may be followed by any number of expressions, including none.
 				while (true) {
 					int kind = xjQQ == -1 ? XOwq() : xjQQ;
@@ -883,7 +883,7 @@ internal partial class ScriptParser {
 		xUPQ.OpenNodeScope(node);
 		try {
 			try {
-				zDjZ keyword = JJConsumeToken(27);
+				ScriptToken keyword = JJConsumeToken(27);
 				JJConsumeToken(15);
 				X1rq();
 				JJConsumeToken(16);
@@ -916,8 +916,8 @@ internal partial class ScriptParser {
 	/// current token otherwise. Fetched tokens are linked into the chain so later consumption
 	/// reuses them; _index 0 returns the start token.
 	/// </summary>
-	public zDjZ GetToken(int _index) {
-		zDjZ token = xVPQ ? xlQQ : x1cQ;
+	public ScriptToken GetToken(int _index) {
+		ScriptToken token = xVPQ ? xlQQ : x1cQ;
 		for (int i = 0; i < _index; i++) {
 			if (token.xXcQ != null) {
 				token = token.xXcQ;
@@ -935,9 +935,9 @@ internal partial class ScriptParser {
 		xUPQ.OpenNodeScope(node);
 		try {
 			try {
-				zDjZ keyword = JJConsumeToken(39);
+				ScriptToken keyword = JJConsumeToken(39);
 				JJConsumeToken(15);
-				zDjZ field = JJConsumeToken(134);
+				ScriptToken field = JJConsumeToken(134);
 				string[] names;
 				int kind = xjQQ == -1 ? XOwq() : xjQQ;
 				// The extra arguments come as a pair: either both expressions or neither.
@@ -994,7 +994,7 @@ internal partial class ScriptParser {
 		xUPQ.OpenNodeScope(node);
 		try {
 			JJConsumeToken(17);
-			zDjZ symbol = JJConsumeToken(131);
+			ScriptToken symbol = JJConsumeToken(131);
 			xUPQ.CloseNodeScope((zljZ)node, true);
 			scopeOpen = false;
 			node.xpQ = symbol.xuVQ;
@@ -1024,9 +1024,9 @@ internal partial class ScriptParser {
 		xUPQ.OpenNodeScope(node);
 		try {
 			try {
-				zDjZ keyword = JJConsumeToken(42);
+				ScriptToken keyword = JJConsumeToken(42);
 				JJConsumeToken(15);
-				zDjZ field = JJConsumeToken(134);
+				ScriptToken field = JJConsumeToken(134);
 				JJConsumeToken(14);
 				X1rq();
 				string[] names;
@@ -1084,9 +1084,9 @@ internal partial class ScriptParser {
 		xUPQ.OpenNodeScope(node);
 		try {
 			try {
-				zDjZ keyword = JJConsumeToken(40);
+				ScriptToken keyword = JJConsumeToken(40);
 				JJConsumeToken(15);
-				zDjZ field = JJConsumeToken(134);
+				ScriptToken field = JJConsumeToken(134);
 				string[] names;
 				int kind = xjQQ == -1 ? XOwq() : xjQQ;
 				if (kind == 14) {
@@ -1140,9 +1140,9 @@ internal partial class ScriptParser {
 		xUPQ.OpenNodeScope(node);
 		try {
 			try {
-				zDjZ keyword = JJConsumeToken(41);
+				ScriptToken keyword = JJConsumeToken(41);
 				JJConsumeToken(15);
-				zDjZ field = JJConsumeToken(134);
+				ScriptToken field = JJConsumeToken(134);
 				string[] names;
 				int kind = xjQQ == -1 ? XOwq() : xjQQ;
 				if (kind == 14) {
@@ -1239,9 +1239,9 @@ internal partial class ScriptParser {
 		xUPQ.OpenNodeScope(node);
 		try {
 			try {
-				zDjZ keyword = JJConsumeToken(38);
+				ScriptToken keyword = JJConsumeToken(38);
 				JJConsumeToken(15);
-				zDjZ field = JJConsumeToken(134);
+				ScriptToken field = JJConsumeToken(134);
 				string[] names;
 				int kind = xjQQ == -1 ? XOwq() : xjQQ;
 				if (kind == 14) {

@@ -94,10 +94,10 @@ internal sealed class zvjZ
 	/// <summary>
 	/// Returns the next token; at the end of the text a token of kind 0, again on every call.
 	/// </summary>
-	public zDjZ X9rq()
+	public ScriptToken X9rq()
 	{
 		SkipBlanks();
-		zDjZ t = new zDjZ();
+		ScriptToken t = new ScriptToken();
 		t.xoVQ = m_line;
 		t.xpVQ = m_column;
 		t.Position = m_pos;

@@ -76,7 +76,7 @@ namespace oz.script
 			}
 			catch (OZParseException e)
 			{
-				zDjZ at = e.currentToken;
+				ScriptToken at = e.currentToken;
 				// The generated form names the last good token; the error is at the next one.
 				if (e.expectedTokenSequences != null && at != null && at.xXcQ != null)
 				{
@@ -86,7 +86,7 @@ namespace oz.script
 			}
 		}
 
-		private static Token newToken(zDjZ _token)
+		private static Token newToken(ScriptToken _token)
 		{
 			Token token = new Token();
 			if (_token != null)

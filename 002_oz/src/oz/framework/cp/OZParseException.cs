@@ -1,6 +1,6 @@
 using System.IO;
 using System.Text;
-using Token = zDjZ;
+using Token = ScriptToken;
 
 namespace oz.framework.cp
 {

@@ -3,7 +3,7 @@
 /// zujZ), xuVQ the text, xoVQ/xpVQ the start line and column, xBQ the end column, and xXcQ the
 /// next token once the parser has read ahead.
 /// </summary>
-internal class zDjZ
+internal class ScriptToken
 {
 	public int xsVQ;
 	public string xuVQ;
@@ -12,7 +12,7 @@ internal class zDjZ
 	public int EndLine;
 	public int xBQ;
 	public int Position;
-	public zDjZ xXcQ;
+	public ScriptToken xXcQ;
 
 	public override string ToString()
 	{
