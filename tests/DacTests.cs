@@ -428,7 +428,7 @@ namespace tests
         }
 
         /// <summary>The rows of the set, "id:name", of a data module the client received.</summary>
-        static string Rows(zwbZ module, string set)
+        static string Rows(ClientDataModule module, string set)
         {
             List<string> rows = new List<string>();
             foreach (DataSetList list in module.SetLists)

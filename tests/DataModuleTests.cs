@@ -33,7 +33,7 @@ namespace tests
             using (BareServer server = new BareServer())
             {
                 Put("pg_emp.odi", odi);
-                zwbZ dm = Fetch(server, "pg_emp.odi", "deptno", "10");
+                ClientDataModule dm = Fetch(server, "pg_emp.odi", "deptno", "10");
                 List<object[]> rows = Rows(dm, "emp", "empno", "ename", "hired");
                 Assert.Equal(2, rows.Count);
                 Assert.Equal("1|KING", rows[0][0] + "|" + rows[0][1]);
@@ -57,7 +57,7 @@ namespace tests
             using (BareServer server = new BareServer())
             {
                 Put("maria_items.odi", odi);
-                zwbZ dm = Fetch(server, "maria_items.odi", "minprice", "10");
+                ClientDataModule dm = Fetch(server, "maria_items.odi", "minprice", "10");
                 Assert.Equal(new[] { "pen" }, Rows(dm, "cheap", "name").ConvertAll(r => r[0].ToString()).ToArray());
                 Assert.Equal(new[] { "book", "bag" }, Rows(dm, "dear", "name").ConvertAll(r => r[0].ToString()).ToArray());
             }
@@ -95,7 +95,7 @@ namespace tests
             using (BareServer server = new BareServer())
             {
                 Put(db + "_proc16.odi", odi);
-                zwbZ dm = Fetch(server, db + "_proc16.odi", "minid", "2");
+                ClientDataModule dm = Fetch(server, db + "_proc16.odi", "minid", "2");
                 Assert.Equal(new[] { "b", "c" }, Rows(dm, "rows", "name").ConvertAll(r => r[0].ToString()).ToArray());
                 Assert.Equal(new[] { "2|c" }, Rows(dm, "outs", "n", "top").ConvertAll(r => r[0] + "|" + r[1]).ToArray());
             }
@@ -113,7 +113,7 @@ namespace tests
             using (BareServer server = new BareServer())
             {
                 DataServerClient client = Client(server);
-                zwbZ dm = client.GetDataModule(new MemoryStream(Encoding.UTF8.GetBytes(odi)), "sent.odi",
+                ClientDataModule dm = client.GetDataModule(new MemoryStream(Encoding.UTF8.GetBytes(odi)), "sent.odi",
                     new[] { new oz.util.OZParameter("lo", "5") }, false, DataModuleType.Normal);
                 Assert.Equal(new[] { "6", "7" }, Rows(dm, "vals", "v").ConvertAll(r => r[0].ToString()).ToArray());
                 dm = client.GetDataModule(new MemoryStream(Encoding.UTF8.GetBytes(odi)), "sent.odi", new oz.util.OZParameter[0], false, DataModuleType.Normal);
@@ -309,7 +309,7 @@ namespace tests
             using (BareServer server = new BareServer())
             {
                 Put("pivot_shadow.odi", odi);
-                zwbZ dm = Client(server).GetDataModule("pivot_shadow.odi", Category, new oz.util.OZParameter[0], false, true, DataModuleType.Normal,
+                ClientDataModule dm = Client(server).GetDataModule("pivot_shadow.odi", Category, new oz.util.OZParameter[0], false, true, DataModuleType.Normal,
                     new string[0], new[] { new oz.util.OZMaxRow("pivot", 10), new oz.util.OZMaxRow("copy", 10) }, DataModuleType.MemoryCache);
                 Assert.Equal(new[] { "1:a:1", "1:b:2", "2:a:3", "2:b:4" }, Rows(dm, "pivot", "ROWIDX", "COLUMN", "VALUE").ConvertAll(r => r[0] + ":" + r[1] + ":" + r[2]).ToArray());
                 Assert.Equal(new[] { "1:2", "3:4" }, Rows(dm, "copy", "a", "b").ConvertAll(r => r[0] + ":" + r[1]).ToArray());
@@ -335,7 +335,7 @@ namespace tests
             using (BareServer server = new BareServer())
             {
                 Put("merge_sets.odi", odi);
-                zwbZ dm = Fetch(server, "merge_sets.odi");
+                ClientDataModule dm = Fetch(server, "merge_sets.odi");
                 Assert.Equal(new[] { "bob:sales", "cid:lab" }, Rows(dm, "joined", "name", "dname").ConvertAll(r => r[0] + ":" + r[1]).ToArray());
                 Assert.Equal(new[] { "cid:lab", "dan:" }, Rows(dm, "outer", "name", "dname").ConvertAll(r => r[0] + ":" + r[1]).ToArray());
                 Assert.Equal(new[] { "ann", "cid", "sales" }, Rows(dm, "both", "name").ConvertAll(r => r[0].ToString()).ToArray());
@@ -376,7 +376,7 @@ namespace tests
                 string dir = (string)typeof(AspNetApp).GetField("m_dir", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(app);
                 File.WriteAllText(Path.Combine(dir, "Global.asax"), "<%@ Application Inherits=\"tests.DmSessionApp\" %>\n");
                 DataServerClient client = new DataServerClient(app.Url + "OZServer.aspx", BareServer.Admin, BareServer.AdminPassword, true, false);
-                zwbZ dm = client.GetDataModule("session_people.odi", Category, new oz.util.OZParameter[0], false, true, DataModuleType.Normal);
+                ClientDataModule dm = client.GetDataModule("session_people.odi", Category, new oz.util.OZParameter[0], false, true, DataModuleType.Normal);
                 Assert.Equal(new[] { "3" }, Rows(dm, "people", "n").ConvertAll(r => r[0].ToString()).ToArray());
             }
         }
@@ -435,7 +435,7 @@ namespace tests
             using (BareServer server = new BareServer())
             {
                 Put("cq_defects.odi", odi);
-                zwbZ dm = Fetch(server, "cq_defects.odi", "state", "Resolved");
+                ClientDataModule dm = Fetch(server, "cq_defects.odi", "state", "Resolved");
                 Assert.Equal(new[] { "CQ1:eve", "CQ3:fay" }, Rows(dm, "open", "id", "Owner").ConvertAll(r => r[0] + ":" + r[1]).ToArray());
                 Assert.Equal(new[] { "CQ4:Late mail" }, Rows(dm, "bysql", "id", "Headline").ConvertAll(r => r[0] + ":" + r[1]).ToArray());
             }
@@ -467,12 +467,12 @@ namespace tests
             using (BareServer server = new BareServer())
             {
                 Put("pg_master.odi", odi);
-                zwbZ dm = Fetch(server, "pg_master.odi");
+                ClientDataModule dm = Fetch(server, "pg_master.odi");
                 Assert.Equal(new[] { "SALES", "IT" }, Rows(dm, "dept", "dname").ConvertAll(r => r[0].ToString()).ToArray());
                 Assert.Equal(new[] { "ann" }, Rows(dm, "staff", 0, "name").ConvertAll(r => r[0].ToString()).ToArray());
                 Assert.Equal(new[] { "bob", "cid" }, Rows(dm, "staff", 1, "name").ConvertAll(r => r[0].ToString()).ToArray());
 
-                zwbZ one = Client(server).GetDataSet("pg_master.odi", Category, new oz.util.OZParameter[0], "staff", "dept",
+                ClientDataModule one = Client(server).GetDataSet("pg_master.odi", Category, new oz.util.OZParameter[0], "staff", "dept",
                     new[] { new oz.util.OZParameter("deptno", "20") });
                 Assert.Equal(new[] { "bob", "cid" }, Rows(one, "staff", "name").ConvertAll(r => r[0].ToString()).ToArray());
             }
@@ -513,7 +513,7 @@ namespace tests
                 // The shadow group comes first, so its source set is still unbound when it is read.
                 Put("ref_first.odi", Odi("<OZSHADOWDATAGROUP NAME=\"shadows\" SUBJECTSET=\"src\"><OZSHADOWDATASET NAME=\"copy\" CONSUMESUBJECTSETROW=\"true\"><![CDATA[#src.a# > 0]]>"
                     + "<DATAFIELD NAME=\"a\" TYPE=\"12\"/></OZSHADOWDATASET></OZSHADOWDATAGROUP>" + source));
-                zwbZ dm = Fetch(server, "ref_first.odi");
+                ClientDataModule dm = Fetch(server, "ref_first.odi");
                 Assert.Equal(new[] { "1", "2" }, Rows(dm, "copy", "a").ConvertAll(r => r[0].ToString()).ToArray());
                 Assert.Equal(new[] { "1", "2" }, Rows(dm, "src", "a").ConvertAll(r => r[0].ToString()).ToArray());
 
@@ -538,7 +538,7 @@ namespace tests
                     + "<DATAFIELD NAME=\"a\" TYPE=\"12\"/></OZSHADOWDATASET><OZSHADOWDATASET NAME=\"high\" CONSUMESUBJECTSETROW=\"true\"><![CDATA[#src.a# > 1]]>"
                     + "<DATAFIELD NAME=\"a\" TYPE=\"12\"/></OZSHADOWDATASET><OZSHADOWDATASET NAME=\"none\" CONSUMESUBJECTSETROW=\"true\"><![CDATA[#src.a# > 0]]>"
                     + "<DATAFIELD NAME=\"a\" TYPE=\"12\"/></OZSHADOWDATASET></OZSHADOWDATAGROUP>"));
-                zwbZ dm = Fetch(server, "split.odi");
+                ClientDataModule dm = Fetch(server, "split.odi");
                 Assert.Equal(new[] { "1", "2" }, Rows(dm, "low", "a").ConvertAll(r => r[0].ToString()).ToArray());
                 Assert.Equal(new[] { "3" }, Rows(dm, "high", "a").ConvertAll(r => r[0].ToString()).ToArray());
                 Assert.Empty(Rows(dm, "none", "a"));
@@ -623,7 +623,7 @@ namespace tests
             return new DataServerClient("127.0.0.1", server.Port, BareServer.Admin, BareServer.AdminPassword, true, false);
         }
 
-        internal static zwbZ Fetch(BareServer server, string odiName, params string[] parameters)
+        internal static ClientDataModule Fetch(BareServer server, string odiName, params string[] parameters)
         {
             DataServerClient client = Client(server);
             oz.util.OZParameter[] ps = new oz.util.OZParameter[parameters.Length / 2];
@@ -635,13 +635,13 @@ namespace tests
         }
 
         /// <summary>The values of the named fields, row by row, as the client reads them.</summary>
-        internal static List<object[]> Rows(zwbZ dm, string setName, params string[] fields)
+        internal static List<object[]> Rows(ClientDataModule dm, string setName, params string[] fields)
         {
             return Rows(dm, setName, 0, fields);
         }
 
         /// <summary>The rows of one set of the list: detail sets have one per master row.</summary>
-        internal static List<object[]> Rows(zwbZ dm, string setName, int index, params string[] fields)
+        internal static List<object[]> Rows(ClientDataModule dm, string setName, int index, params string[] fields)
         {
             List<object[]> rows = new List<object[]>();
             using (IDataReader reader = dm.GetSetList(setName)[index].GetDataReader())

@@ -123,7 +123,7 @@ namespace tests
                 });
                 oz.dm.mid.DataModule raw = DataModuleFactory.GetInstance(DataModuleType.Normal);
                 raw.Read(reply);
-                zwbZ module = DataModuleFrameFactory.GetInstance(DataModuleType.Normal);
+                ClientDataModule module = DataModuleFrameFactory.GetInstance(DataModuleType.Normal);
                 new znbZ(raw, module).TranseBatch();
                 module.InitBatchReportStream(raw);
 
@@ -400,7 +400,7 @@ namespace tests
         {
             oz.dm.mid.DataModule raw = DataModuleFactory.GetInstance(DataModuleType.Normal);
             raw.Read(reply);
-            zwbZ module = DataModuleFrameFactory.GetInstance(DataModuleType.Normal);
+            ClientDataModule module = DataModuleFrameFactory.GetInstance(DataModuleType.Normal);
             new znbZ(raw, module).TranseBatch();
             module.InitBatchReportStream(raw);
             List<string> rows = new List<string>();

@@ -107,7 +107,7 @@ namespace tests
             Run(server =>
             {
                 DataModuleTests.Put("sc_cond.odi", odi);
-                zwbZ dm = DataModuleTests.Fetch(server, "sc_cond.odi", "k", "1");
+                ClientDataModule dm = DataModuleTests.Fetch(server, "sc_cond.odi", "k", "1");
                 Assert.Equal(new[] { "2", "3" }, DataModuleTests.Rows(dm, "orders", "no").ConvertAll(r => r[0].ToString()).ToArray());
                 Assert.Equal("TAG-42", DataModuleTests.Rows(dm, "tag", "tag")[0][0]);
             });

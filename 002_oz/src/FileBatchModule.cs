@@ -11,7 +11,7 @@ using zzbZ = oz.dm.mid.ClientDataSet;
 /// <summary>
 /// Spools batch data through a temporary file created in the constructor and deleted in Dispose.
 /// </summary>
-class FileBatchModule : zwbZ
+class FileBatchModule : ClientDataModule
 {
 	private FileStream m_tempFile;
 

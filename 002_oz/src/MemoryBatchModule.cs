@@ -7,7 +7,7 @@ using oz.framework.cp.io;
 using zHbZ = DataSetList;
 using zzbZ = oz.dm.mid.ClientDataSet;
 
-class MemoryBatchModule : zwbZ
+class MemoryBatchModule : ClientDataModule
 {
 	public MemoryBatchModule()
 	{

@@ -6,7 +6,7 @@ using oz.dm.mid;
 using zHbZ = DataSetList;
 using zzbZ = oz.dm.mid.ClientDataSet;
 
-class NormalBatchModule : zwbZ
+class NormalBatchModule : ClientDataModule
 {
 	public NormalBatchModule()
 	{

@@ -23,7 +23,7 @@ internal class ParameterExtractor
 		DataModule rawModule = DataModuleFactory.GetInstance(DataModuleType.Normal);
 		rawModule.Read(@in);
 
-		zwbZ module = DataModuleFrameFactory.GetInstance(DataModuleType.Normal);
+		ClientDataModule module = DataModuleFrameFactory.GetInstance(DataModuleType.Normal);
 		new znbZ(rawModule, module).TranseBatch();
 		module.InitBatchReportStream(rawModule);
 

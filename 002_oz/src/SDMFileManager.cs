@@ -10,7 +10,7 @@ using oz.framework.log;
 using oz.util;
 using SDMLock = DataModuleSync;
 using StreamUtil = IOUtil;
-using ResolvedDataModule = zwbZ;
+using ResolvedDataModule = ClientDataModule;
 using ResolvedDataModuleFactory = DataModuleFrameFactory;
 using ParameterResolver = znbZ;
 using ParameterSetReader = DataSetList;

@@ -1,7 +1,7 @@
 using System.Collections;
 using oz.dm;
 using oz.util;
-using DataModuleFrame = zwbZ;
+using DataModuleFrame = ClientDataModule;
 using FileDataModuleFrame = FileBatchModule;
 using MemoryDataModuleFrame = MemoryBatchModule;
 using ModuleDataSet = oz.dm.mid.ClientDataSet;

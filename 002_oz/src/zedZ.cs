@@ -258,7 +258,7 @@ internal class ReportExporter
 			else
 			{
 				OZParameter[] parameters = getParameters(odis[i].Name, odiName, categoryName, formParams, odiParams);
-				zwbZ dm = dataClient.GetDataModule(odiName, categoryName, parameters, true, true, DefaultModuleType, new String[0], new OZMaxRow[0], dataModuleType);
+				ClientDataModule dm = dataClient.GetDataModule(odiName, categoryName, parameters, true, true, DefaultModuleType, new String[0], new OZMaxRow[0], dataModuleType);
 				dkeyStream.WriteInt((int)dm.CalculateStreamSize());
 				dm.Write(dkeyStream);
 			}
@@ -444,7 +444,7 @@ internal class ReportExporter
 			OZDataStream dout = new OZDataStream(@out);
 			dout.WriteString(key);
 			dout.WriteBoolean(true);
-			zwbZ dm = dataClient.GetDataModule(lookupODI(odi), lookupCategory(odi), parameters, true, true, DefaultModuleType, new String[0], new OZMaxRow[0], dataModuleType);
+			ClientDataModule dm = dataClient.GetDataModule(lookupODI(odi), lookupCategory(odi), parameters, true, true, DefaultModuleType, new String[0], new OZMaxRow[0], dataModuleType);
 			dm.Write(dout);
 			dout.Flush();
 		}

@@ -18,13 +18,13 @@ using zBcZ = FileDataModule;
 internal sealed class znbZ
 {
     private DataModule rawModule;
-    private zwbZ clientModule;
+    private ClientDataModule clientModule;
 
     public znbZ()
     {
     }
 
-    public znbZ(DataModule rawDataModule, zwbZ clientDataModule)
+    public znbZ(DataModule rawDataModule, ClientDataModule clientDataModule)
     {
         rawModule = rawDataModule;
         clientModule = clientDataModule;

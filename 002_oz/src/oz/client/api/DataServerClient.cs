@@ -39,7 +39,7 @@ namespace oz.client.api {
         /// Shorthand for the full overload. It excludes no sets and sets no row limits, and the
         /// cache type is always MemoryCache whatever dmType is.
         /// </summary>
-        public zwbZ GetDataModule(
+        public ClientDataModule GetDataModule(
             string odiName, 
             string categoryName, 
             oz.util.OZParameter[] parameters,
@@ -59,7 +59,7 @@ namespace oz.client.api {
                 oz.dm.DataModuleType.MemoryCache);
         }
 
-        public zwbZ GetDataModule(
+        public ClientDataModule GetDataModule(
             string odiName,
             string categoryName,
             oz.util.OZParameter[] parameters,
@@ -107,7 +107,7 @@ namespace oz.client.api {
         /// masters, or, when masterValues are given, the set alone with those values of its
         /// master set's fields.
         /// </summary>
-        public zwbZ GetDataSet(
+        public ClientDataModule GetDataSet(
             string odiName,
             string categoryName,
             oz.util.OZParameter[] parameters,
@@ -159,7 +159,7 @@ namespace oz.client.api {
         /// from an administrator) instead of one from the repository. odiName names it in the
         /// server's messages.
         /// </summary>
-        public zwbZ GetDataModule(
+        public ClientDataModule GetDataModule(
             Stream odi,
             string odiName,
             oz.util.OZParameter[] parameters,
@@ -201,7 +201,7 @@ namespace oz.client.api {
         /// Builds a Normal module from a stream the caller already holds. The stream is read but
         /// not closed here, so the caller keeps ownership of it.
         /// </summary>
-        public zwbZ GetDataModule(Stream sdm)
+        public ClientDataModule GetDataModule(Stream sdm)
         {
             try
             {
@@ -215,7 +215,7 @@ namespace oz.client.api {
             }            
         }
 
-        public zwbZ GetSDM(string fileName, string categoryName)
+        public ClientDataModule GetSDM(string fileName, string categoryName)
         {
             oz.framework.cp.message.FrameworkRequestDataModule req = new oz.framework.cp.message.FrameworkRequestDataModule();
 
@@ -321,9 +321,9 @@ namespace oz.client.api {
         /// Copies the raw module into a display module of the same type, then sets up its batch
         /// report stream.
         /// </summary>
-        private static zwbZ create(oz.dm.mid.DataModule rawDataModule, oz.framework.cp.io.OZDataStream @in, oz.dm.DataModuleType dataModuleType)
+        private static ClientDataModule create(oz.dm.mid.DataModule rawDataModule, oz.framework.cp.io.OZDataStream @in, oz.dm.DataModuleType dataModuleType)
         {
-            zwbZ dataModule = zxbZ.GetInstance(dataModuleType);
+            ClientDataModule dataModule = zxbZ.GetInstance(dataModuleType);
             
             new znbZ(rawDataModule, dataModule).TranseBatch();
 

@@ -1,6 +1,5 @@
 using oz.framework.cp.io;
 using oz.dm.mid;
-using ClientDataModule = zwbZ;
 
 namespace oz.framework.mid
 {

@@ -19,7 +19,7 @@ using zsbZ = SdmArranger;
 /// Client-side module built from bound data. Write blocks until binding is marked completed or
 /// prepared.
 /// </summary>
-internal abstract class zwbZ : IDisposable
+internal abstract class ClientDataModule : IDisposable
 {
     protected bool isReportBinding = true;
     
@@ -43,7 +43,7 @@ internal abstract class zwbZ : IDisposable
     private int beginIndex = 0;
     private bool m_bindingCompleted = false;
 
-    public zwbZ()
+    public ClientDataModule()
     {
         m_addr = new zmbZ();
     }
@@ -434,7 +434,7 @@ internal abstract class zwbZ : IDisposable
             case BindingUnit.Application:
                 {
                     zsbZ skin = new zsbZ();
-                    zwbZ dataModule = skin.MakeFitToSDM(this);
+                    ClientDataModule dataModule = skin.MakeFitToSDM(this);
 
                     dataModule.writeApplication(@out);
                     dataModule.CleanUp();
