@@ -17,7 +17,7 @@ using zugZ = oz.framework.ws.RequestParam;
 using zskZ = IOUtil;
 using zEeZ = DACCategoryRequest;
 
-class DataActionWrapper : zJgZ {
+class DataActionWrapper : WebServiceWrapper {
     
     internal override OZCPRequest[] Wrap(XmlTextReader reader) {
         if (logger.IsDebugEnabled) {

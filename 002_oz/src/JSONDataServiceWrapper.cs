@@ -15,7 +15,7 @@ using oz.framework.cp.message;
 using oz.framework.db;
 using oz.framework.ws;
 using oz.util;
-using DataServiceWrapper = zJgZ;
+using DataServiceWrapper = WebServiceWrapper;
 using DataServiceResult = oz.framework.ws.WSResponse;
 using OZCPResponse = OZMessage;
 using DataServiceException = oz.framework.ws.OZWebServiceException;

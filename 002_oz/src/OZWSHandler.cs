@@ -2,7 +2,7 @@ using System.Collections;
 using System.Xml;
 using System.Web.Services.Protocols;
 using WSResponse = oz.framework.ws.WSResponse;
-using IOZWSProtocolHandler = zJgZ;
+using IOZWSProtocolHandler = WebServiceWrapper;
 using DataModuleHandler = oz.framework.ws.impl.DataModuleWrapper;
 using DACHandler = DataActionWrapper;
 using DAC2Handler = ExtendedDataActionWrapper;

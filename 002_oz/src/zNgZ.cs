@@ -28,7 +28,7 @@ using DataSet = oz.dm.mid.DataSet;
 /// back into XML. Flags parsed in Wrap are read later in Unwrap, and field-name choices are cached
 /// per set. An instance therefore carries state from one request to its response.
 /// </summary>
-internal sealed class zNgZ : zJgZ
+internal sealed class zNgZ : WebServiceWrapper
 {
     private XmlDocument xmlDocument;
 

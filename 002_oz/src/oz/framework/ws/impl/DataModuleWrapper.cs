@@ -17,7 +17,6 @@ using oz.util;
 using oz.util.io;
 using System.Xml;
 using oz.framework.ws;
-using WebServiceWrapper = zJgZ;
 using WebServiceResult = oz.framework.ws.WSResponse;
 using ResponseMessage = OZMessage;
 using WrapException = oz.framework.ws.OZWebServiceException;

@@ -8,7 +8,7 @@ using zseZ = OZMessage;
 /// <summary>
 /// Base for converters between a web service XML request and framework messages.
 /// </summary>
-internal abstract class zJgZ
+internal abstract class WebServiceWrapper
 {
     internal abstract OZCPRequest[] Wrap(XmlTextReader reader);
     internal abstract zwgZ Unwrap(zseZ[] responses);
