@@ -5,7 +5,6 @@ using oz.util;
 using BatchDataSetList = NormalDataSetGroup;
 using ConcurrentDataSetList = RealTimeDataSetGroup;
 using ModuleDataSet = oz.dm.mid.ClientDataSet;
-using SetListMetaInfo = zEbZ;
 
 /// <summary>
 /// An ordered list of module data sets for one data set name at one nesting depth.

@@ -30,7 +30,7 @@ internal sealed class znbZ
         clientModule = clientDataModule;
     }
 
-    private void copyMetaSet(ProtocolType protocolType, zFcZ rawMetaSet, zEbZ clientMetaSet)
+    private void copyMetaSet(ProtocolType protocolType, zFcZ rawMetaSet, SetListMetaInfo clientMetaSet)
     {
         clientMetaSet.DataFields = zBbZ.GetField(protocolType, rawMetaSet.DataFields);
         clientMetaSet.CalculatedFields = zBbZ.GetField(protocolType, rawMetaSet.CalculatedFields);
@@ -80,7 +80,7 @@ internal sealed class znbZ
         {
             clientDataSet = getDataSet(rawDataSet, dataSetName);
 
-            zEbZ metaSet = new zEbZ();
+            SetListMetaInfo metaSet = new SetListMetaInfo();
             copyMetaSet(rawDataSet.DataSetType, rawDataSet.MetaSet, metaSet);
             clientDataSet.MetaSet = metaSet;
 
@@ -115,7 +115,7 @@ internal sealed class znbZ
         {
             clientDataSet = getDataSet(rawDataSet, dataSetName);
 
-            zEbZ metaSet = new zEbZ();
+            SetListMetaInfo metaSet = new SetListMetaInfo();
             copyMetaSet(rawDataSet.DataSetType, rawDataSet.MetaSet, metaSet);
             clientDataSet.MetaSet = metaSet;
 

@@ -37,7 +37,7 @@ namespace oz.dm.mid
 
 		protected zGcZ[] m_dummyRecordInfos;
 
-		protected zEbZ m_metaSet;
+		protected SetListMetaInfo m_metaSet;
 
 		protected Hashtable m_table;
 
@@ -126,7 +126,7 @@ namespace oz.dm.mid
 			}
 		}
 
-		public zEbZ MetaSet
+		public SetListMetaInfo MetaSet
 		{
 			get
 			{

@@ -7,12 +7,12 @@ using zskZ = IOUtil;
 /// <summary>
 /// Client-side field lists of a data set, each field built for a given protocol type.
 /// </summary>
-class zEbZ
+class SetListMetaInfo
 {
     private zBbZ[] dataFields;
     private zBbZ[] calcedFields;
 
-    public zEbZ()
+    public SetListMetaInfo()
     {
         dataFields = new zBbZ[0];
         calcedFields = new zBbZ[0];
