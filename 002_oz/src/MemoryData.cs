@@ -1,7 +1,7 @@
 /// <summary>
 /// Data module of type Memory: a normal in-memory module that reports its own type.
 /// </summary>
-internal class MemoryData : zwcZ
+internal class MemoryData : NormalData
 {
 	public MemoryData() : base()
 	{

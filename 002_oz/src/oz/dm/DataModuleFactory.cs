@@ -1,7 +1,6 @@
 using System;
 using oz.dm.mid;
 using FileData = FileDataModule;
-using NormalData = zwcZ;
 
 namespace oz.dm
 {

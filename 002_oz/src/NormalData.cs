@@ -11,17 +11,17 @@ using zskZ = IOUtil;
 /// <summary>
 /// Normal data module holding its whole body in memory in m_rawData.
 /// </summary>
-internal class zwcZ : oz.dm.mid.DataModule
+internal class NormalData : oz.dm.mid.DataModule
 {
 	private const int BUFFER_SIZE = 2048;
 
 	// constructor
-	public zwcZ()
+	public NormalData()
 	{
 		m_rawData = new OZDataStream(new MemoryStream());
 	}
 
-	public zwcZ(int dataSize)
+	public NormalData(int dataSize)
 	{
 		// dataSize is only the starting capacity; the stream grows past it.
 		m_rawData = new OZDataStream(new MemoryStream(dataSize));
