@@ -444,7 +444,7 @@ internal class zWjZ
 		log.Info("   OZ Common Protocol"); // war, C/S Packet
 		log.Info("      Protocol              : " + 2007);
 		log.Info("   OZ DataModule"); // DataModule Packet
-		log.Info("      Streaming Protocol    : " + zQcZ.Streaming);
+		log.Info("      Streaming Protocol    : " + OZDSProtocolVersion.Streaming);
 		log.Info("  ------------------------------------------------  ");
 		if (!OZSystem.IsBareServer) 
 		{

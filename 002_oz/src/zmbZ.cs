@@ -13,10 +13,10 @@ internal class zmbZ
 {
     private const String MSG_INVALID_VERSION = "[VALNOLIN Error Code : {0} Invalid version of VALNOLIN Data Module Streaming. Expected {1}, but read {2}";
     /// <summary>
-    /// This is captured once when the type loads, so later changes to zQcZ.Streaming do not change
+    /// This is captured once when the type loads, so later changes to OZDSProtocolVersion.Streaming do not change
     /// the version given to new headers.
     /// </summary>
-    private static readonly int CURRENT_STREAMING = zQcZ.Streaming;
+    private static readonly int CURRENT_STREAMING = OZDSProtocolVersion.Streaming;
     private static readonly String DEF_TAG = String.Empty;
 
     private const String PREFIX = "OZBINDEDDATAMODULE";
@@ -98,7 +98,7 @@ internal class zmbZ
     /// </summary>
     private bool isValidVersion(int version)
     {
-        int[] versions = zQcZ.SupportedStreamings;
+        int[] versions = OZDSProtocolVersion.SupportedStreamings;
 
         foreach (int streaming in versions)
         {

@@ -3,7 +3,6 @@ using oz.framework.cp.io;
 using oz.framework;
 using oz.util;
 using OZFxVersion = oz.framework.version.ServerVersion;
-using OZDSProtocolVersion = zQcZ;
 
 namespace oz.framework.monitor
 {

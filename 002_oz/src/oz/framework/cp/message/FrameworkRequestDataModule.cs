@@ -158,7 +158,7 @@ namespace oz.framework.cp.message
 					break;
 
 				case OZFrameworkConst.GET_DM_VERSION:
-					response.DataModuleVersion = zQcZ.Streaming;
+					response.DataModuleVersion = OZDSProtocolVersion.Streaming;
 					break;
 
 				case OZFrameworkConst.GET_USDM:

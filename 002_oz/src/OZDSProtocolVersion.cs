@@ -2,7 +2,7 @@ using System;
 
 using oz.dm.sdm;
 
-internal sealed class zQcZ
+internal sealed class OZDSProtocolVersion
 {
     public const String OZDP = "3.0.2003.07.24";
     public const String BUILD = "3.0";
