@@ -71,31 +71,31 @@ namespace tests
             // "rows" returns a result set (RETURNVALUE); "outs" gives its OUT parameters as one row.
             if (db == "pg")
             {
-                Db.Pg("drop table if exists dm_proc16_t; create table dm_proc16_t(id int, name varchar(20)); insert into dm_proc16_t values (1,'a'),(2,'b'),(3,'c');"
-                    + "create or replace function dm_proc16_rows(minid int) returns table(id int, name varchar) language sql as $$ select t.id, t.name from dm_proc16_t t where t.id >= minid order by t.id $$;"
-                    + "create or replace function dm_proc16_outs(minid int, out n int, out top varchar) language sql as $$ select count(*)::int, max(t.name)::varchar from dm_proc16_t t where t.id >= minid $$;");
+                Db.Pg("drop table if exists dm_proc_t; create table dm_proc_t(id int, name varchar(20)); insert into dm_proc_t values (1,'a'),(2,'b'),(3,'c');"
+                    + "create or replace function dm_proc_rows(minid int) returns table(id int, name varchar) language sql as $$ select t.id, t.name from dm_proc_t t where t.id >= minid order by t.id $$;"
+                    + "create or replace function dm_proc_outs(minid int, out n int, out top varchar) language sql as $$ select count(*)::int, max(t.name)::varchar from dm_proc_t t where t.id >= minid $$;");
             }
             else
             {
-                Db.Maria("drop table if exists dm_proc16_t; create table dm_proc16_t(id int, name varchar(20)); insert into dm_proc16_t values (1,'a'),(2,'b'),(3,'c');"
-                    + "drop procedure if exists dm_proc16_rows; create procedure dm_proc16_rows(IN minid INT) select id, name from dm_proc16_t where id >= minid order by id;"
-                    + "drop procedure if exists dm_proc16_outs; create procedure dm_proc16_outs(IN minid INT, OUT n INT, OUT top VARCHAR(20)) select count(*), max(name) into n, top from dm_proc16_t where id >= minid;");
+                Db.Maria("drop table if exists dm_proc_t; create table dm_proc_t(id int, name varchar(20)); insert into dm_proc_t values (1,'a'),(2,'b'),(3,'c');"
+                    + "drop procedure if exists dm_proc_rows; create procedure dm_proc_rows(IN minid INT) select id, name from dm_proc_t where id >= minid order by id;"
+                    + "drop procedure if exists dm_proc_outs; create procedure dm_proc_outs(IN minid INT, OUT n INT, OUT top VARCHAR(20)) select count(*), max(name) into n, top from dm_proc_t where id >= minid;");
             }
             string store = db == "pg" ? "<OZDBSTORE NAME=\"pg\" VENDOR=\"POSTGRESQL\" USEALIAS=\"true\" POOLALIAS=\"oztest_pg\">"
                 : "<OZDBSTORE NAME=\"maria\" VENDOR=\"MARIADB\" USEALIAS=\"true\" POOLALIAS=\"oztest_maria\">";
             string odi = Odi(Params("minid", "4")
                 + store
-                + "<OZPROCEDURESET NAME=\"rows\" PROCEDURENAME=\"dm_proc16_rows\" RETURNVALUE=\"true\">"
+                + "<OZPROCEDURESET NAME=\"rows\" PROCEDURENAME=\"dm_proc_rows\" RETURNVALUE=\"true\">"
                 + "<PROCEDUREPARAMETER NAME=\"minid\" TYPE=\"4\" DIRECTION=\"1\" VALUE=\"#OZParam.minid#\"/>"
                 + "<DATAFIELD NAME=\"id\" TYPE=\"4\"/><DATAFIELD NAME=\"name\" TYPE=\"12\"/></OZPROCEDURESET>"
-                + "<OZPROCEDURESET NAME=\"outs\" PROCEDURENAME=\"dm_proc16_outs\">"
+                + "<OZPROCEDURESET NAME=\"outs\" PROCEDURENAME=\"dm_proc_outs\">"
                 + "<PROCEDUREPARAMETER NAME=\"minid\" TYPE=\"4\" DIRECTION=\"1\" VALUE=\"#OZParam.minid#\"/>"
                 + "<PROCEDUREPARAMETER NAME=\"n\" TYPE=\"4\" DIRECTION=\"2\"/><PROCEDUREPARAMETER NAME=\"top\" TYPE=\"12\" DIRECTION=\"2\"/>"
                 + "<DATAFIELD NAME=\"n\" TYPE=\"4\"/><DATAFIELD NAME=\"top\" TYPE=\"12\"/></OZPROCEDURESET></OZDBSTORE>");
             using (BareServer server = new BareServer())
             {
-                Put(db + "_proc16.odi", odi);
-                ClientDataModule dm = Fetch(server, db + "_proc16.odi", "minid", "2");
+                Put(db + "_proc.odi", odi);
+                ClientDataModule dm = Fetch(server, db + "_proc.odi", "minid", "2");
                 Assert.Equal(new[] { "b", "c" }, Rows(dm, "rows", "name").ConvertAll(r => r[0].ToString()).ToArray());
                 Assert.Equal(new[] { "2|c" }, Rows(dm, "outs", "n", "top").ConvertAll(r => r[0] + "|" + r[1]).ToArray());
             }
