@@ -6,7 +6,7 @@ class ByteArrayHelper
 
   internal static byte[] HexToBytes(string hexValue)
   {
-    return zRZ.HexToBytes(hexValue);
+    return HexConvert.HexToBytes(hexValue);
   }
 
   /// <summary>
@@ -36,6 +36,6 @@ class ByteArrayHelper
 
   internal static string ToString(byte[] bytes)
   {
-    return zRZ.ByteToHex(bytes);
+    return HexConvert.ByteToHex(bytes);
   }
 }

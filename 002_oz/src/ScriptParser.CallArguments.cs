@@ -99,7 +99,7 @@ internal partial class ScriptParser {
   /// xQPQ is set.
   /// </summary>
   public  void XExq() /*throws Exception*/ {ScriptToken literal;
-          zUiZ node = new zUiZ(this, 114);
+          SetUserAttrNode node = new SetUserAttrNode(this, 114);
           bool nodeOpen = true;
           xUPQ.OpenNodeScope(node);
     try {

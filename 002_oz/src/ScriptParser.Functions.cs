@@ -576,7 +576,7 @@ using zejZ = StatementNode;
 
     public void SetLinkUrlArea()
     {
-        zQiZ jjtn060 = new zQiZ(this, 48);
+        SetLinkUrlNode jjtn060 = new SetLinkUrlNode(this, 48);
         bool jjtc060 = true;
         xUPQ.OpenNodeScope(jjtn060);
         try {

@@ -5,15 +5,15 @@ using zjhZ = SimpleNode;
 /// not exist on the server, so interpreting it leaves the stack untouched, like the other
 /// viewer-only nodes (code_model.ReservedNodeA...E).
 /// </summary>
-internal class zUiZ : zjhZ
+internal class SetUserAttrNode : zjhZ
 {
 	internal string xghQ;	// property name (the string literal, quotes dropped)
 
-	public zUiZ(int _id) : base(_id)
+	public SetUserAttrNode(int _id) : base(_id)
 	{
 	}
 
-	public zUiZ(ScriptParser _parser, int _id) : base(_parser, _id)
+	public SetUserAttrNode(ScriptParser _parser, int _id) : base(_parser, _id)
 	{
 	}
 

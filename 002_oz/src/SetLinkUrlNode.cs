@@ -5,13 +5,13 @@ using zjhZ = SimpleNode;
 /// not exist on the server, so interpreting it leaves the stack untouched, like the other
 /// viewer-only nodes (code_model.ReservedNodeA...E).
 /// </summary>
-internal class zQiZ : zjhZ
+internal class SetLinkUrlNode : zjhZ
 {
-	public zQiZ(int _id) : base(_id)
+	public SetLinkUrlNode(int _id) : base(_id)
 	{
 	}
 
-	public zQiZ(ScriptParser _parser, int _id) : base(_parser, _id)
+	public SetLinkUrlNode(ScriptParser _parser, int _id) : base(_parser, _id)
 	{
 	}
 

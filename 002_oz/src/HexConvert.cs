@@ -4,9 +4,9 @@ using System.Text;
 /// <summary>
 /// Hex text conversions of the embedded row store: two lower-case hex digits per byte.
 /// </summary>
-internal sealed class zRZ
+internal sealed class HexConvert
 {
-  private zRZ()
+  private HexConvert()
   {
   }
 
