@@ -38,9 +38,9 @@ namespace com.jaltalin.db
 				if (type == null)
 					continue;
 				type = type.Replace(' ', '_');
-				if (!IsTableType(type))
+				TableType tableType;
+				if (!Enum.TryParse(type, true, out tableType))
 					continue;
-				TableType tableType = (TableType)Enum.Parse(typeof(TableType), type, true);
 
 				if (Utility.Contains(tableTypes, tableType))
 				{
@@ -75,14 +75,6 @@ namespace com.jaltalin.db
 		public string MakeBitAndStatement(string arg1, string arg2)
 		{
 			throw new NotSupportedException();
-		}
-
-		private static bool IsTableType(string type)
-		{
-			foreach (string n in Enum.GetNames(typeof(TableType)))
-				if (string.Compare(n, type, true) == 0)
-					return true;
-			return false;
 		}
 
 		public void GetTableInfo(IDbConnection conn, string encoding, string decoding, bool crossReference, string schema, OZTableInfo tableInfo)
