@@ -335,7 +335,8 @@ internal abstract class OZWSHandlerBase : ozwsConst
 				}
 
 				// Substring(1) drops the comma written before the first entry.
-				dbConns = buff.ToString().Length > 0 ? buff.ToString().Substring(1) : String.Empty;
+				String text = buff.ToString();
+				dbConns = text.Length > 0 ? text.Substring(1) : String.Empty;
 			}
 		}
 	}
