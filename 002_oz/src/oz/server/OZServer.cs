@@ -419,12 +419,6 @@ namespace oz.server
 
         public static string _setExportBindingPreview(string param, string paramSep, string previewType, string tempPath, bool isIE, bool isNew)
         {
-            _param = param;
-            _paramSep = paramSep;
-            _previewType = previewType;
-            _tempPath = tempPath;
-            _isIE = isIE;
-
             // The thread name doubles as the export ID, and PreviewRun uses it to remove its own
             // entry. Two calls in the same millisecond produce the same ID, and Hashtable.Add then
             // throws for the second one.
