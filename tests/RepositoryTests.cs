@@ -777,7 +777,11 @@ namespace tests
                 using (RepositoryEx rx = server.Admin())
                 {
                     Assert.ThrowsAny<OZAPIException>(() => rx.CreateUser("mallory", "x", "/", "refused outside"));
+                    Assert.ThrowsAny<OZAPIException>(() => rx.CreateUser("carol", "x", "/", "taken"));
                 }
+                // The plug-in is asked only once the repository's own checks have passed, so not
+                // for the name that is taken.
+                Assert.Equal(new[] { "carol", "mallory" }, TestExternalLogin.Created.ToArray());
             }
         }
 
@@ -838,10 +842,13 @@ namespace tests
 
     /// <summary>
     /// An external login plug-in (OZ_EXTERNAL_LOGIN.Class): the outside password of a user is
-    /// "outside-" + name (the administrator keeps admin/admin); it creates anyone but mallory.
+    /// "outside-" + name (the administrator keeps admin/admin); it creates anyone but mallory, and
+    /// keeps the names it was asked to create.
     /// </summary>
     public class TestExternalLogin : oz.external.login.OZRepositoryExternalLogin
     {
+        internal static readonly System.Collections.Generic.List<string> Created = new System.Collections.Generic.List<string>();
+
         public string Login(oz.framework.log.OZLog log, string id, string pwd)
         {
             return pwd == "outside-" + id || (id == BareServer.Admin && pwd == "admin") ? id : null;
@@ -849,6 +856,7 @@ namespace tests
 
         public string CreateUser(oz.framework.log.OZLog log, string id, string pwd)
         {
+            Created.Add(id);
             return id == "mallory" ? null : id;
         }
     }

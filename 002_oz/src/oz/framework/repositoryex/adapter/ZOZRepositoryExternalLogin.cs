@@ -64,15 +64,6 @@ namespace oz.framework.repositoryex.adapter
 		public Boolean CreateUser(String userid, string pwd)
 		{
 
-			//
-			// Try External Login
-			//
-			String stringError = this.externallogin.CreateUser(log, userid, pwd);
-			
-			// The plug-in answers the ID on success and null on failure (OZRepositoryExternalLogin).
-			if (OZString.IsNullOrEmpty(stringError))
-				throw new OZRepositoryException(OZErrorCode.MNGR_REPOSITORY_USER_CREATE, "The external login refused the user; " + userid);
-
 			OZSqlCmd command = this.db.Xmoq();
 			
 			try
@@ -85,6 +76,15 @@ namespace oz.framework.repositoryex.adapter
 					log.Error("User " + userid + " already exists");
 					throw new OZRepositoryException(OZErrorCode.MNGR_REPOSITORY_USER_EXIST_NAME, "User " + userid + " already exists");
 				}
+
+				//
+				// Try External Login, once the name check has passed
+				//
+				String stringError = this.externallogin.CreateUser(log, userid, pwd);
+
+				// The plug-in answers the ID on success and null on failure (OZRepositoryExternalLogin).
+				if (OZString.IsNullOrEmpty(stringError))
+					throw new OZRepositoryException(OZErrorCode.MNGR_REPOSITORY_USER_CREATE, "The external login refused the user; " + userid);
 		
 				this.db.CreateUser(command, 1048576, 0, userid, "/" + userid, "the administrator of OZServer", pwd, true, 1048576);
 
@@ -123,15 +123,6 @@ namespace oz.framework.repositoryex.adapter
 		//add External Login
 		public String CreateUserInGroup(Object session, String userName, String password, String groupID, String description, String client_ip)
 		{
-			//
-			// Try External Login
-			//
-			String stringError = this.externallogin.CreateUser(log, userName, password);
-			
-			// The plug-in answers the ID on success and null on failure (OZRepositoryExternalLogin).
-			if (OZString.IsNullOrEmpty(stringError))
-				throw new OZRepositoryException(OZErrorCode.MNGR_REPOSITORY_USER_CREATE, "The external login refused the user; " + userName);
-
 			log.Info("Creating user '" + userName + "' under '" + groupID + "'.");
 
 			this.permissionChecker.AssertGroupPermission(
@@ -157,6 +148,15 @@ namespace oz.framework.repositoryex.adapter
 				{
 					throw new OZRepositoryException(OZErrorCode.MNGR_REPOSITORY_USER_EXIST_NAME, "User " + userName + " already exists");
 				}
+
+				//
+				// Try External Login, once the permission and name checks have passed
+				//
+				String stringError = this.externallogin.CreateUser(log, userName, password);
+
+				// The plug-in answers the ID on success and null on failure (OZRepositoryExternalLogin).
+				if (OZString.IsNullOrEmpty(stringError))
+					throw new OZRepositoryException(OZErrorCode.MNGR_REPOSITORY_USER_CREATE, "The external login refused the user; " + userName);
 		
 				stringQuery = "SELECT id FROM oz_group WHERE full_path = " + OZString.ToQueryString(groupID);
 				int parentID = Convert.ToInt32(this.db.ExecuteScalar(this.Repository.GetCommand(session), stringQuery));
