@@ -109,18 +109,17 @@ namespace com.jaltalin.db
 			IDbDataParameter param1 = cmd.CreateParameter();
 			param1.ParameterName = paramName;
 			param1.DbType = oz.framework.db.DataTypeConvert.ToDbType(oz.framework.db.DataTypeConvert.GetDataType(param.ParamTypeName));
-			// Direction codes 2 and 3 map to Output and InputOutput here, the reverse of how the
-			// procedure readers assign 2 to in/out and 3 to output.
+			// Direction codes as the procedure readers assign them: 2 is in/out and 3 is output.
 			switch (param.Direction)
 			{
 				case 1:
 					param1.Direction = ParameterDirection.Input;
 					break;
 				case 2:
-					param1.Direction = ParameterDirection.Output;
+					param1.Direction = ParameterDirection.InputOutput;
 					break;
 				case 3:
-					param1.Direction = ParameterDirection.InputOutput;
+					param1.Direction = ParameterDirection.Output;
 					break;
 				case 4:
 					param1.Direction = ParameterDirection.ReturnValue;
