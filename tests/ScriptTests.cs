@@ -137,7 +137,7 @@ namespace tests
                 + "var repo = OZCreator.GetBuiltInObject(OZBuiltInObject.REPOSITORY);\n"
                 + "var names = [], ids = [];\n"
                 + "if (!repo.Login('admin', 'admin-secret') || !repo.GetCategoryListInCategory('/', names, ids)) throw repo.GetLastDetailErrorMessage();\n"
-                + "var info = json.GetJSONToString(json.GetJSON('set', { name: This.GetName(), count: names.length }, 'categories', { list: names.join(',') }));\n"
+                + "var info = json.GetJSONToString(json.GetJSON('set', { name: This.GetName(), count: names.length }, 'owner', 'admin', 'categories', { list: names.join(',') }));\n"
                 + "var con = This.DataStore.GetConnection();\n"
                 + "con.SetAutoCommit(false);\n"
                 + "con.CreateStatement().ExecuteUpdate('insert into sc_js values (5, \\'ADAMS\\', 1100)');\n"
@@ -155,7 +155,7 @@ namespace tests
                 // category of the data modules (and whatever else other tests put there).
                 string info = (string)rows[0][2];
                 Assert.Equal(info, rows[1][2]);
-                Assert.Matches("^\\{\"set\":\\{\"name\":\"emp\",\"count\":\"[1-9][0-9]*\"\\},\"categories\":\\{\"list\":\"[^\"]*\"\\}\\}$", info);
+                Assert.Matches("^\\{\"set\":\\{\"name\":\"emp\",\"count\":\"[1-9][0-9]*\"\\},\"owner\":\"admin\",\"categories\":\\{\"list\":\"[^\"]*\"\\}\\}$", info);
                 Assert.Contains(DataModuleTests.Category, info);
                 // Turning auto-commit back on commits what the script wrote without it.
                 Assert.Equal(1L, Convert.ToInt64(Db.PgScalar("select count(*) from sc_js where empno = 5")));
@@ -246,6 +246,29 @@ namespace tests
                 Assert.Equal("KING-4|high|4|2400|KING1|2010 0.00001", string.Join("|", rows[0]));
                 Assert.Equal("CLARK-5|low|2|2795|CLARK2|2010 0.00002", string.Join("|", rows[1]));
             });
+        }
+
+        [Fact]
+        public void OzScriptReadsDecimalLiteralsWithADotInEveryCulture()
+        {
+            string odi = DataModuleTests.Odi("<OZDBSTORE NAME=\"pg\" VENDOR=\"POSTGRESQL\" USEALIAS=\"true\" POOLALIAS=\"oztest_pg\">"
+                + "<OZQUERY NAME=\"one\"><![CDATA[select 1 as n]]><DATAFIELD NAME=\"n\" TYPE=\"4\"/>"
+                + Calc("half", "setFieldData((string)(0.5 * 4));") + "</OZQUERY></OZDBSTORE>");
+            System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.DefaultThreadCurrentCulture;
+            // On a machine whose decimal mark is a comma, 0.5 is still a half.
+            System.Globalization.CultureInfo.DefaultThreadCurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                Run(server =>
+                {
+                    DataModuleTests.Put("sc_half.odi", odi);
+                    Assert.Equal("2", DataModuleTests.Rows(DataModuleTests.Fetch(server, "sc_half.odi"), "one", "half")[0][0]);
+                });
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.DefaultThreadCurrentCulture = culture;
+            }
         }
 
         #endregion

@@ -15,7 +15,7 @@ class JJTVarasg: SimpleNode {
   /// </summary>
   public override void Interpret() {
     VarObject ptr = (VarObject)xyOQ.x6PQ[strVar];
-    if (ptr == null) Console.Error.WriteLine(xyOQ.xpQ + " : Undefined variable :  " + strVar);
+    if (ptr == null) throw new Error(xANQ, x1dQ, 2, xyOQ.xpQ + " : Undefined variable :  " + strVar);
 
     switch (ptr.xHQ) {
       case 1:

@@ -397,10 +397,10 @@ internal partial class ScriptParser
                     doubleNodeOpen = false;
                     try
                     {
-                        // double.Parse also follows the current culture's number format. On .NET
-                        // Framework, a value beyond the double range such as "1e400" raises
-                        // OverflowException rather than returning infinity.
-                        doubleNode.DoubleValue = double.Parse(token.xuVQ);
+                        // The literal is read with the invariant culture, so the dot is the decimal
+                        // mark on every machine. On .NET Framework, a value beyond the double range
+                        // such as "1e400" raises OverflowException rather than returning infinity.
+                        doubleNode.DoubleValue = double.Parse(token.xuVQ, System.Globalization.CultureInfo.InvariantCulture);
                         doubleNode.xANQ = token.xoVQ;
                         doubleNode.x1dQ = token.xpVQ;
                         doubleNode.xBQ = token.xBQ;

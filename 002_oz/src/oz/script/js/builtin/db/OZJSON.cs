@@ -401,11 +401,10 @@ namespace oz.script.js.builtin.db
 		}
 
 		/// <summary>
-		/// Builds JScript source text from the entries and evaluates it. Every String entry,
-		/// wherever it stands, is written as a quoted key followed by a colon. Every other entry is
-		/// cast to JSObject and written as an object literal, so a number or boolean entry throws
-		/// InvalidCastException. Example: ("a", objA, "b", objB) gives ` eval( {"a":{...} ,
-		/// "b":{...}});`.
+		/// Builds JScript source text from the entries and evaluates it. Entries alternate key and
+		/// value: a key is written as a quoted key followed by a colon, a JSObject value as an object
+		/// literal, and any other value as a quoted string. Example: ("a", objA, "b", "x") gives
+		/// ` eval( {"a":{...} , "b":"x"});`.
 		/// </summary>
 		public Object GetJSON(params Object[] entries)
 		{
@@ -426,7 +425,8 @@ namespace oz.script.js.builtin.db
 					// Without it a null would reach GetJSONToString.
 					entries[i] = obj;
 				}
-				if(obj is String)
+				// Entries alternate key, value: a String at an even index is a key.
+				if(obj is String && i % 2 == 0)
 				{
 					// Only key entries get a separator, and never the one at index 0, so a comma
 					// always sits between a previous value and the next key.
@@ -439,9 +439,16 @@ namespace oz.script.js.builtin.db
 					builder.Append(QUOTATIONMARK);
 					builder.Append(":");
 				}
-				else
+				else if(obj is JSObject)
 				{
 					builder.Append(this.GetJSONToString((JSObject)entries[i]));
+				}
+				else
+				{
+					// Any other value is written as a quoted string, as GetJSONToString does.
+					builder.Append(QUOTATIONMARK);
+					builder.Append(EscapeValue(obj));
+					builder.Append(QUOTATIONMARK);
 				}
 			}
 
