@@ -294,6 +294,15 @@ namespace tests
             {
                 Assert.Equal(csv, new StreamReader(body).ReadToEnd());
             }
+
+            // A binary field is a base64 data URI in the XML.
+            using (RepositoryEx repository = new RepositoryEx("127.0.0.1", m_page.App.BarePort, BareServer.Admin, BareServer.AdminPassword, false))
+            {
+                repository.CreateItems(new[] { "pic.odi" }, new[] { "pictures" }, new[] { "/web" }, new[] { false }, new Stream[] { new MemoryStream(Encoding.UTF8.GetBytes(
+                    PageBehindTheCheck.Odi.Replace("select empno, ename from", "select decode('6869', 'hex') as pic from").Replace("<DATAFIELD NAME=\"empno\" TYPE=\"4\"/><DATAFIELD NAME=\"ename\" TYPE=\"12\"/>", "<DATAFIELD NAME=\"pic\" TYPE=\"2004\"/>"))) }, "web");
+            }
+            XmlNode pic = Get(url.Replace("emp.odi", "pic.odi") + "xml").Xml().SelectSingleNode("/OZDATASERVICE/DATASETS/DATASET[@NAME='emp']/RECORD/pic");
+            Assert.Equal("data:;base64,aGk=", pic.InnerText);
         }
 
         [Fact]

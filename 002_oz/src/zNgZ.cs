@@ -279,9 +279,10 @@ internal sealed class zNgZ : WebServiceWrapper
                             case "PARAM":
                                 if (ParamList != null)
                                 {
-                                    foreach (zugZ para in ParamList)
+                                    // Master parameter groups are nested lists, taken when MASTERPARAMETERLIST closes.
+                                    foreach (object para in ParamList)
                                     {
-                                        request.Parameters[para.Name] = para.Value;
+                                        if (para is zugZ) request.Parameters[((zugZ)para).Name] = ((zugZ)para).Value;
                                     }
                                 }
                                 break;
@@ -1007,7 +1008,6 @@ internal sealed class zNgZ : WebServiceWrapper
                     }
 
                     StringBuilder builder = new StringBuilder();
-                    builder.Append("<![CDATA[");
                     // Plain base64 unless BINARYFORMAT is true; in that case the bytes are
                     // gzip-compressed first and labelled with the gzip media type.
                     if (!isBinaryFormat)
@@ -1021,7 +1021,6 @@ internal sealed class zNgZ : WebServiceWrapper
                         byte[] tt = (zskZ.CompressGZip(new MemoryStream(t))).ToArray();
                         builder.Append(Convert.ToBase64String(tt));
                     }
-                    builder.Append("]]>");
                     return builder.ToString();
                 }
             case DataType.NUMERIC:
@@ -1084,7 +1083,6 @@ internal sealed class zNgZ : WebServiceWrapper
 
                     String t = @in.ReadUTF();
                     StringBuilder builder = new StringBuilder();
-                    builder.Append("<![CDATA[");
                     if (!isBinaryFormat)
                     {
                         builder.Append("data:;base64,");
@@ -1098,7 +1096,6 @@ internal sealed class zNgZ : WebServiceWrapper
                         builder.Append("data:application/x-gzip-compressed;base64,");
                         builder.Append(Convert.ToBase64String(tt));
                     }
-                    builder.Append("]]>");
 
                     return builder.ToString();
                 }
