@@ -79,7 +79,12 @@ namespace com.jaltalin.db
 
 		public void GetTableInfo(IDbConnection conn, string encoding, string decoding, bool crossReference, string schema, OZTableInfo tableInfo)
 		{
-			Utility.ExtractTableSchema(conn, "SELECT * FROM " + tableInfo.Name, tableInfo);
+			// The names are quoted the provider's way, and the table is qualified with its schema.
+			OleDbCommandBuilder quoter = new OleDbCommandBuilder();
+			string name = quoter.QuoteIdentifier(tableInfo.Name, (OleDbConnection)conn);
+			if (!string.IsNullOrEmpty(schema))
+				name = quoter.QuoteIdentifier(schema, (OleDbConnection)conn) + "." + name;
+			Utility.ExtractTableSchema(conn, "SELECT * FROM " + name, tableInfo);
 		}
 
 		#endregion

@@ -238,6 +238,12 @@ internal class OZRDB {
             reader = cmd.Command.ExecuteReader ();
             if ( reader == null )
                 throw new zyfZ ( "Failed to execute query; DataReader is null; " + query );
+            if ( isLocal ) {
+                // The rows are read before the local command's connection goes back to the pool.
+                DataTable rows = new DataTable ();
+                rows.Load ( reader );
+                return rows.CreateDataReader ();
+            }
             return reader;
         } catch ( Exception e ) {
             string msg = "Failed to execute query; " + query;

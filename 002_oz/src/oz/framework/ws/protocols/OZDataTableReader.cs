@@ -97,10 +97,12 @@ namespace oz.framework.ws.protocols {
 				// A null buffer returns the full length, so callers can size a buffer first.
 				if(buffer == null)
 					return bBuf.Length;
-				// Copies exactly length bytes from fieldOffset. The range must lie inside the
-				// value, or Array.Copy throws.
-				Array.Copy(bBuf, fieldOffset, buffer, (long) bufferoffset, (long) length);
-				return length;
+				// Copies at most length bytes from fieldOffset, fewer at the end of the value.
+				if (fieldOffset >= bBuf.Length)
+					return 0;
+				long count = Math.Min((long) length, bBuf.Length - fieldOffset);
+				Array.Copy(bBuf, fieldOffset, buffer, (long) bufferoffset, count);
+				return count;
 			}
 			return 0;
 		}
