@@ -30,8 +30,8 @@ namespace tests
         /// The page in an ASP.NET application whose server context was started in bare mode, so
         /// the page finds it started and skips the licence check. Its repository is a local one
         /// in a folder of its own, open to HTTP GET, holding what the client API put in: a report
-        /// /web/report.ozr and the data modules /web/emp.odi and /web/dac.odi over PostgreSQL tables
-        /// made for the run.
+        /// /web/report.ozr and the data modules /web/emp.odi, /web/dac.odi and /web/pic.odi over
+        /// PostgreSQL.
         /// </summary>
         public sealed class PageBehindTheCheck : IDisposable
         {
@@ -74,8 +74,8 @@ namespace tests
                 using (RepositoryEx repository = new RepositoryEx("127.0.0.1", m_app.BarePort, BareServer.Admin, BareServer.AdminPassword, false))
                 {
                     repository.CreateCategories(new[] { "web" }, new[] { "/" }, "web");
-                    repository.CreateItems(new[] { "report.ozr", "emp.odi", "dac.odi" }, new[] { "web report", "web data module", "web data actions" }, new[] { "/web", "/web", "/web" }, new[] { false, false, false },
-                        new Stream[] { new MemoryStream(Encoding.UTF8.GetBytes(Report)), new MemoryStream(Encoding.UTF8.GetBytes(Odi)), new MemoryStream(Encoding.UTF8.GetBytes(DacOdi)) }, "web");
+                    repository.CreateItems(new[] { "report.ozr", "emp.odi", "dac.odi", "pic.odi" }, new[] { "web report", "web data module", "web data actions", "web binary field" }, new[] { "/web", "/web", "/web", "/web" }, new[] { false, false, false, false },
+                        new Stream[] { new MemoryStream(Encoding.UTF8.GetBytes(Report)), new MemoryStream(Encoding.UTF8.GetBytes(Odi)), new MemoryStream(Encoding.UTF8.GetBytes(DacOdi)), new MemoryStream(Encoding.UTF8.GetBytes(PicOdi)) }, "web");
                 }
             }
 
@@ -88,6 +88,14 @@ namespace tests
                 + "<OZDBSTORE NAME=\"pg\" VENDOR=\"POSTGRESQL\" USEALIAS=\"true\" POOLALIAS=\"oztest_pg\">"
                 + "<OZQUERY NAME=\"emp\"><![CDATA[select empno, ename from web_emp where deptno = #OZParam.deptno# order by empno]]>"
                 + "<DATAFIELD NAME=\"empno\" TYPE=\"4\"/><DATAFIELD NAME=\"ename\" TYPE=\"12\"/></OZQUERY></OZDBSTORE></OZDATAMODULE>";
+
+            /// <summary>
+            /// The data module /web/pic.odi: one row with the two bytes "hi" in the binary field
+            /// "pic" of data set "pic".
+            /// </summary>
+            internal const string PicOdi = "<?xml version=\"1.0\" encoding=\"UTF-8\"?><OZDATAMODULE NAME=\"pic\">"
+                + "<OZDBSTORE NAME=\"pg\" VENDOR=\"POSTGRESQL\" USEALIAS=\"true\" POOLALIAS=\"oztest_pg\">"
+                + "<OZQUERY NAME=\"pic\"><![CDATA[select decode('6869', 'hex') as pic]]><DATAFIELD NAME=\"pic\" TYPE=\"2004\"/></OZQUERY></OZDBSTORE></OZDATAMODULE>";
 
             /// <summary>
             /// The data module /web/dac.odi: data set "rows" over the PostgreSQL table web_dac, with
@@ -296,12 +304,7 @@ namespace tests
             }
 
             // A binary field is a base64 data URI in the XML.
-            using (RepositoryEx repository = new RepositoryEx("127.0.0.1", m_page.App.BarePort, BareServer.Admin, BareServer.AdminPassword, false))
-            {
-                repository.CreateItems(new[] { "pic.odi" }, new[] { "pictures" }, new[] { "/web" }, new[] { false }, new Stream[] { new MemoryStream(Encoding.UTF8.GetBytes(
-                    PageBehindTheCheck.Odi.Replace("select empno, ename from", "select decode('6869', 'hex') as pic from").Replace("<DATAFIELD NAME=\"empno\" TYPE=\"4\"/><DATAFIELD NAME=\"ename\" TYPE=\"12\"/>", "<DATAFIELD NAME=\"pic\" TYPE=\"2004\"/>"))) }, "web");
-            }
-            XmlNode pic = Get(url.Replace("emp.odi", "pic.odi") + "xml").Xml().SelectSingleNode("/OZDATASERVICE/DATASETS/DATASET[@NAME='emp']/RECORD/pic");
+            XmlNode pic = Get(url.Replace("emp.odi", "pic.odi") + "xml").Xml().SelectSingleNode("/OZDATASERVICE/DATASETS/DATASET[@NAME='pic']/RECORD/pic");
             Assert.Equal("data:;base64,aGk=", pic.InnerText);
         }
 
