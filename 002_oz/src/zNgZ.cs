@@ -279,10 +279,12 @@ internal sealed class zNgZ : WebServiceWrapper
                             case "PARAM":
                                 if (ParamList != null)
                                 {
-                                    // Master parameter groups are nested lists, taken when MASTERPARAMETERLIST closes.
-                                    foreach (object para in ParamList)
+                                    // Master parameter groups are nested lists, taken when
+                                    // MASTERPARAMETERLIST closes.
+                                    foreach (object item in ParamList)
                                     {
-                                        if (para is zugZ) request.Parameters[((zugZ)para).Name] = ((zugZ)para).Value;
+                                        zugZ para = item as zugZ;
+                                        if (para != null) request.Parameters[para.Name] = para.Value;
                                     }
                                 }
                                 break;
