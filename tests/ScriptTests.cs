@@ -137,7 +137,7 @@ namespace tests
                 + "var repo = OZCreator.GetBuiltInObject(OZBuiltInObject.REPOSITORY);\n"
                 + "var names = [], ids = [];\n"
                 + "if (!repo.Login('admin', 'admin-secret') || !repo.GetCategoryListInCategory('/', names, ids)) throw repo.GetLastDetailErrorMessage();\n"
-                + "var info = json.GetJSONToString(json.GetJSON('set', { name: This.GetName(), count: names.length }, 'owner', 'admin', 'categories', { list: names.join(',') }));\n"
+                + "var info = json.GetJSONToString(json.GetJSON('set', { name: This.GetName(), count: names.length, more: { tags: [1, 'a', { b: 2 }] } }, 'owner', 'admin', 'categories', { list: names.join(',') }));\n"
                 + "var con = This.DataStore.GetConnection();\n"
                 + "con.SetAutoCommit(false);\n"
                 + "con.CreateStatement().ExecuteUpdate('insert into sc_js values (5, \\'ADAMS\\', 1100)');\n"
@@ -155,7 +155,7 @@ namespace tests
                 // category of the data modules (and whatever else other tests put there).
                 string info = (string)rows[0][2];
                 Assert.Equal(info, rows[1][2]);
-                Assert.Matches("^\\{\"set\":\\{\"name\":\"emp\",\"count\":\"[1-9][0-9]*\"\\},\"owner\":\"admin\",\"categories\":\\{\"list\":\"[^\"]*\"\\}\\}$", info);
+                Assert.Matches("^\\{\"set\":\\{\"name\":\"emp\",\"count\":\"[1-9][0-9]*\",\"more\":\\{\"tags\":\\[\"1\",\"a\",\\{\"b\":\"2\"\\}\\]\\}\\},\"owner\":\"admin\",\"categories\":\\{\"list\":\"[^\"]*\"\\}\\}$", info);
                 Assert.Contains(DataModuleTests.Category, info);
                 // Turning auto-commit back on commits what the script wrote without it.
                 Assert.Equal(1L, Convert.ToInt64(Db.PgScalar("select count(*) from sc_js where empno = 5")));

@@ -95,7 +95,7 @@ namespace tests
             /// </summary>
             internal const string PicOdi = "<?xml version=\"1.0\" encoding=\"UTF-8\"?><OZDATAMODULE NAME=\"pic\">"
                 + "<OZDBSTORE NAME=\"pg\" VENDOR=\"POSTGRESQL\" USEALIAS=\"true\" POOLALIAS=\"oztest_pg\">"
-                + "<OZQUERY NAME=\"pic\"><![CDATA[select decode('6869', 'hex') as pic]]><DATAFIELD NAME=\"pic\" TYPE=\"2004\"/></OZQUERY></OZDBSTORE></OZDATAMODULE>";
+                + "<OZQUERY NAME=\"pic\"><![CDATA[select decode('6869', 'hex') as pic, 'hi'::text as memo]]><DATAFIELD NAME=\"pic\" TYPE=\"2004\"/><DATAFIELD NAME=\"memo\" TYPE=\"2005\"/></OZQUERY></OZDBSTORE></OZDATAMODULE>";
 
             /// <summary>
             /// The data module /web/dac.odi: data set "rows" over the PostgreSQL table web_dac, with
@@ -276,6 +276,10 @@ namespace tests
                 rows.Add(string.Join("|", cols));
             }
             Assert.Equal(new[] { "1|KING", "2|CLARK" }, rows.ToArray());
+
+            // A CLOB is its text in a plain base64 data URI.
+            reply = Soap(request.Replace("emp.odi", "pic.odi"), "requestDataModule").Xml();
+            Assert.Equal("data:;base64,aGk=", reply.SelectNodes("//*[local-name()='OZDATASET'][*[local-name()='NAME']='pic']//*[local-name()='COL']")[1].InnerText);
         }
 
         [Fact]

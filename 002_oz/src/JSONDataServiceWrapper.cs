@@ -1032,6 +1032,7 @@ class JSONDataServiceWrapper : DataServiceWrapper
             case DataType.TIME:
             case DataType.TIMESTAMP:
                 return input.ReadUTF();
+            case DataType.LONGVARBINARY:
             case DataType.VARBINARY:
             case DataType.BINARY:
             case DataType.BLOB:
@@ -1174,9 +1175,8 @@ class JSONDataServiceWrapper : DataServiceWrapper
                 }
                 else
                 {
-                    // The CLOB text is turned into bytes with the system's default ANSI code page
-                    // before compression.
-                    byte[] compressed = CompressUtil.CompressGZip(new MemoryStream(System.Text.Encoding.Default.GetBytes(clob))).ToArray();
+                    // The CLOB text is turned into UTF-8 bytes before compression.
+                    byte[] compressed = CompressUtil.CompressGZip(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(clob))).ToArray();
                     return ConvertString("data:application/x-gzip-compressed;base64," + Convert.ToBase64String(compressed));
                 }
             default:

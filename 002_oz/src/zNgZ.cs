@@ -845,6 +845,7 @@ internal sealed class zNgZ : WebServiceWrapper
                 {
                     return @in.ReadUTF();
                 }
+            case DataType.LONGVARBINARY:
             case DataType.VARBINARY:
             case DataType.BINARY:
             case DataType.BLOB:
@@ -863,7 +864,7 @@ internal sealed class zNgZ : WebServiceWrapper
                     }
 
                     String t = isNull ? null : @in.ReadUTF();
-                    return "data:application/x-gzip-compressed;base64," + OZString.ToBase64String(t);
+                    return "data:;base64," + OZString.ToBase64String(t);
                 }
             case DataType.VARCHAR:
             default:
@@ -1092,9 +1093,8 @@ internal sealed class zNgZ : WebServiceWrapper
                     }
                     else
                     {
-                        // The compressed bytes are the text in the server's default ANSI code
-                        // page, so a client must decode them with that same code page.
-                        byte[] tt = (zskZ.CompressGZip(new MemoryStream(System.Text.Encoding.Default.GetBytes(t)))).ToArray();
+                        // The compressed bytes are the text in UTF-8.
+                        byte[] tt = (zskZ.CompressGZip(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(t)))).ToArray();
                         builder.Append("data:application/x-gzip-compressed;base64,");
                         builder.Append(Convert.ToBase64String(tt));
                     }

@@ -606,6 +606,7 @@ namespace oz.framework.ws.impl {
 			{
 				return @in.ReadUTF();
 			}
+			case DataType.LONGVARBINARY:
 			case DataType.BINARY:
 			case DataType.VARBINARY:
 			case DataType.BLOB:
@@ -625,7 +626,7 @@ namespace oz.framework.ws.impl {
 				string tmp	= isNull ? string.Empty : @in.ReadUTF();
 
 				// Creates base64 binary output string
-				return "data:application/x-gzip-compressed;base64," + OZString.ToBase64String(tmp);
+				return "data:;base64," + OZString.ToBase64String(tmp);
 			}
 			default:
 			{
@@ -730,7 +731,7 @@ namespace oz.framework.ws.impl {
 				string tmp	= isNull ? string.Empty : @in.ReadUTF();
 
 				// Creates base64 binary output string
-				return "data:application/x-gzip-compressed;base64," + OZString.ToBase64String(tmp);
+				return "data:;base64," + OZString.ToBase64String(tmp);
 			}
 			default:
 			{

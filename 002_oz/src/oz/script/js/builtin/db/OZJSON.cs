@@ -324,9 +324,9 @@ namespace oz.script.js.builtin.db
 			foreach (String key in json)
 			{
 				Object value = json[key];
-				// Arrays are handled only in this overload. Each element is wrapped in braces and
-				// separated by commas. A JSObject element has its members written inside, and any
-				// other element becomes {}.
+				// Arrays are handled only in this overload. Elements are separated by commas. A
+				// JSObject element is wrapped in braces with its members written inside, and any
+				// other element is written as a quoted string, as other values are.
 				if (value is ArrayObject)
 				{
 					ArrayObject ao = (ArrayObject)value;
@@ -344,13 +344,19 @@ namespace oz.script.js.builtin.db
 						{
 							builder.Append(COMMA);
 						}
-						builder.Append(BRACE1);
 						Object anyValue = ao[aokey];
 						if (anyValue is JSObject)
 						{
+							builder.Append(BRACE1);
 							GetJSONToString((JSObject)anyValue, builder);
+							builder.Append(BRACE2);
 						}
-						builder.Append(BRACE2);
+						else
+						{
+							builder.Append(QUOTATIONMARK);
+							builder.Append(EscapeValue(anyValue));
+							builder.Append(QUOTATIONMARK);
+						}
 						comma = true;
 					}
 					builder.Append(SQUAREBRACKET2);
