@@ -90,8 +90,8 @@ namespace tests
                 + "<DATAFIELD NAME=\"empno\" TYPE=\"4\"/><DATAFIELD NAME=\"ename\" TYPE=\"12\"/></OZQUERY></OZDBSTORE></OZDATAMODULE>";
 
             /// <summary>
-            /// The data module /web/pic.odi: one row with the two bytes "hi" in the binary field
-            /// "pic" of data set "pic".
+            /// The data module /web/pic.odi: one row of data set "pic", with the two bytes "hi" in
+            /// the binary field "pic" and the text "hi" in the CLOB field "memo".
             /// </summary>
             internal const string PicOdi = "<?xml version=\"1.0\" encoding=\"UTF-8\"?><OZDATAMODULE NAME=\"pic\">"
                 + "<OZDBSTORE NAME=\"pg\" VENDOR=\"POSTGRESQL\" USEALIAS=\"true\" POOLALIAS=\"oztest_pg\">"
